@@ -1,0 +1,33 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+/// <summary>
+/// Snapshot of every live floating object across all spawners, sent so a joining client can rebuild
+/// them.
+/// </summary>
+[Serializable]
+public class Message_SpawnerManager_Create : Message_NetworkBehaviour
+{
+	public RGD_FloatingItem[] floatingItems;
+
+	public Message_SpawnerManager_Create(Messages type, ObjectSpawnerManager manager)
+		: base(type, manager)
+	{
+		List<RGD_FloatingItem> list = new List<RGD_FloatingItem>();
+		foreach (ObjectSpawner spawner in manager.spawners)
+		{
+			foreach (PickupItem_Networked spawnedObject in spawner.spawnedObjects)
+			{
+				// Destroyed entries still in spawnedObjects are left out of the snapshot.
+				if (!(spawnedObject == null))
+				{
+					RGD_FloatingItem item = new RGD_FloatingItem(spawnedObject);
+					list.Add(item);
+				}
+			}
+		}
+		floatingItems = list.ToArray();
+	}
+}

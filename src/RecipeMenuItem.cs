@@ -1,0 +1,133 @@
+using System.Collections.Generic;
+using System.Linq;
+using Sirenix.OdinInspector;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// One menu row: a heading button followed by one icon per recipe.
+/// </summary>
+public class RecipeMenuItem : MonoBehaviour
+{
+    [SerializeField]
+    private Button textTransform;
+    [SerializeField]
+    private Text text_subCategory;
+    [SerializeField]
+    private RecipeMenuSubItem subItemPrefab;
+    [SerializeField]
+    private RectTransform subItemParent;
+
+    private CraftingMenu craftingMenu;
+
+    private float subItemDeltaSize;
+
+    List<RecipeMenuSubItem> subItems = new List<RecipeMenuSubItem>();
+
+    void Awake()
+    {
+        // Sub-items already placed in the hierarchy are reused before any new ones are
+        // instantiated.
+        subItems = GetComponentsInChildren<RecipeMenuSubItem>().ToList();
+        subItemDeltaSize = subItemPrefab.GetComponent<RectTransform>().sizeDelta.x;
+    }
+
+    void Start()
+    {
+        craftingMenu = ComponentManager<CraftingMenu>.Value;
+    }
+
+    /// <summary>
+    /// Attaches crafting recipes to this recipe menu item
+    /// Instantiates as many new RecipeMenuSubItems as the amount of recipes
+    /// Deactivates subitems if the player has no crafting count
+    /// </summary>
+    /// <param name="recipes"></param>
+    public void AttachRecipes(List<Item_Base> recipes)
+    {
+        // An empty list leaves the row as it was. recipes[0] below needs at least one entry.
+        if (recipes.Count == 0)
+        {
+            return;
+        }
+
+        // The pool only grows. Slots beyond recipes.Count are hidden, not destroyed.
+        while (subItems.Count < recipes.Count)
+        {
+            var newItem = Instantiate(subItemPrefab, subItemParent);
+            newItem.transform.localScale = subItemPrefab.transform.localScale;
+            subItems.Add(newItem);
+
+            // The heading highlights through the first sub-item's graphic. This is wired only when
+            // that first sub-item is created here.
+            if (subItems.Count == 1)
+            {
+                textTransform.targetGraphic = subItems[0].GetComponent<Button>().targetGraphic;
+            }
+        }
+
+        int learnedRecipesCount = 0; // Is used to determine whether to display the sub category or the item name IF more than 1 recipe is available
+        bool hasUncraftableRecipes = false; // Hide the sub category if one of the shown recipes has a hidden sub category
+        for (int i = 0; i < subItems.Count; i++)
+        {
+            var subItem = subItems[i];
+            // Slots stay index-aligned with recipes. An unlearned recipe hides its own slot
+            // instead of shifting later recipes forward.
+            if (i < recipes.Count && recipes[i].settings_recipe.CanCraft)
+            {
+                learnedRecipesCount++;
+
+                subItem.gameObject.SetActive(true);
+                subItem.AttachRecipe(recipes[i]);
+
+                if (subItem.recipeItem.settings_recipe.HasHiddenSubCategory)
+                {
+                    hasUncraftableRecipes = true;
+                }
+            }
+            else
+            {
+                subItem.gameObject.SetActive(false);
+            }
+        }
+
+        if (hasUncraftableRecipes)
+        {
+            textTransform.gameObject.SetActive(false);
+        }
+        else
+        {
+            textTransform.gameObject.SetActive(true);
+        }
+
+        var recipe = recipes[0];
+
+        // The heading always describes recipes[0]. Its item name is shown unless it has a sub
+        // category and at least two recipes are learned.
+        if (string.IsNullOrEmpty(recipe.settings_recipe.SubCategory) || learnedRecipesCount < 2)
+        {
+            text_subCategory.text = recipe.settings_Inventory.DisplayName;
+        }
+        else
+        {
+            text_subCategory.text = Helper.GetTerm("CraftingSub/" + recipe.settings_recipe.SubCategory, false);
+        }
+
+        // Moves the heading after any sub-items instantiated above in sibling order.
+        textTransform.transform.SetAsLastSibling();
+    }
+
+    public void OnClickItemText()
+    {
+        if (craftingMenu == null)
+        {
+            // Fetched here too, because a click can come before Start has run.
+            craftingMenu = ComponentManager<CraftingMenu>.Value;
+        }
+
+        if (subItems != null && subItems.Count > 0 && subItems[0] != null)
+        {
+            craftingMenu.SelectRecipe(subItems[0].recipeItem, false);
+        }
+    }
+}

@@ -1,0 +1,141 @@
+using FMODUnity;
+using Sirenix.OdinInspector;
+using Steamworks;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class Scarecrow : MonoBehaviour_Network
+{
+	[EventRef]
+	[Title("FMOD")]
+	[SerializeField]
+	private string eventRef_break;
+
+	private Dravelin_Network network;
+
+	private Block block;
+
+	private bool occupied;
+
+	[SerializeField]
+	private List<Rigidbody> parts = new List<Rigidbody>();
+
+	public bool Destroyed
+	{
+		get
+		{
+			return Health <= 0;
+		}
+	}
+
+	public int Health
+	{
+		get
+		{
+			return parts.Count;
+		}
+	}
+
+	public bool Occupied
+	{
+		get
+		{
+			return occupied;
+		}
+		set
+		{
+			occupied = value;
+		}
+	}
+
+	private void Start()
+	{
+		network = ComponentManager<Dravelin_Network>.Value;
+		block = ((Component)this).GetComponent<Block>();
+	}
+
+	public void DamageScarecrow()
+	{
+		if (!Destroyed)
+		{
+			Message_NetworkBehaviour message_NetworkBehaviour = new Message_NetworkBehaviour(Messages.Scarecrow_Damage, this);
+			if (Dravelin_Network.IsHost)
+			{
+				network.RPC(message_NetworkBehaviour, Target.Other, EP2PSend.k_EP2PSendReliable, NetworkChannel.Channel_Game);
+				RemovePart();
+			}
+			else
+			{
+				network.SendP2P(network.HostID, message_NetworkBehaviour, EP2PSend.k_EP2PSendReliable, NetworkChannel.Channel_Game);
+			}
+		}
+	}
+
+	public void DestroyPartInstantly()
+	{
+		if (Health <= 0)
+		{
+			return;
+		}
+		if ((Object)block == (Object)null)
+		{
+			block = ((Component)this).GetComponent<Block>();
+		}
+		block.itemToReturnOnDestroy = null;
+		Rigidbody rigidbody = parts[0];
+		if ((Object)rigidbody != (Object)null)
+		{
+			parts.RemoveAt(0);
+			Object.Destroy(((Component)rigidbody).gameObject);
+		}
+	}
+
+	private void RemovePart()
+	{
+		if (Health <= 0)
+		{
+			return;
+		}
+		block.itemToReturnOnDestroy = null;
+		Rigidbody rigidbody = parts[0];
+		if ((Object)rigidbody != (Object)null)
+		{
+			RuntimeManager.PlayOneShotAttached(eventRef_break, ((Component)rigidbody).gameObject);
+			rigidbody.isKinematic = false;
+			((Component)rigidbody).GetComponent<OnCollisionPlaySound>().active = true;
+			((Behaviour)((Component)rigidbody).GetComponent<WaterFloatDravelin_Rigidbody>()).enabled = true;
+			parts.RemoveAt(0);
+			Object.Destroy(((Component)rigidbody).gameObject, 10f);
+		}
+	}
+
+	public override RGD Serialize_Save()
+	{
+		return new RGD_Scarecrow(RGDType.Block_Scarecrow, ((Component)this).GetComponent<Block>(), this);
+	}
+
+	public override void Serialize_Create()
+	{
+		AddMessage(new Message_Scarecrow_Create(Messages.Scarecrow_Create, this));
+	}
+
+	public override bool Deserialize(Message_NetworkBehaviour msg, CSteamID remoteID)
+	{
+		switch (msg.type)
+		{
+		case Messages.Scarecrow_Create:
+		{
+			Message_Scarecrow_Create message_Scarecrow_Create = msg as Message_Scarecrow_Create;
+			while (Health > message_Scarecrow_Create.health)
+			{
+				DestroyPartInstantly();
+			}
+			break;
+		}
+		case Messages.Scarecrow_Damage:
+			RemovePart();
+			return true;
+		}
+		return false;
+	}
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Implementers receive a SceneEvent value, either LeaveGame or JoinGame.
+/// </summary>
+internal interface SceneEventInterface
+{
+	void OnSceneEvent(SceneEvent sceneEvent);
+}
