@@ -18,6 +18,7 @@ namespace UnityEngine
         static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
         static readonly Dictionary<(Type, string, bool), MethodInfo> methods = new Dictionary<(Type, string, bool), MethodInfo>();
         internal static int hold;
+        static bool quitSent;
         internal static event Action Resetting;
 
         // ---- life cycle ----
@@ -94,6 +95,11 @@ namespace UnityEngine
                     if (o) DestroyNow(o);
                 }
             SceneManagement.SceneManager.RunPendingLoad();
+            if (EngineHost.QuitRequested && !quitSent)
+            {
+                quitSent = true;
+                foreach (MonoBehaviour mb in behaviours.ToArray()) if (!mb.destroyed) Call(mb, "OnApplicationQuit");
+            }
         }
 
         static void RunStarts()
@@ -455,6 +461,7 @@ namespace UnityEngine
             Object.all.Clear();
             roots.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
             hold = 0;
+            quitSent = false;
             Time.Reset();
             InputFeed.Reset();
             Resetting?.Invoke();

@@ -13,6 +13,7 @@ namespace UnityEngine
         public static bool GetKeyUp(KeyCode key) => !cur.Contains(key) && prev.Contains(key);
         public static bool anyKeyDown { get { foreach (KeyCode k in cur) if (!prev.Contains(k)) return true; return false; } }
         public static Vector3 mousePosition => InputFeed.mousePosition;
+        public static string inputString => InputFeed.inputString;
 
         public static float GetAxis(string axisName)
         {
