@@ -421,7 +421,8 @@ namespace UnityEngine
             if (v == null) return null;
             if (v is Object o) return map.TryGetValue(o, out Object c) ? c : o;
             Type t = v.GetType();
-            if (t.IsPrimitive || t.IsEnum || v is string || v is Delegate || depth > 10) return v;
+            if (v is Delegate d) return RemapDelegate(d, map);
+            if (t.IsPrimitive || t.IsEnum || v is string || depth > 10) return v;
             if (memo != null && !t.IsValueType && memo.TryGetValue(v, out object seen)) return seen;
             object copy;
             if (v is Array a)
@@ -452,6 +453,15 @@ namespace UnityEngine
             if (memo != null && !t.IsValueType) memo[v] = copy;
             CopyFields(v, copy, map, memo, depth + 1);
             return copy;
+        }
+
+        static Delegate RemapDelegate(Delegate d, Dictionary<Object, Object> map)
+        {
+            Delegate result = null;
+            foreach (Delegate part in d.GetInvocationList())
+                result = Delegate.Combine(result, part.Target is Object o && map.TryGetValue(o, out Object c)
+                    ? Delegate.CreateDelegate(part.GetType(), c, part.Method) : part);
+            return result;
         }
 
         // ---- reset ----
