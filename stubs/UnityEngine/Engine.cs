@@ -328,7 +328,8 @@ namespace UnityEngine
             GameObject srcGo = original as GameObject ?? (original as Component)?.gameObject;
             if (srcGo == null)
             {
-                Object copy = (Object)Activator.CreateInstance(original.GetType(), true);
+                Object copy = (Object)NewInstance(original.GetType());
+                if (copy.GetInstanceID() == 0) copy.Register();
                 map[original] = copy;
                 CopyFields(original, copy, map, new Dictionary<object, object>(ReferenceEqualityComparer.Instance));
                 copy.name = original.name + "(Clone)";
@@ -448,12 +449,15 @@ namespace UnityEngine
             }
             if (t.Assembly == typeof(object).Assembly || (t.IsValueType && t.Assembly == engineAssembly)) return v;
             if (memo == null && !t.IsDefined(typeof(SerializableAttribute), false)) return v;
-            copy = t.IsValueType ? v : (t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-                ? Activator.CreateInstance(t, true) : RuntimeHelpers.GetUninitializedObject(t));
+            copy = t.IsValueType ? v : NewInstance(t);
             if (memo != null && !t.IsValueType) memo[v] = copy;
             CopyFields(v, copy, map, memo, depth + 1);
             return copy;
         }
+
+        internal static object NewInstance(Type t) =>
+            t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(t, true) : RuntimeHelpers.GetUninitializedObject(t);
 
         static Delegate RemapDelegate(Delegate d, Dictionary<Object, Object> map)
         {

@@ -12,10 +12,11 @@ namespace UnityEngine
         internal static readonly HashSet<Object> all = new HashSet<Object>();
         static int nextId;
         internal bool destroyed, dying;
-        readonly int id = ++nextId;
+        int id;
         internal string m_name = "";
 
-        public Object() { all.Add(this); }
+        public Object() { Register(); }
+        internal void Register() { id = ++nextId; all.Add(this); }
 
         public string name
         {

@@ -47,7 +47,8 @@ namespace UnityEngine
                 Debug.LogError("Resources: no asset class for " + file);
                 return null;
             }
-            Object o = (Object)Activator.CreateInstance(t, true);
+            Object o = (Object)Engine.NewInstance(t);
+            if (o.GetInstanceID() == 0) o.Register();
             o.name = Path.GetFileNameWithoutExtension(file);
             cache[file] = o;
             Populate(o, root);
@@ -115,8 +116,7 @@ namespace UnityEngine
                 return list;
             }
             Type real = TypeOf(e) ?? t;
-            object o = real.IsValueType || real.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-                ? Activator.CreateInstance(real, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(real);
+            object o = real.IsValueType ? Activator.CreateInstance(real) : Engine.NewInstance(real);
             Populate(o, e);
             return o;
         }
