@@ -329,6 +329,7 @@ namespace UnityEngine
             if (srcGo == null)
             {
                 Object copy = (Object)NewInstance(original.GetType());
+                FillDefaults(copy);
                 if (copy.GetInstanceID() == 0) copy.Register();
                 map[original] = copy;
                 CopyFields(original, copy, map, new Dictionary<object, object>(ReferenceEqualityComparer.Instance));
@@ -376,6 +377,7 @@ namespace UnityEngine
             {
                 if (c is Transform) continue;
                 Component copy = (Component)Activator.CreateInstance(c.GetType(), true);
+                FillDefaults(copy);
                 if (c is Behaviour b) ((Behaviour)copy).m_enabled = b.m_enabled;
                 g.Attach(copy);
                 map[c] = copy;
@@ -402,6 +404,26 @@ namespace UnityEngine
                     if (engine || IsSerialized(f))
                         f.SetValue(dst, CloneValue(f.GetValue(src), map, engine ? memo : null, depth));
             }
+        }
+
+        /// <summary>Serialized fields left null get what the engine's serializer gives them: "", empty arrays and lists, new instances.</summary>
+        internal static void FillDefaults(object o, int depth = 0)
+        {
+            for (Type t = o.GetType(); t != null && t.Assembly != engineAssembly; t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    if (!IsSerialized(f) || f.GetValue(o) != null) continue;
+                    Type ft = f.FieldType;
+                    if (ft == typeof(string)) f.SetValue(o, "");
+                    else if (ft.IsArray) f.SetValue(o, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(o, Activator.CreateInstance(ft));
+                    else if (depth < 7 && !ft.IsValueType && !typeof(Object).IsAssignableFrom(ft) && ft != o.GetType())
+                    {
+                        object v = NewInstance(ft);
+                        FillDefaults(v, depth + 1);
+                        f.SetValue(o, v);
+                    }
+                }
         }
 
         internal static bool IsSerialized(FieldInfo f) =>

@@ -51,6 +51,7 @@ namespace UnityEngine
                 return ReplaceTransform((Transform)Activator.CreateInstance(type, true));
             }
             Component c = (Component)Activator.CreateInstance(type, true);
+            Engine.FillDefaults(c);
             Attach(c);
             Engine.SyncComponent(c);
             return c;

@@ -52,6 +52,7 @@ namespace UnityEngine
             o.name = Path.GetFileNameWithoutExtension(file);
             cache[file] = o;
             Populate(o, root);
+            Engine.FillDefaults(o);
             if (o is ScriptableObject so) Engine.Awaken(so);
             return o;
         }
