@@ -59,7 +59,6 @@ namespace UnityEngine
     {
         public GradientColorKey[] colorKeys = { new GradientColorKey(Color.white, 0), new GradientColorKey(Color.white, 1) };
         public GradientAlphaKey[] alphaKeys = { new GradientAlphaKey(1, 0), new GradientAlphaKey(1, 1) };
-        public void SetKeys(GradientColorKey[] c, GradientAlphaKey[] a) { colorKeys = c; alphaKeys = a; }
         public Color Evaluate(float t)
         {
             Color c = Pick(colorKeys.Length, i => colorKeys[i].time, i => colorKeys[i].color, t, Color.white);

@@ -330,7 +330,7 @@ namespace UnityEngine
             {
                 Object copy = (Object)NewInstance(original.GetType());
                 FillDefaults(copy);
-                if (copy.GetInstanceID() == 0) copy.Register();
+                if (copy.InstanceId == 0) copy.Register();
                 map[original] = copy;
                 CopyFields(original, copy, map, new Dictionary<object, object>(ReferenceEqualityComparer.Instance));
                 copy.name = original.name + "(Clone)";
@@ -367,7 +367,7 @@ namespace UnityEngine
 
         static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map)
         {
-            GameObject g = new GameObject(src.m_name, false) { tag = src.tag, layer = src.layer, m_active = src.m_active, hideFlags = src.hideFlags };
+            GameObject g = new GameObject(src.m_name, false) { tag = src.tag, layer = src.layer, m_active = src.m_active };
             map[src] = g;
             Transform st = src.transform, t = g.transform;
             if (st.GetType() != typeof(Transform)) t = (Transform)g.AddComponent(st.GetType());

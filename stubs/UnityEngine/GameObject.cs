@@ -83,7 +83,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive) => Collect<T>(true, false, includeInactive).ToArray();
         public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
         public T GetComponentInParent<T>(bool includeInactive) { foreach (T t in Collect<T>(false, true, includeInactive)) return t; return default; }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => Collect<T>(false, true, includeInactive).ToArray();
         public Component GetComponentInChildren(Type type, bool includeInactive = false) { foreach (Component c in Collect(type, true, false, includeInactive)) return c; return null; }
         public Component GetComponentInParent(Type type) { foreach (Component c in Collect(type, false, true, false)) return c; return null; }
 

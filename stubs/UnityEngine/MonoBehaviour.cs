@@ -26,6 +26,5 @@ namespace UnityEngine
         public bool IsInvoking() => Engine.invokes.Exists(i => i.owner == this);
         public bool IsInvoking(string methodName) => Engine.invokes.Exists(i => i.owner == this && i.method == methodName);
 
-        public static void print(object message) => Debug.Log(message);
     }
 }

@@ -1,12 +1,9 @@
-// Stand-in for UnityEngine.Object and HideFlags: engine objects that compare equal to null once destroyed.
+// Stand-in for UnityEngine.Object: engine objects that compare equal to null once destroyed.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
-
     public class Object
     {
         internal static readonly HashSet<Object> all = new HashSet<Object>();
@@ -23,8 +20,7 @@ namespace UnityEngine
             get => this is Component c && c.go != null ? c.go.m_name : m_name;
             set { if (this is Component c && c.go != null) c.go.m_name = value; else m_name = value; }
         }
-        public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() => id;
+        internal int InstanceId => id;
 
         public static bool operator ==(Object a, Object b)
         {

@@ -48,7 +48,7 @@ namespace UnityEngine
                 return null;
             }
             Object o = (Object)Engine.NewInstance(t);
-            if (o.GetInstanceID() == 0) o.Register();
+            if (o.InstanceId == 0) o.Register();
             o.name = Path.GetFileNameWithoutExtension(file);
             cache[file] = o;
             Populate(o, root);

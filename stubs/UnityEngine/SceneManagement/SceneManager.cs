@@ -10,9 +10,7 @@ namespace UnityEngine.SceneManagement
     {
         public string name { get; internal set; }
         public int buildIndex { get; internal set; }
-        public bool isLoaded => name != null;
         public bool IsValid() => name != null;
-        public GameObject[] GetRootGameObjects() => Engine.roots.ToArray();
     }
 
     public static class SceneManager
