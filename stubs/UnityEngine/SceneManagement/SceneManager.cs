@@ -54,7 +54,9 @@ namespace UnityEngine.SceneManagement
             Scene scene = new Scene { name = name, buildIndex = index };
             if (mode == LoadSceneMode.Single) { active = scene; Time.levelLoadTime = Time.time; }
             Engine.Build(builders[index].Value);
-            sceneLoaded?.Invoke(scene, mode);
+            if (sceneLoaded != null)
+                foreach (Action<Scene, LoadSceneMode> handler in sceneLoaded.GetInvocationList())
+                    try { handler(scene, mode); } catch (Exception e) { Debug.LogException(e); }
         }
 
         internal static void Reset() { builders.Clear(); active = default; pendingName = null; sceneLoaded = null; }
