@@ -1,0 +1,99 @@
+// Stand-in for UnityEngine.CharacterController: a capsule moved by Move that stops at solid colliders,
+// climbs steps up to stepOffset and reports what it touched.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class CharacterController : Collider
+    {
+        public Vector3 center;
+        public float height = 2f, radius = 0.5f, stepOffset = 0.3f, slopeLimit = 45f, skinWidth = 0.08f, minMoveDistance;
+        public bool detectCollisions = true;
+        public Vector3 velocity { get; private set; }
+        public bool isGrounded { get; private set; }
+        public CollisionFlags collisionFlags { get; private set; }
+
+        internal override bool GetShape(out Shape s)
+        {
+            s = CapsuleCollider.MakeCapsule(transform, center, radius, height, 1);
+            return true;
+        }
+
+        List<Shape> Obstacles(Shape me, Vector3 motion)
+        {
+            Bounds reach = me.bounds;
+            reach.Encapsulate(me.Moved(motion).bounds);
+            reach.extents += Vector3.one * (stepOffset + 0.1f);
+            var list = new List<Shape>();
+            foreach (var (c, s) in Physics.Colliders(Physics.AllLayers, QueryTriggerInteraction.Ignore))
+                if (c != this && !c.transform.IsChildOf(transform) && reach.Intersects(s.bounds)) list.Add(s);
+            return list;
+        }
+
+        static bool Blocked(List<Shape> obstacles, Shape me, Vector3 offset)
+        {
+            Shape m = me.Moved(offset);
+            foreach (Shape s in obstacles)
+                if (Shape.Separation(m, s) < -1e-4f) return true;
+            return false;
+        }
+
+        // Moves from 'from' along d as far as it is free; true when something was in the way.
+        static bool Sweep(List<Shape> obstacles, Shape me, ref Vector3 from, Vector3 d)
+        {
+            if (d == Vector3.zero || !Blocked(obstacles, me, from + d)) { from += d; return false; }
+            if (Blocked(obstacles, me, from)) { from += d; return false; }
+            float lo = 0, hi = 1;
+            for (int i = 0; i < 14; i++)
+            {
+                float mid = (lo + hi) * 0.5f;
+                if (Blocked(obstacles, me, from + d * mid)) hi = mid; else lo = mid;
+            }
+            from += d * lo;
+            return true;
+        }
+
+        public CollisionFlags Move(Vector3 motion)
+        {
+            if (!enabled || !gameObject.activeInHierarchy) return CollisionFlags.None;
+            GetShape(out Shape me);
+            List<Shape> obstacles = Obstacles(me, motion);
+            CollisionFlags flags = CollisionFlags.None;
+            Vector3 off = Vector3.zero, side = new Vector3(motion.x, 0, motion.z), up = Vector3.up * stepOffset;
+            float climbed = 0;
+            if (isGrounded && stepOffset > 0 && Blocked(obstacles, me, side) && !Blocked(obstacles, me, up) && !Blocked(obstacles, me, up + side))
+            {
+                off = up + side;
+                climbed = stepOffset;
+            }
+            else if (Sweep(obstacles, me, ref off, new Vector3(side.x, 0, 0)) | Sweep(obstacles, me, ref off, new Vector3(0, 0, side.z)))
+                flags |= CollisionFlags.Sides;
+            float dy = motion.y - climbed, lift = Mathf.Max(stepOffset, 0.1f);
+            if (dy <= 0 && Blocked(obstacles, me, off) && !Blocked(obstacles, me, off + Vector3.up * lift))
+            {
+                float lo = 0, hi = lift;
+                for (int i = 0; i < 14; i++)
+                {
+                    float mid = (lo + hi) * 0.5f;
+                    if (Blocked(obstacles, me, off + Vector3.up * mid)) lo = mid; else hi = mid;
+                }
+                off.y += hi;
+                flags |= CollisionFlags.Below;
+            }
+            else if (Sweep(obstacles, me, ref off, Vector3.up * dy))
+                flags |= dy > 0 ? CollisionFlags.Above : CollisionFlags.Below;
+            transform.position += off;
+            float dt = Time.deltaTime;
+            velocity = dt > 0 ? off / dt : Vector3.zero;
+            collisionFlags = flags;
+            isGrounded = (flags & CollisionFlags.Below) != 0;
+            return flags;
+        }
+
+        public bool SimpleMove(Vector3 speed)
+        {
+            Move(new Vector3(speed.x, 0, speed.z) * Time.deltaTime + Physics.gravity * Time.deltaTime);
+            return isGrounded;
+        }
+    }
+}

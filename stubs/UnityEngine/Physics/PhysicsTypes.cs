@@ -1,0 +1,53 @@
+// Stand-in for UnityEngine's physics result and option types: RaycastHit, Collision, ContactPoint and the
+// physics enums.
+using System;
+
+namespace UnityEngine
+{
+    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+    public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic, ContinuousSpeculative }
+    public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
+    [Flags]
+    public enum RigidbodyConstraints
+    {
+        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32,
+        FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
+    }
+    [Flags]
+    public enum CollisionFlags { None = 0, Sides = 1, CollidedSides = 1, Above = 2, CollidedAbove = 2, Below = 4, CollidedBelow = 4 }
+
+    public struct RaycastHit
+    {
+        internal Collider m_Collider;
+        public Vector3 point, normal;
+        public float distance;
+        public Collider collider => m_Collider;
+        public Transform transform => m_Collider != null ? m_Collider.transform : null;
+        public Rigidbody rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
+    }
+
+    public struct ContactPoint
+    {
+        internal Collider m_This, m_Other;
+        public Vector3 point, normal;
+        public float separation;
+        public Collider thisCollider => m_This;
+        public Collider otherCollider => m_Other;
+    }
+
+    public class Collision
+    {
+        internal Collider m_Collider;
+        internal ContactPoint[] m_Contacts;
+        public Vector3 relativeVelocity { get; internal set; }
+        public Vector3 impulse { get; internal set; }
+        public Collider collider => m_Collider;
+        public Rigidbody rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
+        public GameObject gameObject => m_Collider != null ? m_Collider.gameObject : null;
+        public Transform transform => m_Collider != null ? m_Collider.transform : null;
+        public ContactPoint[] contacts => m_Contacts;
+        public int contactCount => m_Contacts.Length;
+        public ContactPoint GetContact(int index) => m_Contacts[index];
+    }
+}

@@ -1,0 +1,206 @@
+// Stand-in for the engine's physics step: integrates rigidbodies (gravity, drag, forces), stops them at
+// solid colliders, holds spring joints to their length and sends OnTrigger*/OnCollision* messages.
+using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+
+namespace UnityEngine
+{
+    public static partial class Physics
+    {
+        readonly struct Pair : IEquatable<Pair>
+        {
+            public readonly Collider a, b;
+            public readonly bool trigger;
+            public Pair(Collider a, Collider b, bool trigger) { this.a = a; this.b = b; this.trigger = trigger; }
+            public bool Equals(Pair o) => (ReferenceEquals(a, o.a) && ReferenceEquals(b, o.b)) || (ReferenceEquals(a, o.b) && ReferenceEquals(b, o.a));
+            public override bool Equals(object o) => o is Pair p && Equals(p);
+            public override int GetHashCode() => RuntimeHelpers.GetHashCode(a) ^ RuntimeHelpers.GetHashCode(b);
+        }
+
+        static HashSet<Pair> touching = new HashSet<Pair>();
+
+        static partial void StepWorld(float dt)
+        {
+            var all = Colliders(AllLayers, QueryTriggerInteraction.Collide);
+            var bodies = all.ConvertAll(e => e.col.attachedRigidbody);
+            foreach (Rigidbody rb in Object.FindObjectsOfType<Rigidbody>())
+                if (rb.gameObject.activeInHierarchy) Integrate(rb, dt, all, bodies);
+            foreach (SpringJoint j in Object.FindObjectsOfType<SpringJoint>())
+                if (j.gameObject.activeInHierarchy) Hold(j);
+            Contacts();
+        }
+
+        static void Integrate(Rigidbody rb, float dt, List<(Collider col, Shape shape)> all, List<Rigidbody> bodies)
+        {
+            Vector3 v = rb.velocity + rb.deltaV, w = rb.angularVelocity + rb.deltaW;
+            Vector3 f = rb.force, tq = rb.torque;
+            rb.deltaV = rb.deltaW = rb.force = rb.torque = Vector3.zero;
+            if (rb.isKinematic || rb.sleeping) return;
+            if (rb.useGravity) v += gravity * dt;
+            v = (v + f / rb.mass * dt) * Mathf.Clamp01(1f - rb.drag * dt);
+            w = (w + tq / rb.mass * dt) * Mathf.Clamp01(1f - rb.angularDrag * dt);
+            RigidbodyConstraints k = rb.constraints;
+            for (int i = 0; i < 3; i++)
+            {
+                if (((int)k & (2 << i)) != 0) v[i] = 0;
+                if (((int)k & (16 << i)) != 0) w[i] = 0;
+            }
+            Vector3 d = v * dt, off = Vector3.zero;
+            var own = new List<Shape>();
+            Bounds reach = default;
+            for (int e = 0; e < all.Count; e++)
+                if (!all[e].col.isTrigger && bodies[e] == rb)
+                {
+                    Shape s = all[e].shape;
+                    if (own.Count == 0) reach = s.bounds; else reach.Encapsulate(s.bounds);
+                    own.Add(s);
+                }
+            if (own.Count > 0 && rb.detectCollisions)
+            {
+                float lift = 0.25f;
+                reach.extents += Vector3.one * lift;
+                Bounds end = reach;
+                end.center += d;
+                reach.Encapsulate(end);
+                var obstacles = new List<Shape>();
+                for (int e = 0; e < all.Count; e++)
+                {
+                    var (c, s) = all[e];
+                    Rigidbody other = bodies[e];
+                    if (c.isTrigger || c is CharacterController || other == rb || (other != null && !other.isKinematic && other.mass < rb.mass) || !reach.Intersects(s.bounds)) continue;
+                    obstacles.Add(s);
+                }
+                if (Blocked(own, obstacles, off))
+                {
+                    if (!Blocked(own, obstacles, Vector3.up * lift))
+                    {
+                        float lo = 0, hi = lift;
+                        for (int i = 0; i < 12; i++) { float m = (lo + hi) * 0.5f; if (Blocked(own, obstacles, Vector3.up * m)) lo = m; else hi = m; }
+                        off.y = hi;
+                        if (v.y < 0) v.y = 0;
+                    }
+                    obstacles.RemoveAll(o => own.Exists(s => Shape.Separation(s.Moved(off), o) < -1e-4f));
+                }
+                float minSize = float.PositiveInfinity;
+                foreach (Shape s in own) { Vector3 z = s.bounds.size; minSize = Math.Min(minSize, Math.Min(z.x, Math.Min(z.y, z.z))); }
+                int n = Math.Min(64, Math.Max(1, (int)Math.Ceiling(d.magnitude / Math.Max(0.02f, minSize * 0.5f))));
+                float t = 1;
+                for (int i = 1; i <= n; i++)
+                {
+                    if (!Blocked(own, obstacles, off + d * (i / (float)n))) continue;
+                    float lo = (i - 1) / (float)n, hi = i / (float)n;
+                    for (int it = 0; it < 12; it++) { float m = (lo + hi) * 0.5f; if (Blocked(own, obstacles, off + d * m)) hi = m; else lo = m; }
+                    t = lo;
+                    break;
+                }
+                Vector3 rest = d * (1 - t);
+                off += d * t;
+                if (t < 1)
+                    for (int i = 0; i < 3; i++)
+                    {
+                        Vector3 part = Vector3.zero;
+                        part[i] = rest[i];
+                        if (part == Vector3.zero) continue;
+                        if (!Blocked(own, obstacles, off + part)) { off += part; continue; }
+                        float lo = 0, hi = 1;
+                        for (int it = 0; it < 12; it++) { float m = (lo + hi) * 0.5f; if (Blocked(own, obstacles, off + part * m)) hi = m; else lo = m; }
+                        off += part * lo;
+                        v[i] = 0;
+                    }
+            }
+            else off = d;
+            rb.transform.position += off;
+            float ang = w.magnitude * dt;
+            if (ang > 1e-7f) rb.transform.rotation = Quaternion.AngleAxis(ang * Mathf.Rad2Deg, w.normalized) * rb.transform.rotation;
+            rb.velocity = v;
+            rb.angularVelocity = w;
+        }
+
+        static bool Blocked(List<Shape> own, List<Shape> obstacles, Vector3 offset)
+        {
+            foreach (Shape s in own)
+            {
+                Shape m = s.Moved(offset);
+                foreach (Shape o in obstacles)
+                    if (Shape.Separation(m, o) < -1e-4f) return true;
+            }
+            return false;
+        }
+
+        static void Hold(SpringJoint j)
+        {
+            Rigidbody rb = j.GetComponent<Rigidbody>();
+            if (rb == null || rb.isKinematic) return;
+            Vector3 target = j.connectedBody != null ? j.connectedBody.transform.TransformPoint(j.connectedAnchor) : j.connectedAnchor;
+            Vector3 d = j.transform.TransformPoint(j.anchor) - target;
+            float len = Math.Max(j.minDistance, j.maxDistance), m = d.magnitude;
+            if (m <= len || m < 1e-6f) return;
+            Vector3 n = d / m;
+            rb.transform.position -= n * (m - len);
+            float outward = Vector3.Dot(rb.velocity, n);
+            if (outward > 0) rb.velocity -= n * outward;
+        }
+
+        static void Contacts()
+        {
+            var all = Colliders(AllLayers, QueryTriggerInteraction.Collide);
+            var bodies = all.ConvertAll(e => e.col.attachedRigidbody);
+            var bounds = all.ConvertAll(e => e.shape.bounds);
+            var now = new HashSet<Pair>();
+            for (int i = 0; i < all.Count; i++)
+            {
+                var (d, ds) = all[i];
+                Rigidbody rd = bodies[i];
+                if (rd == null && !(d is CharacterController)) continue;
+                Bounds db = bounds[i];
+                db.extents += Vector3.one * d.contactOffset;
+                for (int k = 0; k < all.Count; k++)
+                {
+                    var (c, cs) = all[k];
+                    Rigidbody rc = bodies[k];
+                    if (k == i || ((rc != null || c is CharacterController) && k < i) || (rd != null && rd == rc)) continue;
+                    bool trigger = d.isTrigger || c.isTrigger;
+                    if (!trigger && !((rd != null && !rd.isKinematic) || (rc != null && !rc.isKinematic))) continue;
+                    if (!db.Intersects(bounds[k])) continue;
+                    if (Shape.Separation(ds, cs) < (trigger ? 0 : d.contactOffset)) now.Add(new Pair(d, c, trigger));
+                }
+            }
+            var events = new List<(Pair, string)>();
+            foreach (Pair p in now)
+                if (touching.Contains(p)) { if (p.trigger) events.Add((p, "OnTriggerStay")); }
+                else events.Add((p, p.trigger ? "OnTriggerEnter" : "OnCollisionEnter"));
+            foreach (Pair p in touching)
+                if (!now.Contains(p) && p.a != null && p.b != null && p.a.Live && p.b.Live)
+                    events.Add((p, p.trigger ? "OnTriggerExit" : "OnCollisionExit"));
+            touching = now;
+            foreach (var (p, msg) in events)
+            {
+                Send(p.a, p.b, msg, p.trigger);
+                Send(p.b, p.a, msg, p.trigger);
+            }
+        }
+
+        static void Send(Collider self, Collider other, string msg, bool trigger)
+        {
+            if (self == null || other == null) return;
+            object arg = other;
+            if (!trigger)
+            {
+                Vector3 at = self.bounds.center, point = other.ClosestPoint(at), n = (at - point).normalized;
+                if (n == Vector3.zero) n = Vector3.up;
+                Rigidbody rs = self.attachedRigidbody, ro = other.attachedRigidbody;
+                arg = new Collision
+                {
+                    m_Collider = other,
+                    m_Contacts = new[] { new ContactPoint { m_This = self, m_Other = other, point = point, normal = n } },
+                    relativeVelocity = (rs != null ? rs.velocity : Vector3.zero) - (ro != null ? ro.velocity : Vector3.zero)
+                };
+            }
+            GameObject go = self.gameObject;
+            go.SendMessage(msg, arg, SendMessageOptions.DontRequireReceiver);
+            Rigidbody rb = self.attachedRigidbody;
+            if (rb != null && rb.gameObject != go && rb.gameObject != null) rb.gameObject.SendMessage(msg, arg, SendMessageOptions.DontRequireReceiver);
+        }
+    }
+}
