@@ -1,0 +1,60 @@
+// Stand-in for UnityEngine.UI graphics (Graphic, MaskableGraphic, Image, Text): they hold what is set on them.
+using System;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public abstract class Graphic : UIBehaviour
+    {
+        [SerializeField] private Color m_Color = Color.white;
+        [SerializeField] private Material m_Material;
+
+        public virtual Color color { get { return m_Color; } set { m_Color = value; } }
+        public virtual Material material { get { return m_Material; } set { m_Material = value; } }
+        public bool raycastTarget { get; set; } = true;
+        public RectTransform rectTransform => GetComponent<RectTransform>();
+    }
+
+    public abstract class MaskableGraphic : Graphic
+    {
+        public bool maskable { get; set; } = true;
+    }
+
+    public class Image : MaskableGraphic
+    {
+        public enum Type { Simple, Sliced, Tiled, Filled }
+        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
+
+        [SerializeField] private Sprite m_Sprite;
+        [SerializeField] private float m_FillAmount = 1f;
+
+        public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
+        public Type type { get; set; }
+        public FillMethod fillMethod { get; set; } = FillMethod.Radial360;
+        public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
+        public bool preserveAspect { get; set; }
+    }
+
+    public class Text : MaskableGraphic
+    {
+        [SerializeField] private string m_Text = "";
+
+        public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
+        public int fontSize { get; set; } = 14;
+        public float lineSpacing { get; set; } = 1f;
+
+        // Laid out with glyphs half the font size wide, wrapped at the rect's width.
+        public virtual float preferredHeight
+        {
+            get
+            {
+                float width = rectTransform != null ? rectTransform.rect.width : 0f;
+                int perLine = width > 0f ? Math.Max(1, (int)(width / (fontSize * 0.5f))) : int.MaxValue;
+                int lines = 0;
+                foreach (string line in m_Text.Split('\n'))
+                    lines += line.Length == 0 ? 1 : (line.Length - 1) / perLine + 1;
+                return lines * fontSize * lineSpacing;
+            }
+        }
+    }
+}
