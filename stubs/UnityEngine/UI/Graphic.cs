@@ -10,7 +10,14 @@ namespace UnityEngine.UI
         [SerializeField] private Material m_Material;
 
         public virtual Color color { get { return m_Color; } set { m_Color = value; } }
-        public virtual Material material { get { return m_Material; } set { m_Material = value; } }
+        private static Material s_DefaultMaterial;
+
+        // Without one of its own it draws with the shared default UI material.
+        public virtual Material material
+        {
+            get { return m_Material != null ? m_Material : s_DefaultMaterial ?? (s_DefaultMaterial = new Material(Shader.Find("UI/Default"))); }
+            set { m_Material = value; }
+        }
         public bool raycastTarget { get; set; } = true;
         public RectTransform rectTransform => GetComponent<RectTransform>();
     }
