@@ -51,7 +51,10 @@ namespace UnityEngine.EventSystems
         private GameObject m_Selected;
         private bool m_Selecting;
 
-        public static EventSystem current => s_Systems.Count > 0 ? s_Systems[0] : null;
+        public static EventSystem current
+        {
+            get { s_Systems.RemoveAll(e => e == null); return s_Systems.Count > 0 ? s_Systems[0] : null; }
+        }
         public GameObject currentSelectedGameObject => m_Selected;
 
         protected override void OnEnable() { s_Systems.Add(this); }
@@ -70,8 +73,15 @@ namespace UnityEngine.EventSystems
             m_Selecting = false;
         }
 
-        // True while the pointer is over an object (entered and not left).
-        public bool IsPointerOverGameObject() { return PointerFeed.Hovered != null; }
+        // True while the pointer is over a graphic that takes raycasts.
+        public bool IsPointerOverGameObject()
+        {
+            for (Transform t = PointerFeed.Hovered != null ? PointerFeed.Hovered.transform : null; t != null; t = t.parent)
+                foreach (UnityEngine.UI.Graphic g in t.GetComponents<UnityEngine.UI.Graphic>())
+                    if (g.raycastTarget && g.isActiveAndEnabled)
+                        return true;
+            return false;
+        }
     }
 
     public enum EventTriggerType
