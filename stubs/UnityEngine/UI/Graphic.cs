@@ -22,10 +22,7 @@ namespace UnityEngine.UI
         public RectTransform rectTransform => GetComponent<RectTransform>();
     }
 
-    public abstract class MaskableGraphic : Graphic
-    {
-        public bool maskable { get; set; } = true;
-    }
+    public abstract class MaskableGraphic : Graphic { }
 
     public class Image : MaskableGraphic
     {
@@ -39,7 +36,6 @@ namespace UnityEngine.UI
         public Type type { get; set; }
         public FillMethod fillMethod { get; set; } = FillMethod.Radial360;
         public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
-        public bool preserveAspect { get; set; }
     }
 
     public class Text : MaskableGraphic

@@ -18,13 +18,11 @@ namespace UnityEngine.UI
 
         [SerializeField] private string m_Text = "";
         [SerializeField] private LineType m_LineType;
-        [SerializeField] private int m_CharacterLimit;
         [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         [SerializeField] private SubmitEvent m_OnEndEdit = new SubmitEvent();
         private bool m_Focused;
 
         public LineType lineType { get { return m_LineType; } set { m_LineType = value; } }
-        public int characterLimit { get { return m_CharacterLimit; } set { m_CharacterLimit = Math.Max(0, value); } }
         public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
         public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
         public bool isFocused => m_Focused;
@@ -36,8 +34,6 @@ namespace UnityEngine.UI
             value = value ?? "";
             if (m_LineType == LineType.SingleLine)
                 value = value.Replace("\n", "").Replace("\t", "");
-            if (m_CharacterLimit > 0 && value.Length > m_CharacterLimit)
-                value = value.Substring(0, m_CharacterLimit);
             if (value == m_Text)
                 return;
             m_Text = value;

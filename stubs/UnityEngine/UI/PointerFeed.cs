@@ -23,8 +23,7 @@ namespace UnityEngine.EventSystems
             {
                 button = button,
                 position = Input.mousePosition,
-                pointerEnter = Hovered,
-                hovered = new List<GameObject>(s_Hovered)
+                pointerEnter = Hovered
             };
         }
 
@@ -126,7 +125,6 @@ namespace UnityEngine.EventSystems
             if (!Reachable(go))
                 return false;
             PointerEventData data = Data(button);
-            data.rawPointerPress = go;
             EventSystem es = EventSystem.current;
             if (es != null && HandlerOf<ISelectHandler>(go) != es.currentSelectedGameObject)
                 es.SetSelectedGameObject(null, data);
@@ -146,7 +144,6 @@ namespace UnityEngine.EventSystems
                 return false;
             PointerEventData data = Data(button);
             data.pointerPress = press;
-            data.rawPointerPress = go;
             Execute<IPointerUpHandler>(press, h => h.OnPointerUp(data));
             if (Reachable(go) && HandlerOf<IPointerClickHandler>(go) == press)
                 Execute<IPointerClickHandler>(press, h => h.OnPointerClick(data));
