@@ -10,7 +10,6 @@ namespace UltimateWater
 		public enum ComputationsMode { ForceCompletion }
 
 		readonly Water water;
-		bool running;
 		Vector3 origin;
 
 		public WaterSample(Water water, DisplacementMode displacementMode = DisplacementMode.Height, float precision = 1f)
@@ -21,18 +20,15 @@ namespace UltimateWater
 		public void Start(Vector3 origin)
 		{
 			this.origin = origin;
-			running = true;
 		}
 
-		public void Stop()
-		{
-			running = false;
-		}
+		/// <summary>A flat sea needs no running computation to stop.</summary>
+		public void Stop() { }
 
-		/// <summary>The surface point over (x, z); a flat sea neither displaces sideways nor moves.</summary>
+		/// <summary>The surface point over (x, z); a flat sea neither displaces sideways nor moves.
+		/// Without a sea, the height sampling started at.</summary>
 		public Vector3 GetAndReset(float x, float z, ComputationsMode mode)
 		{
-			if (!running) Start(new Vector3(x, origin.y, z));
 			return new Vector3(x, water == null ? origin.y : water.GetHeightAt(x, z, water.Time), z);
 		}
 	}
