@@ -1,0 +1,9 @@
+/// <summary>
+/// What a damaged entity is, and what dealt the damage.
+/// </summary>
+public enum EntityType
+{
+	Player,
+	Enemy,
+	Shark
+}

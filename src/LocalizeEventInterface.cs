@@ -1,0 +1,7 @@
+/// <summary>
+/// Implemented by objects whose texts must be refreshed when the language changes.
+/// </summary>
+public interface LocalizeEventInterface
+{
+	void OnLocalizeEvent();
+}
