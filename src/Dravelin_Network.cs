@@ -807,6 +807,9 @@ public class Dravelin_Network : MonoBehaviour, SceneEventInterface
         }
 
         Helper.BroadCastToScene(SceneEvent.LeaveGame);
+        Helper.BroadCastToScene(SceneEvent.OnSceneLeave);
+        Helper.BroadCastToScene(SceneEvent.Leave_Server);
+        Helper.BroadCastToScene(SceneEvent.DisconnectFromServer);
 
         SteamUserStats.StoreStats(); // stores achievements
 
@@ -948,6 +951,16 @@ public class Dravelin_Network : MonoBehaviour, SceneEventInterface
         {
             InLobbyScene = false;
 
+            // The new scene's objects have woken but not started: static state is reset here.
+            Helper.BroadCastToScene(SceneEvent.SceneLoaded);
+            Helper.BroadCastToScene(SceneEvent.GameSceneLoaded);
+            Helper.BroadCastToScene(SceneEvent.OnStart);
+            Helper.BroadCastToScene(SceneEvent.LOAD);
+            if (IsHost && GameManager.IsInNewGame)
+            {
+                Helper.BroadCastToScene(SceneEvent.NewSave);
+            }
+
             if (IsHost)
             {
                 Helper.LogBuild("Dravelin_Network: GameScene loaded as host... Initiating connection to self");
@@ -986,6 +999,8 @@ public class Dravelin_Network : MonoBehaviour, SceneEventInterface
         {
             OnWorldReceived();
         }
+
+        Helper.BroadCastToScene(SceneEvent.WorldLoadDone);
 
         Helper.LogBuild("Waiting 0.25 seconds to call OnWorldReceivedLateEvent");
 
@@ -1084,6 +1099,14 @@ public class Dravelin_Network : MonoBehaviour, SceneEventInterface
 
     private void LoadScene(string sceneName)
     {
+        // The scene's objects hear that it is going, so the lists they fill are emptied.
+        Helper.BroadCastToScene(SceneEvent.LoadingSceneStarted);
+        Helper.BroadCastToScene(SceneEvent.SceneOne_Changing);
+        Helper.BroadCastToScene(SceneEvent.OnLoading);
+        Helper.BroadCastToScene(SceneEvent.Load);
+        Helper.BroadCastToScene(SceneEvent.Game_Load);
+        Helper.BroadCastToScene(SceneEvent.Save_Load_Create);
+
         if (loadSceneManager == null)
         {
             UnityEngine.SceneManagement.SceneManager.LoadScene(sceneName);

@@ -4,5 +4,20 @@
 public enum SceneEvent
 {
 	LeaveGame,
-	JoinGame
+	JoinGame,
+	Load,
+	OnSceneLeave,
+	Leave_Server,
+	NewSave,
+	WorldLoadDone,
+	OnStart,
+	DisconnectFromServer,
+	Save_Load_Create,
+	SceneLoaded,
+	SceneOne_Changing,
+	LoadingSceneStarted,
+	GameSceneLoaded,
+	Game_Load,
+	OnLoading,
+	LOAD
 }

@@ -6,5 +6,6 @@ public enum SceneName
 	None,
 	Lobby,
 	Game,
-	Exit
+	Exit,
+	Current
 }

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using FMOD;
 using FMODUnity;
 using FMOD.Studio;
 using Sirenix.OdinInspector;

@@ -1,3 +1,4 @@
+using Steamworks;
 using UnityEngine;
 using Sirenix.OdinInspector;
 
