@@ -328,7 +328,9 @@ namespace UnityEngine
             GameObject srcGo = original as GameObject ?? (original as Component)?.gameObject;
             if (srcGo == null)
             {
-                Object copy = (Object)Activator.CreateInstance(original.GetType(), true);
+                Object copy = (Object)NewInstance(original.GetType());
+                FillDefaults(copy);
+                if (copy.InstanceId == 0) copy.Register();
                 map[original] = copy;
                 CopyFields(original, copy, map, new Dictionary<object, object>(ReferenceEqualityComparer.Instance));
                 copy.name = original.name + "(Clone)";
@@ -365,7 +367,7 @@ namespace UnityEngine
 
         static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map)
         {
-            GameObject g = new GameObject(src.m_name, false) { tag = src.tag, layer = src.layer, m_active = src.m_active, hideFlags = src.hideFlags };
+            GameObject g = new GameObject(src.m_name, false) { tag = src.tag, layer = src.layer, m_active = src.m_active };
             map[src] = g;
             Transform st = src.transform, t = g.transform;
             if (st.GetType() != typeof(Transform)) t = (Transform)g.AddComponent(st.GetType());
@@ -375,6 +377,7 @@ namespace UnityEngine
             {
                 if (c is Transform) continue;
                 Component copy = (Component)Activator.CreateInstance(c.GetType(), true);
+                FillDefaults(copy);
                 if (c is Behaviour b) ((Behaviour)copy).m_enabled = b.m_enabled;
                 g.Attach(copy);
                 map[c] = copy;
@@ -401,6 +404,26 @@ namespace UnityEngine
                     if (engine || IsSerialized(f))
                         f.SetValue(dst, CloneValue(f.GetValue(src), map, engine ? memo : null, depth));
             }
+        }
+
+        /// <summary>Serialized fields left null get what the engine's serializer gives them: "", empty arrays and lists, new instances.</summary>
+        internal static void FillDefaults(object o, int depth = 0)
+        {
+            for (Type t = o.GetType(); t != null && t.Assembly != engineAssembly; t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    if (!IsSerialized(f) || f.GetValue(o) != null) continue;
+                    Type ft = f.FieldType;
+                    if (ft == typeof(string)) f.SetValue(o, "");
+                    else if (ft.IsArray) f.SetValue(o, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(o, Activator.CreateInstance(ft));
+                    else if (depth < 7 && !ft.IsValueType && !typeof(Object).IsAssignableFrom(ft) && ft != o.GetType())
+                    {
+                        object v = NewInstance(ft);
+                        FillDefaults(v, depth + 1);
+                        f.SetValue(o, v);
+                    }
+                }
         }
 
         internal static bool IsSerialized(FieldInfo f) =>
@@ -448,12 +471,15 @@ namespace UnityEngine
             }
             if (t.Assembly == typeof(object).Assembly || (t.IsValueType && t.Assembly == engineAssembly)) return v;
             if (memo == null && !t.IsDefined(typeof(SerializableAttribute), false)) return v;
-            copy = t.IsValueType ? v : (t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-                ? Activator.CreateInstance(t, true) : RuntimeHelpers.GetUninitializedObject(t));
+            copy = t.IsValueType ? v : NewInstance(t);
             if (memo != null && !t.IsValueType) memo[v] = copy;
             CopyFields(v, copy, map, memo, depth + 1);
             return copy;
         }
+
+        internal static object NewInstance(Type t) =>
+            t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(t, true) : RuntimeHelpers.GetUninitializedObject(t);
 
         static Delegate RemapDelegate(Delegate d, Dictionary<Object, Object> map)
         {

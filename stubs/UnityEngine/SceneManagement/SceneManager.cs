@@ -10,9 +10,7 @@ namespace UnityEngine.SceneManagement
     {
         public string name { get; internal set; }
         public int buildIndex { get; internal set; }
-        public bool isLoaded => name != null;
         public bool IsValid() => name != null;
-        public GameObject[] GetRootGameObjects() => Engine.roots.ToArray();
     }
 
     public static class SceneManager
@@ -56,7 +54,9 @@ namespace UnityEngine.SceneManagement
             Scene scene = new Scene { name = name, buildIndex = index };
             if (mode == LoadSceneMode.Single) { active = scene; Time.levelLoadTime = Time.time; }
             Engine.Build(builders[index].Value);
-            sceneLoaded?.Invoke(scene, mode);
+            if (sceneLoaded != null)
+                foreach (Action<Scene, LoadSceneMode> handler in sceneLoaded.GetInvocationList())
+                    try { handler(scene, mode); } catch (Exception e) { Debug.LogException(e); }
         }
 
         internal static void Reset() { builders.Clear(); active = default; pendingName = null; sceneLoaded = null; }
