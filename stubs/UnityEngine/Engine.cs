@@ -80,6 +80,7 @@ namespace UnityEngine
                 }
                 finally { Time.inFixedStep = false; }
             }
+            MouseEvents.Send();
             RunStarts();
             ForEach("Update");
             RunInvokes();
@@ -500,6 +501,7 @@ namespace UnityEngine
             quitSent = false;
             Time.Reset();
             InputFeed.Reset();
+            MouseEvents.Reset();
             Resetting?.Invoke();
         }
     }

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.SceneManagement (SceneManager, Scene, LoadSceneMode): scenes are builders the start registers.
 using System;
 using System.Collections.Generic;
+using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement
 {
@@ -20,7 +21,7 @@ namespace UnityEngine.SceneManagement
         static string pendingName;
         static LoadSceneMode pendingMode;
 
-        public static event Action<Scene, LoadSceneMode> sceneLoaded;
+        public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static Scene GetActiveScene() => active;
 
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
@@ -55,7 +56,7 @@ namespace UnityEngine.SceneManagement
             if (mode == LoadSceneMode.Single) { active = scene; Time.levelLoadTime = Time.time; }
             Engine.Build(builders[index].Value);
             if (sceneLoaded != null)
-                foreach (Action<Scene, LoadSceneMode> handler in sceneLoaded.GetInvocationList())
+                foreach (UnityAction<Scene, LoadSceneMode> handler in sceneLoaded.GetInvocationList())
                     try { handler(scene, mode); } catch (Exception e) { Debug.LogException(e); }
         }
 
