@@ -14,11 +14,7 @@ namespace UnityEngine.EventSystems
 
     public class BaseEventData
     {
-        protected readonly EventSystem m_EventSystem;
-        public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
-        public bool used { get; private set; }
-        public void Use() { used = true; }
-        public GameObject selectedObject => m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null;
+        public BaseEventData(EventSystem eventSystem) { }
     }
 
     public class PointerEventData : BaseEventData
@@ -28,11 +24,8 @@ namespace UnityEngine.EventSystems
         public InputButton button { get; set; }
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
-        public Vector2 scrollDelta { get; set; }
         public GameObject pointerEnter { get; set; }
         public GameObject pointerPress { get; set; }
-        public GameObject rawPointerPress { get; set; }
-        public List<GameObject> hovered { get; set; } = new List<GameObject>();
     }
 
     public interface IEventSystemHandler { }
@@ -51,7 +44,10 @@ namespace UnityEngine.EventSystems
         private GameObject m_Selected;
         private bool m_Selecting;
 
-        public static EventSystem current => s_Systems.Count > 0 ? s_Systems[0] : null;
+        public static EventSystem current
+        {
+            get { s_Systems.RemoveAll(e => e == null); return s_Systems.Count > 0 ? s_Systems[0] : null; }
+        }
         public GameObject currentSelectedGameObject => m_Selected;
 
         protected override void OnEnable() { s_Systems.Add(this); }
@@ -70,8 +66,15 @@ namespace UnityEngine.EventSystems
             m_Selecting = false;
         }
 
-        // True while the pointer is over an object (entered and not left).
-        public bool IsPointerOverGameObject() { return PointerFeed.Hovered != null; }
+        // True while the pointer is over a graphic that takes raycasts.
+        public bool IsPointerOverGameObject()
+        {
+            for (Transform t = PointerFeed.Hovered != null ? PointerFeed.Hovered.transform : null; t != null; t = t.parent)
+                foreach (UnityEngine.UI.Graphic g in t.GetComponents<UnityEngine.UI.Graphic>())
+                    if (g.raycastTarget && g.isActiveAndEnabled)
+                        return true;
+            return false;
+        }
     }
 
     public enum EventTriggerType
