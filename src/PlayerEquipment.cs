@@ -17,6 +17,12 @@ public class PlayerEquipment : MonoBehaviour
         equipment = GetComponentsInChildren<Equipment>();
     }
 
+    void Start()
+    {
+        if (playerNetwork.IsLocalPlayer)
+            ComponentManager<PlayerEquipment>.Value = this;
+    }
+
     void Update()
     {
         // Only the local player ticks durability. Remote copies, equipped with a null slot, never

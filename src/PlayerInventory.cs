@@ -140,7 +140,7 @@ public class PlayerInventory : Inventory
         }
     }
 
-    public override void AddItem(string uniqueItemName, int amount)
+    public override void AddItem(string uniqueItemName, int amount = 1)
     {
         // A zero amount adds nothing and shows no pop-up.
         if (amount == 0)

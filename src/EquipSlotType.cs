@@ -1,0 +1,7 @@
+public enum EquipSlotType
+{
+	None,
+	Head,
+	Back,
+	Feet
+}

@@ -1,0 +1,6 @@
+public enum FoodType
+{
+	Food,
+	Water,
+	SaltWater
+}

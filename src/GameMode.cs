@@ -1,0 +1,8 @@
+[System.Serializable]
+public enum GameMode
+{
+	Creative,
+	Easy,
+	Normal,
+	Hardcore
+}

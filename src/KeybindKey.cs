@@ -1,0 +1,5 @@
+public enum KeybindKey
+{
+	MainKey,
+	AltKey
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+
+/// <summary>
+/// Draws items from a weighted asset; GetRandomItems draws a random count from amount.
+/// </summary>
+[System.Serializable]
+public class RandomDropper
+{
+    [SerializeField] private RandomDropperAsset dropperAsset;
+    [SerializeField] private Interval_Int amount;
+
+    public Item_Base GetRandomItem()
+    {
+        return dropperAsset.GetRandomItem();
+    }
+
+    public Item_Base[] GetRandomItems()
+    {
+        return dropperAsset.GetRandomItems(amount.GetRandomValue());
+    }
+}
