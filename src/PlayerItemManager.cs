@@ -38,6 +38,17 @@ public class PlayerItemManager : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// IsBusy is static, so it must not outlive the local player into the next game.
+    /// </summary>
+    private void OnDestroy()
+    {
+        if (playerNetwork != null && playerNetwork.IsLocalPlayer)
+        {
+            IsBusy = false;
+        }
+    }
+
     private void Update()
     {
         cooldownTimer -= Time.deltaTime;
