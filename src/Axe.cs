@@ -39,7 +39,7 @@ public class Axe : MonoBehaviour
     void Update()
     {
         //die axt kann nur verwendet werden, wenn kein anderes Menü geöffnet ist
-        if (CanvasHelper.ActiveMenu != Menu.None || !playerNetwork.IsLocalPlayer)
+        if (CanvasHelper.ActiveMenu != MenuType.None || !playerNetwork.IsLocalPlayer)
             return;
 
         if (MyInput.GetButton("LMB"))

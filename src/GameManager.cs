@@ -68,6 +68,7 @@ public class GameManager : SingletonGeneric<GameManager>, SceneEventInterface //
         }
 
         skyController = FindObjectOfType<AzureSkyController>();
+        ComponentManager<AzureSkyController>.Value = skyController;
 
         // find research table manually, because we are enabling it on the local players inventory but we need a value to find it
         ComponentManager<Inventory_ResearchTable>.Value = GameObject.FindWithTag("InventoryParent").GetComponentInChildren<Inventory_ResearchTable>(true);

@@ -46,7 +46,7 @@ public class PlantManager :  MonoBehaviour_Network, SceneEventInterface
 				{
 					if (slot != null && slot.plant != null)
 					{
-						slot.AddWater(free: true);
+						slot.AddWater(playEffects: true);
 						slot.plant.SetGrowTimer(float.MaxValue);
 					}
 				}
@@ -56,7 +56,7 @@ public class PlantManager :  MonoBehaviour_Network, SceneEventInterface
 
     void HarvestPlants()
     {
-        if (CanvasHelper.ActiveMenu != Menu.None || !playerNetwork.IsLocalPlayer)
+        if (CanvasHelper.ActiveMenu != MenuType.None || !playerNetwork.IsLocalPlayer)
             return;
         
         if (Helper.HitAtCursor(out RaycastHit hit, Player.UseDistance, LayerMasks.MASK_Item))

@@ -54,8 +54,7 @@ public class SoundManager : MonoBehaviour, SceneEventInterface {
         ComponentManager<SoundManager>.Value = this;
 
         CanvasHelper.MenuOpenEvent += OnMenuOpen;
-        // This unsubscribes rather than subscribes, so the close handler is not attached here.
-        CanvasHelper.MenuCloseEvent -= OnMenuClose;
+        CanvasHelper.MenuCloseEvent += OnMenuClose;
     }
 
     private void Start()
@@ -144,7 +143,7 @@ public class SoundManager : MonoBehaviour, SceneEventInterface {
 		}
 	}
 
-    public void PlayBlockBreak(Vector3 position, bool withWaterSound)
+    public void PlayBlockBreak(Vector3 position, bool withWaterSound = false)
     {
         // The height parameter is 0 with the water sound and 3 without.
         RuntimeManager.PlayOneShot(eventRef_BlockBreak, "height", withWaterSound ? 0f : 3f, position);

@@ -183,16 +183,15 @@ public class Weather : MonoBehaviour
 		}
 		float startOceanValue = soundManager.GetOceanRoughness();
 		float oceanRoughness = startOceanValue;
-		// Exact float comparison works because Lerp returns the target exactly once t reaches 1.
-		while (oceanRoughness != weatherAsset.oceanRoughness)
+		while (deltaTime < 1f)
 		{
 			oceanRoughness = Mathf.Lerp(startOceanValue, weatherAsset.oceanRoughness, deltaTime);
 			soundManager.SetOceanRoughness(oceanRoughness);
 			WeatherManager.WeatherRoughness = Mathf.Clamp(oceanRoughness, 0f, 1f);
 			yield return null;
 		}
-		// WeatherRoughness was already set to the clamped final value on the last loop pass.
 		soundManager.SetOceanRoughness(weatherAsset.oceanRoughness);
+		WeatherManager.WeatherRoughness = Mathf.Clamp(weatherAsset.oceanRoughness, 0f, 1f);
 		coroutine_sound = null;
 	}
 }

@@ -1,0 +1,6 @@
+public enum AntennaLightState
+{
+	Off,
+	Green,
+	Red
+}

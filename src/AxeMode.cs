@@ -1,0 +1,5 @@
+public enum AxeMode
+{
+	None,
+	Chopping
+}

@@ -1,0 +1,9 @@
+public enum BuildError
+{
+	None,
+	PositionOccupied,
+	PositionOccupied_Same,
+	InMenu,
+	NoResources,
+	NotStable
+}

@@ -1,0 +1,11 @@
+public enum MenuType
+{
+	None,
+	Inventory,
+	PauseMenu,
+	BuildMenu,
+	PaintMenu,
+	TextWriter,
+	DeathMenu,
+	Cheat
+}
