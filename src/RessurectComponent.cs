@@ -167,7 +167,7 @@ public class RessurectComponent : MonoBehaviour
         // carriedPlayer here would throw.
         Network_Player playerToPlaceInBed = carriedPlayer;
         StopCarryingPlayer(false);
-        playerToPlaceInBed.PlayerScript.StartRespawn(bed);
+        playerToPlaceInBed.PlayerScript.StartRespawn(bed, false);
 
         return true;
     }

@@ -217,7 +217,7 @@ public class Shark : MonoBehaviour_NetworkTick, SceneEventInterface
             {
                 // Creative mode keeps the shark passive near players, but PassiveWater and Ocean
                 // are left as they are.
-                if (state != SharkState.PassiveWater && state != SharkState.Ocean)
+                if (state != SharkState.PassiveWater && state != SharkState.NoTarget)
                     ChangeState(SharkState.PassiveSurface);
             }
 
@@ -329,7 +329,7 @@ public class Shark : MonoBehaviour_NetworkTick, SceneEventInterface
                 }
             }
             // if dmg is taken while swimming, change state to passive water
-            else if (state == SharkState.Ocean && !hitWhileSwimming)
+            else if (state == SharkState.NoTarget && !hitWhileSwimming)
             {
                 // Marks the shark as hit for 20 seconds, which makes GetRandomSurfacePoint choose
                 // points 8 units lower; the coroutine is restarted so the window runs from the

@@ -34,7 +34,7 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         internal float m_Duration = 5f, m_StartDelay, m_GravityModifier, m_SimulationSpeed = 1f, m_Rate = 10f, m_Radius = 1f, m_Angle = 25f;
-        internal bool m_Loop = true, m_PlayOnAwake = true, m_Emission = true, m_Shape = true;
+        internal bool m_Prewarm, m_Loop = true, m_PlayOnAwake = true, m_Emission = true, m_Shape = true;
         internal int m_MaxParticles = 1000;
         internal MinMaxCurve m_StartLifetime = 5f, m_StartSpeed = 5f, m_StartSize = 1f, m_StartRotation = 0f;
         internal MinMaxGradient m_StartColor = Color.white;
@@ -125,6 +125,7 @@ namespace UnityEngine
             internal MainModule(ParticleSystem p) { this.p = p; }
             public float duration { get => p.m_Duration; set => p.m_Duration = value; }
             public bool loop { get => p.m_Loop; set => p.m_Loop = value; }
+            public bool prewarm { get => p.m_Prewarm; set => p.m_Prewarm = value; }
             public bool playOnAwake { get => p.m_PlayOnAwake; set => p.m_PlayOnAwake = value; }
             public MinMaxCurve startLifetime { get => p.m_StartLifetime; set => p.m_StartLifetime = value; }
             public MinMaxCurve startSpeed { get => p.m_StartSpeed; set => p.m_StartSpeed = value; }
