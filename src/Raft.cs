@@ -392,7 +392,6 @@ public class Raft : MonoBehaviour
         // positions intact.
         body.transform.position -= shift;
         transform.position -= shift;
-        SingletonGeneric<GameManager>.Singleton.buoyancy.transform.position -= shift;
         SingletonGeneric<GameManager>.Singleton.raftFollowParent.position -= shift;
         Transform water = SingletonGeneric<GameManager>.Singleton.water.transform;
         water.position -= shift;

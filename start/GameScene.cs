@@ -66,6 +66,7 @@ public static class GameScene
         Rigidbody body = bodyGo.AddComponent<Rigidbody>();
         body.useGravity = false;
         body.drag = 1f;
+        body.detectCollisions = false;
         body.constraints = RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezeRotation;
         RaftCollisionManager collisionManager = bodyGo.AddComponent<RaftCollisionManager>();
 
@@ -274,6 +275,7 @@ public static class GameScene
         GameObject canvasGo = Ui("Canvas", null);
         Transform c = canvasGo.transform;
         CanvasHelper canvas = canvasGo.AddComponent<CanvasHelper>();
+        canvasGo.AddComponent<CanvasDisabler>();
         List<GameMenu> menus = (List<GameMenu>)Field(canvas, "menus").GetValue(canvas);
         GameMenu Menu(MenuType type, params GameObject[] objects)
         {
