@@ -9,8 +9,7 @@ using UnityEngine.UI;
 
 // Prefabs this scene refers to by name (EngineHost.FindAsset), made by the prefab builder:
 //   Seagull, Shark, Arrow_Stone, DropBarrel, Floating_Plank, Floating_Plastic, Floating_Thatch, Floating_Barrel,
-//   Landmark_Island, Landmark_RadioTower, Landmark_Raft; PoolNames lists the pools a block prefab's
-//   colliderPrefabPoolname or a tree's particleSystemName may add.
+//   Landmark_Island, Landmark_RadioTower, Landmark_Raft, and the prefab named by each block's colliderPrefabPoolname.
 // Made here when no prefab of that name is registered: the particle pools (Blood_Spear, Particle_*, WaterPlant,
 //   WaterSplash_*), SeagullPoint and the canvas row prefabs (RecipeMenuItem, RecipeMenuSubItem, BuildingUI_CostBox,
 //   BuildingUI_CostBox_Crafting, BuildingUI_CostBox_Sub, BuildingUI_CostBox_Sub_Crafting, ResearchMenuItem,
@@ -25,9 +24,6 @@ public static class GameScene
 {
     /// <summary>GameManager.useCheats of the scene.</summary>
     public static bool Cheats;
-
-    /// <summary>Pools kept beside the fixed ones, e.g. block collider prefabs: pool name → prefab name.</summary>
-    public static readonly Dictionary<string, string> PoolNames = new Dictionary<string, string>();
 
     static readonly string[] ParticlePools =
     {
@@ -167,7 +163,18 @@ public static class GameScene
             Set(pool, "initialPoolSize", size);
             pools.objectPools.Add(pool);
         }
-        foreach (string name in ParticlePools)
+        // The particle pools, and those the data names: block collider prefabs and tree chop effects.
+        HashSet<string> effects = new HashSet<string>(ParticlePools), colliders = new HashSet<string>();
+        foreach (Item_Base item in ItemManager.GetAllItems())
+            foreach (DPS dps in Enum.GetValues(typeof(DPS)))
+                if (item.settings_buildable?.GetBlockPrefab(dps) is Block block && !string.IsNullOrEmpty(block.colliderPrefabPoolname))
+                    colliders.Add(block.colliderPrefabPoolname);
+        foreach (string landmark in new[] { "Landmark_Island", "Landmark_RadioTower", "Landmark_Raft" })
+            if (EngineHost.FindAsset(landmark) is GameObject prefab)
+                foreach (Tree tree in prefab.GetComponentsInChildren<Tree>(true))
+                    if (Field(tree, "particleSystemName").GetValue(tree) is string effect && effect != "")
+                        effects.Add(effect);
+        foreach (string name in effects)
             Pool(name, Template(name, () =>
             {
                 GameObject effect = Obj(name);
@@ -177,10 +184,10 @@ public static class GameScene
                 main.startLifetime = 1f;
                 return effect;
             }), 3);
+        foreach (string name in colliders)
+            Pool(name, EngineHost.FindAsset(name) as GameObject, 10);
         Pool("Arrow_Stone", EngineHost.FindAsset("Arrow_Stone") as GameObject, 5);
         Pool("DropBarrel", EngineHost.FindAsset("DropBarrel") as GameObject, 3);
-        foreach (KeyValuePair<string, string> extra in PoolNames)
-            Pool(extra.Key, EngineHost.FindAsset(extra.Value) as GameObject, 5);
     }
 
     // ---- weather: a calm, a cloudy and a rainy weather; weather 0 is set at start ----
