@@ -95,7 +95,7 @@ public static class GameScene
         // The raft's own bed: where players first appear and respawn when no other bed is near.
         GameObject bedGo = Obj("RespawnPointBed", lockedPivot);
         bedGo.tag = "RespawnPointBed";
-        bedGo.transform.localPosition = new Vector3(0f, 0.5f, 0f);
+        bedGo.transform.localPosition = new Vector3(0f, 1f, 0f);
         Bed bed = bedGo.AddComponent<Bed>();
         bed.canBeRemoved = false;
         Set(bed, "respawnPoint", Obj("RespawnPoint", bedGo.transform).transform);
@@ -363,10 +363,11 @@ public static class GameScene
         Btn(yesNo.transform, "NoButton", pause.NoExit);
         Menu(MenuType.PauseMenu, pausePanel);
 
-        // Build menu: a button for each block, made by BuildMenu.Initialize.
+        // Build menu: a button for each block, made by BuildMenu.Initialize when the local player starts (it
+        // looks up each new button's text, so the panel is open until the menu is first closed).
         GameObject buildGo = Ui("BuildMenu", c);
         BuildMenu build = buildGo.AddComponent<BuildMenu>();
-        GameObject buildPanel = Ui("Panel", buildGo.transform, false);
+        GameObject buildPanel = Ui("Panel", buildGo.transform);
         Set(build, "blockButtonParent", Ui("Blocks", buildPanel.transform).transform);
         Set(build, "blockButtonPrefab", Template("BlockButton", () =>
         {
