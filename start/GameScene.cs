@@ -432,7 +432,7 @@ public static class GameScene
         }).GetComponent<RecipeMenuItem>());
 
         // The selected recipe: name, description, cost and the craft button.
-        GameObject box = Ui("SelectedRecipeBox", panel.transform, false);
+        GameObject box = Ui("SelectedRecipeBox", panel.transform);
         SelectedRecipeBox selected = box.AddComponent<SelectedRecipeBox>();
         ((RectTransform)box.transform).sizeDelta = new Vector2(300f, 200f);
         selected.recipeLabel = Label(box.transform, "Label");
