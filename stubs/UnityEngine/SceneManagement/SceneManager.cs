@@ -12,6 +12,7 @@ namespace UnityEngine.SceneManagement
         public string name { get; internal set; }
         public int buildIndex { get; internal set; }
         public bool IsValid() => name != null;
+        public GameObject[] GetRootGameObjects() => Engine.roots.FindAll(g => !g.dontDestroy).ToArray();
     }
 
     public static class SceneManager
