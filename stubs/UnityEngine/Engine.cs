@@ -470,6 +470,7 @@ namespace UnityEngine
                 foreach (DictionaryEntry e in dict) nd[e.Key] = CloneValue(e.Value, map, memo, depth + 1);
                 return nd;
             }
+            if (memo != null && t.IsGenericType && t.GetGenericTypeDefinition() == typeof(HashSet<>)) return memo[v] = Activator.CreateInstance(t, v);
             if (t.Assembly == typeof(object).Assembly || (t.IsValueType && t.Assembly == engineAssembly)) return v;
             if (memo == null && !t.IsDefined(typeof(SerializableAttribute), false)) return v;
             copy = t.IsValueType ? v : NewInstance(t);
