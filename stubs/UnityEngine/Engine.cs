@@ -276,7 +276,9 @@ namespace UnityEngine
             {
                 List<GameObject> tree = new List<GameObject>();
                 GameObject.Walk(g, x => { x.dying = true; tree.Add(x); });
-                foreach (GameObject x in tree) Sync(x);
+                foreach (GameObject x in tree)
+                    foreach (Component c in x.components.ToArray())
+                        if (c is MonoBehaviour mb) SyncBehaviour(mb);
                 foreach (GameObject x in tree)
                     foreach (Component c in x.components.ToArray())
                         if (c is MonoBehaviour mb && mb.awoken) Call(mb, "OnDestroy");
