@@ -44,7 +44,7 @@ namespace UnityEngine
         {
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (Type req in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-                    if (req != null && GetComponent(req) == null) AddComponent(req);
+                    if (req != null && !req.IsAbstract && GetComponent(req) == null) AddComponent(req);
             if (typeof(Transform).IsAssignableFrom(type))
             {
                 if (type.IsInstanceOfType(m_transform)) return m_transform;
