@@ -1,13 +1,21 @@
 using System;
+using UnityEngine;
 
 /// <summary>
-/// The start: does what the engine does when the game is launched.
+/// The start: launches the game as the engine would, then runs one typed command a line from
+/// standard input until quit, end of input or Application.Quit.
 /// </summary>
 public static class Program
 {
     public static int Main(string[] args)
     {
-        Console.WriteLine("start: the engine stand-in is not in place yet");
+        Launcher.Boot(args);
+        string line;
+        while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
+        {
+            string output = Launcher.Execute(line);
+            if (output.Length > 0) Console.WriteLine(output);
+        }
         return 0;
     }
 }
