@@ -110,9 +110,8 @@ public class ControlsSettingsBox : OptionsMenuBox
 
     private void InitializeKeybindInterfaces()
     {
-        // Includes bindings on inactive children too, since GetComponentsInChildren is called with
-        // its default.
-        keybindInterfaces = GetComponentsInChildren<KeybindInterface>();
+        // Includes bindings on inactive children too, so the table is filled while the panel is closed.
+        keybindInterfaces = GetComponentsInChildren<KeybindInterface>(true);
 
         for (int i = 0; i < keybindInterfaces.Length; i++)
         {

@@ -26,9 +26,16 @@ public static class Commands
             if (result == null) { EngineHost.Frame(); return ""; }
             return result;
         }
-        catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
+        catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException || e is OverflowException)
         {
             return "error: " + e.Message;
+        }
+        catch (Exception e)
+        {
+            // As the engine does with an exception in an event handler: logged, and the frame goes on.
+            Debug.LogException(e);
+            EngineHost.Frame();
+            return "";
         }
     }
 
@@ -167,7 +174,8 @@ public static class Commands
         if (go.GetComponent<Dropdown>() is Dropdown dropdown)
             return dropdown.value + (dropdown.value < dropdown.options.Count ? " (" + dropdown.options[dropdown.value].text + ")" : "");
         if (go.GetComponent<Toggle>() is Toggle toggle) return toggle.isOn ? "on" : "off";
-        if (go.GetComponent<Button>() is Button button) return button.interactable ? "button" : "button (disabled)";
+        if (go.GetComponent<Button>() is Button button)
+            return "button \"" + go.GetComponentInChildren<Text>()?.text + "\"" + (button.interactable ? "" : " (disabled)");
         return "";
     }
 

@@ -177,7 +177,7 @@ public static class LobbyScene
     {
         Button button = Button(row, name, assign);
         button.gameObject.AddComponent<EventTrigger>();
-        return new KeyConnection { button = button, text = Label(button.transform, "Text", "") };
+        return new KeyConnection { button = button, text = button.GetComponentInChildren<Text>(true) };
     }
 
     // The start menu: main buttons, version text and the boxes (all closed until chosen).
