@@ -95,14 +95,14 @@ public static class Commands
         foreach (string part in path.Trim('/').Split('/'))
         {
             string name = part;
-            int index = 0;
+            int index = -1;
             if (part.EndsWith("]") && part.Contains("["))
             {
                 name = part.Substring(0, part.LastIndexOf('['));
                 index = int.Parse(part.Substring(name.Length + 1, part.Length - name.Length - 2), Inv);
             }
-            List<Transform> matches = level.Where(t => t.name == name || t.name == name + "(Clone)")
-                .OrderBy(t => t.gameObject.activeInHierarchy ? 0 : 1).ToList();
+            List<Transform> matches = level.Where(t => t.name == name || t.name == name + "(Clone)").ToList();
+            if (index < 0) { matches = matches.OrderBy(t => t.gameObject.activeInHierarchy ? 0 : 1).ToList(); index = 0; }
             if (index >= matches.Count) return null;
             found = matches[index].gameObject;
             level = found.transform.Cast<Transform>().ToList();
@@ -110,10 +110,20 @@ public static class Commands
         return found;
     }
 
+    // The path Find takes back: "[i]" is added where siblings share the name.
     static string PathOf(GameObject go)
     {
-        string path = go.name;
-        for (Transform t = go.transform.parent; t != null; t = t.parent) path = t.name + "/" + path;
+        string path = null;
+        for (Transform t = go.transform; t != null; t = t.parent)
+        {
+            string part = t.name;
+            if (t.parent != null)
+            {
+                List<Transform> same = t.parent.Cast<Transform>().Where(c => c.name == t.name).ToList();
+                if (same.Count > 1) part += "[" + same.IndexOf(t) + "]";
+            }
+            path = path == null ? part : part + "/" + path;
+        }
         return path;
     }
 
@@ -175,7 +185,8 @@ public static class Commands
             return dropdown.value + (dropdown.value < dropdown.options.Count ? " (" + dropdown.options[dropdown.value].text + ")" : "");
         if (go.GetComponent<Toggle>() is Toggle toggle) return toggle.isOn ? "on" : "off";
         if (go.GetComponent<Button>() is Button button)
-            return "button \"" + go.GetComponentInChildren<Text>()?.text + "\"" + (button.interactable ? "" : " (disabled)");
+            return "button \"" + string.Join(" | ", go.GetComponentsInChildren<Text>().Select(t => t.text).Where(t => t != ""))
+                + "\"" + (button.interactable ? "" : " (disabled)");
         return "";
     }
 
