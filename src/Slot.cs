@@ -140,8 +140,8 @@ public class Slot : MonoBehaviour, IPointerExitHandler, IPointerEnterHandler, IP
         {
             itemInstance.Amount -= 1;
 
-            // Other items are left: the next one starts fresh. If the item has an ItemAfterUse,
-            // the whole slot is replaced by it and the remaining stack is dropped.
+            // Other items are left: the next one starts fresh. An ItemAfterUse goes to the
+            // inventory beside the remaining stack.
             if (itemInstance.Amount >= 1)
             {
                 itemInstance.SetUsesToMax(); // Since we "eat" another one, we set uses to max.
@@ -149,7 +149,7 @@ public class Slot : MonoBehaviour, IPointerExitHandler, IPointerEnterHandler, IP
                 var itemAfterUse = itemInstance.settings_consumeable.ItemAfterUse;
                 if (itemAfterUse.item != null)
                 {
-                    SetItem(itemAfterUse.item, itemAfterUse.amount); // Set to eaten or something else
+                    inventory.AddItem(itemAfterUse.item.UniqueName, itemAfterUse.amount);
                 }
             }
             else
