@@ -45,7 +45,12 @@ namespace UnityEngine
                             for (int j = 0; j < 3; j++) e += Math.Abs(Vector3.Dot(n, ax[j])) * Math.Abs(size[j]);
                             x.h[i] += e;
                         }
-                    else x.rad += size.magnitude;
+                    else
+                    {
+                        Vector3 seg = (s.b - s.a) * 0.5f, h = Vector3.zero;
+                        for (int j = 0; j < 3; j++) h[j] = Math.Abs(size[j]) + s.rad + Math.Abs(Vector3.Dot(seg, ax[j]));
+                        x = Shape.MakeBox(s.c, rot, h);
+                    }
                 }
                 if (!x.Ray(origin, dir, maxDistance, out float d, out Vector3 normal)) continue;
                 Vector3 at = origin + dir * d;

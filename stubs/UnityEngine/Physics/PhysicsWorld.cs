@@ -20,6 +20,8 @@ namespace UnityEngine
 
         static HashSet<Pair> touching = new HashSet<Pair>();
 
+        static Physics() { Engine.Resetting += () => touching.Clear(); }
+
         static partial void StepWorld(float dt)
         {
             var all = Colliders(AllLayers, QueryTriggerInteraction.Collide);
@@ -47,50 +49,49 @@ namespace UnityEngine
                 if (((int)k & (16 << i)) != 0) w[i] = 0;
             }
             Vector3 d = v * dt, off = Vector3.zero;
-            var own = new List<Shape>();
+            const float lift = 0.25f;
+            var own = new List<(Shape s, Bounds b)>();
             Bounds reach = default;
             for (int e = 0; e < all.Count; e++)
                 if (!all[e].col.isTrigger && bodies[e] == rb)
                 {
-                    Shape s = all[e].shape;
-                    if (own.Count == 0) reach = s.bounds; else reach.Encapsulate(s.bounds);
-                    own.Add(s);
+                    Bounds b = all[e].shape.bounds;
+                    b.extents += Vector3.one * (d.magnitude + lift);
+                    if (own.Count == 0) reach = b; else reach.Encapsulate(b);
+                    own.Add((all[e].shape, b));
                 }
-            if (own.Count > 0 && rb.detectCollisions)
-            {
-                float lift = 0.25f;
-                reach.extents += Vector3.one * lift;
-                Bounds end = reach;
-                end.center += d;
-                reach.Encapsulate(end);
-                var obstacles = new List<Shape>();
+            var pairs = new List<(Shape own, Shape other)>();
+            if (rb.detectCollisions)
                 for (int e = 0; e < all.Count; e++)
                 {
                     var (c, s) = all[e];
                     Rigidbody other = bodies[e];
-                    if (c.isTrigger || c is CharacterController || other == rb || (other != null && !other.isKinematic && other.mass < rb.mass) || !reach.Intersects(s.bounds)) continue;
-                    obstacles.Add(s);
+                    if (c.isTrigger || c is CharacterController || other == rb || (other != null && !other.isKinematic && other.mass < rb.mass)) continue;
+                    Bounds ob = s.bounds;
+                    if (reach.Intersects(ob)) foreach (var o in own) if (o.b.Intersects(ob)) pairs.Add((o.s, s));
                 }
-                if (Blocked(own, obstacles, off))
+            if (pairs.Count > 0)
+            {
+                if (Blocked(pairs, off))
                 {
-                    if (!Blocked(own, obstacles, Vector3.up * lift))
+                    if (!Blocked(pairs, Vector3.up * lift))
                     {
                         float lo = 0, hi = lift;
-                        for (int i = 0; i < 12; i++) { float m = (lo + hi) * 0.5f; if (Blocked(own, obstacles, Vector3.up * m)) lo = m; else hi = m; }
+                        for (int i = 0; i < 12; i++) { float m = (lo + hi) * 0.5f; if (Blocked(pairs, Vector3.up * m)) lo = m; else hi = m; }
                         off.y = hi;
                         if (v.y < 0) v.y = 0;
                     }
-                    obstacles.RemoveAll(o => own.Exists(s => Shape.Separation(s.Moved(off), o) < -1e-4f));
+                    pairs.RemoveAll(p => Shape.Separation(p.own.Moved(off), p.other) < -1e-4f);
                 }
                 float minSize = float.PositiveInfinity;
-                foreach (Shape s in own) { Vector3 z = s.bounds.size; minSize = Math.Min(minSize, Math.Min(z.x, Math.Min(z.y, z.z))); }
+                foreach (var o in own) { Vector3 z = o.s.bounds.size; minSize = Math.Min(minSize, Math.Min(z.x, Math.Min(z.y, z.z))); }
                 int n = Math.Min(64, Math.Max(1, (int)Math.Ceiling(d.magnitude / Math.Max(0.02f, minSize * 0.5f))));
                 float t = 1;
                 for (int i = 1; i <= n; i++)
                 {
-                    if (!Blocked(own, obstacles, off + d * (i / (float)n))) continue;
+                    if (!Blocked(pairs, off + d * (i / (float)n))) continue;
                     float lo = (i - 1) / (float)n, hi = i / (float)n;
-                    for (int it = 0; it < 12; it++) { float m = (lo + hi) * 0.5f; if (Blocked(own, obstacles, off + d * m)) hi = m; else lo = m; }
+                    for (int it = 0; it < 12; it++) { float m = (lo + hi) * 0.5f; if (Blocked(pairs, off + d * m)) hi = m; else lo = m; }
                     t = lo;
                     break;
                 }
@@ -102,9 +103,9 @@ namespace UnityEngine
                         Vector3 part = Vector3.zero;
                         part[i] = rest[i];
                         if (part == Vector3.zero) continue;
-                        if (!Blocked(own, obstacles, off + part)) { off += part; continue; }
+                        if (!Blocked(pairs, off + part)) { off += part; continue; }
                         float lo = 0, hi = 1;
-                        for (int it = 0; it < 12; it++) { float m = (lo + hi) * 0.5f; if (Blocked(own, obstacles, off + part * m)) hi = m; else lo = m; }
+                        for (int it = 0; it < 12; it++) { float m = (lo + hi) * 0.5f; if (Blocked(pairs, off + part * m)) hi = m; else lo = m; }
                         off += part * lo;
                         v[i] = 0;
                     }
@@ -117,14 +118,10 @@ namespace UnityEngine
             rb.angularVelocity = w;
         }
 
-        static bool Blocked(List<Shape> own, List<Shape> obstacles, Vector3 offset)
+        static bool Blocked(List<(Shape own, Shape other)> pairs, Vector3 offset)
         {
-            foreach (Shape s in own)
-            {
-                Shape m = s.Moved(offset);
-                foreach (Shape o in obstacles)
-                    if (Shape.Separation(m, o) < -1e-4f) return true;
-            }
+            foreach (var (o, x) in pairs)
+                if (Shape.Separation(o.Moved(offset), x) < -1e-4f) return true;
             return false;
         }
 
@@ -146,24 +143,27 @@ namespace UnityEngine
         {
             var all = Colliders(AllLayers, QueryTriggerInteraction.Collide);
             var bodies = all.ConvertAll(e => e.col.attachedRigidbody);
-            var bounds = all.ConvertAll(e => e.shape.bounds);
+            var bounds = all.ConvertAll(e => { Bounds b = e.shape.bounds; b.extents += Vector3.one * e.col.contactOffset; return b; });
+            var order = new List<int>();
+            for (int i = 0; i < all.Count; i++) order.Add(i);
+            order.Sort((x, y) => bounds[x].min.x.CompareTo(bounds[y].min.x));
             var now = new HashSet<Pair>();
-            for (int i = 0; i < all.Count; i++)
+            for (int oi = 0; oi < order.Count; oi++)
             {
+                int i = order[oi];
                 var (d, ds) = all[i];
                 Rigidbody rd = bodies[i];
-                if (rd == null && !(d is CharacterController)) continue;
-                Bounds db = bounds[i];
-                db.extents += Vector3.one * d.contactOffset;
-                for (int k = 0; k < all.Count; k++)
+                float maxX = bounds[i].max.x;
+                for (int ok = oi + 1; ok < order.Count && bounds[order[ok]].min.x <= maxX; ok++)
                 {
+                    int k = order[ok];
                     var (c, cs) = all[k];
                     Rigidbody rc = bodies[k];
-                    if (k == i || ((rc != null || c is CharacterController) && k < i) || (rd != null && rd == rc)) continue;
+                    if ((rd == null && rc == null && !(d is CharacterController) && !(c is CharacterController)) || (rd != null && rd == rc)) continue;
                     bool trigger = d.isTrigger || c.isTrigger;
                     if (!trigger && !((rd != null && !rd.isKinematic) || (rc != null && !rc.isKinematic))) continue;
-                    if (!db.Intersects(bounds[k])) continue;
-                    if (Shape.Separation(ds, cs) < (trigger ? 0 : d.contactOffset)) now.Add(new Pair(d, c, trigger));
+                    if (!bounds[i].Intersects(bounds[k])) continue;
+                    if (Shape.Separation(ds, cs) < (trigger ? 0 : Math.Max(d.contactOffset, c.contactOffset))) now.Add(new Pair(d, c, trigger));
                 }
             }
             var events = new List<(Pair, string)>();

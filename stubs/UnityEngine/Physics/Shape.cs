@@ -11,25 +11,27 @@ namespace UnityEngine
         public Vector3 c, h, a, b; // box: center c, rotation r, half extents h; sphere: c; capsule: segment a-b
         public Quaternion r;
         public float rad;
+        public Bounds bounds; // world box around the shape
 
         public static Shape MakeBox(Vector3 c, Quaternion r, Vector3 h) =>
-            new Shape { kind = Box, c = c, r = r, h = new Vector3(Math.Abs(h.x), Math.Abs(h.y), Math.Abs(h.z)) };
-        public static Shape MakeSphere(Vector3 c, float rad) => new Shape { kind = Sphere, c = c, a = c, b = c, rad = rad, r = Quaternion.identity };
+            new Shape { kind = Box, c = c, r = r, h = new Vector3(Math.Abs(h.x), Math.Abs(h.y), Math.Abs(h.z)) }.Boxed();
+        public static Shape MakeSphere(Vector3 c, float rad) => new Shape { kind = Sphere, c = c, a = c, b = c, rad = rad, r = Quaternion.identity }.Boxed();
         public static Shape MakeCapsule(Vector3 a, Vector3 b, float rad) =>
-            new Shape { kind = Capsule, a = a, b = b, c = (a + b) * 0.5f, rad = rad, r = Quaternion.identity };
+            new Shape { kind = Capsule, a = a, b = b, c = (a + b) * 0.5f, rad = rad, r = Quaternion.identity }.Boxed();
 
-        public Shape Moved(Vector3 d) { Shape s = this; s.c += d; s.a += d; s.b += d; return s; }
+        public Shape Moved(Vector3 d) { Shape s = this; s.c += d; s.a += d; s.b += d; s.bounds.center += d; return s; }
 
         public Shape Inflated(float e)
         {
             Shape s = this;
             if (kind == Box) s.h += new Vector3(e, e, e); else s.rad += e;
-            return s;
+            return s.Boxed();
         }
 
-        public Bounds bounds
+        Shape Boxed() { bounds = ComputeBounds(); return this; }
+
+        Bounds ComputeBounds()
         {
-            get
             {
                 if (kind == Box)
                 {
