@@ -64,7 +64,7 @@ namespace UnityEngine
             get
             {
                 deaths.RemoveAll(d => d <= Time.time);
-                float now = Time.time, from = Mathf.Max(Mathf.Max(since, clearAt), Mathf.Min(now, EmissionEnd) - Life);
+                float now = Time.time, from = Mathf.Max(Mathf.Max(since, clearAt), now - Life);
                 int byRate = playing && !paused && m_Emission ? (int)(Mathf.Max(0, Mathf.Min(now, EmissionEnd) - from) * m_Rate) : 0;
                 return Mathf.Min(m_MaxParticles, deaths.Count + byRate);
             }
