@@ -34,14 +34,14 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         internal float m_Duration = 5f, m_StartDelay, m_GravityModifier, m_SimulationSpeed = 1f, m_Rate = 10f, m_Radius = 1f, m_Angle = 25f;
-        internal bool m_Loop = true, m_PlayOnAwake = true, m_Emission = true, m_Shape = true;
+        internal bool m_Loop = true, m_Prewarm, m_PlayOnAwake = true, m_Emission = true, m_Shape = true;
         internal int m_MaxParticles = 1000;
         internal MinMaxCurve m_StartLifetime = 5f, m_StartSpeed = 5f, m_StartSize = 1f, m_StartRotation = 0f;
         internal MinMaxGradient m_StartColor = Color.white;
         internal ParticleSystemSimulationSpace m_Space;
         internal ParticleSystemShapeType m_ShapeType = ParticleSystemShapeType.Cone;
         bool playing, paused, emitting;
-        float timeBase, since, stopAt, clearAt;
+        float timeBase, since, stopAt, clearAt, emitFrom;
         List<float> deaths = new List<float>();
 
         public MainModule main => new MainModule(this);
@@ -64,7 +64,7 @@ namespace UnityEngine
             get
             {
                 deaths.RemoveAll(d => d <= Time.time);
-                float now = Time.time, from = Mathf.Max(Mathf.Max(since, clearAt), now - Life);
+                float now = Time.time, from = Mathf.Max(Mathf.Max(emitFrom, clearAt), now - Life);
                 int byRate = playing && !paused && m_Emission ? (int)(Mathf.Max(0, Mathf.Min(now, EmissionEnd) - from) * m_Rate) : 0;
                 return Mathf.Min(m_MaxParticles, deaths.Count + byRate);
             }
@@ -84,6 +84,7 @@ namespace UnityEngine
                 if (p.paused) p.paused = false;
                 else if (!p.isEmitting) p.timeBase = 0;
                 else p.timeBase = p.Elapsed;
+                if (!p.isEmitting) p.emitFrom = Time.time - (p.m_Prewarm && p.m_Loop ? p.Life : 0f);
                 p.since = Time.time;
                 p.playing = p.emitting = true;
             }
@@ -125,6 +126,7 @@ namespace UnityEngine
             internal MainModule(ParticleSystem p) { this.p = p; }
             public float duration { get => p.m_Duration; set => p.m_Duration = value; }
             public bool loop { get => p.m_Loop; set => p.m_Loop = value; }
+            public bool prewarm { get => p.m_Prewarm; set => p.m_Prewarm = value; }
             public bool playOnAwake { get => p.m_PlayOnAwake; set => p.m_PlayOnAwake = value; }
             public MinMaxCurve startLifetime { get => p.m_StartLifetime; set => p.m_StartLifetime = value; }
             public MinMaxCurve startSpeed { get => p.m_StartSpeed; set => p.m_StartSpeed = value; }
