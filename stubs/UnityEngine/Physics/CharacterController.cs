@@ -38,19 +38,25 @@ namespace UnityEngine
             return false;
         }
 
-        // Moves from 'from' along d as far as it is free; true when something was in the way.
+        // Moves from 'from' along d as far as it is free, looking every half width; true when something was in the way.
         static bool Sweep(List<Shape> obstacles, Shape me, ref Vector3 from, Vector3 d)
         {
-            if (d == Vector3.zero || !Blocked(obstacles, me, from + d)) { from += d; return false; }
-            if (Blocked(obstacles, me, from)) { from += d; return false; }
-            float lo = 0, hi = 1;
-            for (int i = 0; i < 14; i++)
+            if (d == Vector3.zero || Blocked(obstacles, me, from)) { from += d; return false; }
+            int n = System.Math.Min(64, System.Math.Max(1, (int)System.Math.Ceiling(d.magnitude / System.Math.Max(0.02f, me.rad))));
+            for (int i = 1; i <= n; i++)
             {
-                float mid = (lo + hi) * 0.5f;
-                if (Blocked(obstacles, me, from + d * mid)) hi = mid; else lo = mid;
+                if (!Blocked(obstacles, me, from + d * (i / (float)n))) continue;
+                float lo = (i - 1) / (float)n, hi = i / (float)n;
+                for (int it = 0; it < 14; it++)
+                {
+                    float mid = (lo + hi) * 0.5f;
+                    if (Blocked(obstacles, me, from + d * mid)) hi = mid; else lo = mid;
+                }
+                from += d * lo;
+                return true;
             }
-            from += d * lo;
-            return true;
+            from += d;
+            return false;
         }
 
         public CollisionFlags Move(Vector3 motion)

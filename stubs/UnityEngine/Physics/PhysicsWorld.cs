@@ -66,7 +66,8 @@ namespace UnityEngine
                 {
                     var (c, s) = all[e];
                     Rigidbody other = bodies[e];
-                    if (c.isTrigger || c is CharacterController || other == rb || (other != null && !other.isKinematic && other.mass < rb.mass)) continue;
+                    if (c.isTrigger || c is CharacterController || other == rb || (other != null && !other.isKinematic && other.mass < rb.mass)
+                        || c.transform.IsChildOf(rb.transform)) continue;
                     Bounds ob = s.bounds;
                     if (reach.Intersects(ob)) foreach (var o in own) if (o.b.Intersects(ob)) pairs.Add((o.s, s));
                 }
@@ -85,16 +86,7 @@ namespace UnityEngine
                 }
                 float minSize = float.PositiveInfinity;
                 foreach (var o in own) { Vector3 z = o.s.bounds.size; minSize = Math.Min(minSize, Math.Min(z.x, Math.Min(z.y, z.z))); }
-                int n = Math.Min(64, Math.Max(1, (int)Math.Ceiling(d.magnitude / Math.Max(0.02f, minSize * 0.5f))));
-                float t = 1;
-                for (int i = 1; i <= n; i++)
-                {
-                    if (!Blocked(pairs, off + d * (i / (float)n))) continue;
-                    float lo = (i - 1) / (float)n, hi = i / (float)n;
-                    for (int it = 0; it < 12; it++) { float m = (lo + hi) * 0.5f; if (Blocked(pairs, off + d * m)) hi = m; else lo = m; }
-                    t = lo;
-                    break;
-                }
+                float stride = Math.Max(0.02f, minSize * 0.5f), t = Free(pairs, off, d, stride);
                 Vector3 rest = d * (1 - t);
                 off += d * t;
                 if (t < 1)
@@ -103,11 +95,9 @@ namespace UnityEngine
                         Vector3 part = Vector3.zero;
                         part[i] = rest[i];
                         if (part == Vector3.zero) continue;
-                        if (!Blocked(pairs, off + part)) { off += part; continue; }
-                        float lo = 0, hi = 1;
-                        for (int it = 0; it < 12; it++) { float m = (lo + hi) * 0.5f; if (Blocked(pairs, off + part * m)) hi = m; else lo = m; }
-                        off += part * lo;
-                        v[i] = 0;
+                        float free = Free(pairs, off, part, stride);
+                        off += part * free;
+                        if (free < 1) v[i] = 0;
                     }
             }
             else off = d;
@@ -116,6 +106,20 @@ namespace UnityEngine
             if (ang > 1e-7f) rb.transform.rotation = Quaternion.AngleAxis(ang * Mathf.Rad2Deg, w.normalized) * rb.transform.rotation;
             rb.velocity = v;
             rb.angularVelocity = w;
+        }
+
+        // The share of the move d (from offset 'from') that is free, checked every stride along the way.
+        static float Free(List<(Shape own, Shape other)> pairs, Vector3 from, Vector3 d, float stride)
+        {
+            int n = Math.Min(64, Math.Max(1, (int)Math.Ceiling(d.magnitude / stride)));
+            for (int i = 1; i <= n; i++)
+            {
+                if (!Blocked(pairs, from + d * (i / (float)n))) continue;
+                float lo = (i - 1) / (float)n, hi = i / (float)n;
+                for (int it = 0; it < 12; it++) { float m = (lo + hi) * 0.5f; if (Blocked(pairs, from + d * m)) hi = m; else lo = m; }
+                return lo;
+            }
+            return 1;
         }
 
         static bool Blocked(List<(Shape own, Shape other)> pairs, Vector3 offset)

@@ -32,19 +32,17 @@ namespace UnityEngine
 
         Bounds ComputeBounds()
         {
+            if (kind == Box)
             {
-                if (kind == Box)
-                {
-                    Vector3 ax = r * new Vector3(h.x, 0, 0), ay = r * new Vector3(0, h.y, 0), az = r * new Vector3(0, 0, h.z);
-                    Vector3 e = new Vector3(Math.Abs(ax.x) + Math.Abs(ay.x) + Math.Abs(az.x),
-                        Math.Abs(ax.y) + Math.Abs(ay.y) + Math.Abs(az.y), Math.Abs(ax.z) + Math.Abs(ay.z) + Math.Abs(az.z));
-                    return new Bounds(c, e * 2f);
-                }
-                Bounds bb = new Bounds(a, Vector3.zero);
-                bb.Encapsulate(b);
-                bb.extents += new Vector3(rad, rad, rad);
-                return bb;
+                Vector3 ax = r * new Vector3(h.x, 0, 0), ay = r * new Vector3(0, h.y, 0), az = r * new Vector3(0, 0, h.z);
+                Vector3 e = new Vector3(Math.Abs(ax.x) + Math.Abs(ay.x) + Math.Abs(az.x),
+                    Math.Abs(ax.y) + Math.Abs(ay.y) + Math.Abs(az.y), Math.Abs(ax.z) + Math.Abs(ay.z) + Math.Abs(az.z));
+                return new Bounds(c, e * 2f);
             }
+            Bounds bb = new Bounds(a, Vector3.zero);
+            bb.Encapsulate(b);
+            bb.extents += new Vector3(rad, rad, rad);
+            return bb;
         }
 
         public static Vector3 ClosestOnSegment(Vector3 a, Vector3 b, Vector3 p)
