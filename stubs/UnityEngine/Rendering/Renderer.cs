@@ -2,6 +2,7 @@
 // TrailRenderer, LineRenderer), MeshFilter, TextMesh and LODGroup: they draw nothing and hold their values;
 // bounds are computed from the mesh or sprite and the transform.
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using UnityEngine.Rendering;
 
 namespace UnityEngine
@@ -14,7 +15,7 @@ namespace UnityEngine
         public int sortingOrder, sortingLayerID;
         public string sortingLayerName = "Default";
         Material[] m_Materials = new Material[0];
-        bool m_Instanced;
+        int m_InstancedBy; // identity of the renderer that made the copies in m_Materials (a clone makes its own)
         MaterialPropertyBlock m_Block = new MaterialPropertyBlock();
 
         public bool isVisible => enabled && gameObject.activeInHierarchy;
@@ -22,31 +23,31 @@ namespace UnityEngine
         public Material[] sharedMaterials
         {
             get => (Material[])m_Materials.Clone();
-            set { m_Materials = value != null ? (Material[])value.Clone() : new Material[0]; m_Instanced = false; }
+            set { m_Materials = value != null ? (Material[])value.Clone() : new Material[0]; m_InstancedBy = 0; }
         }
         public Material sharedMaterial
         {
             get => m_Materials.Length > 0 ? m_Materials[0] : null;
-            set { if (m_Materials.Length == 0) m_Materials = new Material[1]; m_Materials[0] = value; m_Instanced = false; }
+            set { if (m_Materials.Length == 0) m_Materials = new Material[1]; m_Materials[0] = value; m_InstancedBy = 0; }
         }
         public Material[] materials
         {
             get
             {
-                if (!m_Instanced)
+                if (m_InstancedBy != RuntimeHelpers.GetHashCode(this))
                 {
                     for (int i = 0; i < m_Materials.Length; i++)
                         if (m_Materials[i] != null) m_Materials[i] = new Material(m_Materials[i]) { name = m_Materials[i].name + " (Instance)" };
-                    m_Instanced = true;
+                    m_InstancedBy = RuntimeHelpers.GetHashCode(this);
                 }
                 return (Material[])m_Materials.Clone();
             }
-            set { sharedMaterials = value; m_Instanced = true; }
+            set { sharedMaterials = value; m_InstancedBy = RuntimeHelpers.GetHashCode(this); }
         }
         public Material material
         {
             get { Material[] m = materials; return m.Length > 0 ? m[0] : null; }
-            set { sharedMaterial = value; m_Instanced = true; }
+            set { sharedMaterial = value; m_InstancedBy = RuntimeHelpers.GetHashCode(this); }
         }
 
         public void SetPropertyBlock(MaterialPropertyBlock properties) => m_Block.CopyFrom(properties);
@@ -120,15 +121,15 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         public Mesh sharedMesh;
-        bool m_Instanced;
+        int m_InstancedBy;
         public Mesh mesh
         {
             get
             {
-                if (sharedMesh != null && !m_Instanced) { sharedMesh = Object.Instantiate(sharedMesh); m_Instanced = true; }
+                if (sharedMesh != null && m_InstancedBy != RuntimeHelpers.GetHashCode(this)) { sharedMesh = Object.Instantiate(sharedMesh); m_InstancedBy = RuntimeHelpers.GetHashCode(this); }
                 return sharedMesh;
             }
-            set { sharedMesh = value; m_Instanced = true; }
+            set { sharedMesh = value; m_InstancedBy = RuntimeHelpers.GetHashCode(this); }
         }
     }
 
