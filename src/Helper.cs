@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using Steamworks;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Shared game helpers: texts, queries from the local player's view, math and network shortcuts.
@@ -120,11 +119,16 @@ public static class Helper
 
     #region Scene
     /// <summary>
-    /// Hands the event to every SceneEventInterface on the scene's objects, inactive ones included.
+    /// Hands the event to every SceneEventInterface under the active root objects, inactive children
+    /// included.
     /// </summary>
     public static void BroadCastToScene(SceneEvent sceneEvent)
     {
-        foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects())
+        HashSet<Transform> roots = new HashSet<Transform>();
+        foreach (GameObject obj in Object.FindObjectsOfType<GameObject>())
+            roots.Add(obj.transform.root);
+
+        foreach (Transform root in roots)
         {
             foreach (SceneEventInterface receiver in root.GetComponentsInChildren<SceneEventInterface>(true))
                 receiver.OnSceneEvent(sceneEvent);
@@ -216,7 +220,7 @@ public static class Helper
     /// </summary>
     public static float Damp(float current, float target, float smoothing, float deltaTime)
     {
-        return Mathf.Lerp(current, target, 1f - Mathf.Pow(smoothing, deltaTime));
+        return Mathf.Lerp(current, target, 1f - (float)System.Math.Pow(smoothing, deltaTime));
     }
 
     public static int RandomOneMinus()
