@@ -208,6 +208,32 @@ public class Network_Player : MonoBehaviour_NetworkTick
             case Messages.RessurectComponent_PlaceInBed:
                 return RessurectComponent.PlaceInBed(BedManager.GetBedFromIndex((msg as Message_Bed_Enter).bedObjectIndex));
 
+            case Messages.ItemManager_SelectItem:
+                if (!IsLocalPlayer)
+                {
+                    int itemIndex = (msg as Message_SelectItem).itemIndex;
+                    PlayerItemManager.SelectUsable(itemIndex < 0 ? null : ItemManager.GetItemByIndex(itemIndex));
+                }
+                return true;
+
+            case Messages.Consume:
+                if (!IsLocalPlayer)
+                    Stats.Consume(ItemManager.GetItemByIndex((msg as Message_SelectItem).itemIndex));
+                return true;
+
+            case Messages.ThrowableThrow:
+                if (!IsLocalPlayer)
+                    GetComponentInChildren<Throwable>().Throw((msg as Message_Throw).Force);
+                return true;
+
+            case Messages.Bed_Enter:
+                BedComponent.EnterBed(BedManager.GetBedFromIndex((msg as Message_Bed_Enter).bedObjectIndex));
+                return true;
+
+            case Messages.Bed_Exit:
+                BedComponent.StopSleep();
+                return true;
+
             case Messages.Equipment_Create:
                 Find(ref playerEquipment).HandleCreateMessage(msg as Message_Equipment_Create);
                 return false;
