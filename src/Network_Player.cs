@@ -287,6 +287,18 @@ public class Network_Player : MonoBehaviour_NetworkTick
                 ColorValue color = System.Array.Find(ColorPicker.Colors, c => c.uniqueColorIndex == paint.uniqueColorIndex);
                 return GetComponentInChildren<PaintBrush>(true).PaintBlock(BlockCreator.GetBlockByObjectIndex(paint.blockObjectIndex), color, false);
 
+            case Messages.Shark_Bait:
+                // The bait in flight gets its object index from the host and counts as a placed block.
+                Message_SharkBait sharkBait = msg as Message_SharkBait;
+                SharkBait bait = GetComponentInChildren<SharkBaitThrower>(true).currentSharkBait;
+                if (bait == null)
+                    return false;
+                if (Dravelin_Network.IsHost)
+                    sharkBait.sharkBaitObjectIndex = SaveAndLoad.GetUniqueObjectIndex();
+                bait.ObjectIndex = sharkBait.sharkBaitObjectIndex;
+                BlockCreator.GetPlacedBlocks().Add(bait);
+                return true;
+
             case Messages.TextWriter_Write:
                 Message_TextWriter_Write write = msg as Message_TextWriter_Write;
                 TextWriterObject sign = ComponentManager<Network_Host>.Value.textWriterManager.GetTextWriterObjectFromObjectIndex(write.blockObjectIndex);
