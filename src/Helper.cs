@@ -220,7 +220,7 @@ public static class Helper
     /// </summary>
     public static float Damp(float current, float target, float smoothing, float deltaTime)
     {
-        return Mathf.Lerp(current, target, 1f - (float)System.Math.Pow(smoothing, deltaTime));
+        return Mathf.Lerp(current, target, 1f - Mathf.Pow(smoothing, deltaTime));
     }
 
     public static int RandomOneMinus()
