@@ -276,7 +276,9 @@ namespace UnityEngine
             {
                 List<GameObject> tree = new List<GameObject>();
                 GameObject.Walk(g, x => { x.dying = true; tree.Add(x); });
-                foreach (GameObject x in tree) Sync(x);
+                foreach (GameObject x in tree)
+                    foreach (Component c in x.components.ToArray())
+                        if (c is MonoBehaviour mb) SyncBehaviour(mb);
                 foreach (GameObject x in tree)
                     foreach (Component c in x.components.ToArray())
                         if (c is MonoBehaviour mb && mb.awoken) Call(mb, "OnDestroy");
@@ -470,6 +472,7 @@ namespace UnityEngine
                 foreach (DictionaryEntry e in dict) nd[e.Key] = CloneValue(e.Value, map, memo, depth + 1);
                 return nd;
             }
+            if (memo != null && t.IsGenericType && t.GetGenericTypeDefinition() == typeof(HashSet<>)) return memo[v] = Activator.CreateInstance(t, v);
             if (t.Assembly == typeof(object).Assembly || (t.IsValueType && t.Assembly == engineAssembly)) return v;
             if (memo == null && !t.IsDefined(typeof(SerializableAttribute), false)) return v;
             copy = t.IsValueType ? v : NewInstance(t);
