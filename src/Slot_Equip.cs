@@ -9,7 +9,7 @@ public class Slot_Equip : Slot, SceneEventInterface
 {
 	private PlayerEquipment playerEquipment;
 	/// <summary>
-	/// Static registry kept across all slots; cleared on JoinGame so slots from a previous session
+	/// Static registry kept across all slots; cleared on LeaveGame so slots from a previous session
 	/// are not searched.
 	/// </summary>
 	private static List<Slot_Equip> allEquipSlots = new List<Slot_Equip>();
@@ -31,7 +31,7 @@ public class Slot_Equip : Slot, SceneEventInterface
 
 	void SceneEventInterface.OnSceneEvent(SceneEvent sceneEvent)
 	{
-		if(sceneEvent == SceneEvent.JoinGame)
+		if(sceneEvent == SceneEvent.LeaveGame)
 		{
             allEquipSlots.Clear();
 		}
