@@ -11,38 +11,38 @@ namespace UnityEngine
         public Vector3 c, h, a, b; // box: center c, rotation r, half extents h; sphere: c; capsule: segment a-b
         public Quaternion r;
         public float rad;
+        public Bounds bounds; // world box around the shape
 
         public static Shape MakeBox(Vector3 c, Quaternion r, Vector3 h) =>
-            new Shape { kind = Box, c = c, r = r, h = new Vector3(Math.Abs(h.x), Math.Abs(h.y), Math.Abs(h.z)) };
-        public static Shape MakeSphere(Vector3 c, float rad) => new Shape { kind = Sphere, c = c, a = c, b = c, rad = rad, r = Quaternion.identity };
+            new Shape { kind = Box, c = c, r = r, h = new Vector3(Math.Abs(h.x), Math.Abs(h.y), Math.Abs(h.z)) }.Boxed();
+        public static Shape MakeSphere(Vector3 c, float rad) => new Shape { kind = Sphere, c = c, a = c, b = c, rad = rad, r = Quaternion.identity }.Boxed();
         public static Shape MakeCapsule(Vector3 a, Vector3 b, float rad) =>
-            new Shape { kind = Capsule, a = a, b = b, c = (a + b) * 0.5f, rad = rad, r = Quaternion.identity };
+            new Shape { kind = Capsule, a = a, b = b, c = (a + b) * 0.5f, rad = rad, r = Quaternion.identity }.Boxed();
 
-        public Shape Moved(Vector3 d) { Shape s = this; s.c += d; s.a += d; s.b += d; return s; }
+        public Shape Moved(Vector3 d) { Shape s = this; s.c += d; s.a += d; s.b += d; s.bounds.center += d; return s; }
 
         public Shape Inflated(float e)
         {
             Shape s = this;
             if (kind == Box) s.h += new Vector3(e, e, e); else s.rad += e;
-            return s;
+            return s.Boxed();
         }
 
-        public Bounds bounds
+        Shape Boxed() { bounds = ComputeBounds(); return this; }
+
+        Bounds ComputeBounds()
         {
-            get
+            if (kind == Box)
             {
-                if (kind == Box)
-                {
-                    Vector3 ax = r * new Vector3(h.x, 0, 0), ay = r * new Vector3(0, h.y, 0), az = r * new Vector3(0, 0, h.z);
-                    Vector3 e = new Vector3(Math.Abs(ax.x) + Math.Abs(ay.x) + Math.Abs(az.x),
-                        Math.Abs(ax.y) + Math.Abs(ay.y) + Math.Abs(az.y), Math.Abs(ax.z) + Math.Abs(ay.z) + Math.Abs(az.z));
-                    return new Bounds(c, e * 2f);
-                }
-                Bounds bb = new Bounds(a, Vector3.zero);
-                bb.Encapsulate(b);
-                bb.extents += new Vector3(rad, rad, rad);
-                return bb;
+                Vector3 ax = r * new Vector3(h.x, 0, 0), ay = r * new Vector3(0, h.y, 0), az = r * new Vector3(0, 0, h.z);
+                Vector3 e = new Vector3(Math.Abs(ax.x) + Math.Abs(ay.x) + Math.Abs(az.x),
+                    Math.Abs(ax.y) + Math.Abs(ay.y) + Math.Abs(az.y), Math.Abs(ax.z) + Math.Abs(ay.z) + Math.Abs(az.z));
+                return new Bounds(c, e * 2f);
             }
+            Bounds bb = new Bounds(a, Vector3.zero);
+            bb.Encapsulate(b);
+            bb.extents += new Vector3(rad, rad, rad);
+            return bb;
         }
 
         public static Vector3 ClosestOnSegment(Vector3 a, Vector3 b, Vector3 p)
