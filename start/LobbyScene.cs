@@ -97,7 +97,7 @@ public static class LobbyScene
         Set(settings, "panel", panel);
         Set(settings, "mainMenuPos", new Vector3(0f, 0f, 0f));
         Set(settings, "inGamePos", new Vector3(0f, 40f, 0f));
-        Set(settings, "languageDropdown", Choice(panel, "Language", "Language/English"));
+        Set(settings, "languageDropdown", Choice(Node("Language", panel).AddComponent<OptionsMenuBox>().transform, "Dropdown", "Language/English"));
         Button(panel, "CloseButton", settings.Close);
 
         ControlsSettingsBox controls = Node("Controls", panel).AddComponent<ControlsSettingsBox>();
@@ -169,8 +169,6 @@ public static class LobbyScene
             Set(slider, "sliderTextComponent", Label(sliderGo.transform, "Value", "100%"));
             Set(audio, volume + "VolumeSlider", slider);
         }
-
-        Node("Language", panel).AddComponent<OptionsMenuBox>();
     }
 
     static KeyConnection KeyButton(Transform row, string name, UnityEngine.Events.UnityAction assign)
