@@ -70,7 +70,7 @@ public static class Commands
             case "set": return SetValue(Find(w[1]), w[2]);
             case "wait": EngineHost.RunSeconds(Num(w[1])); return "";
             case "frames": EngineHost.RunFrames(int.Parse(w[1], Inv)); return "";
-            case "quit": Application.Quit(); return "";
+            case "quit": Application.Quit(); EngineHost.Frame(); return "";
             case "show": return Show();
             case "find": return Describe(Find(w[1]));
             default: return "error: unknown command " + w[0];

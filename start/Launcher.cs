@@ -16,6 +16,7 @@ public static class Launcher
 
     public static void Boot(string[] args)
     {
+        Cheats = false;
         for (int i = 0; i < args.Length; i++)
         {
             switch (args[i])

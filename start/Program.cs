@@ -16,6 +16,8 @@ public static class Program
             string output = Launcher.Execute(line);
             if (output.Length > 0) Console.WriteLine(output);
         }
+        // The end of input closes the game as the window would.
+        if (!EngineHost.QuitRequested) Launcher.Execute("quit");
         return 0;
     }
 }
