@@ -142,7 +142,7 @@ public class RessurectComponent : MonoBehaviour
             carriedPlayer.Controller.waterFloatDravelin.setToSurface = playerNetwork.Controller.waterFloatDravelin.setToSurface;
 
             //Handle if player dies in water
-            if (carriedPlayer.PlayerScript.diedUnderWater && playerNetwork.Controller.controllerType == ControllerType.Land)
+            if (carriedPlayer.PlayerScript.diedUnderWater && playerNetwork.Controller.controllerType == ControllerType.Ground)
                 carriedPlayer.PlayerScript.diedUnderWater = false;
             if (carriedPlayer.Controller.controllerType == ControllerType.Water && carriedPlayer.Controller.waterFloatDravelin.setToSurface == false)
                 carriedPlayer.PlayerScript.diedUnderWater = true;

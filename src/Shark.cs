@@ -504,7 +504,7 @@ public class Shark : MonoBehaviour_NetworkTick, SceneEventInterface
     {
         // Assumes a target exists; Update switches to NoTarget before this runs when there is
         // none.
-        if (targetToAttack.Controller.controllerType == ControllerType.Person)
+        if (targetToAttack.Controller.controllerType == ControllerType.Ground)
         {
             if (MoveTowards(targetPoint))
                 targetPoint = GetRandomSurfacePoint(newPointMinRadius, newPointMaxRadius);
@@ -568,7 +568,7 @@ public class Shark : MonoBehaviour_NetworkTick, SceneEventInterface
                 }
             }
         }
-        else if (targetToAttack.Controller.controllerType == ControllerType.Person)
+        else if (targetToAttack.Controller.controllerType == ControllerType.Ground)
             ChangeState(SharkState.PassiveSurface);
     }
 
@@ -1115,7 +1115,7 @@ public class Shark : MonoBehaviour_NetworkTick, SceneEventInterface
                 // Sharks attack player in water Over player on land/raft
 
                 // The player were reviewing is the one in the water, thus were more interested in that one
-                if (controller.controllerType == ControllerType.Water && nearestPController.Controller.controllerType == ControllerType.Person)
+                if (controller.controllerType == ControllerType.Water && nearestPController.Controller.controllerType == ControllerType.Ground)
                 {
                     nearestPController = user.Value;
                     nearestPControllerDist = currenPlayerDist;
@@ -1220,7 +1220,7 @@ public class Shark : MonoBehaviour_NetworkTick, SceneEventInterface
             return false;
         }
 
-        if (target.Controller.controllerType == ControllerType.Person
+        if (target.Controller.controllerType == ControllerType.Ground
             && target.Controller.controller.isGrounded)
         {
             return false;
