@@ -27,7 +27,6 @@ public class Network_Host : MonoBehaviour_NetworkTick
     void Awake()
     {
         ComponentManager<Network_Host>.Value = this;
-        ComponentManager<AzureSkyController>.Value = FindObjectOfType<AzureSkyController>();
     }
 
     void Start()
