@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Lists friends whose "Status" rich presence reports hosting. The list follows presence updates,
+/// Lists friends whose "status" rich presence reports hosting. The list follows presence updates,
 /// and Join uses the chosen friend.
 /// </summary>
 public class JoinGameBox : MenuBox
@@ -59,7 +59,7 @@ public class JoinGameBox : MenuBox
 		for (int i = 0; i < gameCount; i++)
 		{
 			CSteamID id = SteamFriends.GetFriendByIndex(i, (EFriendFlags)65535);
-			string status = SteamFriends.GetFriendRichPresence(id, "Status");
+			string status = SteamFriends.GetFriendRichPresence(id, "status");
 			HandleFriendInfo(id, status);
 		}
     }
@@ -71,7 +71,7 @@ public class JoinGameBox : MenuBox
         if (!gameObject.activeSelf)
             return;
 
-        string status = SteamFriends.GetFriendRichPresence(steamID, "Status");
+        string status = SteamFriends.GetFriendRichPresence(steamID, "status");
         HandleFriendInfo(steamID, status);
     }
 
