@@ -7,11 +7,8 @@ namespace UnityEngine
     public class CharacterController : Collider
     {
         public Vector3 center;
-        public float height = 2f, radius = 0.5f, stepOffset = 0.3f, slopeLimit = 45f, skinWidth = 0.08f, minMoveDistance;
-        public bool detectCollisions = true;
-        public Vector3 velocity { get; private set; }
+        public float height = 2f, radius = 0.5f, stepOffset = 0.3f;
         public bool isGrounded { get; private set; }
-        public CollisionFlags collisionFlags { get; private set; }
 
         internal override bool GetShape(out Shape s)
         {
@@ -89,17 +86,8 @@ namespace UnityEngine
             else if (Sweep(obstacles, me, ref off, Vector3.up * dy))
                 flags |= dy > 0 ? CollisionFlags.Above : CollisionFlags.Below;
             transform.position += off;
-            float dt = Time.deltaTime;
-            velocity = dt > 0 ? off / dt : Vector3.zero;
-            collisionFlags = flags;
             isGrounded = (flags & CollisionFlags.Below) != 0;
             return flags;
-        }
-
-        public bool SimpleMove(Vector3 speed)
-        {
-            Move(new Vector3(speed.x, 0, speed.z) * Time.deltaTime + Physics.gravity * Time.deltaTime);
-            return isGrounded;
         }
     }
 }

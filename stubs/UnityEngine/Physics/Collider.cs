@@ -4,18 +4,11 @@ using System;
 
 namespace UnityEngine
 {
-    public class PhysicMaterial : Object
-    {
-        public float dynamicFriction = 0.6f, staticFriction = 0.6f, bounciness;
-    }
-
     public abstract class Collider : Component
     {
+        internal const float contactOffset = 0.01f;
         public bool isTrigger;
-        public float contactOffset = 0.01f;
-        public PhysicMaterial sharedMaterial;
         public bool enabled { get; set; } = true;
-        public PhysicMaterial material { get => sharedMaterial; set => sharedMaterial = value; }
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
         public Bounds bounds => GetShape(out Shape s) ? s.bounds : new Bounds(transform.position, Vector3.zero);
 
@@ -23,16 +16,6 @@ namespace UnityEngine
         internal bool Live => this != null && enabled && gameObject.activeInHierarchy;
 
         public Vector3 ClosestPoint(Vector3 position) => GetShape(out Shape s) ? s.ClosestPoint(position) : position;
-        public Vector3 ClosestPointOnBounds(Vector3 position) => bounds.ClosestPoint(position);
-
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-        {
-            hitInfo = default;
-            Vector3 dir = ray.direction.normalized;
-            if (!GetShape(out Shape s) || !s.Ray(ray.origin, dir, maxDistance, out float d, out Vector3 n)) return false;
-            hitInfo = new RaycastHit { m_Collider = this, distance = d, normal = n, point = ray.origin + dir * d };
-            return true;
-        }
 
         internal static float MaxAbs(float a, float b) => Math.Max(Math.Abs(a), Math.Abs(b));
     }
@@ -92,7 +75,6 @@ namespace UnityEngine
     public class MeshCollider : Collider
     {
         public Mesh sharedMesh;
-        public bool convex;
 
         internal override bool GetShape(out Shape s)
         {

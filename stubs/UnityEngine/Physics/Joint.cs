@@ -1,19 +1,11 @@
-// Stand-in for UnityEngine's joints: the settings are held; the spring joint keeps its body within
-// maxDistance of the anchor point in the physics step.
+// Stand-in for UnityEngine.SpringJoint: in the physics step its body is kept within its distance
+// (the larger of minDistance and maxDistance) of the connected anchor point.
 namespace UnityEngine
 {
-    public class Joint : Component
+    public class SpringJoint : Component
     {
         public Rigidbody connectedBody;
-        public Vector3 anchor, connectedAnchor, axis = Vector3.right;
-        public bool autoConfigureConnectedAnchor = true, enableCollision;
-        public float breakForce = float.PositiveInfinity, breakTorque = float.PositiveInfinity;
+        public Vector3 anchor, connectedAnchor;
+        public float minDistance, maxDistance;
     }
-
-    public class SpringJoint : Joint
-    {
-        public float spring = 10f, damper = 0.2f, minDistance, maxDistance, tolerance = 0.025f;
-    }
-
-    public class FixedJoint : Joint { }
 }

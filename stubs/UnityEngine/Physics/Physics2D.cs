@@ -1,10 +1,9 @@
-// Stand-in for UnityEngine's 2D colliders: OverlapPoint against a box or circle in the object's plane.
+// Stand-in for UnityEngine's 2D colliders: OverlapPoint against a box in the object's plane.
 namespace UnityEngine
 {
     public abstract class Collider2D : Behaviour
     {
         public Vector2 offset;
-        public bool isTrigger;
 
         internal abstract bool Contains(Vector2 local);
 
@@ -19,11 +18,5 @@ namespace UnityEngine
     {
         public Vector2 size = Vector2.one;
         internal override bool Contains(Vector2 l) => System.Math.Abs(l.x) <= size.x * 0.5f && System.Math.Abs(l.y) <= size.y * 0.5f;
-    }
-
-    public class CircleCollider2D : Collider2D
-    {
-        public float radius = 0.5f;
-        internal override bool Contains(Vector2 l) => l.sqrMagnitude <= radius * radius;
     }
 }

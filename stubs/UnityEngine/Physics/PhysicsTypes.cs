@@ -6,16 +6,8 @@ namespace UnityEngine
 {
     public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
     public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
-    public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic, ContinuousSpeculative }
-    public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
     [Flags]
-    public enum RigidbodyConstraints
-    {
-        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32,
-        FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
-    }
-    [Flags]
-    public enum CollisionFlags { None = 0, Sides = 1, CollidedSides = 1, Above = 2, CollidedAbove = 2, Below = 4, CollidedBelow = 4 }
+    public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
 
     public struct RaycastHit
     {
@@ -31,7 +23,6 @@ namespace UnityEngine
     {
         internal Collider m_This, m_Other;
         public Vector3 point, normal;
-        public float separation;
         public Collider thisCollider => m_This;
         public Collider otherCollider => m_Other;
     }
@@ -41,13 +32,10 @@ namespace UnityEngine
         internal Collider m_Collider;
         internal ContactPoint[] m_Contacts;
         public Vector3 relativeVelocity { get; internal set; }
-        public Vector3 impulse { get; internal set; }
         public Collider collider => m_Collider;
         public Rigidbody rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
         public GameObject gameObject => m_Collider != null ? m_Collider.gameObject : null;
         public Transform transform => m_Collider != null ? m_Collider.transform : null;
         public ContactPoint[] contacts => m_Contacts;
-        public int contactCount => m_Contacts.Length;
-        public ContactPoint GetContact(int index) => m_Contacts[index];
     }
 }

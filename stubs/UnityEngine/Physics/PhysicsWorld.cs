@@ -35,19 +35,12 @@ namespace UnityEngine
 
         static void Integrate(Rigidbody rb, float dt, List<(Collider col, Shape shape)> all, List<Rigidbody> bodies)
         {
-            Vector3 v = rb.velocity + rb.deltaV, w = rb.angularVelocity + rb.deltaW;
-            Vector3 f = rb.force, tq = rb.torque;
-            rb.deltaV = rb.deltaW = rb.force = rb.torque = Vector3.zero;
-            if (rb.isKinematic || rb.sleeping) return;
+            Vector3 v = rb.velocity + rb.deltaV, f = rb.force, w = rb.angularVelocity;
+            rb.deltaV = rb.force = Vector3.zero;
+            if (rb.isKinematic) return;
             if (rb.useGravity) v += gravity * dt;
             v = (v + f / rb.mass * dt) * Mathf.Clamp01(1f - rb.drag * dt);
-            w = (w + tq / rb.mass * dt) * Mathf.Clamp01(1f - rb.angularDrag * dt);
-            RigidbodyConstraints k = rb.constraints;
-            for (int i = 0; i < 3; i++)
-            {
-                if (((int)k & (2 << i)) != 0) v[i] = 0;
-                if (((int)k & (16 << i)) != 0) w[i] = 0;
-            }
+            w *= Mathf.Clamp01(1f - 0.05f * dt);
             Vector3 d = v * dt, off = Vector3.zero;
             const float lift = 0.25f;
             var own = new List<(Shape s, Bounds b)>();
@@ -61,16 +54,15 @@ namespace UnityEngine
                     own.Add((all[e].shape, b));
                 }
             var pairs = new List<(Shape own, Shape other)>();
-            if (rb.detectCollisions)
-                for (int e = 0; e < all.Count; e++)
-                {
-                    var (c, s) = all[e];
-                    Rigidbody other = bodies[e];
-                    if (c.isTrigger || c is CharacterController || other == rb || (other != null && !other.isKinematic && other.mass < rb.mass)
-                        || c.transform.IsChildOf(rb.transform)) continue;
-                    Bounds ob = s.bounds;
-                    if (reach.Intersects(ob)) foreach (var o in own) if (o.b.Intersects(ob)) pairs.Add((o.s, s));
-                }
+            for (int e = 0; e < all.Count; e++)
+            {
+                var (c, s) = all[e];
+                Rigidbody other = bodies[e];
+                if (c.isTrigger || c is CharacterController || other == rb || (other != null && !other.isKinematic && other.mass < rb.mass)
+                    || c.transform.IsChildOf(rb.transform)) continue;
+                Bounds ob = s.bounds;
+                if (reach.Intersects(ob)) foreach (var o in own) if (o.b.Intersects(ob)) pairs.Add((o.s, s));
+            }
             if (pairs.Count > 0)
             {
                 if (Blocked(pairs, off))
@@ -147,7 +139,7 @@ namespace UnityEngine
         {
             var all = Colliders(AllLayers, QueryTriggerInteraction.Collide);
             var bodies = all.ConvertAll(e => e.col.attachedRigidbody);
-            var bounds = all.ConvertAll(e => { Bounds b = e.shape.bounds; b.extents += Vector3.one * e.col.contactOffset; return b; });
+            var bounds = all.ConvertAll(e => { Bounds b = e.shape.bounds; b.extents += Vector3.one * Collider.contactOffset; return b; });
             var order = new List<int>();
             for (int i = 0; i < all.Count; i++) order.Add(i);
             order.Sort((x, y) => bounds[x].min.x.CompareTo(bounds[y].min.x));
@@ -167,7 +159,7 @@ namespace UnityEngine
                     bool trigger = d.isTrigger || c.isTrigger;
                     if (!trigger && !((rd != null && !rd.isKinematic) || (rc != null && !rc.isKinematic))) continue;
                     if (!bounds[i].Intersects(bounds[k])) continue;
-                    if (Shape.Separation(ds, cs) < (trigger ? 0 : Math.Max(d.contactOffset, c.contactOffset))) now.Add(new Pair(d, c, trigger));
+                    if (Shape.Separation(ds, cs) < (trigger ? 0 : Collider.contactOffset)) now.Add(new Pair(d, c, trigger));
                 }
             }
             var events = new List<(Pair, string)>();

@@ -4,7 +4,6 @@ namespace UnityEngine
 {
     public static class Graphics
     {
-        public static void Blit(Texture source, RenderTexture dest) => Blit(source, dest, null);
         public static void Blit(Texture source, RenderTexture dest, Material mat, int pass = -1)
         {
             if (mat != null && source != null) mat.mainTexture = source;
@@ -24,8 +23,7 @@ namespace UnityEngine.Sprites
 {
     public static class DataUtility
     {
-        public static Vector4 GetInnerUV(Sprite sprite) => GetOuterUV(sprite);
-        public static Vector4 GetOuterUV(Sprite sprite)
+        public static Vector4 GetInnerUV(Sprite sprite)
         {
             Texture2D t = sprite != null ? sprite.texture : null;
             if (t == null || t.width == 0 || t.height == 0) return new Vector4(0, 0, 1, 1);
@@ -37,10 +35,5 @@ namespace UnityEngine.Sprites
 
 namespace UnityEngine.Rendering
 {
-    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
-
-    public class CommandBuffer
-    {
-        public string name = "";
-    }
+    public class CommandBuffer { }
 }

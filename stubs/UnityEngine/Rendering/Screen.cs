@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Screen, Resolution and QualitySettings: a window size and display modes, and
-// quality levels whose presets set the shadow and texture values.
+// six quality levels (Very Low to Ultra) whose presets set the shadow, texture and vsync values.
 namespace UnityEngine
 {
     public enum ShadowQuality { Disable, HardOnly, All }
@@ -8,7 +8,6 @@ namespace UnityEngine
     public struct Resolution
     {
         public int width, height, refreshRate;
-        public override string ToString() => width + " x " + height + " @ " + refreshRate + "Hz";
     }
 
     public static class Screen
@@ -34,7 +33,6 @@ namespace UnityEngine
     public static class QualitySettings
     {
         static int level = 3;
-        public static readonly string[] names = { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
         public static int masterTextureLimit, shadowCascades = 2, vSyncCount = 1;
         public static float shadowDistance = 70f;
         public static ShadowQuality shadows = ShadowQuality.All;
@@ -44,7 +42,7 @@ namespace UnityEngine
 
         public static void SetQualityLevel(int index, bool applyExpensiveChanges = true)
         {
-            level = Mathf.Clamp(index, 0, names.Length - 1);
+            level = Mathf.Clamp(index, 0, 5);
             shadows = level == 0 ? ShadowQuality.Disable : level < 3 ? ShadowQuality.HardOnly : ShadowQuality.All;
             shadowResolution = level < 3 ? ShadowResolution.Low : level == 3 ? ShadowResolution.Medium : level == 4 ? ShadowResolution.High : ShadowResolution.VeryHigh;
             shadowCascades = level < 3 ? 1 : level == 3 ? 2 : 4;
