@@ -201,12 +201,11 @@ public static class Commands
             .Where(b => b.IsOpen && !(b is OptionsMenuBox) && !(b is Settings)).Select(b => b.gameObject).ToList();
         if (settings != null && settings.IsOpen) open.Add(settings.gameObject);
         StartMenuScreen start = UnityEngine.Object.FindObjectOfType<StartMenuScreen>();
-        if (start != null)
+        if (start != null || open.Count > 0)
         {
             sb.AppendLine("boxes: " + string.Join(", ", open.Select(g => g.name)));
-            List<GameObject> shown = new List<GameObject> { start.gameObject };
-            shown.AddRange(open);
-            foreach (GameObject root in shown) Widgets(root, sb, root == start.gameObject);
+            if (start != null) Widgets(start.gameObject, sb, true);
+            foreach (GameObject box in open) Widgets(box, sb, false);
         }
         DisplayTextManager texts = ComponentManager<DisplayTextManager>.Value;
         if (texts != null) sb.AppendLine("texts: " + string.Join(" | ", texts.GetShownTexts()));
