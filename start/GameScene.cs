@@ -1,4 +1,6 @@
 public static class GameScene
 {
+    public static bool Cheats;
+
     public static void Build() { }
 }

@@ -11,12 +11,9 @@ using UnityEngine;
 public static class Launcher
 {
     public const string GameSceneName = "Game";
-    /// <summary>--cheats: GameManager.useCheats in the game scene.</summary>
-    public static bool Cheats;
-
     public static void Boot(string[] args)
     {
-        Cheats = false;
+        GameScene.Cheats = false;
         for (int i = 0; i < args.Length; i++)
         {
             switch (args[i])
@@ -24,7 +21,7 @@ public static class Launcher
                 case "--steam-id": SteamSettings.SteamID = ulong.Parse(args[++i], CultureInfo.InvariantCulture); break;
                 case "--name": SteamSettings.PersonaName = args[++i]; break;
                 case "--data": EngineHost.DataFolder = Path.GetFullPath(args[++i]); break;
-                case "--cheats": Cheats = true; break;
+                case "--cheats": GameScene.Cheats = true; break;
                 default:
                     // "Con:<id>" is read by Dravelin_Network itself from the process arguments.
                     if (!args[i].StartsWith(Dravelin_Network.CONNECT))
