@@ -1,0 +1,45 @@
+using System;
+using System.IO;
+using Steamworks;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// The game launched once in this process, as the start launches it, and played through typed
+/// commands. The game's persistent objects live for the whole process, so each test goes on from
+/// where the last one left off, the way one player's session does.
+/// </summary>
+public static class Play
+{
+    public static readonly string Data = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
+    public const string Menu = "Canvas/StartMenu/";
+    static bool booted;
+
+    /// <summary>Launches the game on the first call; returns to the start menu with no box open.</summary>
+    public static void Lobby()
+    {
+        if (!booted)
+        {
+            booted = true;
+            SteamSettings.SharedFolder = Path.Combine(Data, "steam");
+            Launcher.Boot(new[] { "--steam-id", (30000 + Environment.ProcessId % 9000).ToString(), "--name", "Tester", "--data", Data });
+        }
+        Assert.Equal("Lobby", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        foreach (MenuBox box in UnityEngine.Object.FindObjectsOfType<MenuBox>())
+            if (box.gameObject.activeSelf && box.transform.parent != null && box.transform.parent.name == "StartMenu")
+                box.Close();
+        Do("frames 1");
+    }
+
+    /// <summary>Runs one typed command; a command the start can't carry out fails the test.</summary>
+    public static string Do(string line)
+    {
+        string output = Launcher.Execute(line);
+        Assert.DoesNotContain("error:", output);
+        return output;
+    }
+
+    public static T Find<T>(string path) where T : Component => GameObject.Find(path).GetComponent<T>();
+}
