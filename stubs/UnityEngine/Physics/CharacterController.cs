@@ -7,11 +7,8 @@ namespace UnityEngine
     public class CharacterController : Collider
     {
         public Vector3 center;
-        public float height = 2f, radius = 0.5f, stepOffset = 0.3f, slopeLimit = 45f, skinWidth = 0.08f, minMoveDistance;
-        public bool detectCollisions = true;
-        public Vector3 velocity { get; private set; }
+        public float height = 2f, radius = 0.5f, stepOffset = 0.3f;
         public bool isGrounded { get; private set; }
-        public CollisionFlags collisionFlags { get; private set; }
 
         internal override bool GetShape(out Shape s)
         {
@@ -38,19 +35,25 @@ namespace UnityEngine
             return false;
         }
 
-        // Moves from 'from' along d as far as it is free; true when something was in the way.
+        // Moves from 'from' along d as far as it is free, looking every half width; true when something was in the way.
         static bool Sweep(List<Shape> obstacles, Shape me, ref Vector3 from, Vector3 d)
         {
-            if (d == Vector3.zero || !Blocked(obstacles, me, from + d)) { from += d; return false; }
-            if (Blocked(obstacles, me, from)) { from += d; return false; }
-            float lo = 0, hi = 1;
-            for (int i = 0; i < 14; i++)
+            if (d == Vector3.zero || Blocked(obstacles, me, from)) { from += d; return false; }
+            int n = System.Math.Min(64, System.Math.Max(1, (int)System.Math.Ceiling(d.magnitude / System.Math.Max(0.02f, me.rad))));
+            for (int i = 1; i <= n; i++)
             {
-                float mid = (lo + hi) * 0.5f;
-                if (Blocked(obstacles, me, from + d * mid)) hi = mid; else lo = mid;
+                if (!Blocked(obstacles, me, from + d * (i / (float)n))) continue;
+                float lo = (i - 1) / (float)n, hi = i / (float)n;
+                for (int it = 0; it < 14; it++)
+                {
+                    float mid = (lo + hi) * 0.5f;
+                    if (Blocked(obstacles, me, from + d * mid)) hi = mid; else lo = mid;
+                }
+                from += d * lo;
+                return true;
             }
-            from += d * lo;
-            return true;
+            from += d;
+            return false;
         }
 
         public CollisionFlags Move(Vector3 motion)
@@ -83,17 +86,8 @@ namespace UnityEngine
             else if (Sweep(obstacles, me, ref off, Vector3.up * dy))
                 flags |= dy > 0 ? CollisionFlags.Above : CollisionFlags.Below;
             transform.position += off;
-            float dt = Time.deltaTime;
-            velocity = dt > 0 ? off / dt : Vector3.zero;
-            collisionFlags = flags;
             isGrounded = (flags & CollisionFlags.Below) != 0;
             return flags;
-        }
-
-        public bool SimpleMove(Vector3 speed)
-        {
-            Move(new Vector3(speed.x, 0, speed.z) * Time.deltaTime + Physics.gravity * Time.deltaTime);
-            return isGrounded;
         }
     }
 }
