@@ -36,7 +36,7 @@ public static class GameScene
         GameObject gm = Obj("GameManager");
         GameManager gameManager = gm.AddComponent<GameManager>();
         gameManager.useCheats = Cheats;
-        gameManager.cursorTexture = new Texture2D(32, 32);
+        gameManager.cursorTexture = new Texture2D(32, 32, TextureFormat.RGBA32, false, false);
 
         new GameObject("EventSystem").AddComponent<EventSystem>();
         BuildPools();
@@ -62,8 +62,6 @@ public static class GameScene
         Rigidbody body = bodyGo.AddComponent<Rigidbody>();
         body.useGravity = false;
         body.drag = 1f;
-        body.detectCollisions = false;
-        body.constraints = RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezeRotation;
         RaftCollisionManager collisionManager = bodyGo.AddComponent<RaftCollisionManager>();
 
         GameObject raftGo = Obj("Raft");
@@ -474,7 +472,7 @@ public static class GameScene
             GameObject row = Ui("ResearchMenuItem", null);
             ((RectTransform)row.transform).sizeDelta = new Vector2(400f, 60f);
             ResearchMenuItem item = row.AddComponent<ResearchMenuItem>();
-            Set(item, "questionmarkSprite", Sprite.Create(new Texture2D(8, 8), new Rect(0f, 0f, 8f, 8f), new Vector2(0.5f, 0.5f)));
+            Set(item, "questionmarkSprite", Sprite.Create(new Texture2D(8, 8, TextureFormat.RGBA32, false, false), new Rect(0f, 0f, 8f, 8f), new Vector2(0.5f, 0.5f)));
             Set(item, "lockImage", Img(row.transform, "Lock"));
             Set(item, "itemImage", Img(row.transform, "Item"));
             Set(item, "backgroundImage", row.AddComponent<Image>());
