@@ -55,8 +55,9 @@ public static class GameScene
         floating.tag = "FloatingObjectParent";
         Transform raftFollow = Obj("RaftFollowParent").transform;
 
-        // The raft: the physics body drifts, the raft's transform trails it and carries the buoyancy pivots,
-        // the blocks (under the locked pivot), the spawners and the seagull points.
+        // The raft: the physics body drifts and carries the buoyancy pivots and the blocks (under the locked
+        // pivot), whose colliders are then its own; the raft's transform trails it with the spawners and the
+        // seagull points.
         GameObject bodyGo = Obj("RaftBody");
         bodyGo.layer = LayerMask.NameToLayer("Raft");
         Rigidbody body = bodyGo.AddComponent<Rigidbody>();
@@ -72,7 +73,7 @@ public static class GameScene
         Set(raft, "eventEmitter_idle", idle);
         Set(raft, "eventRef_anchored", "event:/Raft/Anchored");
 
-        GameObject buoyancyGo = Obj("Buoyancy", raftGo.transform);
+        GameObject buoyancyGo = Obj("Buoyancy", bodyGo.transform);
         Buoyancy buoyancy = buoyancyGo.AddComponent<Buoyancy>();
         RaftBounds bounds = buoyancyGo.AddComponent<RaftBounds>();
         Transform rotatePivot = Obj("BuoyancyPivot", buoyancyGo.transform).transform;
@@ -90,14 +91,17 @@ public static class GameScene
             Set(buoyancy, "point" + point, p.transform);
         }
 
-        // The raft's own bed: where players first appear and respawn when no other bed is near.
+        // The raft's own bed: players first appear at it (high enough to land on the first foundations, which
+        // are laid a moment later) and respawn at its points, standing on the raft, when no other bed is near.
         GameObject bedGo = Obj("RespawnPointBed", lockedPivot);
         bedGo.tag = "RespawnPointBed";
-        bedGo.transform.localPosition = new Vector3(0f, 1f, 0f);
+        bedGo.transform.localPosition = new Vector3(0f, 3f, 0f);
         Bed bed = bedGo.AddComponent<Bed>();
         bed.canBeRemoved = false;
-        Set(bed, "respawnPoint", Obj("RespawnPoint", bedGo.transform).transform);
-        Set(bed, "sleepPoint", Obj("SleepPoint", bedGo.transform).transform);
+        Transform respawn = Obj("RespawnPoint", bedGo.transform).transform, sleep = Obj("SleepPoint", bedGo.transform).transform;
+        respawn.localPosition = sleep.localPosition = new Vector3(0f, -2f, 0f);
+        Set(bed, "respawnPoint", respawn);
+        Set(bed, "sleepPoint", sleep);
 
         gameManager.skyController = sky;
         gameManager.raftColliderParent = bodyGo.transform;
