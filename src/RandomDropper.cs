@@ -3,8 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Draws items from a weighted asset; GetRandomItems draws a random count from amount.
 /// </summary>
-[System.Serializable]
-public class RandomDropper
+public class RandomDropper : MonoBehaviour
 {
     [SerializeField] private RandomDropperAsset dropperAsset;
     [SerializeField] private Interval_Int amount;
