@@ -38,7 +38,7 @@ public class BuildMenu : MonoBehaviour
 
             Button button = Instantiate(blockButtonPrefab, blockButtonParent);
             button.name = item.UniqueName;
-            button.GetComponentInChildren<Text>().text = item.settings_Inventory.DisplayName;
+            button.GetComponentInChildren<Text>(true).text = item.settings_Inventory.DisplayName;
             button.onClick.AddListener(() => SelectBlock(item));
             blockButtons.Add(item, button);
         }
