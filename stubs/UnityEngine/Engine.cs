@@ -86,6 +86,7 @@ namespace UnityEngine
             RunInvokes();
             Resume(c => c.stepFrame < Time.frameCount && (c.waitFor is WaitForSeconds ? Time.time >= c.resumeAt
                 : !(c.waitFor is WaitForFixedUpdate || c.waitFor is WaitForEndOfFrame || c.waitFor is Coroutine)));
+            Animator.Step(Time.deltaTime);
             ForEach("LateUpdate");
             Resume(c => c.waitFor is WaitForEndOfFrame);
             for (int i = 0; i < destroyQueue.Count; i++)
