@@ -126,6 +126,7 @@ public static class AchievementHandler
 		// Returns true only when this call set the achievement.
 		if (!HasUnlocked(type))
 		{
+			Achievements[type].achieved = true;
 			SteamUserStats.SetAchievement(type.ToString());
 			storeStats = true;
 

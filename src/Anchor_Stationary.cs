@@ -240,7 +240,7 @@ public class Anchor_Stationary : MonoBehaviour_Network
                     if (raft == null)
                         raft = ComponentManager<Raft>.Value;
                     if (raft != null)
-                        raft.AddAnchor(anchorBody.transform, true, gameObject);
+                        raft.AddAnchor(anchor.transform, true, gameObject);
                     else
                         Debug.LogError("Null, Stationary anchor deserialize 'raft' reference is null");
                 }

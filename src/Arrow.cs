@@ -297,7 +297,7 @@ public class Arrow : MonoBehaviour_Network
     }
 
     /// <summary>
-    /// parentIndex -1 means a world position, 0 means local to the locked pivot, and anything else
+    /// parentIndex -1 means a world position, 0 means local to the buoyancy pivot's parent, and anything else
     /// is an entity's object index with the position local to that entity. If that entity is not
     /// found, the arrow stays where it is.
     /// </summary>
@@ -310,7 +310,7 @@ public class Arrow : MonoBehaviour_Network
         }
         else if (msg.parentIndex == 0)
         {
-            transform.SetParent(SingletonGeneric<GameManager>.Singleton.lockedPivot);
+            transform.SetParent(SingletonGeneric<GameManager>.Singleton.buoyancyPivot.parent);
             transform.localPosition = msg.position.Value;
         }
         else
@@ -324,7 +324,7 @@ public class Arrow : MonoBehaviour_Network
             }
         }
 
-        StopArrow(msg.rotation.Value, transform.parent, msg.hitEntity);
+        StopArrow(Quaternion.Euler(msg.rotation.Value) * Vector3.back, transform.parent, msg.hitEntity);
     }
 
     public void Shoot(Vector3 force, Network_Player playerNetwork)

@@ -57,7 +57,7 @@ public class Paddle : UsableTool
 
         /// Only apply force if we are host
         if (Dravelin_Network.IsHost)
-            raft.AddForce(playerNetwork.transform.forward, paddleForce, ForceMode.Impulse);
+            raft.AddForce(direction, force, ForceMode.Impulse);
 
         // Create ripples
         var instance = ParticleManager.PlaySystem("WaterSplash_Paddle", position, true);
