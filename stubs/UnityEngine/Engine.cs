@@ -107,12 +107,16 @@ namespace UnityEngine
         static void RunStarts()
         {
             foreach (MonoBehaviour mb in behaviours.ToArray())
-                if (mb.enabledState && !mb.started && !mb.destroyed)
+                if (mb.enabledState && !mb.started && !mb.destroyed && !DestroyedBeforeStart(mb))
                 {
                     mb.started = true;
                     if (Call(mb, "Start") is IEnumerator routine) StartCoroutine(mb, routine, "Start");
                 }
         }
+
+        // An object destroyed (without delay) before its first frame never gets Start.
+        static bool DestroyedBeforeStart(MonoBehaviour mb) => destroyQueue.Exists(p => p.Value <= Time.time
+            && (p.Key == mb || p.Key is GameObject g && mb.transform.IsChildOf(g.transform)));
 
         static void ForEach(string message)
         {
