@@ -269,8 +269,9 @@ public static class GameScene
         radar.removeItemsAutomatically = false;
         radar.gameObject.AddComponent<RadarSpawner>().spawnPointDistance = Range(1500f, 2500f);
 
-        ObjectSpawner story = Spawner("FjuttSpawner", 4, "Spawner_Once", 60f, 400f, "Landmark_Raft");
+        ObjectSpawner story = Spawner("FjuttSpawner", 4, "Spawner_Once", 100f, 400f, "Landmark_Raft");
         story.maxSpawnedObjects = 1;
+        story.spawnPositions = new[] { new SpawnPosition { horizontalOffset = 20f, horizontalSize = 5f, verticalSize = 10f } };
         story.spawnStart = true;
         story.gameObject.AddComponent<FjuttSpawner>();
 
