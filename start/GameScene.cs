@@ -375,8 +375,7 @@ public static class GameScene
         Set(build, "blockButtonPrefab", Template("BlockButton", () =>
         {
             GameObject button = Ui("BlockButton", null);
-            button.AddComponent<Image>();
-            button.AddComponent<Button>();
+            button.AddComponent<Button>().targetGraphic = button.AddComponent<Image>();
             Label(button.transform, "Text");
             return button;
         }).GetComponent<Button>());
@@ -529,8 +528,9 @@ public static class GameScene
         Set(picker, "colorButtonObject", Template("ColorButton", () =>
         {
             GameObject button = Ui("ColorButton", null);
-            button.AddComponent<Image>().type = Image.Type.Filled;
-            button.AddComponent<Button>();
+            Image image = button.AddComponent<Image>();
+            image.type = Image.Type.Filled;
+            button.AddComponent<Button>().targetGraphic = image;
             ColorButton colorButton = button.AddComponent<ColorButton>();
             Set(colorButton, "invertImage", Img(button.transform, "Invert", false));
             Pointer(button.AddComponent<EventTrigger>(), colorButton, nameof(ColorEnter), nameof(ColorExit));
@@ -663,8 +663,8 @@ public static class GameScene
     static Button Btn(Transform parent, string name, UnityAction onClick)
     {
         GameObject go = Ui(name, parent);
-        go.AddComponent<Image>();
         Button button = go.AddComponent<Button>();
+        button.targetGraphic = go.AddComponent<Image>();
         if (onClick != null) button.onClick.AddListener(onClick);
         Label(go.transform, "Text", name);
         return button;
