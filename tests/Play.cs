@@ -26,12 +26,36 @@ public static class Play
             SteamSettings.SharedFolder = Path.Combine(Data, "steam");
             Launcher.Boot(new[] { "--steam-id", (30000 + Environment.ProcessId % 9000).ToString(), "--name", "Tester", "--data", Data });
         }
-        Assert.Equal("Lobby", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        if (Scene == "Game")
+        {
+            if (CanvasHelper.ActiveMenu != MenuType.PauseMenu) Do("press Escape");
+            Do("click Canvas/PauseMenu/PausePanel/Buttons/ExitToMenuButton");
+            Do("click Canvas/PauseMenu/PausePanel/YesNoPanel/YesButton");
+            Do("wait 1");
+        }
+        Assert.Equal("Lobby", Scene);
         foreach (MenuBox box in UnityEngine.Object.FindObjectsOfType<MenuBox>())
             if (box.gameObject.activeSelf && box.transform.parent != null && box.transform.parent.name == "StartMenu")
                 box.Close();
         Do("frames 1");
     }
+
+    static int worlds;
+
+    /// <summary>Creates a new world from the start menu (leaving a game first) and plays until the local player is in it.</summary>
+    public static Network_Player NewWorld(string modeButton = "NormalButton")
+    {
+        Lobby();
+        Do("click " + Menu + "MainButtons/NewGameButton");
+        Do("type " + Menu + "NewGameBox/NameInput World" + ++worlds);
+        Do("click " + Menu + "NewGameBox/" + modeButton);
+        Do("click " + Menu + "NewGameBox/CreateButton");
+        Do("wait 1");
+        Assert.Equal("Game", Scene);
+        return Assert.IsType<Network_Player>(ComponentManager<Network_Player>.Value);
+    }
+
+    public static string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 
     /// <summary>Runs one typed command; a command the start can't carry out fails the test.</summary>
     public static string Do(string line)
