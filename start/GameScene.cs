@@ -55,11 +55,12 @@ public static class GameScene
         floating.tag = "FloatingObjectParent";
         Transform raftFollow = Obj("RaftFollowParent").transform;
 
-        // The raft: the physics body drifts and carries the buoyancy pivots and the blocks (under the locked
-        // pivot), whose colliders are then its own; the raft's transform trails it with the spawners and the
-        // seagull points.
+        // The raft: the physics body drifts with its own foundation colliders (which the project's layer matrix
+        // keeps from colliding with blocks); the raft's transform trails it and carries the buoyancy pivots, the
+        // blocks (under the locked pivot, aimed at as themselves), the spawners and the seagull points.
         GameObject bodyGo = Obj("RaftBody");
         bodyGo.layer = LayerMask.NameToLayer("Raft");
+        Physics.IgnoreLayerCollision(bodyGo.layer, LayerMask.NameToLayer("Block"));
         Rigidbody body = bodyGo.AddComponent<Rigidbody>();
         body.useGravity = false;
         body.drag = 1f;
@@ -73,7 +74,7 @@ public static class GameScene
         Set(raft, "eventEmitter_idle", idle);
         Set(raft, "eventRef_anchored", "event:/Raft/Anchored");
 
-        GameObject buoyancyGo = Obj("Buoyancy", bodyGo.transform);
+        GameObject buoyancyGo = Obj("Buoyancy", raftGo.transform);
         Buoyancy buoyancy = buoyancyGo.AddComponent<Buoyancy>();
         RaftBounds bounds = buoyancyGo.AddComponent<RaftBounds>();
         Transform rotatePivot = Obj("BuoyancyPivot", buoyancyGo.transform).transform;

@@ -19,6 +19,16 @@ namespace UnityEngine
         }
 
         static HashSet<Pair> touching = new HashSet<Pair>();
+        static readonly int[] ignoredLayers = new int[32];
+
+        // The project's layer collision matrix: bodies pass through, and get no contact messages from, ignored layer pairs.
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            if (ignore) { ignoredLayers[layer1] |= 1 << layer2; ignoredLayers[layer2] |= 1 << layer1; }
+            else { ignoredLayers[layer1] &= ~(1 << layer2); ignoredLayers[layer2] &= ~(1 << layer1); }
+        }
+        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => (ignoredLayers[layer1] & (1 << layer2)) != 0;
+        static bool Ignored(Collider a, Collider b) => GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer);
 
         static Physics() { Engine.Resetting += () => touching.Clear(); }
 
@@ -43,7 +53,7 @@ namespace UnityEngine
             w *= Mathf.Clamp01(1f - 0.05f * dt);
             Vector3 d = v * dt, off = Vector3.zero;
             const float lift = 0.25f;
-            var own = new List<(Shape s, Bounds b)>();
+            var own = new List<(Shape s, Bounds b, Collider c)>();
             Bounds reach = default;
             for (int e = 0; e < all.Count; e++)
                 if (!all[e].col.isTrigger && bodies[e] == rb)
@@ -51,7 +61,7 @@ namespace UnityEngine
                     Bounds b = all[e].shape.bounds;
                     b.extents += Vector3.one * (d.magnitude + lift);
                     if (own.Count == 0) reach = b; else reach.Encapsulate(b);
-                    own.Add((all[e].shape, b));
+                    own.Add((all[e].shape, b, all[e].col));
                 }
             var pairs = new List<(Shape own, Shape other)>();
             for (int e = 0; e < all.Count; e++)
@@ -61,7 +71,7 @@ namespace UnityEngine
                 if (c.isTrigger || c is CharacterController || other == rb || (other != null && !other.isKinematic && other.mass < rb.mass)
                     || c.transform.IsChildOf(rb.transform)) continue;
                 Bounds ob = s.bounds;
-                if (reach.Intersects(ob)) foreach (var o in own) if (o.b.Intersects(ob)) pairs.Add((o.s, s));
+                if (reach.Intersects(ob)) foreach (var o in own) if (o.b.Intersects(ob) && !Ignored(o.c, c)) pairs.Add((o.s, s));
             }
             if (pairs.Count > 0)
             {
@@ -155,7 +165,7 @@ namespace UnityEngine
                     int k = order[ok];
                     var (c, cs) = all[k];
                     Rigidbody rc = bodies[k];
-                    if ((rd == null && rc == null && !(d is CharacterController) && !(c is CharacterController)) || (rd != null && rd == rc)) continue;
+                    if ((rd == null && rc == null && !(d is CharacterController) && !(c is CharacterController)) || (rd != null && rd == rc) || Ignored(d, c)) continue;
                     bool trigger = d.isTrigger || c.isTrigger;
                     if (!trigger && !((rd != null && !rd.isKinematic) || (rc != null && !rc.isKinematic))) continue;
                     if (!bounds[i].Intersects(bounds[k])) continue;
