@@ -261,7 +261,7 @@ public static class GameScene
 
         manager.landmarkSpawner = Spawner("LandmarkSpawner", 2, "Spawner_Landmarks", 250f, 400f, "Landmark_Island");
         manager.landmarkSpawner.maxSpawnedObjects = 1;
-        manager.landmarkSpawner.spawnPositions = new[] { Wide(60f, 20f) };
+        manager.landmarkSpawner.spawnPositions = new[] { new SpawnPosition { horizontalOffset = 40f, horizontalSize = 15f, verticalSize = 20f } };
         manager.landmarkSpawner.gameObject.AddComponent<LandmarkSpawner>();
 
         ObjectSpawner radar = Spawner("RadarSpawner", 3, "Spawner_Once", 250f, 400f, "Landmark_RadioTower", "Landmark_Island");
