@@ -86,6 +86,7 @@ namespace UnityEngine
             RunInvokes();
             Resume(c => c.stepFrame < Time.frameCount && (c.waitFor is WaitForSeconds ? Time.time >= c.resumeAt
                 : !(c.waitFor is WaitForFixedUpdate || c.waitFor is WaitForEndOfFrame || c.waitFor is Coroutine)));
+            Animator.Step(Time.deltaTime);
             ForEach("LateUpdate");
             Resume(c => c.waitFor is WaitForEndOfFrame);
             for (int i = 0; i < destroyQueue.Count; i++)
@@ -106,12 +107,16 @@ namespace UnityEngine
         static void RunStarts()
         {
             foreach (MonoBehaviour mb in behaviours.ToArray())
-                if (mb.enabledState && !mb.started && !mb.destroyed)
+                if (mb.enabledState && !mb.started && !mb.destroyed && !DestroyedBeforeStart(mb))
                 {
                     mb.started = true;
                     if (Call(mb, "Start") is IEnumerator routine) StartCoroutine(mb, routine, "Start");
                 }
         }
+
+        // An object destroyed (without delay) before its first frame never gets Start.
+        static bool DestroyedBeforeStart(MonoBehaviour mb) => destroyQueue.Exists(p => p.Value <= Time.time
+            && (p.Key == mb || p.Key is GameObject g && mb.transform.IsChildOf(g.transform)));
 
         static void ForEach(string message)
         {
