@@ -208,6 +208,32 @@ public class Network_Player : MonoBehaviour_NetworkTick
             case Messages.RessurectComponent_PlaceInBed:
                 return RessurectComponent.PlaceInBed(BedManager.GetBedFromIndex((msg as Message_Bed_Enter).bedObjectIndex));
 
+            case Messages.ItemManager_SelectItem:
+                if (!IsLocalPlayer)
+                {
+                    int itemIndex = (msg as Message_SelectItem).itemIndex;
+                    PlayerItemManager.SelectUsable(itemIndex < 0 ? null : ItemManager.GetItemByIndex(itemIndex));
+                }
+                return true;
+
+            case Messages.Consume:
+                if (!IsLocalPlayer)
+                    Stats.Consume(ItemManager.GetItemByIndex((msg as Message_SelectItem).itemIndex));
+                return true;
+
+            case Messages.ThrowableThrow:
+                if (!IsLocalPlayer)
+                    GetComponentInChildren<Throwable>().Throw((msg as Message_Throw).Force);
+                return true;
+
+            case Messages.Bed_Enter:
+                BedComponent.EnterBed(BedManager.GetBedFromIndex((msg as Message_Bed_Enter).bedObjectIndex));
+                return true;
+
+            case Messages.Bed_Exit:
+                BedComponent.StopSleep();
+                return true;
+
             case Messages.Equipment_Create:
                 Find(ref playerEquipment).HandleCreateMessage(msg as Message_Equipment_Create);
                 return false;
@@ -260,6 +286,18 @@ public class Network_Player : MonoBehaviour_NetworkTick
                 Message_PaintBlock paint = msg as Message_PaintBlock;
                 ColorValue color = System.Array.Find(ColorPicker.Colors, c => c.uniqueColorIndex == paint.uniqueColorIndex);
                 return GetComponentInChildren<PaintBrush>(true).PaintBlock(BlockCreator.GetBlockByObjectIndex(paint.blockObjectIndex), color, false);
+
+            case Messages.Shark_Bait:
+                // The bait in flight gets its object index from the host and counts as a placed block.
+                Message_SharkBait sharkBait = msg as Message_SharkBait;
+                SharkBait bait = GetComponentInChildren<SharkBaitThrower>(true).currentSharkBait;
+                if (bait == null)
+                    return false;
+                if (Dravelin_Network.IsHost)
+                    sharkBait.sharkBaitObjectIndex = SaveAndLoad.GetUniqueObjectIndex();
+                bait.ObjectIndex = sharkBait.sharkBaitObjectIndex;
+                BlockCreator.GetPlacedBlocks().Add(bait);
+                return true;
 
             case Messages.TextWriter_Write:
                 Message_TextWriter_Write write = msg as Message_TextWriter_Write;

@@ -86,6 +86,7 @@ namespace UnityEngine
             RunInvokes();
             Resume(c => c.stepFrame < Time.frameCount && (c.waitFor is WaitForSeconds ? Time.time >= c.resumeAt
                 : !(c.waitFor is WaitForFixedUpdate || c.waitFor is WaitForEndOfFrame || c.waitFor is Coroutine)));
+            Animator.Step(Time.deltaTime);
             ForEach("LateUpdate");
             Resume(c => c.waitFor is WaitForEndOfFrame);
             for (int i = 0; i < destroyQueue.Count; i++)
@@ -106,12 +107,16 @@ namespace UnityEngine
         static void RunStarts()
         {
             foreach (MonoBehaviour mb in behaviours.ToArray())
-                if (mb.enabledState && !mb.started && !mb.destroyed)
+                if (mb.enabledState && !mb.started && !mb.destroyed && !DestroyedBeforeStart(mb))
                 {
                     mb.started = true;
                     if (Call(mb, "Start") is IEnumerator routine) StartCoroutine(mb, routine, "Start");
                 }
         }
+
+        // An object destroyed (without delay) before its first frame never gets Start.
+        static bool DestroyedBeforeStart(MonoBehaviour mb) => destroyQueue.Exists(p => p.Value <= Time.time
+            && (p.Key == mb || p.Key is GameObject g && mb.transform.IsChildOf(g.transform)));
 
         static void ForEach(string message)
         {
@@ -276,7 +281,9 @@ namespace UnityEngine
             {
                 List<GameObject> tree = new List<GameObject>();
                 GameObject.Walk(g, x => { x.dying = true; tree.Add(x); });
-                foreach (GameObject x in tree) Sync(x);
+                foreach (GameObject x in tree)
+                    foreach (Component c in x.components.ToArray())
+                        if (c is MonoBehaviour mb) SyncBehaviour(mb);
                 foreach (GameObject x in tree)
                     foreach (Component c in x.components.ToArray())
                         if (c is MonoBehaviour mb && mb.awoken) Call(mb, "OnDestroy");
@@ -470,6 +477,7 @@ namespace UnityEngine
                 foreach (DictionaryEntry e in dict) nd[e.Key] = CloneValue(e.Value, map, memo, depth + 1);
                 return nd;
             }
+            if (memo != null && t.IsGenericType && t.GetGenericTypeDefinition() == typeof(HashSet<>)) return memo[v] = Activator.CreateInstance(t, v);
             if (t.Assembly == typeof(object).Assembly || (t.IsValueType && t.Assembly == engineAssembly)) return v;
             if (memo == null && !t.IsDefined(typeof(SerializableAttribute), false)) return v;
             copy = t.IsValueType ? v : NewInstance(t);
