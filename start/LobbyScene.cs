@@ -42,6 +42,10 @@ public static class LobbyScene
     {
         new GameObject("SteamManager").AddComponent<SteamManager>();
 
+        new GameObject("SaveAndLoad").AddComponent<SaveAndLoad>();
+        BuildSoundManager();
+        BuildSettings();
+        // Started after Settings: a Con:<id> launch argument is sent with Settings.AppBuildID.
         GameObject net = new GameObject("Dravelin_Network");
         net.AddComponent<LoadSceneManager>();
         Dravelin_Network network = net.AddComponent<Dravelin_Network>();
@@ -57,9 +61,6 @@ public static class LobbyScene
         networkUI.infoText = Label(netCanvas, "Info", "");
         networkUI.updateManagerText = Label(netCanvas, "UpdateManager", "");
 
-        new GameObject("SaveAndLoad").AddComponent<SaveAndLoad>();
-        BuildSoundManager();
-        BuildSettings();
         GameObject events = new GameObject("EventSystem");
         events.AddComponent<EventSystem>();
         BuildStartMenu();

@@ -10,8 +10,8 @@ namespace Steamworks
 		public static ulong SteamID = ulong.TryParse(Environment.GetEnvironmentVariable("STEAM_ID"), out ulong id) && id != 0 ? id : 76561197960265729UL;
 		/// <summary>This user's name (env STEAM_NAME).</summary>
 		public static string PersonaName = Environment.GetEnvironmentVariable("STEAM_NAME") is string n && n.Length > 0 ? n : "Player";
-		/// <summary>Folder shared by the instances on this machine: user list, rich presence, stats.</summary>
-		public static string SharedFolder = Path.Combine(Path.GetTempPath(), "steam-standin");
+		/// <summary>Folder shared by the instances on this machine (env STEAM_SHARED): user list, rich presence, stats.</summary>
+		public static string SharedFolder = Environment.GetEnvironmentVariable("STEAM_SHARED") is string f && f.Length > 0 ? f : Path.Combine(Path.GetTempPath(), "steam-standin");
 		/// <summary>The app build id every instance reports.</summary>
 		public static int AppBuildId = 1;
 		/// <summary>Seconds without an answer after which a P2P session fails with a timeout.</summary>
