@@ -232,6 +232,10 @@ public static class Commands
             Vector3 p = player.transform.position;
             sb.AppendLine(string.Format(Inv, "player: ({0:0.##}, {1:0.##}, {2:0.##})", p.x, p.y, p.z));
         }
+        List<string> others = UnityEngine.Object.FindObjectsOfType<Network_Player>().Where(o => o != player)
+            .Select(o => Steamworks.SteamFriends.GetFriendPersonaName(o.steamID) + string.Format(Inv, " ({0:0.##}, {1:0.##}, {2:0.##})",
+                o.transform.position.x, o.transform.position.y, o.transform.position.z)).ToList();
+        if (others.Count > 0) sb.AppendLine("others: " + string.Join(" | ", others));
         return sb.ToString().TrimEnd();
     }
 

@@ -1,0 +1,154 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Steamworks;
+using Xunit;
+using static Play;
+
+public class SessionJobsTests
+{
+    const string Locked = "RaftBody/Buoyancy/BuoyancyPivot/LockedPivot";
+    const string Pause = "Canvas/PauseMenu/PausePanel/";
+
+    /// <summary>Another start process on this machine, played through its standard input and output.</summary>
+    sealed class Instance : IDisposable
+    {
+        readonly Process process;
+        readonly BlockingCollection<string> lines = new BlockingCollection<string>();
+        public readonly string Id;
+
+        public Instance(string id, params string[] settings)
+        {
+            Id = id;
+            var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+            string data = Path.Combine(Data, "net-" + id);
+            if (Directory.Exists(data)) Directory.Delete(data, true);
+            foreach (string a in new[] { typeof(Launcher).Assembly.Location, "--steam-id", id, "--name", "P" + id, "--data", data }.Concat(settings))
+                start.ArgumentList.Add(a);
+            start.Environment["STEAM_SHARED"] = Path.Combine(Data, "net-steam");
+            process = Process.Start(start);
+            process.OutputDataReceived += (s, e) => { if (e.Data != null) lines.Add(e.Data); };
+            process.ErrorDataReceived += (s, e) => { };
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
+        }
+
+        public void Send(string command) => process.StandardInput.Write(command + "\nfind __end\n");
+
+        /// <summary>What the commands sent printed, up to the end mark.</summary>
+        public string Read()
+        {
+            StringBuilder sb = new StringBuilder();
+            while (lines.TryTake(out string line, TimeSpan.FromSeconds(60)))
+            {
+                if (line == "not found") return sb.ToString();
+                sb.AppendLine(line);
+            }
+            throw new TimeoutException("instance " + Id + " stopped answering:\n" + sb);
+        }
+
+        public string Do(string command) { Send(command); return Read(); }
+
+        public bool Exited(int ms) => process.WaitForExit(ms);
+
+        public void Dispose()
+        {
+            try { process.StandardInput.Close(); } catch (IOException) { }
+            if (!process.WaitForExit(10000)) process.Kill(true);
+            process.Dispose();
+        }
+    }
+
+    static Instance Host(string world, bool allowFriends = true, params string[] settings)
+    {
+        Instance host = new Instance("2105", settings);
+        host.Do("click " + Menu + "MainButtons/NewGameButton");
+        host.Do("type " + Menu + "NewGameBox/NameInput " + world);
+        if (!allowFriends) host.Do("set " + Menu + "NewGameBox/AllowFriends false");
+        host.Do("click " + Menu + "NewGameBox/NormalButton");
+        host.Do("click " + Menu + "NewGameBox/CreateButton");
+        Assert.Contains("scene: Game", host.Do("wait 1\nshow"));
+        return host;
+    }
+
+    /// <summary>Runs both instances side by side until the watched one's answer to the look command passes; returns it.</summary>
+    static string Until(Instance watched, Instance other, Func<string, bool> seen, string look = "show")
+    {
+        for (int i = 0; i < 120; i++)
+        {
+            watched.Send("wait 0.25");
+            other?.Send("wait 0.25");
+            watched.Read();
+            other?.Read();
+            string answer = watched.Do(look);
+            if (seen(answer)) return answer;
+        }
+        throw new Xunit.Sdk.XunitException("never seen after " + look + ":\n" + watched.Do(look));
+    }
+
+    static string Until(Instance watched, Instance other, string text) => Until(watched, other, s => s.Contains(text));
+
+    /// <summary>A host and a client that joined it through the launch argument Con:&lt;host id&gt;.</summary>
+    static (Instance host, Instance client) Pair(string world)
+    {
+        Instance host = Host(world);
+        Instance client = new Instance("2106", Dravelin_Network.CONNECT + host.Id);
+        Until(client, host, "others: P" + host.Id);
+        return (host, client);
+    }
+
+    [Fact]
+    public void JoinFromTheJoinBoxGetsTheWorldAndPlaysBesideTheHost()
+    {
+        using Instance host = Host("Shared");
+        using Instance client = new Instance("2106");
+        client.Do("click " + Menu + "MainButtons/JoinGameButton");
+        Until(client, host, "JoinGame_Selection(Clone) = button \"P2105\"");
+        client.Do("click " + Menu + "JoinGameBox/Scroll/Content/JoinGame_Selection");
+        client.Do("click " + Menu + "JoinGameBox/JoinButton");
+
+        Until(client, host, "others: P2105");
+        Until(host, client, "others: P2106");
+        Assert.Contains("Foundation(Clone) Foundation(Clone)", client.Do("find " + Locked));
+        string shown = client.Do("show"); Assert.True(shown.Contains("Hook_Plasticx1"), shown);
+    }
+
+    [Fact]
+    public void ADroppedItemReachesTheClientAndALeavingClientIsRemovedOnTheHost()
+    {
+        var (host, client) = Pair("Drops");
+        using (host)
+        using (client)
+        {
+            host.Do("press Q");
+            Assert.Contains("hotbar: *0:- ", host.Do("show"));
+            Until(client, host, s => s.Contains("PickupItem_Networked") && !s.Contains("(inactive)"), "find DropBarrel");
+
+            client.Do("press Escape");
+            client.Do("click " + Pause + "Buttons/ExitToMenuButton");
+            client.Do("click " + Pause + "YesNoPanel/YesButton");
+            Until(host, client, s => !s.Contains("others:"));
+            Assert.Contains("scene: Lobby", client.Do("wait 1\nshow"));
+        }
+    }
+
+    [Fact]
+    public void WhenTheHostExitsTheGameTheClientIsBackInTheLobby()
+    {
+        var (host, client) = Pair("Gone");
+        using (host)
+        using (client)
+        {
+            host.Do("press Escape");
+            host.Do("click " + Pause + "Buttons/ExitGameButton");
+            host.Send("click " + Pause + "YesNoPanel/YesButton");
+            host.Send("wait 1");
+            Assert.True(host.Exited(20000));
+            Until(client, null, "scene: Lobby");
+        }
+    }
+}
