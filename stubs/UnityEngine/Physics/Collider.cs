@@ -9,7 +9,8 @@ namespace UnityEngine
         internal const float contactOffset = 0.01f;
         public bool isTrigger;
         public bool enabled { get; set; } = true;
-        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
+        // A character controller is its own body, never part of a parent's.
+        public Rigidbody attachedRigidbody => this is CharacterController ? null : GetComponentInParent<Rigidbody>();
         public Bounds bounds => GetShape(out Shape s) ? s.bounds : new Bounds(transform.position, Vector3.zero);
 
         internal abstract bool GetShape(out Shape s);
