@@ -1,0 +1,68 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static Play;
+using Object = UnityEngine.Object;
+
+public class WorldJobsTests
+{
+    /// <summary>A new world with cheats on (the start's --cheats), the player put on the raft by the game's own spawn point.</summary>
+    static Network_Player CheatWorld()
+    {
+        Lobby();
+        GameScene.Cheats = true;
+        try
+        {
+            Network_Player player = NewWorld();
+            player.SetToValidSpawnPoint();
+            Do("wait 1");
+            return player;
+        }
+        finally { GameScene.Cheats = false; }
+    }
+
+    /// <summary>Adds the item as the cheat keys do and takes it in hand with its hotbar key.</summary>
+    static void Hold(Network_Player player, string item, int amount = 1)
+    {
+        player.Inventory.AddItem(item, amount);
+        int index = player.Inventory.allSlots.FindIndex(s => s.GetItemBase()?.UniqueName == item);
+        Do("press Alpha" + (index + 1) % 10);
+    }
+
+    /// <summary>Types a line into the cheat console (Shift+Enter, text, Enter).</summary>
+    static void Cheat(string line)
+    {
+        Do("key down LeftShift");
+        Do("press Return");
+        Do("key up LeftShift");
+        Do("type Canvas/CheatInput " + line);
+        Do("press Return");
+    }
+
+    static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+
+    [Fact]
+    public void AxeRemovesABlockAndChopsATree()
+    {
+        Network_Player player = CheatWorld();
+        Hold(player, "Axe");
+        Block block = Object.FindObjectsOfType<Block>().First(b => b.name.StartsWith("Foundation") && Vector3.Distance(b.transform.position, player.transform.position) > 1f);
+        int planks = player.Inventory.GetItemCount("Plank");
+        Do("look " + Path(block.transform));
+        Do("key down Mouse0");
+        Do("wait 2.5");
+        Do("key up Mouse0");
+        Assert.True(block == null);
+        Assert.True(player.Inventory.GetItemCount("Plank") > planks);
+
+        Cheat("spawn landmark");
+        Tree tree = Object.FindObjectsOfType<Tree>().Single(t => t.GetComponentInParent<Landmark>() != null);
+        player.transform.position = tree.transform.position + new Vector3(1.5f, 1f, 0f);
+        Do("look " + Path(tree.transform) + "/Trunk");
+        Do("key down Mouse0");
+        Do("wait 2");
+        Do("key up Mouse0");
+        Assert.Equal(1, player.Inventory.GetItemCount("Seed_Palm"));
+        Assert.Equal(2, tree.PickupItem.yield.Count);
+    }
+}
