@@ -65,4 +65,24 @@ public class WorldJobsTests
         Assert.Equal(1, player.Inventory.GetItemCount("Seed_Palm"));
         Assert.Equal(2, tree.PickupItem.yield.Count);
     }
+
+    [Fact]
+    public void BowShootsAnArrowThatIsPickedBackUp()
+    {
+        Network_Player player = CheatWorld();
+        player.Inventory.AddItem("Arrow_Stone", 2);
+        Hold(player, "Bow");
+        Block block = Object.FindObjectsOfType<Block>().First(b => b.name.StartsWith("Foundation") && Vector3.Distance(b.transform.position, player.transform.position) > 1f);
+        Do("look " + Path(block.transform));
+        Do("key down Mouse1");
+        Do("wait 1");
+        Do("press Mouse0");
+        Do("key up Mouse1");
+        Assert.Equal(1, player.Inventory.GetItemCount("Arrow_Stone"));
+        Do("wait 1");
+        Arrow arrow = Object.FindObjectsOfType<Arrow>().Single();
+        Do("look " + Path(arrow.transform));
+        Do("press E");
+        Assert.Equal(2, player.Inventory.GetItemCount("Arrow_Stone"));
+    }
 }
