@@ -151,4 +151,90 @@ public class SessionJobsTests
             Until(client, null, "scene: Lobby");
         }
     }
+
+    static string WorldFile(string name) => SaveAndLoad.WorldPath + name + ".rgd";
+
+    [Fact]
+    public void LoadWorldListsNewestFirstAndRestoresTheWorldAndTheUser()
+    {
+        Network_Player player = NewWorld();
+        string first = SaveAndLoad.CurrentGameFileName;
+        player.Inventory.AddItem("Plank", 7);
+        int blocks = BlockCreator.GetPlacedBlocks().Count;
+        NewWorld();
+        string second = SaveAndLoad.CurrentGameFileName;
+        Lobby();
+
+        Do("click " + Menu + "MainButtons/LoadGameButton");
+        string shown = Do("show");
+        int newest = shown.IndexOf("\"" + second + " | "), older = shown.IndexOf("\"" + first + " | ");
+        Assert.True(newest >= 0 && newest < older, shown);
+        Do("click " + Menu + "LoadGameBox/Scroll/Content/LoadGame_Selection[1]");
+        Do("click " + Menu + "LoadGameBox/LoadButton");
+        Do("wait 1");
+
+        Assert.Equal("Game", Scene);
+        Assert.Equal(first, SaveAndLoad.CurrentGameFileName);
+        Assert.Equal(7, ComponentManager<Network_Player>.Value.Inventory.GetItemCount("Plank"));
+        Assert.Equal(blocks, BlockCreator.GetPlacedBlocks().Count);
+    }
+
+    [Fact]
+    public void DeleteWorldAsksFirstThenRemovesTheFileAndTheRow()
+    {
+        NewWorld();
+        string name = SaveAndLoad.CurrentGameFileName;
+        Lobby();
+        Do("click " + Menu + "MainButtons/LoadGameButton");
+        string row = Menu + "LoadGameBox/Scroll/Content/LoadGame_Selection[0]";
+        Assert.Contains("\"" + name + " | ", Do("find " + row));
+        Do("click " + row);
+
+        Do("click " + Menu + "LoadGameBox/DeleteButton");
+        Assert.Contains("DeleteGameBox", Do("show"));
+        Do("click " + Menu + "DeleteGameBox/CancelButton");
+        Assert.True(File.Exists(WorldFile(name)));
+
+        Do("click " + Menu + "LoadGameBox/DeleteButton");
+        Do("click " + Menu + "DeleteGameBox/DeleteButton");
+        Assert.False(File.Exists(WorldFile(name)));
+        string shown = Do("show");
+        Assert.DoesNotContain("\"" + name + " | ", shown);
+        Assert.Contains("LoadGameBox/LoadButton = button \"LoadButton\" (disabled)", shown);
+    }
+
+    [Fact]
+    public void PauseMenuOpensClosesSavesAndOpensOptions()
+    {
+        NewWorld();
+        string world = WorldFile(SaveAndLoad.CurrentGameFileName);
+        File.Delete(world);
+        Do("press Escape");
+        Assert.Equal(MenuType.PauseMenu, CanvasHelper.ActiveMenu);
+
+        Do("click " + Pause + "Buttons/OptionsButton");
+        Assert.True(ComponentManager<Settings>.Value.IsOpen);
+        Do("click " + Pause + "Buttons/OptionsButton");
+        Assert.False(ComponentManager<Settings>.Value.IsOpen);
+
+        DateTime before = DateTime.Now.AddSeconds(-1);
+        Do("click " + Pause + "Buttons/SaveButton");
+        Assert.True(File.Exists(world));
+        Assert.True(File.GetLastWriteTime(SaveAndLoad.RGDUserPath) >= before);
+        Assert.Contains("button \"" + Helper.GetTerm("Menu/WorldSaved") + "\" (disabled)", Do("find " + Pause + "Buttons/SaveButton"));
+
+        Do("press Escape");
+        Assert.Equal(MenuType.None, CanvasHelper.ActiveMenu);
+    }
+
+    [Fact]
+    public void CharacterBoxOpensAndClosesInTheLobby()
+    {
+        Lobby();
+        Do("click " + Menu + "MainButtons/CharacterButton");
+        Assert.Contains("boxes: CharacterBox", Do("show"));
+        Do("click " + Menu + "CharacterBox/CloseButton");
+        Assert.Contains("boxes: \n", Do("show").Replace("\r", "") + "\n");
+        Assert.NotNull(ComponentManager<Settings>.Value.Current.character);
+    }
 }
