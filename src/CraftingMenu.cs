@@ -31,6 +31,13 @@ public class CraftingMenu : MonoBehaviour
                 continue;
             }
 
+            // Item assets outlive a world: a recipe learned in the last one is unlearned again
+            // until this world's research restores it.
+            if (!item.settings_recipe.LearnedFromBeginning)
+            {
+                item.settings_recipe.Learned = false;
+            }
+
             allRecipes.Add(item);
             if (item.settings_recipe.LearnedFromBeginning)
             {

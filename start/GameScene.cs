@@ -384,10 +384,11 @@ public static class GameScene
 
         Menu(MenuType.PaintMenu, BuildColorPicker(c));
 
-        // Text writer menu: the sign text being written.
+        // Text writer menu: the sign text being written and the button that finishes it.
         GameObject writerPanel = Ui("TextWriterMenu", c, false);
         InputField signText = Ui("InputField", writerPanel.transform).AddComponent<InputField>();
         Set(textWriter, "inputField", signText);
+        Btn(writerPanel.transform, "DoneButton", textWriter.Button_Finished);
         Menu(MenuType.TextWriter, writerPanel);
 
         GameObject deathGo = Ui("DeathMenu", c, false);
@@ -458,6 +459,8 @@ public static class GameScene
         GameObject go = Ui("Inventory_ResearchTable", inventoryParent);
         Inventory_ResearchTable table = go.AddComponent<Inventory_ResearchTable>();
         InventoryVisuals(table, go.transform);
+        table.slotPrefab = Asset<GameObject>("Slot");
+        table.slotSize = 60f;
         Set(table, "content", (RectTransform)Ui("Content", go.transform).transform);
         Set(table, "researchItemContent", (RectTransform)Ui("ResearchItems", go.transform).transform);
         Set(table, "researchButton", Btn(go.transform, "ResearchButton", table.ResearchButton));

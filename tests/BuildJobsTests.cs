@@ -1,10 +1,51 @@
+using System.Linq;
+using UnityEngine;
 using Xunit;
 using static Play;
+using Object = UnityEngine.Object;
 
 public class BuildJobsTests
 {
     const string Craft = "Canvas/CraftingMenu/Panel/";
     const string AxeRopeCost = Craft + "SelectedRecipeBox/Costs/BuildingUI_CostBox_Crafting[2]/Subs/BuildingUI_CostBox_Sub_Crafting/";
+
+    const string Research = "Canvas/InventoryParent/Inventory_ResearchTable/";
+
+    /// <summary>Adds the item as the cheat keys do and takes it in hand with its hotbar key.</summary>
+    static void Hold(Network_Player player, string item, int amount = 1)
+    {
+        player.Inventory.AddItem(item, amount);
+        Do("press Alpha" + (player.Inventory.allSlots.FindIndex(s => s.GetItemBase()?.UniqueName == item) + 1) % 10);
+    }
+
+    /// <summary>The path the typed commands take to an object ("Name[i]" where siblings share a name).</summary>
+    static string PathOf(Transform t)
+    {
+        string part = t.name;
+        if (t.parent == null) return part;
+        var same = t.parent.Cast<Transform>().Where(c => c.name == t.name).ToList();
+        return PathOf(t.parent) + "/" + part + (same.Count > 1 ? "[" + same.IndexOf(t) + "]" : "");
+    }
+
+    static Block Foundation(int i) => BlockCreator.GetPlacedBlocks()[i];
+
+    /// <summary>Aims at the foundation's top (or side quad) and clicks; returns the block placed, or null.</summary>
+    static Block PlaceOn(Transform quad)
+    {
+        int placed = BlockCreator.GetPlacedBlocks().Count;
+        Do("look " + PathOf(quad));
+        Do("frames 1");
+        Do("press Mouse0");
+        return BlockCreator.GetPlacedBlocks().Count > placed ? BlockCreator.GetPlacedBlocks().Last() : null;
+    }
+
+    /// <summary>Picks a block in the hammer's build menu (held right mouse button).</summary>
+    static void BuildMenu(string block)
+    {
+        Do("key down Mouse1");
+        Do("click Canvas/BuildMenu/Panel/Blocks/" + block);
+        Do("key up Mouse1");
+    }
 
     static PlayerInventory Give(Network_Player player, params (string item, int amount)[] items)
     {
@@ -58,5 +99,169 @@ public class BuildJobsTests
         Do("click " + Craft + "SelectedRecipeBox/CraftButton");
         Assert.Equal(2, inventory.GetItemCount("Hammer")); // one among the starting items
         Do("press Tab");
+    }
+
+    [Fact]
+    public void HammerBuildsAWallFromTheBuildMenuRotatedWhereTheGhostIs()
+    {
+        Network_Player player = NewWorld();
+        player.Inventory.AddItem("Plank", 3);
+        Hold(player, "Hammer");
+        BuildMenu("Block_Wall");
+        Transform top = Foundation(1).transform.Find("Quad_Top");
+        Do("look " + PathOf(top));
+        Do("frames 1");
+        Block ghost = player.BlockCreator.selectedBlock;
+        Assert.True(ghost.gameObject.activeSelf);
+        Assert.Equal(top.position, ghost.transform.position);
+        Assert.Equal("Ghost_Green", ghost.occupyingComponent.renderers[0].sharedMaterial.name);
+        float yaw = ghost.transform.eulerAngles.y;
+        Do("press R");
+        Do("frames 1");
+        Assert.Equal((yaw + 90f) % 360f, ghost.transform.eulerAngles.y, 1);
+
+        Block wall = PlaceOn(top);
+        Assert.Equal("Block_Wall", wall.buildableItem.UniqueName);
+        Assert.Equal(Foundation(1).transform.localPosition, wall.transform.localPosition);
+        Assert.Equal((yaw + 90f) % 360f, wall.transform.localEulerAngles.y, 1);
+        Assert.Equal(1, player.Inventory.GetItemCount("Plank"));
+    }
+
+    [Fact]
+    public void BuildingIsRefusedWhereABlockIsAndWithoutTheCost()
+    {
+        Network_Player player = NewWorld();
+        Hold(player, "Hammer");
+        // Aimed where a foundation already is: no ghost, nothing built.
+        Assert.Null(PlaceOn(Foundation(0).transform.Find("Quad_Side")));
+        Assert.False(player.BlockCreator.selectedBlock.gameObject.activeSelf);
+        // A free side without planks and plastic: a red ghost, nothing built.
+        Assert.Null(PlaceOn(Foundation(1).transform.Find("Quad_Side")));
+        Assert.Equal("Ghost_Red", player.BlockCreator.selectedBlock.occupyingComponent.renderers[0].sharedMaterial.name);
+        Give(player, ("Plank", 2), ("Plastic", 2));
+        Block foundation = PlaceOn(Foundation(1).transform.Find("Quad_Side"));
+        Assert.Equal("Block_Foundation", foundation.buildableItem.UniqueName);
+        Assert.Equal(0, player.Inventory.GetItemCount("Plastic"));
+    }
+
+    [Fact]
+    public void HoldingRemoveOnAPlaceableGivesBackHalfItsCost()
+    {
+        Network_Player player = NewWorld();
+        Hold(player, "Placeable_Chair");
+        Block chair = PlaceOn(Foundation(1).transform.Find("Quad_Top"));
+        Assert.Equal(0, player.Inventory.GetItemCount("Placeable_Chair"));
+        Do("look " + PathOf(chair.transform));
+        Do("key down X");
+        Do("wait 3.2");
+        Do("key up X");
+        Assert.True(chair == null);
+        Assert.Equal(2, player.Inventory.GetItemCount("Plank"));
+        Assert.Equal(1, player.Inventory.GetItemCount("Nail"));
+    }
+
+    [Fact]
+    public void HammerRepairsADamagedFoundationForItsCost()
+    {
+        Network_Player player = NewWorld();
+        Hold(player, "Hammer");
+        Block foundation = Foundation(1);
+        foundation.Damage(50);
+        Do("look " + PathOf(foundation.transform));
+        Do("press Mouse0");
+        Assert.Equal(50, foundation.Health);
+        Give(player, ("Plank", 2), ("Plastic", 2));
+        Do("frames 1");
+        Do("press Mouse0");
+        Assert.Equal(75, foundation.Health);
+        Assert.Equal(0, player.Inventory.GetItemCount("Plank"));
+    }
+
+    [Fact]
+    public void PaintBrushPaintsABlockInTheChosenColourForItsCost()
+    {
+        Network_Player player = NewWorld();
+        player.Inventory.AddItem("Color_Red", 2);
+        Hold(player, "PaintBrush");
+        Do("key down Mouse1");
+        Do("frames 1");
+        ColorButton red = Object.FindObjectsOfType<ColorButton>().Single(b => b.colorValues.name == "Paint_Red");
+        Do("enter " + PathOf(red.transform));
+        Do("key up Mouse1");
+        Block foundation = Foundation(1);
+        Do("look " + PathOf(foundation.transform));
+        Do("press Mouse0");
+        Assert.True(foundation.HasColor(red.colorValues));
+        Assert.Equal(1, player.Inventory.GetItemCount("Color_Red"));
+        Do("frames 15");
+        Do("press Mouse0");
+        Assert.Equal(1, player.Inventory.GetItemCount("Color_Red")); // the same colour again is not paid for
+    }
+
+    [Fact]
+    public void APlacedSignTakesTheWrittenTextCutToItsLineLength()
+    {
+        Network_Player player = NewWorld();
+        Hold(player, "Placeable_Sign");
+        TextWriterObject sign = PlaceOn(Foundation(1).transform.Find("Quad_Top")).GetComponent<TextWriterObject>();
+        Assert.Equal(MenuType.TextWriter, CanvasHelper.ActiveMenu);
+        Do("type Canvas/TextWriterMenu/InputField Welcome aboard the raft");
+        Do("click Canvas/TextWriterMenu/DoneButton");
+        Assert.Equal(MenuType.None, CanvasHelper.ActiveMenu);
+        Assert.Equal("Welcome aboard t", sign.GetText().Split('\n')[0]);
+        Assert.True(player.Controller.enabled);
+    }
+
+    [Fact]
+    public void ArmourReinforcesAFoundationOnce()
+    {
+        Network_Player player = NewWorld();
+        Give(player, ("Scrap", 4), ("Nail", 4));
+        Hold(player, "Hammer");
+        BuildMenu("Block_Reinforcement");
+        Block foundation = Foundation(1);
+        Assert.NotNull(PlaceOn(foundation.transform.Find("Quad_Top")));
+        Assert.Equal(400, foundation.MaxHealth);
+        Assert.Equal(400, foundation.Health);
+        Assert.Null(PlaceOn(foundation.transform.Find("Quad_Top")));
+        Assert.Equal(2, player.Inventory.GetItemCount("Scrap"));
+    }
+
+    [Fact]
+    public void ResearchingEveryIngredientLetsTheRecipeBeLearned()
+    {
+        Network_Player player = NewWorld();
+        Give(player, ("Scrap", 2), ("MetalIngot", 1));
+        Hold(player, "Placeable_ResearchTable");
+        Block table = PlaceOn(Foundation(1).transform.Find("Quad_Top"));
+        Do("look " + PathOf(table.transform));
+        Do("press E");
+        Assert.Equal(MenuType.Inventory, CanvasHelper.ActiveMenu);
+        void ShiftClick(Slot slot)
+        {
+            Do("key down LeftShift");
+            Do("click " + PathOf(slot.transform));
+            Do("key up LeftShift");
+        }
+        ShiftClick(player.Inventory.allSlots.First(s => s.GetItemBase()?.UniqueName == "Scrap"));
+        Do("click " + Research + "ResearchButton");
+        // One scrap is used up; the other is already researched: no button, the text instead.
+        Assert.Equal(1, table.GetComponent<ResearchTable>().Slot.itemInstance.Amount);
+        Assert.True(Find<UnityEngine.UI.Text>(Research + "Researched").gameObject.activeSelf);
+        Assert.Null(GameObject.Find(Research + "ResearchButton"));
+        ShiftClick(table.GetComponent<ResearchTable>().Slot);
+        ShiftClick(player.Inventory.allSlots.First(s => s.GetItemBase()?.UniqueName == "MetalIngot"));
+        Do("click " + Research + "ResearchButton");
+        ResearchMenuItem battery = ComponentManager<Inventory_ResearchTable>.Value.GetMenuItems().Single(m => m.GetItem().UniqueName == "Battery");
+        Assert.False(battery.GetItem().settings_recipe.CanCraft);
+        Do("click " + PathOf(battery.transform) + "/LearnButton");
+        Assert.True(battery.GetItem().settings_recipe.CanCraft);
+        Assert.Contains("Battery", Do("show"));
+        Do("press E");
+
+        NewWorld("CreativeButton");
+        Assert.All(ComponentManager<Inventory_ResearchTable>.Value.GetMenuItems(), m => Assert.True(m.Learned));
+        NewWorld();
+        Assert.False(ItemManager.GetItemByName("Battery").settings_recipe.CanCraft);
     }
 }
