@@ -59,6 +59,8 @@ public static class Commands
             case "exit": { GameObject go = Path(w, line); return PointerFeed.Exit(go) ? null : Fail("exit", go); }
             case "down": { GameObject go = Path(w, line); return PointerFeed.Down(go, PointerEventData.InputButton.Left) ? null : Fail("down", go); }
             case "up": { GameObject go = Path(w, line); return PointerFeed.Up(go, PointerEventData.InputButton.Left) ? null : Fail("up", go); }
+            case "rdown": { GameObject go = Path(w, line); return PointerFeed.Down(go, PointerEventData.InputButton.Right) ? null : Fail("rdown", go); }
+            case "rup": { GameObject go = Path(w, line); return PointerFeed.Up(go, PointerEventData.InputButton.Right) ? null : Fail("rup", go); }
             case "type":
             {
                 GameObject go = Find(w[1]);

@@ -61,4 +61,67 @@ public class PlayerJobsTests
         Assert.Equal(UltimateWater.SubmersionState.None, pc.SubmersionState);
         Assert.True(p.Stats.stat_oxygen.Value > oxygen);
     }
+
+    static string PathOf(Component c)
+    {
+        string path = c.name;
+        for (Transform t = c.transform.parent; t != null; t = t.parent) path = t.name + "/" + path;
+        return path;
+    }
+
+    // Drags a slot's stack (or half of it with the right button) onto another slot, as the pointer does.
+    static void Drag(Slot from, Slot to, bool right = false)
+    {
+        string a = PathOf(from), b = PathOf(to);
+        Do("enter " + a);
+        Do((right ? "rdown " : "down ") + a);
+        Do("exit " + a);
+        Do("enter " + b);
+        Do((right ? "rup " : "up ") + a);
+        Do("exit " + b);
+    }
+
+    static string Slot(Slot s) => s.IsEmpty ? "-" : s.GetItemBase().UniqueName + "x" + s.itemInstance.Amount;
+
+    [Fact]
+    public void InventoryMovesSplitsStacksShiftMovesSelectsAndDrops()
+    {
+        Network_Player p = NewWorld();
+        PlayerInventory inv = p.Inventory;
+        inv.AddItem("Plank", 10);
+        Slot hot1 = inv.GetSlot(1), a = inv.GetSlot(inv.hotslotCount), b = inv.GetSlot(inv.hotslotCount + 1);
+        Assert.Equal("Plankx10", Slot(hot1));
+
+        Do("press Tab");
+        Assert.Equal(MenuType.Inventory, CanvasHelper.ActiveMenu);
+        Drag(hot1, a);
+        Assert.Equal("-", Slot(hot1));
+        Assert.Equal("Plankx10", Slot(a));
+        Drag(a, b, right: true);
+        Assert.Equal("Plankx5", Slot(a));
+        Assert.Equal("Plankx5", Slot(b));
+        Drag(b, a);
+        Assert.Equal("Plankx10", Slot(a));
+        Assert.Equal("-", Slot(b));
+        Do("key down LeftShift");
+        Do("down " + PathOf(a));
+        Do("up " + PathOf(a));
+        Do("key up LeftShift");
+        Assert.Equal("-", Slot(a));
+        Assert.Equal("Plankx10", Slot(hot1));
+        Drag(inv.GetSlot(0), b);
+        Do("enter " + PathOf(b));
+        Do("press Q");
+        Assert.Equal("-", Slot(b));
+        Do("press Tab");
+        Assert.Equal(MenuType.None, CanvasHelper.ActiveMenu);
+
+        Do("press Alpha2");
+        Assert.Equal(1, p.Inventory.hotbar.GetSelectedSlotIndex());
+        Assert.Equal("Plank", p.PlayerItemManager.useItemController.GetCurrentItemInHand()?.UniqueName);
+        Do("press Q");
+        Assert.Equal(0, inv.GetItemCount("Plank"));
+        Do("wait 0.5");
+        Assert.Contains(Object.FindObjectsOfType<PickupItem>(), i => i.gameObject.activeInHierarchy && i.itemInstance?.UniqueName == "Plank");
+    }
 }
