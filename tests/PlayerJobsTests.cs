@@ -124,4 +124,23 @@ public class PlayerJobsTests
         Do("wait 0.5");
         Assert.Contains(Object.FindObjectsOfType<PickupItem>(), i => i.gameObject.activeInHierarchy && i.itemInstance?.UniqueName == "Plank");
     }
+
+    [Fact]
+    public void PickingUpADroppedItemPutsItInTheInventoryWithAPopUp()
+    {
+        Network_Player p = NewWorld();
+        p.Inventory.AddItem("Plank", 3);
+        Do("press Alpha2");
+        Do("mouse 0 -40");
+        Do("press Q");
+        Do("wait 0.5");
+        Assert.Equal(0, p.Inventory.GetItemCount("Plank"));
+        PickupItem dropped = Assert.Single(Object.FindObjectsOfType<PickupItem>(), i => i.gameObject.activeInHierarchy && i.itemInstance?.UniqueName == "Plank");
+        Do("look " + PathOf(dropped));
+        Assert.Contains("[E] Pick up Plank", Do("show"));
+        Do("press E");
+        Assert.Equal(3, p.Inventory.GetItemCount("Plank"));
+        Assert.False(dropped.gameObject.activeInHierarchy);
+        Assert.Contains(Object.FindObjectsOfType<InventoryPickupMenuItem>(), m => m.gameObject.activeInHierarchy && m.index == 0);
+    }
 }

@@ -36,9 +36,12 @@ namespace UnityEngine
         }
 
         // Moves from 'from' along d as far as it is free, looking every half width; true when something was in the way.
+        // What it already overlaps at the start does not hold it.
         static bool Sweep(List<Shape> obstacles, Shape me, ref Vector3 from, Vector3 d)
         {
-            if (d == Vector3.zero || Blocked(obstacles, me, from)) { from += d; return false; }
+            Vector3 start = from;
+            obstacles = obstacles.FindAll(s => Shape.Separation(me.Moved(start), s) >= -1e-4f);
+            if (d == Vector3.zero) return false;
             int n = System.Math.Min(64, System.Math.Max(1, (int)System.Math.Ceiling(d.magnitude / System.Math.Max(0.02f, me.rad))));
             for (int i = 1; i <= n; i++)
             {
