@@ -143,4 +143,43 @@ public class PlayerJobsTests
         Assert.False(dropped.gameObject.activeInHierarchy);
         Assert.Contains(Object.FindObjectsOfType<InventoryPickupMenuItem>(), m => m.gameObject.activeInHierarchy && m.index == 0);
     }
+
+    [Fact]
+    public void HungerAndThirstDrainHealthFallsAndRegeneratesEatingAndDrinkingFillThem()
+    {
+        Network_Player p = NewWorld();
+        PlayerStats stats = p.Stats;
+        CanvasHelper canvas = ComponentManager<CanvasHelper>.Value;
+        Do("wait 1");
+        Assert.True(stats.stat_hunger.Value < 100f && stats.stat_thirst.Value < 100f);
+        Assert.Equal(stats.stat_hunger.NormalValue, canvas.hungerSlider.Value, 3);
+
+        stats.stat_hunger.Value = 0f;
+        float health = stats.stat_health.Value;
+        Do("wait 1");
+        Assert.True(stats.stat_health.Value < health);
+        Assert.Equal(stats.stat_health.NormalValue, canvas.healthSlider.Value, 3);
+
+        p.Inventory.AddItem("Cooked_Potato", 1);
+        p.Inventory.AddItem("PlasticCup_Water", 1);
+        Do("press Alpha2");
+        Do("press Mouse1");
+        Do("wait 2");
+        Assert.Equal(0, p.Inventory.GetItemCount("Cooked_Potato"));
+        Assert.True(stats.stat_hunger.Value > 10f);
+        health = stats.stat_health.Value;
+        Do("wait 1");
+        Assert.True(stats.stat_health.Value > health);
+
+        stats.stat_thirst.Value = 50f;
+        float thirst = stats.stat_thirst.Value;
+        Do("press Alpha3");
+        Do("press Mouse1");
+        Do("wait 1");
+        Assert.Equal(1, p.Inventory.GetItemCount("PlasticCup_Water"));
+        Do("press Mouse1");
+        Do("wait 2");
+        Assert.True(stats.stat_thirst.Value > thirst + 10f);
+        Assert.Equal(1, p.Inventory.GetItemCount("PlasticCup_Empty"));
+    }
 }
