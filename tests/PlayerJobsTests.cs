@@ -182,4 +182,23 @@ public class PlayerJobsTests
         Assert.True(stats.stat_thirst.Value > thirst + 10f);
         Assert.Equal(1, p.Inventory.GetItemCount("PlasticCup_Empty"));
     }
+
+    [Fact]
+    public void APlayerWithNoHealthDiesAndRespawnsOnTheRaft()
+    {
+        Network_Player p = NewWorld();
+        p.Stats.stat_hunger.Value = 0f;
+        p.Stats.stat_health.Value = 0.2f;
+        Do("wait 1");
+        Assert.True(p.PlayerScript.IsDead);
+        Assert.Equal(MenuType.DeathMenu, CanvasHelper.ActiveMenu);
+
+        Do("click Canvas/DeathMenu/Button_Respawn");
+        Do("wait 1");
+        Assert.False(p.PlayerScript.IsDead);
+        Assert.Equal(MenuType.None, CanvasHelper.ActiveMenu);
+        Assert.True(p.Stats.stat_health.Value > 0f);
+        Assert.True(p.Controller.HasRaftAsParent);
+        Assert.InRange(p.transform.localPosition.y, 0.85f, 0.95f);
+    }
 }
