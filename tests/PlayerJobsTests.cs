@@ -201,4 +201,36 @@ public class PlayerJobsTests
         Assert.True(p.Controller.HasRaftAsParent);
         Assert.InRange(p.transform.localPosition.y, 0.85f, 0.95f);
     }
+
+    [Fact]
+    public void HatFlippersAndAirBottleTakeEffectWhenEquippedAndWearInTheWater()
+    {
+        Network_Player p = NewWorld();
+        PersonController pc = p.Controller;
+        float swim = pc.swimSpeed, oxygenLoss = p.Stats.stat_oxygen.GetOxygenLostPerSecond();
+        Do("press Tab");
+        Slot_Equip[] equipSlots = Object.FindObjectsOfType<Slot_Equip>();
+        foreach (string gear in new[] { "Equipment_Hat", "Equipment_Flipper", "Equipment_AirBottle" })
+        {
+            p.Inventory.AddItem(gear, 1);
+            Slot hot = p.Inventory.GetSlot(1);
+            foreach (Slot_Equip equip in equipSlots)
+                if (!hot.IsEmpty && equip.IsEmpty) Drag(hot, equip);
+            Assert.True(hot.IsEmpty, gear);
+        }
+        Do("press Tab");
+        Assert.True(p.GetComponentInChildren<Equipment_Hat>().Equipped);
+        Assert.Equal(swim * 1.4f, pc.swimSpeed, 3);
+        Assert.True(p.Stats.stat_oxygen.GetOxygenLostPerSecond() < oxygenLoss);
+
+        Slot_Equip flippers = Assert.Single(equipSlots, e => !e.IsEmpty && e.GetItemBase().UniqueName == "Equipment_Flipper");
+        Slot_Equip bottle = Assert.Single(equipSlots, e => !e.IsEmpty && e.GetItemBase().UniqueName == "Equipment_AirBottle");
+        int flipperUses = flippers.itemInstance.Uses, bottleUses = bottle.itemInstance.Uses;
+        Do("key down W");
+        Do("wait 4");
+        Do("key up W");
+        Assert.Equal(ControllerType.Water, pc.controllerType);
+        Assert.True(flippers.itemInstance.Uses < flipperUses);
+        Assert.True(bottle.itemInstance.Uses < bottleUses);
+    }
 }
