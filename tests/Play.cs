@@ -28,9 +28,10 @@ public static class Play
         }
         if (Scene == "Game")
         {
-            if (CanvasHelper.ActiveMenu != MenuType.PauseMenu) Do("press Escape");
-            Do("click Canvas/PauseMenu/PausePanel/Buttons/ExitToMenuButton");
-            Do("click Canvas/PauseMenu/PausePanel/YesNoPanel/YesButton");
+            // The pause menu's "exit to menu" (job 6 has its own test of the buttons): saves and leaves,
+            // whatever menu a test left open.
+            UnityEngine.Object.FindObjectOfType<PauseMenu>().ExitToMainMenu();
+            Time.timeScale = 1f;
             Do("wait 1");
         }
         Assert.Equal("Lobby", Scene);
