@@ -82,4 +82,50 @@ public class PlaceableJobsTests
         Assert.Equal(5, player.Inventory.GetItemCount("Plank"));
         Assert.Equal(0, stored.GetItemCount("Plank"));
     }
+
+    static void Hold(Network_Player player, string item)
+    {
+        int slot = Enumerable.Range(0, player.Inventory.hotslotCount).First(i => item == null ? player.Inventory.GetSlot(i).IsEmpty : !player.Inventory.GetSlot(i).IsEmpty && player.Inventory.GetSlot(i).itemInstance.UniqueName == item);
+        Do("press Alpha" + (slot + 1));
+    }
+
+    [Fact]
+    public void CookingStandBurnsFuelToCookRawFoodAndPurifierFillsCups()
+    {
+        Network_Player player = OnRaft();
+        CookingStand stand = Place<CookingStand>(player, "Placeable_CookingStand", 1);
+        player.Inventory.AddItem("Plank", 2);
+        player.Inventory.AddItem("Raw_Mackerel", 1);
+        Hold(player, null);
+        Do("look " + PathOf(stand.transform));
+        Do("press E");
+        Assert.Equal(1, stand.fuel.GetFuelCount());
+        Assert.Equal(1, player.Inventory.GetItemCount("Plank"));
+        Hold(player, "Raw_Mackerel");
+        Do("press E");
+        Assert.Equal(0, player.Inventory.GetItemCount("Raw_Mackerel"));
+        Assert.True(stand.fuel.IsBurning());
+        Do("wait 6");
+        Assert.True(stand.cookingSlots[0].IsComplete);
+        Do("look " + PathOf(stand.cookingSlots[0].transform));
+        Do("press E");
+        Assert.Equal(1, player.Inventory.GetItemCount("Cooked_Mackerel"));
+        Assert.False(stand.cookingSlots[0].IsBusy);
+
+        CookingStand purifier = Place<CookingStand_Purifier>(player, "Placeable_Purifier", 3);
+        player.Inventory.AddItem("PlasticCup_SaltWater", 2);
+        Hold(player, null);
+        Do("look " + PathOf(purifier.transform));
+        Do("press E");
+        Hold(player, "PlasticCup_SaltWater");
+        Do("press E");
+        Assert.Equal(1, player.Inventory.GetItemCount("PlasticCup_Empty"));
+        Do("wait 6");
+        Hold(player, "PlasticCup_SaltWater");
+        Do("look " + PathOf(purifier.cookingSlots[0].transform));
+        Do("press E");
+        Assert.Equal(0, player.Inventory.GetItemCount("PlasticCup_SaltWater"));
+        Assert.Equal(1, player.Inventory.GetItemCount("PlasticCup_Water"));
+        Assert.False(purifier.cookingSlots[0].IsBusy);
+    }
 }
