@@ -28,7 +28,7 @@ public class PlaceableJobsTests
         Do("look " + PathOf(Foundation(foundation).transform));
         Do("press Mouse0");
         Do("frames 2");
-        return Object.FindObjectsOfType<T>().Single();
+        return Object.FindObjectsOfType<T>().Single(t => t.GetComponent<Block>().buildableItem?.UniqueName == item);
     }
 
     static string PathOf(Transform t)
@@ -127,5 +127,27 @@ public class PlaceableJobsTests
         Assert.Equal(0, player.Inventory.GetItemCount("PlasticCup_SaltWater"));
         Assert.Equal(1, player.Inventory.GetItemCount("PlasticCup_Water"));
         Assert.False(purifier.cookingSlots[0].IsBusy);
+    }
+
+    [Fact]
+    public void SleepingInABedAtNightSkipsTheNight()
+    {
+        Network_Player player = OnRaft();
+        Bed bed = Place<Bed>(player, "Placeable_Bed", 1);
+        AzureSkyController sky = ComponentManager<AzureSkyController>.Value;
+        Do("look " + PathOf(bed.transform));
+        Do("press E");
+        Assert.False(player.BedComponent.Sleeping);
+        sky.AzureSetTime(22f, sky.Azure_DayCycle);
+        int day = WorldManager.DayCounter;
+        float hunger = player.Stats.stat_hunger.Value;
+        Do("frames 1");
+        Do("press E");
+        Assert.True(player.BedComponent.Sleeping);
+        Do("wait 3");
+        Assert.False(player.BedComponent.Sleeping);
+        Assert.InRange(sky.Azure_Timeline, 6f, 6.1f);
+        Assert.Equal(day + 1, WorldManager.DayCounter);
+        Assert.True(player.Stats.stat_hunger.Value < hunger);
     }
 }
