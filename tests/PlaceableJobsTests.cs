@@ -150,4 +150,35 @@ public class PlaceableJobsTests
         Assert.Equal(day + 1, WorldManager.DayCounter);
         Assert.True(player.Stats.stat_hunger.Value < hunger);
     }
+
+    [Fact]
+    public void ChairSeatsThePlayerUntilInteractAgain()
+    {
+        Network_Player player = OnRaft();
+        Chair chair = Place<Chair>(player, "Placeable_Chair", 1);
+        Do("look " + PathOf(chair.transform));
+        Do("press E");
+        Assert.True(chair.Occupied);
+        Assert.False(player.Controller.enabled);
+        Assert.Equal(chair.transform.Find("SitPoint").position, player.transform.position);
+        Do("wait 0.5");
+        Do("press E");
+        Assert.False(chair.Occupied);
+        Assert.True(player.Controller.enabled);
+        Assert.False(PlayerItemManager.IsBusy);
+    }
+
+    [Fact]
+    public void DoorOpensAndClosesOnInteract()
+    {
+        Network_Player player = OnRaft();
+        Door door = Place<Door>(player, "Placeable_Door", 1);
+        Do("look " + PathOf(door.transform));
+        Do("press E");
+        Assert.True(door.open);
+        Assert.True(door.GetComponent<Animator>().GetBool("Open"));
+        Do("wait 0.5");
+        Do("press E");
+        Assert.False(door.open);
+    }
 }

@@ -11,7 +11,7 @@ using static Play;
 
 public class SessionJobsTests
 {
-    const string Locked = "RaftBody/Buoyancy/BuoyancyPivot/LockedPivot";
+    const string Locked = "Raft/Buoyancy/BuoyancyPivot/LockedPivot";
     const string Pause = "Canvas/PauseMenu/PausePanel/";
 
     /// <summary>Another start process on this machine, played through its standard input and output.</summary>
