@@ -85,4 +85,43 @@ public class WorldJobsTests
         Do("press E");
         Assert.Equal(2, player.Inventory.GetItemCount("Arrow_Stone"));
     }
+
+    [Fact]
+    public void Explore_()
+    {
+        Network_Player player = CheatWorld();
+        for (int i = 0; i < 30; i++)
+        {
+            Shark shark = Object.FindObjectOfType<Shark>();
+            System.Console.WriteLine("SHARK " + Object.FindObjectsOfType<Shark>().Length + shark?.name + shark?.gameObject.activeInHierarchy + shark?.enabled + " " + shark?.state + " " + shark?.transform.position + " hp " + shark?.entityComponent.stat_health.Value + " raft " + Object.FindObjectOfType<Raft>().transform.position + " gulls " + Object.FindObjectsOfType<Seagull>().Length + " player " + player.transform.position + " float " + Object.FindObjectsOfType<PickupItem_Networked>().Length);
+            Do("wait 1");
+        }
+    }
+
+    /// <summary>Runs the game in steps of a second until the condition holds (at most the given seconds).</summary>
+    static bool WaitFor(System.Func<bool> condition, int seconds)
+    {
+        for (int i = 0; i < seconds && !condition(); i++) Do("wait 1");
+        return condition();
+    }
+
+    [Fact]
+    public void SpearKillsTheSharkBitingTheRaftAndLootsIt()
+    {
+        Network_Player player = CheatWorld();
+        Hold(player, "Spear");
+        Shark shark = Object.FindObjectOfType<Shark>();
+        Assert.True(WaitFor(() => shark.bitingRaft, 60));
+        shark.entityComponent.stat_health.Value = 15f;
+        for (int i = 0; i < 120 && player.Inventory.GetItemCount("Raw_Shark") == 0; i++)
+        {
+            Do("look " + Path(shark.transform));
+            Do("press Mouse0");
+            Do("wait 0.8");
+        }
+        Assert.Equal(1, player.Inventory.GetItemCount("Raw_Shark"));
+        Assert.Equal(SharkState.DeadSink, shark.state);
+        Assert.True(WaitFor(() => shark == null, 60));
+        Assert.True(WaitFor(() => Object.FindObjectOfType<Shark>() != null, 70));
+    }
 }
