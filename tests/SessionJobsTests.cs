@@ -13,6 +13,9 @@ public class SessionJobsTests
 {
     const string Locked = "RaftBody/Buoyancy/BuoyancyPivot/LockedPivot";
     const string Pause = "Canvas/PauseMenu/PausePanel/";
+    // Steam IDs (and so P2P ports) of this test process's own start processes, apart from other test runs.
+    static readonly int FirstId = 43000 + Environment.ProcessId % 7000 * 3;
+    static readonly string HostId = FirstId.ToString(), ClientId = (FirstId + 1).ToString(), ThirdId = (FirstId + 2).ToString();
 
     /// <summary>Another start process on this machine, played through its standard input and output.</summary>
     sealed class Instance : IDisposable
@@ -29,7 +32,7 @@ public class SessionJobsTests
             if (Directory.Exists(data)) Directory.Delete(data, true);
             foreach (string a in new[] { typeof(Launcher).Assembly.Location, "--steam-id", id, "--name", "P" + id, "--data", data }.Concat(settings))
                 start.ArgumentList.Add(a);
-            start.Environment["STEAM_SHARED"] = Path.Combine(Data, "net-steam");
+            start.Environment["STEAM_SHARED"] = Path.Combine(Data, "steam"); // as this process's game (Play)
             process = Process.Start(start);
             process.OutputDataReceived += (s, e) => { if (e.Data != null) lines.Add(e.Data); };
             process.ErrorDataReceived += (s, e) => { };
@@ -63,15 +66,13 @@ public class SessionJobsTests
         }
     }
 
-    static Instance Host(string world, bool allowFriends = true, params string[] settings)
+    static Instance Host(string world, bool allowFriends = true, string id = null)
     {
-        Instance host = new Instance("2105", settings);
-        host.Do("click " + Menu + "MainButtons/NewGameButton");
-        host.Do("type " + Menu + "NewGameBox/NameInput " + world);
-        if (!allowFriends) host.Do("set " + Menu + "NewGameBox/AllowFriends false");
-        host.Do("click " + Menu + "NewGameBox/NormalButton");
-        host.Do("click " + Menu + "NewGameBox/CreateButton");
-        Assert.Contains("scene: Game", host.Do("wait 1\nshow"));
+        Instance host = new Instance(id ?? HostId);
+        string answer = host.Do("click " + Menu + "MainButtons/NewGameButton\ntype " + Menu + "NewGameBox/NameInput " + world
+            + "\nset " + Menu + "NewGameBox/AllowFriends " + allowFriends + "\nclick " + Menu + "NewGameBox/NormalButton\nclick " + Menu + "NewGameBox/CreateButton\nwait 1\nshow");
+        Assert.DoesNotContain("error:", answer);
+        Assert.Contains("scene: Game", answer);
         return host;
     }
 
@@ -96,7 +97,7 @@ public class SessionJobsTests
     static (Instance host, Instance client) Pair(string world)
     {
         Instance host = Host(world);
-        Instance client = new Instance("2106", Dravelin_Network.CONNECT + host.Id);
+        Instance client = new Instance(ClientId, Dravelin_Network.CONNECT + host.Id);
         Until(client, host, "others: P" + host.Id);
         return (host, client);
     }
@@ -105,14 +106,14 @@ public class SessionJobsTests
     public void JoinFromTheJoinBoxGetsTheWorldAndPlaysBesideTheHost()
     {
         using Instance host = Host("Shared");
-        using Instance client = new Instance("2106");
+        using Instance client = new Instance(ClientId);
         client.Do("click " + Menu + "MainButtons/JoinGameButton");
-        Until(client, host, "JoinGame_Selection(Clone) = button \"P2105\"");
-        client.Do("click " + Menu + "JoinGameBox/Scroll/Content/JoinGame_Selection");
+        string row = Until(client, host, "button \"P" + HostId + "\"").Split('\n').First(l => l.Contains("button \"P" + HostId + "\""));
+        client.Do("click " + row.Trim().Split(" = ")[0]);
         client.Do("click " + Menu + "JoinGameBox/JoinButton");
 
-        Until(client, host, "others: P2105");
-        Until(host, client, "others: P2106");
+        Until(client, host, "others: P" + HostId);
+        Until(host, client, "others: P" + ClientId);
         Assert.Contains("Foundation(Clone) Foundation(Clone)", client.Do("find " + Locked));
         string shown = client.Do("show"); Assert.True(shown.Contains("Hook_Plasticx1"), shown);
     }
@@ -236,5 +237,54 @@ public class SessionJobsTests
         Do("click " + Menu + "CharacterBox/CloseButton");
         Assert.Contains("boxes: \n", Do("show").Replace("\r", "") + "\n");
         Assert.NotNull(ComponentManager<Settings>.Value.Current.character);
+    }
+
+    /// <summary>This game asks the host to join (as the join box does) and plays beside it until the host answers.</summary>
+    static InitiateResult JoinAnswer(Instance host)
+    {
+        var answers = new List<InitiateResult>();
+        // The event tells of every answer, a late one from an earlier host too; the game itself heeds only the awaited host's.
+        Dravelin_Network.JoinResult record = (id, result) => { if (id.m_SteamID.ToString() == host.Id) answers.Add(result); };
+        Dravelin_Network.OnJoinResult += record;
+        ComponentManager<Dravelin_Network>.Value.TryToJoinGame(new CSteamID(ulong.Parse(host.Id)));
+        for (int i = 0; i < 120 && answers.Count == 0; i++)
+        {
+            host.Send("wait 0.25");
+            Do("wait 0.25");
+            host.Read();
+        }
+        Dravelin_Network.OnJoinResult -= record;
+        Assert.NotEmpty(answers);
+        return answers[0];
+    }
+
+    [Fact]
+    public void JoinIsRefusedWithoutFriendsAllowedOrOnAnotherBuildAndNotRepeatedWhileConnected()
+    {
+        Lobby();
+        using (Instance closed = Host("Closed", false, ClientId))
+            Assert.Equal(InitiateResult.Fail_AllowFriends, JoinAnswer(closed));
+
+        Settings.AppBuildID = SteamApps.GetAppBuildId() + 1;
+        try
+        {
+            using Instance other = Host("Other", true, ThirdId);
+            Assert.Equal(InitiateResult.Fail_MissmatchAppBuildID, JoinAnswer(other));
+        }
+        finally { Settings.AppBuildID = SteamApps.GetAppBuildId(); }
+
+        using Instance host = Host("Open");
+        Assert.Equal(InitiateResult.Success, JoinAnswer(host));
+        for (int i = 0; i < 120 && !Do("show").Contains("others: P" + host.Id); i++)
+        {
+            host.Send("wait 0.25");
+            Do("wait 0.25");
+            host.Read();
+        }
+        Assert.Contains("others: P" + host.Id, Do("show"));
+        Dravelin_Network network = ComponentManager<Dravelin_Network>.Value;
+        network.TryToJoinGame(new CSteamID(ulong.Parse(ClientId)));
+        Assert.Equal(host.Id, network.HostID.m_SteamID.ToString());
+        Lobby();
     }
 }
