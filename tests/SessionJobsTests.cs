@@ -11,7 +11,7 @@ using static Play;
 
 public class SessionJobsTests
 {
-    const string Locked = "RaftBody/Buoyancy/BuoyancyPivot/LockedPivot";
+    const string Locked = "Raft/Buoyancy/BuoyancyPivot/LockedPivot";
     const string Pause = "Canvas/PauseMenu/PausePanel/";
     // Steam IDs (and so P2P ports) of this test process's own start processes, apart from other test runs.
     static readonly int FirstId = 43000 + Environment.ProcessId % 7000 * 3;
@@ -40,7 +40,8 @@ public class SessionJobsTests
             process.BeginErrorReadLine();
         }
 
-        public void Send(string command) => process.StandardInput.Write(command + "\nfind __end\n");
+        // An unknown command answers with an error line naming it: the end mark of each answer.
+        public void Send(string command) => process.StandardInput.Write(command + "\n__end\n");
 
         /// <summary>What the commands sent printed, up to the end mark.</summary>
         public string Read()
@@ -48,7 +49,7 @@ public class SessionJobsTests
             StringBuilder sb = new StringBuilder();
             while (lines.TryTake(out string line, TimeSpan.FromSeconds(60)))
             {
-                if (line == "not found") return sb.ToString();
+                if (line == "error: unknown command __end") return sb.ToString();
                 sb.AppendLine(line);
             }
             throw new TimeoutException("instance " + Id + " stopped answering:\n" + sb);
