@@ -77,6 +77,8 @@ public class Weather : MonoBehaviour
 
 	protected IEnumerator LerpWater()
 	{
+		// Yields first, so StartWeather has stored this handle before it is cleared.
+		yield return null;
 		// Copies the weights at the start so every frame lerps from a fixed origin instead of
 		// compounding.
 		float[] originalWeights = new float[waterProfileBlend._Weights.Count];
@@ -133,6 +135,8 @@ public class Weather : MonoBehaviour
 
 	protected IEnumerator LerpFog()
 	{
+		// Yields first, so StartWeather has stored this handle before it is cleared.
+		yield return null;
 		if (WeatherManager.SetWeatherInstant)
 		{
 			azureSkyController.Azure_FogDistance = weatherAsset.fogDistance;
@@ -152,6 +156,8 @@ public class Weather : MonoBehaviour
 
 	protected IEnumerator LerpCloud()
 	{
+		// Yields first, so StartWeather has stored this handle before it is cleared.
+		yield return null;
 		if (WeatherManager.SetWeatherInstant)
 		{
 			azureSkyController.Azure_DynamicCloudDensity = weatherAsset.cloudDensity;
@@ -170,6 +176,8 @@ public class Weather : MonoBehaviour
 
 	protected IEnumerator LerpSound()
 	{
+		// Yields first, so StartWeather has stored this handle before it is cleared.
+		yield return null;
 		if (soundManager == null)
 		{
 			soundManager = ComponentManager<SoundManager>.Value;

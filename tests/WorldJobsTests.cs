@@ -86,18 +86,6 @@ public class WorldJobsTests
         Assert.Equal(2, player.Inventory.GetItemCount("Arrow_Stone"));
     }
 
-    [Fact]
-    public void Explore_()
-    {
-        Network_Player player = CheatWorld();
-        for (int i = 0; i < 30; i++)
-        {
-            Shark shark = Object.FindObjectOfType<Shark>();
-            System.Console.WriteLine("SHARK " + Object.FindObjectsOfType<Shark>().Length + shark?.name + shark?.gameObject.activeInHierarchy + shark?.enabled + " " + shark?.state + " " + shark?.transform.position + " hp " + shark?.entityComponent.stat_health.Value + " raft " + Object.FindObjectOfType<Raft>().transform.position + " gulls " + Object.FindObjectsOfType<Seagull>().Length + " player " + player.transform.position + " float " + Object.FindObjectsOfType<PickupItem_Networked>().Length);
-            Do("wait 1");
-        }
-    }
-
     /// <summary>Runs the game in steps of a second until the condition holds (at most the given seconds).</summary>
     static bool WaitFor(System.Func<bool> condition, int seconds)
     {
@@ -123,5 +111,100 @@ public class WorldJobsTests
         Assert.Equal(SharkState.DeadSink, shark.state);
         Assert.True(WaitFor(() => shark == null, 60));
         Assert.True(WaitFor(() => Object.FindObjectOfType<Shark>() != null, 70));
+    }
+
+    [Fact]
+    public void RaftDriftsFloatsAndTheWorldShiftsBackToTheOrigin()
+    {
+        Network_Player player = CheatWorld();
+        Raft raft = Object.FindObjectOfType<Raft>();
+        Vector3 start = raft.transform.position;
+        PickupItem_Networked debris = Object.FindObjectsOfType<PickupItem_Networked>().First(p => p.GetComponentInParent<Landmark>() == null && p.transform.parent?.name == "FloatingObjectParent");
+        Vector3 debrisAt = debris.transform.position;
+        Do("wait 5");
+        Assert.True(raft.transform.position.z - start.z > 2f);
+        Assert.InRange(raft.transform.position.y, -0.5f, 0.5f);
+        Vector3 before = raft.transform.position;
+        Cheat("shift");
+        Assert.True(raft.transform.position.magnitude < 1f);
+        Assert.Equal(debrisAt.z - before.z, debris.transform.position.z, 0);
+    }
+
+    [Fact]
+    public void DebrisSpawnsWhileDriftingAndIsRemovedOutOfRange()
+    {
+        Network_Player player = CheatWorld();
+        ObjectSpawnerManager spawners = Object.FindObjectOfType<ObjectSpawnerManager>();
+        int prewarmed = spawners.itemSpawner.GetComponentsInChildren<PickupItem>().Length + Object.FindObjectsOfType<PickupItem>().Count(p => p.transform.parent?.name == "FloatingObjectParent");
+        Assert.True(prewarmed > 0);
+        PickupItem first = Object.FindObjectsOfType<PickupItem>().First(p => p.transform.parent?.name == "FloatingObjectParent");
+        Assert.True(WaitFor(() => first == null, 120));
+        Assert.True(Object.FindObjectsOfType<PickupItem>().Count(p => p.transform.parent?.name == "FloatingObjectParent") > 0);
+    }
+
+    [Fact]
+    public void WeatherIsSetByTheManagerAndRainFalls()
+    {
+        Network_Player player = CheatWorld();
+        WeatherManager weather = Object.FindObjectOfType<WeatherManager>();
+        Assert.True(weather.GetCurrentWeatherIndex() >= 0);
+        Cheat("set weather Rain");
+        Do("wait 3");
+        Assert.Equal(2, weather.GetCurrentWeatherIndex());
+        Assert.True(GameObject.Find("RainParticles").GetComponent<ParticleController>().IsPlaying);
+    }
+
+    [Fact]
+    public void SkyTimeRunsAndTheDayCounterTicksAtMidnight()
+    {
+        Network_Player player = CheatWorld();
+        AzureSkyController sky = Object.FindObjectOfType<AzureSkyController>();
+        float time = sky.Azure_Timeline;
+        Do("wait 2");
+        Assert.True(sky.Azure_Timeline > time);
+        Do("key down LeftShift");
+        Do("key down RightArrow");
+        Do("frames " + (int)((23.9f - sky.Azure_Timeline) / 0.2f));
+        Do("key up RightArrow");
+        Do("key up LeftShift");
+        Assert.True(WaitFor(() => WorldManager.DayCounter == 1, 60));
+    }
+
+    [Fact]
+    public void BinocularsZoomWhileHeld()
+    {
+        Network_Player player = CheatWorld();
+        Hold(player, "Binoculars");
+        float fov = player.Camera.fieldOfView;
+        Do("key down Mouse0");
+        Do("wait 1");
+        Do("scroll 1");
+        Do("wait 1");
+        Assert.True(player.Camera.fieldOfView < fov);
+        Do("key up Mouse0");
+        Do("wait 1");
+        Assert.Equal(fov, player.Camera.fieldOfView, 1);
+    }
+
+    [Fact]
+    public void PaddlePushesTheRaft()
+    {
+        Network_Player player = CheatWorld();
+        Hold(player, "Paddle");
+        Rigidbody body = Object.FindObjectOfType<RaftCollisionManager>().GetComponent<Rigidbody>();
+        float speed = body.velocity.z;
+        Do("press Mouse0");
+        Do("wait 0.4");
+        Assert.True(body.velocity.z > speed + 1f);
+    }
+
+    [Fact]
+    public void SeagullsSpawnAndHoverOverTheRaft()
+    {
+        Network_Player player = CheatWorld();
+        Assert.True(WaitFor(() => Object.FindObjectsOfType<Seagull>().Length > 0, 20));
+        Seagull gull = Object.FindObjectOfType<Seagull>();
+        Do("wait 5");
+        Assert.True(gull.transform.position.y > 2f);
     }
 }
