@@ -59,6 +59,8 @@ public static class Commands
             case "exit": { GameObject go = Path(w, line); return PointerFeed.Exit(go) ? null : Fail("exit", go); }
             case "down": { GameObject go = Path(w, line); return PointerFeed.Down(go, PointerEventData.InputButton.Left) ? null : Fail("down", go); }
             case "up": { GameObject go = Path(w, line); return PointerFeed.Up(go, PointerEventData.InputButton.Left) ? null : Fail("up", go); }
+            case "rdown": { GameObject go = Path(w, line); return PointerFeed.Down(go, PointerEventData.InputButton.Right) ? null : Fail("rdown", go); }
+            case "rup": { GameObject go = Path(w, line); return PointerFeed.Up(go, PointerEventData.InputButton.Right) ? null : Fail("rup", go); }
             case "type":
             {
                 GameObject go = Find(w[1]);
@@ -232,6 +234,10 @@ public static class Commands
             Vector3 p = player.transform.position;
             sb.AppendLine(string.Format(Inv, "player: ({0:0.##}, {1:0.##}, {2:0.##})", p.x, p.y, p.z));
         }
+        List<string> others = UnityEngine.Object.FindObjectsOfType<Network_Player>().Where(o => o != player)
+            .Select(o => Steamworks.SteamFriends.GetFriendPersonaName(o.steamID) + string.Format(Inv, " ({0:0.##}, {1:0.##}, {2:0.##})",
+                o.transform.position.x, o.transform.position.y, o.transform.position.z)).ToList();
+        if (others.Count > 0) sb.AppendLine("others: " + string.Join(" | ", others));
         return sb.ToString().TrimEnd();
     }
 

@@ -1,0 +1,146 @@
+using UnityEngine;
+using Xunit;
+using static Play;
+
+public class PlayerJobsTests
+{
+    [Fact]
+    public void PlayerStandsOnTheRaftWalksLooksJumpsClimbsAndSwims()
+    {
+        Network_Player p = NewWorld();
+        PersonController pc = p.GetComponent<PersonController>();
+        Assert.True(pc.HasRaftAsParent);
+        Assert.InRange(p.transform.localPosition.y, 0.85f, 0.95f);
+
+        float yaw = p.transform.localEulerAngles.y;
+        Do("mouse 30 0");
+        Assert.NotEqual(yaw, p.transform.localEulerAngles.y);
+        Do("mouse -30 0");
+
+        Vector3 start = p.transform.localPosition;
+        Do("key down W");
+        Do("wait 0.3");
+        Do("key up W");
+        Assert.True(Vector3.Distance(start, p.transform.localPosition) > 0.5f);
+
+        Do("key down Space");
+        Do("frames 5");
+        Do("key up Space");
+        Assert.True(p.transform.localPosition.y > 1.2f);
+        Do("wait 1");
+
+        GameObject ladder = new GameObject("TestLadder") { tag = "Ladder" };
+        ladder.transform.SetParent(p.transform.parent, false);
+        ladder.transform.localPosition = p.transform.localPosition + p.transform.forward * 0.5f + Vector3.up * 3f;
+        BoxCollider rungs = ladder.AddComponent<BoxCollider>();
+        rungs.isTrigger = true;
+        rungs.size = new Vector3(1f, 8f, 0.3f);
+        GameObject wall = new GameObject("TestWall");
+        wall.transform.SetParent(ladder.transform, false);
+        wall.AddComponent<BoxCollider>().size = new Vector3(1f, 8f, 0.1f);
+        Do("key down W");
+        Do("wait 1");
+        Assert.True(pc.climbing);
+        Assert.True(p.transform.localPosition.y > 2f);
+        Do("key up W");
+        Object.Destroy(ladder);
+        Do("wait 1");
+
+        Do("key down LeftShift");
+        Do("key down W");
+        Do("wait 1");
+        Do("key up W");
+        Do("key up LeftShift");
+        Do("wait 2");
+        Assert.Equal(ControllerType.Water, pc.controllerType);
+        float oxygen = p.Stats.stat_oxygen.Value;
+        Assert.True(oxygen < 100f);
+        Do("key down Space");
+        Do("wait 3");
+        Do("key up Space");
+        Assert.Equal(UltimateWater.SubmersionState.None, pc.SubmersionState);
+        Assert.True(p.Stats.stat_oxygen.Value > oxygen);
+    }
+
+    static string PathOf(Component c)
+    {
+        string path = c.name;
+        for (Transform t = c.transform.parent; t != null; t = t.parent) path = t.name + "/" + path;
+        return path;
+    }
+
+    // Drags a slot's stack (or half of it with the right button) onto another slot, as the pointer does.
+    static void Drag(Slot from, Slot to, bool right = false)
+    {
+        string a = PathOf(from), b = PathOf(to);
+        Do("enter " + a);
+        Do((right ? "rdown " : "down ") + a);
+        Do("exit " + a);
+        Do("enter " + b);
+        Do((right ? "rup " : "up ") + a);
+        Do("exit " + b);
+    }
+
+    static string Slot(Slot s) => s.IsEmpty ? "-" : s.GetItemBase().UniqueName + "x" + s.itemInstance.Amount;
+
+    [Fact]
+    public void InventoryMovesSplitsStacksShiftMovesSelectsAndDrops()
+    {
+        Network_Player p = NewWorld();
+        PlayerInventory inv = p.Inventory;
+        inv.AddItem("Plank", 10);
+        Slot hot1 = inv.GetSlot(1), a = inv.GetSlot(inv.hotslotCount), b = inv.GetSlot(inv.hotslotCount + 1);
+        Assert.Equal("Plankx10", Slot(hot1));
+
+        Do("press Tab");
+        Assert.Equal(MenuType.Inventory, CanvasHelper.ActiveMenu);
+        Drag(hot1, a);
+        Assert.Equal("-", Slot(hot1));
+        Assert.Equal("Plankx10", Slot(a));
+        Drag(a, b, right: true);
+        Assert.Equal("Plankx5", Slot(a));
+        Assert.Equal("Plankx5", Slot(b));
+        Drag(b, a);
+        Assert.Equal("Plankx10", Slot(a));
+        Assert.Equal("-", Slot(b));
+        Do("key down LeftShift");
+        Do("down " + PathOf(a));
+        Do("up " + PathOf(a));
+        Do("key up LeftShift");
+        Assert.Equal("-", Slot(a));
+        Assert.Equal("Plankx10", Slot(hot1));
+        Drag(inv.GetSlot(0), b);
+        Do("enter " + PathOf(b));
+        Do("press Q");
+        Assert.Equal("-", Slot(b));
+        Do("press Tab");
+        Assert.Equal(MenuType.None, CanvasHelper.ActiveMenu);
+
+        Do("press Alpha2");
+        Assert.Equal(1, p.Inventory.hotbar.GetSelectedSlotIndex());
+        Assert.Equal("Plank", p.PlayerItemManager.useItemController.GetCurrentItemInHand()?.UniqueName);
+        Do("press Q");
+        Assert.Equal(0, inv.GetItemCount("Plank"));
+        Do("wait 0.5");
+        Assert.Contains(Object.FindObjectsOfType<PickupItem>(), i => i.gameObject.activeInHierarchy && i.itemInstance?.UniqueName == "Plank");
+    }
+
+    [Fact]
+    public void PickingUpADroppedItemPutsItInTheInventoryWithAPopUp()
+    {
+        Network_Player p = NewWorld();
+        p.Inventory.AddItem("Plank", 3);
+        Do("press Alpha2");
+        Do("mouse 0 -40");
+        Do("press Q");
+        Do("wait 0.5");
+        Assert.Equal(0, p.Inventory.GetItemCount("Plank"));
+        PickupItem dropped = Assert.Single(Object.FindObjectsOfType<PickupItem>(), i => i.gameObject.activeInHierarchy && i.itemInstance?.UniqueName == "Plank");
+        Do("look " + PathOf(dropped));
+        Assert.Contains("[E] Pick up Plank", Do("show"));
+        Do("press E");
+        Assert.Equal(3, p.Inventory.GetItemCount("Plank"));
+        Assert.False(dropped.gameObject.activeInHierarchy);
+        Assert.Contains(Object.FindObjectsOfType<InventoryPickupMenuItem>(), m => m.gameObject.activeInHierarchy && m.index == 0);
+    }
+}
