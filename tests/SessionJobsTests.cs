@@ -6,6 +6,8 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Steamworks;
+using UnityEngine;
+using Object = UnityEngine.Object;
 using Xunit;
 using static Play;
 
@@ -287,5 +289,110 @@ public class SessionJobsTests
         network.TryToJoinGame(new CSteamID(ulong.Parse(ClientId)));
         Assert.Equal(host.Id, network.HostID.m_SteamID.ToString());
         Lobby();
+    }
+
+    static Network_Player CheatWorld()
+    {
+        Lobby();
+        GameScene.Cheats = true;
+        try { return NewWorld(); }
+        finally { GameScene.Cheats = false; }
+    }
+
+    static void Cheat(string line)
+    {
+        Do("key down LeftShift");
+        Do("press Return");
+        Do("key up LeftShift");
+        Do("type Canvas/CheatInput " + line);
+        Do("press Return");
+    }
+
+    [Fact]
+    public void BuildingCountsStatsAndUnlocksAchievementsStoredThroughSteam()
+    {
+        Network_Player player = NewWorld();
+        int count = AchievementHandler.Stat_build_foundationCount;
+        player.BlockCreator.CreateBlock(ItemManager.GetItemByName("Block_Foundation"), new Vector3(0f, 0f, 7.5f), Vector3.zero, DPS.None, false, 0);
+        player.BlockCreator.CreateBlock(ItemManager.GetItemByName("Placeable_CookingStand"), new Vector3(0f, 0.5f, 0f), Vector3.zero, DPS.None, false, 0);
+        Do("frames 2");
+        Assert.Equal(count + 1, AchievementHandler.Stat_build_foundationCount);
+
+        SteamUserStats.RequestCurrentStats();
+        Assert.True(SteamUserStats.GetStat("stat_build_foundationCount", out int stored));
+        Assert.Equal(count + 1, stored);
+        Assert.True(SteamUserStats.GetAchievement("ach_build_cookingstandOne", out bool unlocked) && unlocked);
+    }
+
+    [Fact]
+    public void NotificationsAreQueuedAndShownOneAtATime()
+    {
+        Network_Player player = NewWorld();
+        NotificationManager notifications = ComponentManager<NotificationManager>.Value;
+        Assert.Null(notifications.ShowNotification("Unknown"));
+        List<Item_Base> items = new[] { "Plank", "Rope" }.Select(ItemManager.GetItemByName).ToList();
+        foreach (Item_Base item in items)
+        {
+            // As Inventory_ResearchTable.LearnItem does on learning a recipe.
+            Notification_Research note = (Notification_Research)notifications.ShowNotification("Research");
+            note.researchInfoQue.Enqueue(new ResearchInfo(item.settings_Inventory.DisplayName, player.steamID, item.settings_Inventory.Sprite));
+        }
+
+        string shown = Do("frames 1") + Do("show");
+        Assert.Contains("notifications: Research", shown);
+        Assert.Contains(items[0].settings_Inventory.DisplayName, shown);
+        Assert.DoesNotContain(items[1].settings_Inventory.DisplayName, shown);
+        Do("wait 3.5");
+        Assert.Contains(items[1].settings_Inventory.DisplayName, Do("show"));
+        Do("wait 3.5");
+        Assert.DoesNotContain("notifications:", Do("show"));
+    }
+
+    [Fact]
+    public void CheatsWorkOnlyWithUseCheats()
+    {
+        Network_Player player = NewWorld();
+        Do("press F1");
+        Assert.Equal(0, player.Inventory.GetItemCount("Scrap"));
+        Do("key down LeftShift");
+        Do("press Return");
+        Do("key up LeftShift");
+        Assert.Equal(MenuType.None, CanvasHelper.ActiveMenu);
+
+        player = CheatWorld();
+        Cheat("give Plank 5");
+        Assert.Equal(5, player.Inventory.GetItemCount("Plank"));
+        Cheat("set hunger 0.5");
+        Assert.Equal(0.5f, player.Stats.stat_hunger.NormalValue, 2);
+        Cheat("spawn landmark");
+        Assert.Contains(WorldManager.AllLandmarks, l => l.gameObject.activeInHierarchy);
+        SteamUserStats.SetAchievement("ach_survivor_day");
+        Cheat("reset achievements");
+        Assert.True(SteamUserStats.GetAchievement("ach_survivor_day", out bool unlocked) && !unlocked);
+        Do("press F1");
+        Assert.True(player.Inventory.GetItemCount("Scrap") > 0);
+    }
+
+    [Fact]
+    public void NetworkOverlayOpensWithCtrlIOnlyWithCheats()
+    {
+        NewWorld();
+        Do("key down LeftControl");
+        Do("press I");
+        Do("key up LeftControl");
+        Assert.Contains("(inactive)", Do("find Dravelin_Network/NetworkUI/Canvas"));
+
+        CheatWorld();
+        Do("key down LeftControl");
+        Do("press I");
+        Do("key up LeftControl");
+        string overlay = Do("find Dravelin_Network/NetworkUI/Canvas/UpdateManager");
+        Assert.DoesNotContain("(inactive)", overlay);
+        Assert.Contains("Key/B=", overlay);
+        Assert.Contains("LocalUser = Tester", Do("find Dravelin_Network/NetworkUI/Canvas/Info"));
+        Do("key down LeftControl");
+        Do("press I");
+        Do("key up LeftControl");
+        Assert.Contains("(inactive)", Do("find Dravelin_Network/NetworkUI/Canvas"));
     }
 }
