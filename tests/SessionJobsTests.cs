@@ -395,4 +395,38 @@ public class SessionJobsTests
         Do("key up LeftControl");
         Assert.Contains("(inactive)", Do("find Dravelin_Network/NetworkUI/Canvas"));
     }
+
+    [Fact]
+    public void SmallScriptsRunAsWrittenWhereAnObjectHoldsThem()
+    {
+        Lobby();
+        Testing3 mover = new GameObject("Mover").AddComponent<Testing3>();
+        mover.followTransform = new GameObject("Follower").transform;
+        Do("wait 1");
+        Assert.Equal(3f, mover.transform.position.z, 1);
+        Assert.InRange(mover.followTransform.position.z, 0.5f, mover.transform.position.z);
+
+        // No purchase list ships: the counter's Start fails to open it (logged) and counts nothing.
+        ItchCounter counter = new GameObject("Counter").AddComponent<ItchCounter>();
+        Do("frames 1");
+        Assert.False(File.Exists("purchasesNew.txt"));
+        Assert.Empty(counter.amounts);
+
+        ShadowQuality shadows = QualitySettings.shadows;
+        float distance = QualitySettings.shadowDistance;
+        int cascades = QualitySettings.shadowCascades, textures = QualitySettings.masterTextureLimit;
+        GraphicsSettingsAsset asset = ScriptableObject.CreateInstance<GraphicsSettingsAsset>();
+        asset.shadowQuality = ShadowQuality.HardOnly;
+        asset.shadowDistance = 42f;
+        asset.ApplyGraphicsSettingsToEngine();
+        GraphicsSettingsAsset copy = ScriptableObject.CreateInstance<GraphicsSettingsAsset>();
+        copy.CopyToCurrentQuality();
+        Assert.Equal(ShadowQuality.HardOnly, copy.shadowQuality);
+        Assert.Equal(42f, copy.shadowDistance);
+        QualitySettings.shadows = shadows;
+        QualitySettings.shadowDistance = distance;
+        QualitySettings.shadowCascades = cascades;
+        QualitySettings.masterTextureLimit = textures;
+        foreach (Component c in new Component[] { mover, mover.followTransform, counter }) Object.Destroy(c.gameObject);
+    }
 }
