@@ -28,7 +28,7 @@ public class PlaceableJobsTests
         Do("look " + PathOf(Foundation(foundation).transform));
         Do("press Mouse0");
         Do("frames 2");
-        return Object.FindObjectsOfType<T>().Single();
+        return Object.FindObjectsOfType<T>().Single(t => t.GetComponent<Block>().buildableItem?.UniqueName == item);
     }
 
     static string PathOf(Transform t)
@@ -81,5 +81,104 @@ public class PlaceableJobsTests
         Assert.False(storage.IsOpen);
         Assert.Equal(5, player.Inventory.GetItemCount("Plank"));
         Assert.Equal(0, stored.GetItemCount("Plank"));
+    }
+
+    static void Hold(Network_Player player, string item)
+    {
+        int slot = Enumerable.Range(0, player.Inventory.hotslotCount).First(i => item == null ? player.Inventory.GetSlot(i).IsEmpty : !player.Inventory.GetSlot(i).IsEmpty && player.Inventory.GetSlot(i).itemInstance.UniqueName == item);
+        Do("press Alpha" + (slot + 1));
+    }
+
+    [Fact]
+    public void CookingStandBurnsFuelToCookRawFoodAndPurifierFillsCups()
+    {
+        Network_Player player = OnRaft();
+        CookingStand stand = Place<CookingStand>(player, "Placeable_CookingStand", 1);
+        player.Inventory.AddItem("Plank", 2);
+        player.Inventory.AddItem("Raw_Mackerel", 1);
+        Hold(player, null);
+        Do("look " + PathOf(stand.transform));
+        Do("press E");
+        Assert.Equal(1, stand.fuel.GetFuelCount());
+        Assert.Equal(1, player.Inventory.GetItemCount("Plank"));
+        Hold(player, "Raw_Mackerel");
+        Do("press E");
+        Assert.Equal(0, player.Inventory.GetItemCount("Raw_Mackerel"));
+        Assert.True(stand.fuel.IsBurning());
+        Do("wait 6");
+        Assert.True(stand.cookingSlots[0].IsComplete);
+        Do("look " + PathOf(stand.cookingSlots[0].transform));
+        Do("press E");
+        Assert.Equal(1, player.Inventory.GetItemCount("Cooked_Mackerel"));
+        Assert.False(stand.cookingSlots[0].IsBusy);
+
+        CookingStand purifier = Place<CookingStand_Purifier>(player, "Placeable_Purifier", 3);
+        player.Inventory.AddItem("PlasticCup_SaltWater", 2);
+        Hold(player, null);
+        Do("look " + PathOf(purifier.transform));
+        Do("press E");
+        Hold(player, "PlasticCup_SaltWater");
+        Do("press E");
+        Assert.Equal(1, player.Inventory.GetItemCount("PlasticCup_Empty"));
+        Do("wait 6");
+        Hold(player, "PlasticCup_SaltWater");
+        Do("look " + PathOf(purifier.cookingSlots[0].transform));
+        Do("press E");
+        Assert.Equal(0, player.Inventory.GetItemCount("PlasticCup_SaltWater"));
+        Assert.Equal(1, player.Inventory.GetItemCount("PlasticCup_Water"));
+        Assert.False(purifier.cookingSlots[0].IsBusy);
+    }
+
+    [Fact]
+    public void SleepingInABedAtNightSkipsTheNight()
+    {
+        Network_Player player = OnRaft();
+        Bed bed = Place<Bed>(player, "Placeable_Bed", 1);
+        AzureSkyController sky = ComponentManager<AzureSkyController>.Value;
+        Do("look " + PathOf(bed.transform));
+        Do("press E");
+        Assert.False(player.BedComponent.Sleeping);
+        sky.AzureSetTime(22f, sky.Azure_DayCycle);
+        int day = WorldManager.DayCounter;
+        float hunger = player.Stats.stat_hunger.Value;
+        Do("frames 1");
+        Do("press E");
+        Assert.True(player.BedComponent.Sleeping);
+        Do("wait 3");
+        Assert.False(player.BedComponent.Sleeping);
+        Assert.InRange(sky.Azure_Timeline, 6f, 6.1f);
+        Assert.Equal(day + 1, WorldManager.DayCounter);
+        Assert.True(player.Stats.stat_hunger.Value < hunger);
+    }
+
+    [Fact]
+    public void ChairSeatsThePlayerUntilInteractAgain()
+    {
+        Network_Player player = OnRaft();
+        Chair chair = Place<Chair>(player, "Placeable_Chair", 1);
+        Do("look " + PathOf(chair.transform));
+        Do("press E");
+        Assert.True(chair.Occupied);
+        Assert.False(player.Controller.enabled);
+        Assert.Equal(chair.transform.Find("SitPoint").position, player.transform.position);
+        Do("wait 0.5");
+        Do("press E");
+        Assert.False(chair.Occupied);
+        Assert.True(player.Controller.enabled);
+        Assert.False(PlayerItemManager.IsBusy);
+    }
+
+    [Fact]
+    public void DoorOpensAndClosesOnInteract()
+    {
+        Network_Player player = OnRaft();
+        Door door = Place<Door>(player, "Placeable_Door", 1);
+        Do("look " + PathOf(door.transform));
+        Do("press E");
+        Assert.True(door.open);
+        Assert.True(door.GetComponent<Animator>().GetBool("Open"));
+        Do("wait 0.5");
+        Do("press E");
+        Assert.False(door.open);
     }
 }
