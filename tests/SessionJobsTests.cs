@@ -429,4 +429,35 @@ public class SessionJobsTests
         QualitySettings.masterTextureLimit = textures;
         foreach (Component c in new Component[] { mover, mover.followTransform, counter }) Object.Destroy(c.gameObject);
     }
+
+    static Dictionary<string, int> BlockKinds() => BlockCreator.GetPlacedBlocks().Where(b => b != null)
+        .GroupBy(b => b.buildableItem.UniqueName).ToDictionary(g => g.Key, g => g.Count());
+
+    [Fact]
+    public void ASavedWorldBringsBackBlocksStorageWorldStateAndTheUser()
+    {
+        Network_Player player = NewWorld();
+        string name = SaveAndLoad.CurrentGameFileName;
+        player.BlockCreator.CreateBlock(ItemManager.GetItemByName("Block_Foundation"), new Vector3(0f, 0f, 7.5f), Vector3.zero, DPS.None, false, 0);
+        Block storage = player.BlockCreator.CreateBlock(ItemManager.GetItemByName("Placeable_Storage_Small"), new Vector3(0f, 0.5f, 0f), Vector3.zero, DPS.None, false, 0);
+        storage.GetComponent<Storage_Small>().GetInventoryReference().AddItem("Rope", 4);
+        player.Inventory.AddItem("Stone", 3);
+        WorldManager.DayCounter = 4;
+        Guid guid = SaveAndLoad.WorldGuid;
+        Dictionary<string, int> kinds = BlockKinds();
+        Lobby();
+
+        Do("click " + Menu + "MainButtons/LoadGameButton");
+        Assert.Contains("\"" + name + " | ", Do("find " + Menu + "LoadGameBox/Scroll/Content/LoadGame_Selection[0]"));
+        Do("click " + Menu + "LoadGameBox/Scroll/Content/LoadGame_Selection[0]");
+        Do("click " + Menu + "LoadGameBox/LoadButton");
+        Do("wait 1");
+
+        Assert.Equal(guid, SaveAndLoad.WorldGuid);
+        Assert.Equal(4, WorldManager.DayCounter);
+        Assert.Equal(kinds, BlockKinds());
+        Storage_Small restored = Object.FindObjectsOfType<Storage_Small>().Single();
+        Assert.Equal(4, restored.GetInventoryReference().GetItemCount("Rope"));
+        Assert.Equal(3, ComponentManager<Network_Player>.Value.Inventory.GetItemCount("Stone"));
+    }
 }
