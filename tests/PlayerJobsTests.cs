@@ -61,4 +61,176 @@ public class PlayerJobsTests
         Assert.Equal(UltimateWater.SubmersionState.None, pc.SubmersionState);
         Assert.True(p.Stats.stat_oxygen.Value > oxygen);
     }
+
+    static string PathOf(Component c)
+    {
+        string path = c.name;
+        for (Transform t = c.transform.parent; t != null; t = t.parent) path = t.name + "/" + path;
+        return path;
+    }
+
+    // Drags a slot's stack (or half of it with the right button) onto another slot, as the pointer does.
+    static void Drag(Slot from, Slot to, bool right = false)
+    {
+        string a = PathOf(from), b = PathOf(to);
+        Do("enter " + a);
+        Do((right ? "rdown " : "down ") + a);
+        Do("exit " + a);
+        Do("enter " + b);
+        Do((right ? "rup " : "up ") + a);
+        Do("exit " + b);
+    }
+
+    static string Slot(Slot s) => s.IsEmpty ? "-" : s.GetItemBase().UniqueName + "x" + s.itemInstance.Amount;
+
+    [Fact]
+    public void InventoryMovesSplitsStacksShiftMovesSelectsAndDrops()
+    {
+        Network_Player p = NewWorld();
+        PlayerInventory inv = p.Inventory;
+        inv.AddItem("Plank", 10);
+        Slot hot1 = inv.GetSlot(1), a = inv.GetSlot(inv.hotslotCount), b = inv.GetSlot(inv.hotslotCount + 1);
+        Assert.Equal("Plankx10", Slot(hot1));
+
+        Do("press Tab");
+        Assert.Equal(MenuType.Inventory, CanvasHelper.ActiveMenu);
+        Drag(hot1, a);
+        Assert.Equal("-", Slot(hot1));
+        Assert.Equal("Plankx10", Slot(a));
+        Drag(a, b, right: true);
+        Assert.Equal("Plankx5", Slot(a));
+        Assert.Equal("Plankx5", Slot(b));
+        Drag(b, a);
+        Assert.Equal("Plankx10", Slot(a));
+        Assert.Equal("-", Slot(b));
+        Do("key down LeftShift");
+        Do("down " + PathOf(a));
+        Do("up " + PathOf(a));
+        Do("key up LeftShift");
+        Assert.Equal("-", Slot(a));
+        Assert.Equal("Plankx10", Slot(hot1));
+        Drag(inv.GetSlot(0), b);
+        Do("enter " + PathOf(b));
+        Do("press Q");
+        Assert.Equal("-", Slot(b));
+        Do("press Tab");
+        Assert.Equal(MenuType.None, CanvasHelper.ActiveMenu);
+
+        Do("press Alpha2");
+        Assert.Equal(1, p.Inventory.hotbar.GetSelectedSlotIndex());
+        Assert.Equal("Plank", p.PlayerItemManager.useItemController.GetCurrentItemInHand()?.UniqueName);
+        Do("press Q");
+        Assert.Equal(0, inv.GetItemCount("Plank"));
+        Do("wait 0.5");
+        Assert.Contains(Object.FindObjectsOfType<PickupItem>(), i => i.gameObject.activeInHierarchy && i.itemInstance?.UniqueName == "Plank");
+    }
+
+    [Fact]
+    public void PickingUpADroppedItemPutsItInTheInventoryWithAPopUp()
+    {
+        Network_Player p = NewWorld();
+        p.Inventory.AddItem("Plank", 3);
+        Do("press Alpha2");
+        Do("mouse 0 -40");
+        Do("press Q");
+        Do("wait 0.5");
+        Assert.Equal(0, p.Inventory.GetItemCount("Plank"));
+        PickupItem dropped = Assert.Single(Object.FindObjectsOfType<PickupItem>(), i => i.gameObject.activeInHierarchy && i.itemInstance?.UniqueName == "Plank");
+        Do("look " + PathOf(dropped));
+        Assert.Contains("[E] Pick up Plank", Do("show"));
+        Do("press E");
+        Assert.Equal(3, p.Inventory.GetItemCount("Plank"));
+        Assert.False(dropped.gameObject.activeInHierarchy);
+        Assert.Contains(Object.FindObjectsOfType<InventoryPickupMenuItem>(), m => m.gameObject.activeInHierarchy && m.index == 0);
+    }
+
+    [Fact]
+    public void HungerAndThirstDrainHealthFallsAndRegeneratesEatingAndDrinkingFillThem()
+    {
+        Network_Player p = NewWorld();
+        PlayerStats stats = p.Stats;
+        CanvasHelper canvas = ComponentManager<CanvasHelper>.Value;
+        Do("wait 1");
+        Assert.True(stats.stat_hunger.Value < 100f && stats.stat_thirst.Value < 100f);
+        Assert.Equal(stats.stat_hunger.NormalValue, canvas.hungerSlider.Value, 3);
+
+        stats.stat_hunger.Value = 0f;
+        float health = stats.stat_health.Value;
+        Do("wait 1");
+        Assert.True(stats.stat_health.Value < health);
+        Assert.Equal(stats.stat_health.NormalValue, canvas.healthSlider.Value, 3);
+
+        p.Inventory.AddItem("Cooked_Potato", 1);
+        p.Inventory.AddItem("PlasticCup_Water", 1);
+        Do("press Alpha2");
+        Do("press Mouse1");
+        Do("wait 2");
+        Assert.Equal(0, p.Inventory.GetItemCount("Cooked_Potato"));
+        Assert.True(stats.stat_hunger.Value > 10f);
+        health = stats.stat_health.Value;
+        Do("wait 1");
+        Assert.True(stats.stat_health.Value > health);
+
+        stats.stat_thirst.Value = 50f;
+        float thirst = stats.stat_thirst.Value;
+        Do("press Alpha3");
+        Do("press Mouse1");
+        Do("wait 1");
+        Assert.Equal(1, p.Inventory.GetItemCount("PlasticCup_Water"));
+        Do("press Mouse1");
+        Do("wait 2");
+        Assert.True(stats.stat_thirst.Value > thirst + 10f);
+        Assert.Equal(1, p.Inventory.GetItemCount("PlasticCup_Empty"));
+    }
+
+    [Fact]
+    public void APlayerWithNoHealthDiesAndRespawnsOnTheRaft()
+    {
+        Network_Player p = NewWorld();
+        p.Stats.stat_hunger.Value = 0f;
+        p.Stats.stat_health.Value = 0.2f;
+        Do("wait 1");
+        Assert.True(p.PlayerScript.IsDead);
+        Assert.Equal(MenuType.DeathMenu, CanvasHelper.ActiveMenu);
+
+        Do("click Canvas/DeathMenu/Button_Respawn");
+        Do("wait 1");
+        Assert.False(p.PlayerScript.IsDead);
+        Assert.Equal(MenuType.None, CanvasHelper.ActiveMenu);
+        Assert.True(p.Stats.stat_health.Value > 0f);
+        Assert.True(p.Controller.HasRaftAsParent);
+        Assert.InRange(p.transform.localPosition.y, 0.85f, 0.95f);
+    }
+
+    [Fact]
+    public void HatFlippersAndAirBottleTakeEffectWhenEquippedAndWearInTheWater()
+    {
+        Network_Player p = NewWorld();
+        PersonController pc = p.Controller;
+        float swim = pc.swimSpeed, oxygenLoss = p.Stats.stat_oxygen.GetOxygenLostPerSecond();
+        Do("press Tab");
+        Slot_Equip[] equipSlots = Object.FindObjectsOfType<Slot_Equip>();
+        foreach (string gear in new[] { "Equipment_Hat", "Equipment_Flipper", "Equipment_AirBottle" })
+        {
+            p.Inventory.AddItem(gear, 1);
+            Slot hot = p.Inventory.GetSlot(1);
+            foreach (Slot_Equip equip in equipSlots)
+                if (!hot.IsEmpty && equip.IsEmpty) Drag(hot, equip);
+            Assert.True(hot.IsEmpty, gear);
+        }
+        Do("press Tab");
+        Assert.True(p.GetComponentInChildren<Equipment_Hat>().Equipped);
+        Assert.Equal(swim * 1.4f, pc.swimSpeed, 3);
+        Assert.True(p.Stats.stat_oxygen.GetOxygenLostPerSecond() < oxygenLoss);
+
+        Slot_Equip flippers = Assert.Single(equipSlots, e => !e.IsEmpty && e.GetItemBase().UniqueName == "Equipment_Flipper");
+        Slot_Equip bottle = Assert.Single(equipSlots, e => !e.IsEmpty && e.GetItemBase().UniqueName == "Equipment_AirBottle");
+        int flipperUses = flippers.itemInstance.Uses, bottleUses = bottle.itemInstance.Uses;
+        Do("key down W");
+        Do("wait 4");
+        Do("key up W");
+        Assert.Equal(ControllerType.Water, pc.controllerType);
+        Assert.True(flippers.itemInstance.Uses < flipperUses);
+        Assert.True(bottle.itemInstance.Uses < bottleUses);
+    }
 }

@@ -6,13 +6,18 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Steamworks;
+using UnityEngine;
+using Object = UnityEngine.Object;
 using Xunit;
 using static Play;
 
 public class SessionJobsTests
 {
-    const string Locked = "RaftBody/Buoyancy/BuoyancyPivot/LockedPivot";
+    const string Locked = "Raft/Buoyancy/BuoyancyPivot/LockedPivot";
     const string Pause = "Canvas/PauseMenu/PausePanel/";
+    // Steam IDs (and so P2P ports) of this test process's own start processes, apart from other test runs.
+    static readonly int FirstId = 43000 + Environment.ProcessId % 7000 * 3;
+    static readonly string HostId = FirstId.ToString(), ClientId = (FirstId + 1).ToString(), ThirdId = (FirstId + 2).ToString();
 
     /// <summary>Another start process on this machine, played through its standard input and output.</summary>
     sealed class Instance : IDisposable
@@ -29,7 +34,7 @@ public class SessionJobsTests
             if (Directory.Exists(data)) Directory.Delete(data, true);
             foreach (string a in new[] { typeof(Launcher).Assembly.Location, "--steam-id", id, "--name", "P" + id, "--data", data }.Concat(settings))
                 start.ArgumentList.Add(a);
-            start.Environment["STEAM_SHARED"] = Path.Combine(Data, "net-steam");
+            start.Environment["STEAM_SHARED"] = Path.Combine(Data, "steam"); // as this process's game (Play)
             process = Process.Start(start);
             process.OutputDataReceived += (s, e) => { if (e.Data != null) lines.Add(e.Data); };
             process.ErrorDataReceived += (s, e) => { };
@@ -37,7 +42,8 @@ public class SessionJobsTests
             process.BeginErrorReadLine();
         }
 
-        public void Send(string command) => process.StandardInput.Write(command + "\nfind __end\n");
+        // An unknown command answers with an error line naming it: the end mark of each answer.
+        public void Send(string command) => process.StandardInput.Write(command + "\n__end\n");
 
         /// <summary>What the commands sent printed, up to the end mark.</summary>
         public string Read()
@@ -45,7 +51,7 @@ public class SessionJobsTests
             StringBuilder sb = new StringBuilder();
             while (lines.TryTake(out string line, TimeSpan.FromSeconds(60)))
             {
-                if (line == "not found") return sb.ToString();
+                if (line == "error: unknown command __end") return sb.ToString();
                 sb.AppendLine(line);
             }
             throw new TimeoutException("instance " + Id + " stopped answering:\n" + sb);
@@ -63,15 +69,13 @@ public class SessionJobsTests
         }
     }
 
-    static Instance Host(string world, bool allowFriends = true, params string[] settings)
+    static Instance Host(string world, bool allowFriends = true, string id = null)
     {
-        Instance host = new Instance("2105", settings);
-        host.Do("click " + Menu + "MainButtons/NewGameButton");
-        host.Do("type " + Menu + "NewGameBox/NameInput " + world);
-        if (!allowFriends) host.Do("set " + Menu + "NewGameBox/AllowFriends false");
-        host.Do("click " + Menu + "NewGameBox/NormalButton");
-        host.Do("click " + Menu + "NewGameBox/CreateButton");
-        Assert.Contains("scene: Game", host.Do("wait 1\nshow"));
+        Instance host = new Instance(id ?? HostId);
+        string answer = host.Do("click " + Menu + "MainButtons/NewGameButton\ntype " + Menu + "NewGameBox/NameInput " + world
+            + "\nset " + Menu + "NewGameBox/AllowFriends " + allowFriends + "\nclick " + Menu + "NewGameBox/NormalButton\nclick " + Menu + "NewGameBox/CreateButton\nwait 1\nshow");
+        Assert.DoesNotContain("error:", answer);
+        Assert.Contains("scene: Game", answer);
         return host;
     }
 
@@ -96,7 +100,7 @@ public class SessionJobsTests
     static (Instance host, Instance client) Pair(string world)
     {
         Instance host = Host(world);
-        Instance client = new Instance("2106", Dravelin_Network.CONNECT + host.Id);
+        Instance client = new Instance(ClientId, Dravelin_Network.CONNECT + host.Id);
         Until(client, host, "others: P" + host.Id);
         return (host, client);
     }
@@ -105,14 +109,14 @@ public class SessionJobsTests
     public void JoinFromTheJoinBoxGetsTheWorldAndPlaysBesideTheHost()
     {
         using Instance host = Host("Shared");
-        using Instance client = new Instance("2106");
+        using Instance client = new Instance(ClientId);
         client.Do("click " + Menu + "MainButtons/JoinGameButton");
-        Until(client, host, "JoinGame_Selection(Clone) = button \"P2105\"");
-        client.Do("click " + Menu + "JoinGameBox/Scroll/Content/JoinGame_Selection");
+        string row = Until(client, host, "button \"P" + HostId + "\"").Split('\n').First(l => l.Contains("button \"P" + HostId + "\""));
+        client.Do("click " + row.Trim().Split(" = ")[0]);
         client.Do("click " + Menu + "JoinGameBox/JoinButton");
 
-        Until(client, host, "others: P2105");
-        Until(host, client, "others: P2106");
+        Until(client, host, "others: P" + HostId);
+        Until(host, client, "others: P" + ClientId);
         Assert.Contains("Foundation(Clone) Foundation(Clone)", client.Do("find " + Locked));
         string shown = client.Do("show"); Assert.True(shown.Contains("Hook_Plasticx1"), shown);
     }
@@ -236,5 +240,224 @@ public class SessionJobsTests
         Do("click " + Menu + "CharacterBox/CloseButton");
         Assert.Contains("boxes: \n", Do("show").Replace("\r", "") + "\n");
         Assert.NotNull(ComponentManager<Settings>.Value.Current.character);
+    }
+
+    /// <summary>This game asks the host to join (as the join box does) and plays beside it until the host answers.</summary>
+    static InitiateResult JoinAnswer(Instance host)
+    {
+        var answers = new List<InitiateResult>();
+        // The event tells of every answer, a late one from an earlier host too; the game itself heeds only the awaited host's.
+        Dravelin_Network.JoinResult record = (id, result) => { if (id.m_SteamID.ToString() == host.Id) answers.Add(result); };
+        Dravelin_Network.OnJoinResult += record;
+        ComponentManager<Dravelin_Network>.Value.TryToJoinGame(new CSteamID(ulong.Parse(host.Id)));
+        for (int i = 0; i < 120 && answers.Count == 0; i++)
+        {
+            host.Send("wait 0.25");
+            Do("wait 0.25");
+            host.Read();
+        }
+        Dravelin_Network.OnJoinResult -= record;
+        Assert.NotEmpty(answers);
+        return answers[0];
+    }
+
+    [Fact]
+    public void JoinIsRefusedWithoutFriendsAllowedOrOnAnotherBuildAndNotRepeatedWhileConnected()
+    {
+        Lobby();
+        using (Instance closed = Host("Closed", false, ClientId))
+            Assert.Equal(InitiateResult.Fail_AllowFriends, JoinAnswer(closed));
+
+        Settings.AppBuildID = SteamApps.GetAppBuildId() + 1;
+        try
+        {
+            using Instance other = Host("Other", true, ThirdId);
+            Assert.Equal(InitiateResult.Fail_MissmatchAppBuildID, JoinAnswer(other));
+        }
+        finally { Settings.AppBuildID = SteamApps.GetAppBuildId(); }
+
+        using Instance host = Host("Open");
+        Assert.Equal(InitiateResult.Success, JoinAnswer(host));
+        for (int i = 0; i < 120 && !Do("show").Contains("others: P" + host.Id); i++)
+        {
+            host.Send("wait 0.25");
+            Do("wait 0.25");
+            host.Read();
+        }
+        Assert.Contains("others: P" + host.Id, Do("show"));
+        Dravelin_Network network = ComponentManager<Dravelin_Network>.Value;
+        network.TryToJoinGame(new CSteamID(ulong.Parse(ClientId)));
+        Assert.Equal(host.Id, network.HostID.m_SteamID.ToString());
+        Lobby();
+    }
+
+    static Network_Player CheatWorld()
+    {
+        Lobby();
+        GameScene.Cheats = true;
+        try { return NewWorld(); }
+        finally { GameScene.Cheats = false; }
+    }
+
+    static void Cheat(string line)
+    {
+        Do("key down LeftShift");
+        Do("press Return");
+        Do("key up LeftShift");
+        Do("type Canvas/CheatInput " + line);
+        Do("press Return");
+    }
+
+    [Fact]
+    public void BuildingCountsStatsAndUnlocksAchievementsStoredThroughSteam()
+    {
+        Network_Player player = NewWorld();
+        int count = AchievementHandler.Stat_build_foundationCount;
+        player.BlockCreator.CreateBlock(ItemManager.GetItemByName("Block_Foundation"), new Vector3(0f, 0f, 7.5f), Vector3.zero, DPS.None, false, 0);
+        player.BlockCreator.CreateBlock(ItemManager.GetItemByName("Placeable_CookingStand"), new Vector3(0f, 0.5f, 0f), Vector3.zero, DPS.None, false, 0);
+        Do("frames 2");
+        Assert.Equal(count + 1, AchievementHandler.Stat_build_foundationCount);
+
+        SteamUserStats.RequestCurrentStats();
+        Assert.True(SteamUserStats.GetStat("stat_build_foundationCount", out int stored));
+        Assert.Equal(count + 1, stored);
+        Assert.True(SteamUserStats.GetAchievement("ach_build_cookingstandOne", out bool unlocked) && unlocked);
+    }
+
+    [Fact]
+    public void NotificationsAreQueuedAndShownOneAtATime()
+    {
+        Network_Player player = NewWorld();
+        NotificationManager notifications = ComponentManager<NotificationManager>.Value;
+        Assert.Null(notifications.ShowNotification("Unknown"));
+        List<Item_Base> items = new[] { "Plank", "Rope" }.Select(ItemManager.GetItemByName).ToList();
+        foreach (Item_Base item in items)
+        {
+            // As Inventory_ResearchTable.LearnItem does on learning a recipe.
+            Notification_Research note = (Notification_Research)notifications.ShowNotification("Research");
+            note.researchInfoQue.Enqueue(new ResearchInfo(item.settings_Inventory.DisplayName, player.steamID, item.settings_Inventory.Sprite));
+        }
+
+        string shown = Do("frames 1") + Do("show");
+        Assert.Contains("notifications: Research", shown);
+        Assert.Contains(items[0].settings_Inventory.DisplayName, shown);
+        Assert.DoesNotContain(items[1].settings_Inventory.DisplayName, shown);
+        Do("wait 3.5");
+        Assert.Contains(items[1].settings_Inventory.DisplayName, Do("show"));
+        Do("wait 3.5");
+        Assert.DoesNotContain("notifications:", Do("show"));
+    }
+
+    [Fact]
+    public void CheatsWorkOnlyWithUseCheats()
+    {
+        Network_Player player = NewWorld();
+        Do("press F1");
+        Assert.Equal(0, player.Inventory.GetItemCount("Scrap"));
+        Do("key down LeftShift");
+        Do("press Return");
+        Do("key up LeftShift");
+        Assert.Equal(MenuType.None, CanvasHelper.ActiveMenu);
+
+        player = CheatWorld();
+        Cheat("give Plank 5");
+        Assert.Equal(5, player.Inventory.GetItemCount("Plank"));
+        Cheat("set hunger 0.5");
+        Assert.Equal(0.5f, player.Stats.stat_hunger.NormalValue, 2);
+        Cheat("spawn landmark");
+        Assert.Contains(WorldManager.AllLandmarks, l => l.gameObject.activeInHierarchy);
+        SteamUserStats.SetAchievement("ach_survivor_day");
+        Cheat("reset achievements");
+        Assert.True(SteamUserStats.GetAchievement("ach_survivor_day", out bool unlocked) && !unlocked);
+        Do("press F1");
+        Assert.True(player.Inventory.GetItemCount("Scrap") > 0);
+    }
+
+    [Fact]
+    public void NetworkOverlayOpensWithCtrlIOnlyWithCheats()
+    {
+        NewWorld();
+        Do("key down LeftControl");
+        Do("press I");
+        Do("key up LeftControl");
+        Assert.Contains("(inactive)", Do("find Dravelin_Network/NetworkUI/Canvas"));
+
+        CheatWorld();
+        Do("key down LeftControl");
+        Do("press I");
+        Do("key up LeftControl");
+        string overlay = Do("find Dravelin_Network/NetworkUI/Canvas/UpdateManager");
+        Assert.DoesNotContain("(inactive)", overlay);
+        Assert.Contains("Key/B=", overlay);
+        Assert.Contains("LocalUser = Tester", Do("find Dravelin_Network/NetworkUI/Canvas/Info"));
+        Do("key down LeftControl");
+        Do("press I");
+        Do("key up LeftControl");
+        Assert.Contains("(inactive)", Do("find Dravelin_Network/NetworkUI/Canvas"));
+    }
+
+    [Fact]
+    public void SmallScriptsRunAsWrittenWhereAnObjectHoldsThem()
+    {
+        Lobby();
+        Testing3 mover = new GameObject("Mover").AddComponent<Testing3>();
+        mover.followTransform = new GameObject("Follower").transform;
+        Do("wait 1");
+        Assert.Equal(3f, mover.transform.position.z, 1);
+        Assert.InRange(mover.followTransform.position.z, 0.5f, mover.transform.position.z);
+
+        // No purchase list ships: the counter's Start fails to open it (logged) and counts nothing.
+        ItchCounter counter = new GameObject("Counter").AddComponent<ItchCounter>();
+        Do("frames 1");
+        Assert.False(File.Exists("purchasesNew.txt"));
+        Assert.Empty(counter.amounts);
+
+        ShadowQuality shadows = QualitySettings.shadows;
+        float distance = QualitySettings.shadowDistance;
+        int cascades = QualitySettings.shadowCascades, textures = QualitySettings.masterTextureLimit;
+        GraphicsSettingsAsset asset = ScriptableObject.CreateInstance<GraphicsSettingsAsset>();
+        asset.shadowQuality = ShadowQuality.HardOnly;
+        asset.shadowDistance = 42f;
+        asset.ApplyGraphicsSettingsToEngine();
+        GraphicsSettingsAsset copy = ScriptableObject.CreateInstance<GraphicsSettingsAsset>();
+        copy.CopyToCurrentQuality();
+        Assert.Equal(ShadowQuality.HardOnly, copy.shadowQuality);
+        Assert.Equal(42f, copy.shadowDistance);
+        QualitySettings.shadows = shadows;
+        QualitySettings.shadowDistance = distance;
+        QualitySettings.shadowCascades = cascades;
+        QualitySettings.masterTextureLimit = textures;
+        foreach (Component c in new Component[] { mover, mover.followTransform, counter }) Object.Destroy(c.gameObject);
+    }
+
+    static Dictionary<string, int> BlockKinds() => BlockCreator.GetPlacedBlocks().Where(b => b != null)
+        .GroupBy(b => b.buildableItem.UniqueName).ToDictionary(g => g.Key, g => g.Count());
+
+    [Fact]
+    public void ASavedWorldBringsBackBlocksStorageWorldStateAndTheUser()
+    {
+        Network_Player player = NewWorld();
+        string name = SaveAndLoad.CurrentGameFileName;
+        player.BlockCreator.CreateBlock(ItemManager.GetItemByName("Block_Foundation"), new Vector3(0f, 0f, 7.5f), Vector3.zero, DPS.None, false, 0);
+        Block storage = player.BlockCreator.CreateBlock(ItemManager.GetItemByName("Placeable_Storage_Small"), new Vector3(0f, 0.5f, 0f), Vector3.zero, DPS.None, false, 0);
+        storage.GetComponent<Storage_Small>().GetInventoryReference().AddItem("Rope", 4);
+        player.Inventory.AddItem("Stone", 3);
+        WorldManager.DayCounter = 4;
+        Guid guid = SaveAndLoad.WorldGuid;
+        Dictionary<string, int> kinds = BlockKinds();
+        Lobby();
+
+        Do("click " + Menu + "MainButtons/LoadGameButton");
+        Assert.Contains("\"" + name + " | ", Do("find " + Menu + "LoadGameBox/Scroll/Content/LoadGame_Selection[0]"));
+        Do("click " + Menu + "LoadGameBox/Scroll/Content/LoadGame_Selection[0]");
+        Do("click " + Menu + "LoadGameBox/LoadButton");
+        Do("wait 1");
+
+        Assert.Equal(guid, SaveAndLoad.WorldGuid);
+        Assert.Equal(4, WorldManager.DayCounter);
+        Assert.Equal(kinds, BlockKinds());
+        Storage_Small restored = Object.FindObjectsOfType<Storage_Small>().Single();
+        Assert.Equal(4, restored.GetInventoryReference().GetItemCount("Rope"));
+        Assert.Equal(3, ComponentManager<Network_Player>.Value.Inventory.GetItemCount("Stone"));
     }
 }
