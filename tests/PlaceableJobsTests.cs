@@ -183,19 +183,21 @@ public class PlaceableJobsTests
     }
 
     [Fact]
-    public void WetBrickDriesThenIsPickedUpAsABrick()
+    public void SailOpensRotatesAndCloses()
     {
         Network_Player player = OnRaft();
-        Brick_Wet brick = Place<Brick_Wet>(player, "Placeable_Brick_Wet", 1);
-        Do("look " + PathOf(brick.transform));
+        Sail sail = Place<Sail>(player, "Placeable_Sail", 1);
+        Do("look " + PathOf(sail.transform));
         Do("press E");
-        Assert.True(brick != null && !brick.Complete);
-        Do("wait " + (brick.dryTimeSeconds + 1f));
-        Assert.True(brick.Complete);
-        Do("look " + PathOf(brick.transform));
+        Assert.True(sail.open);
+        Vector3 facing = sail.GetNormalizedDirection();
+        Do("key down R");
+        Do("mouse 30 0");
+        Do("mouse 30 0");
+        Do("key up R");
+        Assert.NotEqual(facing, sail.GetNormalizedDirection());
+        Do("wait 0.5");
         Do("press E");
-        Do("frames 1");
-        Assert.True(brick == null);
-        Assert.Equal(1, player.Inventory.GetItemCount("Brick_Dry"));
+        Assert.False(sail.open);
     }
 }
