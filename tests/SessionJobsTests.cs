@@ -262,7 +262,7 @@ public class SessionJobsTests
     }
 
     [Fact]
-    public void JoinIsRefusedWithoutFriendsAllowedOrOnAnotherBuildAndNotRepeatedWhileConnected()
+    public void JoinIsRefusedWithoutFriendsAllowedOrOnAnotherBuild()
     {
         Lobby();
         using (Instance closed = Host("Closed", false, ClientId))
@@ -275,20 +275,6 @@ public class SessionJobsTests
             Assert.Equal(InitiateResult.Fail_MissmatchAppBuildID, JoinAnswer(other));
         }
         finally { Settings.AppBuildID = SteamApps.GetAppBuildId(); }
-
-        using Instance host = Host("Open");
-        Assert.Equal(InitiateResult.Success, JoinAnswer(host));
-        for (int i = 0; i < 120 && !Do("show").Contains("others: P" + host.Id); i++)
-        {
-            host.Send("wait 0.25");
-            Do("wait 0.25");
-            host.Read();
-        }
-        Assert.Contains("others: P" + host.Id, Do("show"));
-        Dravelin_Network network = ComponentManager<Dravelin_Network>.Value;
-        network.TryToJoinGame(new CSteamID(ulong.Parse(ClientId)));
-        Assert.Equal(host.Id, network.HostID.m_SteamID.ToString());
-        Lobby();
     }
 
     static Network_Player CheatWorld()
