@@ -6,6 +6,8 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Steamworks;
+using UnityEngine;
+using Object = UnityEngine.Object;
 using Xunit;
 using static Play;
 
@@ -287,5 +289,175 @@ public class SessionJobsTests
         network.TryToJoinGame(new CSteamID(ulong.Parse(ClientId)));
         Assert.Equal(host.Id, network.HostID.m_SteamID.ToString());
         Lobby();
+    }
+
+    static Network_Player CheatWorld()
+    {
+        Lobby();
+        GameScene.Cheats = true;
+        try { return NewWorld(); }
+        finally { GameScene.Cheats = false; }
+    }
+
+    static void Cheat(string line)
+    {
+        Do("key down LeftShift");
+        Do("press Return");
+        Do("key up LeftShift");
+        Do("type Canvas/CheatInput " + line);
+        Do("press Return");
+    }
+
+    [Fact]
+    public void BuildingCountsStatsAndUnlocksAchievementsStoredThroughSteam()
+    {
+        Network_Player player = NewWorld();
+        int count = AchievementHandler.Stat_build_foundationCount;
+        player.BlockCreator.CreateBlock(ItemManager.GetItemByName("Block_Foundation"), new Vector3(0f, 0f, 7.5f), Vector3.zero, DPS.None, false, 0);
+        player.BlockCreator.CreateBlock(ItemManager.GetItemByName("Placeable_CookingStand"), new Vector3(0f, 0.5f, 0f), Vector3.zero, DPS.None, false, 0);
+        Do("frames 2");
+        Assert.Equal(count + 1, AchievementHandler.Stat_build_foundationCount);
+
+        SteamUserStats.RequestCurrentStats();
+        Assert.True(SteamUserStats.GetStat("stat_build_foundationCount", out int stored));
+        Assert.Equal(count + 1, stored);
+        Assert.True(SteamUserStats.GetAchievement("ach_build_cookingstandOne", out bool unlocked) && unlocked);
+    }
+
+    [Fact]
+    public void NotificationsAreQueuedAndShownOneAtATime()
+    {
+        Network_Player player = NewWorld();
+        NotificationManager notifications = ComponentManager<NotificationManager>.Value;
+        Assert.Null(notifications.ShowNotification("Unknown"));
+        List<Item_Base> items = new[] { "Plank", "Rope" }.Select(ItemManager.GetItemByName).ToList();
+        foreach (Item_Base item in items)
+        {
+            // As Inventory_ResearchTable.LearnItem does on learning a recipe.
+            Notification_Research note = (Notification_Research)notifications.ShowNotification("Research");
+            note.researchInfoQue.Enqueue(new ResearchInfo(item.settings_Inventory.DisplayName, player.steamID, item.settings_Inventory.Sprite));
+        }
+
+        string shown = Do("frames 1") + Do("show");
+        Assert.Contains("notifications: Research", shown);
+        Assert.Contains(items[0].settings_Inventory.DisplayName, shown);
+        Assert.DoesNotContain(items[1].settings_Inventory.DisplayName, shown);
+        Do("wait 3.5");
+        Assert.Contains(items[1].settings_Inventory.DisplayName, Do("show"));
+        Do("wait 3.5");
+        Assert.DoesNotContain("notifications:", Do("show"));
+    }
+
+    [Fact]
+    public void CheatsWorkOnlyWithUseCheats()
+    {
+        Network_Player player = NewWorld();
+        Do("press F1");
+        Assert.Equal(0, player.Inventory.GetItemCount("Scrap"));
+        Do("key down LeftShift");
+        Do("press Return");
+        Do("key up LeftShift");
+        Assert.Equal(MenuType.None, CanvasHelper.ActiveMenu);
+
+        player = CheatWorld();
+        Cheat("give Plank 5");
+        Assert.Equal(5, player.Inventory.GetItemCount("Plank"));
+        Cheat("set hunger 0.5");
+        Assert.Equal(0.5f, player.Stats.stat_hunger.NormalValue, 2);
+        Cheat("spawn landmark");
+        Assert.Contains(WorldManager.AllLandmarks, l => l.gameObject.activeInHierarchy);
+        SteamUserStats.SetAchievement("ach_survivor_day");
+        Cheat("reset achievements");
+        Assert.True(SteamUserStats.GetAchievement("ach_survivor_day", out bool unlocked) && !unlocked);
+        Do("press F1");
+        Assert.True(player.Inventory.GetItemCount("Scrap") > 0);
+    }
+
+    [Fact]
+    public void NetworkOverlayOpensWithCtrlIOnlyWithCheats()
+    {
+        NewWorld();
+        Do("key down LeftControl");
+        Do("press I");
+        Do("key up LeftControl");
+        Assert.Contains("(inactive)", Do("find Dravelin_Network/NetworkUI/Canvas"));
+
+        CheatWorld();
+        Do("key down LeftControl");
+        Do("press I");
+        Do("key up LeftControl");
+        string overlay = Do("find Dravelin_Network/NetworkUI/Canvas/UpdateManager");
+        Assert.DoesNotContain("(inactive)", overlay);
+        Assert.Contains("Key/B=", overlay);
+        Assert.Contains("LocalUser = Tester", Do("find Dravelin_Network/NetworkUI/Canvas/Info"));
+        Do("key down LeftControl");
+        Do("press I");
+        Do("key up LeftControl");
+        Assert.Contains("(inactive)", Do("find Dravelin_Network/NetworkUI/Canvas"));
+    }
+
+    [Fact]
+    public void SmallScriptsRunAsWrittenWhereAnObjectHoldsThem()
+    {
+        Lobby();
+        Testing3 mover = new GameObject("Mover").AddComponent<Testing3>();
+        mover.followTransform = new GameObject("Follower").transform;
+        Do("wait 1");
+        Assert.Equal(3f, mover.transform.position.z, 1);
+        Assert.InRange(mover.followTransform.position.z, 0.5f, mover.transform.position.z);
+
+        // No purchase list ships: the counter's Start fails to open it (logged) and counts nothing.
+        ItchCounter counter = new GameObject("Counter").AddComponent<ItchCounter>();
+        Do("frames 1");
+        Assert.False(File.Exists("purchasesNew.txt"));
+        Assert.Empty(counter.amounts);
+
+        ShadowQuality shadows = QualitySettings.shadows;
+        float distance = QualitySettings.shadowDistance;
+        int cascades = QualitySettings.shadowCascades, textures = QualitySettings.masterTextureLimit;
+        GraphicsSettingsAsset asset = ScriptableObject.CreateInstance<GraphicsSettingsAsset>();
+        asset.shadowQuality = ShadowQuality.HardOnly;
+        asset.shadowDistance = 42f;
+        asset.ApplyGraphicsSettingsToEngine();
+        GraphicsSettingsAsset copy = ScriptableObject.CreateInstance<GraphicsSettingsAsset>();
+        copy.CopyToCurrentQuality();
+        Assert.Equal(ShadowQuality.HardOnly, copy.shadowQuality);
+        Assert.Equal(42f, copy.shadowDistance);
+        QualitySettings.shadows = shadows;
+        QualitySettings.shadowDistance = distance;
+        QualitySettings.shadowCascades = cascades;
+        QualitySettings.masterTextureLimit = textures;
+        foreach (Component c in new Component[] { mover, mover.followTransform, counter }) Object.Destroy(c.gameObject);
+    }
+
+    static Dictionary<string, int> BlockKinds() => BlockCreator.GetPlacedBlocks().Where(b => b != null)
+        .GroupBy(b => b.buildableItem.UniqueName).ToDictionary(g => g.Key, g => g.Count());
+
+    [Fact]
+    public void ASavedWorldBringsBackBlocksStorageWorldStateAndTheUser()
+    {
+        Network_Player player = NewWorld();
+        string name = SaveAndLoad.CurrentGameFileName;
+        player.BlockCreator.CreateBlock(ItemManager.GetItemByName("Block_Foundation"), new Vector3(0f, 0f, 7.5f), Vector3.zero, DPS.None, false, 0);
+        Block storage = player.BlockCreator.CreateBlock(ItemManager.GetItemByName("Placeable_Storage_Small"), new Vector3(0f, 0.5f, 0f), Vector3.zero, DPS.None, false, 0);
+        storage.GetComponent<Storage_Small>().GetInventoryReference().AddItem("Rope", 4);
+        player.Inventory.AddItem("Stone", 3);
+        WorldManager.DayCounter = 4;
+        Guid guid = SaveAndLoad.WorldGuid;
+        Dictionary<string, int> kinds = BlockKinds();
+        Lobby();
+
+        Do("click " + Menu + "MainButtons/LoadGameButton");
+        Assert.Contains("\"" + name + " | ", Do("find " + Menu + "LoadGameBox/Scroll/Content/LoadGame_Selection[0]"));
+        Do("click " + Menu + "LoadGameBox/Scroll/Content/LoadGame_Selection[0]");
+        Do("click " + Menu + "LoadGameBox/LoadButton");
+        Do("wait 1");
+
+        Assert.Equal(guid, SaveAndLoad.WorldGuid);
+        Assert.Equal(4, WorldManager.DayCounter);
+        Assert.Equal(kinds, BlockKinds());
+        Storage_Small restored = Object.FindObjectsOfType<Storage_Small>().Single();
+        Assert.Equal(4, restored.GetInventoryReference().GetItemCount("Rope"));
+        Assert.Equal(3, ComponentManager<Network_Player>.Value.Inventory.GetItemCount("Stone"));
     }
 }
