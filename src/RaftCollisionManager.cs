@@ -48,6 +48,7 @@ public class RaftCollisionManager : MonoBehaviour
 
             BoxCollider box = colliderObject.AddComponent<BoxCollider>();
             box.size = new Vector3(BlockCreator.BlockSize, colliderHeight, BlockCreator.BlockSize);
+            box.center = Vector3.down * (colliderHeight / 2f);
             foundationColliders.Add(block, box);
         }
     }

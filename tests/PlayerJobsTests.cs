@@ -10,7 +10,7 @@ public class PlayerJobsTests
         Network_Player p = NewWorld();
         PersonController pc = p.GetComponent<PersonController>();
         Assert.True(pc.HasRaftAsParent);
-        Assert.InRange(p.transform.localPosition.y, 0.85f, 1.2f);
+        Assert.InRange(p.transform.localPosition.y, 0.85f, 0.95f);
 
         float yaw = p.transform.localEulerAngles.y;
         Do("mouse 30 0");
@@ -199,7 +199,7 @@ public class PlayerJobsTests
         Assert.Equal(MenuType.None, CanvasHelper.ActiveMenu);
         Assert.True(p.Stats.stat_health.Value > 0f);
         Assert.True(p.Controller.HasRaftAsParent);
-        Assert.InRange(p.transform.localPosition.y, 0.85f, 1.2f);
+        Assert.InRange(p.transform.localPosition.y, 0.85f, 0.95f);
     }
 
     [Fact]
