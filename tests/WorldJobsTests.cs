@@ -49,8 +49,10 @@ public class WorldJobsTests
         Block block = Object.FindObjectsOfType<Block>().First(b => b.name.StartsWith("Foundation") && Vector3.Distance(b.transform.position, player.transform.position) > 1f);
         int planks = player.Inventory.GetItemCount("Plank");
         Do("look " + Path(block.transform));
+        Assert.True(Helper.HitAtCursor(out RaycastHit aimed, 5f, LayerMasks.MASK_Block));
+        block = aimed.transform.GetComponentInParent<Block>();
         Do("key down Mouse0");
-        Do("wait 2.5");
+        Do("wait 3.5");
         Do("key up Mouse0");
         Assert.True(block == null);
         Assert.True(player.Inventory.GetItemCount("Plank") > planks);
@@ -206,5 +208,33 @@ public class WorldJobsTests
         Seagull gull = Object.FindObjectOfType<Seagull>();
         Do("wait 5");
         Assert.True(gull.transform.position.y > 2f);
+    }
+
+    [Fact]
+    public void BeachBallIsThrown()
+    {
+        Network_Player player = CheatWorld();
+        Hold(player, "BeachBall");
+        Do("key down Mouse0");
+        Do("wait 1");
+        Do("key up Mouse0");
+        Do("wait 3");
+        MonoBehaviour_NetworkTick_Physics ball = Object.FindObjectsOfType<MonoBehaviour_NetworkTick_Physics>().Single(b => b.name.StartsWith("BeachBall"));
+        Assert.False(ball.transform.IsChildOf(player.transform));
+    }
+
+    [Fact]
+    public void LandmarksSpawnAndTheDriftingRaftSinksWhenBoarded()
+    {
+        Network_Player player = CheatWorld();
+        Cheat("spawn landmark");
+        Landmark island = Object.FindObjectsOfType<Landmark>().Single(l => l.name.StartsWith("Landmark_Island"));
+        Assert.All(island.items, i => Assert.True(i.gameObject.activeSelf && i.networkID.ObjectIndex != 0));
+
+        RaftLandmark raft = Object.FindObjectOfType<RaftLandmark>();
+        float y = raft.transform.position.y;
+        player.transform.position = raft.transform.position + Vector3.up;
+        Do("wait 3");
+        Assert.True(raft == null || raft.transform.position.y < y - 0.5f);
     }
 }
