@@ -143,4 +143,94 @@ public class PlayerJobsTests
         Assert.False(dropped.gameObject.activeInHierarchy);
         Assert.Contains(Object.FindObjectsOfType<InventoryPickupMenuItem>(), m => m.gameObject.activeInHierarchy && m.index == 0);
     }
+
+    [Fact]
+    public void HungerAndThirstDrainHealthFallsAndRegeneratesEatingAndDrinkingFillThem()
+    {
+        Network_Player p = NewWorld();
+        PlayerStats stats = p.Stats;
+        CanvasHelper canvas = ComponentManager<CanvasHelper>.Value;
+        Do("wait 1");
+        Assert.True(stats.stat_hunger.Value < 100f && stats.stat_thirst.Value < 100f);
+        Assert.Equal(stats.stat_hunger.NormalValue, canvas.hungerSlider.Value, 3);
+
+        stats.stat_hunger.Value = 0f;
+        float health = stats.stat_health.Value;
+        Do("wait 1");
+        Assert.True(stats.stat_health.Value < health);
+        Assert.Equal(stats.stat_health.NormalValue, canvas.healthSlider.Value, 3);
+
+        p.Inventory.AddItem("Cooked_Potato", 1);
+        p.Inventory.AddItem("PlasticCup_Water", 1);
+        Do("press Alpha2");
+        Do("press Mouse1");
+        Do("wait 2");
+        Assert.Equal(0, p.Inventory.GetItemCount("Cooked_Potato"));
+        Assert.True(stats.stat_hunger.Value > 10f);
+        health = stats.stat_health.Value;
+        Do("wait 1");
+        Assert.True(stats.stat_health.Value > health);
+
+        stats.stat_thirst.Value = 50f;
+        float thirst = stats.stat_thirst.Value;
+        Do("press Alpha3");
+        Do("press Mouse1");
+        Do("wait 1");
+        Assert.Equal(1, p.Inventory.GetItemCount("PlasticCup_Water"));
+        Do("press Mouse1");
+        Do("wait 2");
+        Assert.True(stats.stat_thirst.Value > thirst + 10f);
+        Assert.Equal(1, p.Inventory.GetItemCount("PlasticCup_Empty"));
+    }
+
+    [Fact]
+    public void APlayerWithNoHealthDiesAndRespawnsOnTheRaft()
+    {
+        Network_Player p = NewWorld();
+        p.Stats.stat_hunger.Value = 0f;
+        p.Stats.stat_health.Value = 0.2f;
+        Do("wait 1");
+        Assert.True(p.PlayerScript.IsDead);
+        Assert.Equal(MenuType.DeathMenu, CanvasHelper.ActiveMenu);
+
+        Do("click Canvas/DeathMenu/Button_Respawn");
+        Do("wait 1");
+        Assert.False(p.PlayerScript.IsDead);
+        Assert.Equal(MenuType.None, CanvasHelper.ActiveMenu);
+        Assert.True(p.Stats.stat_health.Value > 0f);
+        Assert.True(p.Controller.HasRaftAsParent);
+        Assert.InRange(p.transform.localPosition.y, 0.85f, 0.95f);
+    }
+
+    [Fact]
+    public void HatFlippersAndAirBottleTakeEffectWhenEquippedAndWearInTheWater()
+    {
+        Network_Player p = NewWorld();
+        PersonController pc = p.Controller;
+        float swim = pc.swimSpeed, oxygenLoss = p.Stats.stat_oxygen.GetOxygenLostPerSecond();
+        Do("press Tab");
+        Slot_Equip[] equipSlots = Object.FindObjectsOfType<Slot_Equip>();
+        foreach (string gear in new[] { "Equipment_Hat", "Equipment_Flipper", "Equipment_AirBottle" })
+        {
+            p.Inventory.AddItem(gear, 1);
+            Slot hot = p.Inventory.GetSlot(1);
+            foreach (Slot_Equip equip in equipSlots)
+                if (!hot.IsEmpty && equip.IsEmpty) Drag(hot, equip);
+            Assert.True(hot.IsEmpty, gear);
+        }
+        Do("press Tab");
+        Assert.True(p.GetComponentInChildren<Equipment_Hat>().Equipped);
+        Assert.Equal(swim * 1.4f, pc.swimSpeed, 3);
+        Assert.True(p.Stats.stat_oxygen.GetOxygenLostPerSecond() < oxygenLoss);
+
+        Slot_Equip flippers = Assert.Single(equipSlots, e => !e.IsEmpty && e.GetItemBase().UniqueName == "Equipment_Flipper");
+        Slot_Equip bottle = Assert.Single(equipSlots, e => !e.IsEmpty && e.GetItemBase().UniqueName == "Equipment_AirBottle");
+        int flipperUses = flippers.itemInstance.Uses, bottleUses = bottle.itemInstance.Uses;
+        Do("key down W");
+        Do("wait 4");
+        Do("key up W");
+        Assert.Equal(ControllerType.Water, pc.controllerType);
+        Assert.True(flippers.itemInstance.Uses < flipperUses);
+        Assert.True(bottle.itemInstance.Uses < bottleUses);
+    }
 }
