@@ -122,11 +122,10 @@ public class WorldJobsTests
         Raft raft = Object.FindObjectOfType<Raft>();
         Vector3 start = raft.transform.position;
         PickupItem_Networked debris = Object.FindObjectsOfType<PickupItem_Networked>().First(p => p.GetComponentInParent<Landmark>() == null && p.transform.parent?.name == "FloatingObjectParent");
-        Vector3 debrisAt = debris.transform.position;
         Do("wait 5");
         Assert.True(raft.transform.position.z - start.z > 2f);
         Assert.InRange(raft.transform.position.y, -0.5f, 0.5f);
-        Vector3 before = raft.transform.position;
+        Vector3 before = raft.transform.position, debrisAt = debris.transform.position;
         Cheat("shift");
         Assert.True(raft.transform.position.magnitude < 1f);
         Assert.Equal(debrisAt.z - before.z, debris.transform.position.z, 0);
