@@ -1,3 +1,4 @@
+using static Prefabs;
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -638,23 +639,6 @@ public static class GameScene
     static UnityAction Call<T>(Action<T> method, T value) => () => method(value);
 
     // ---- plain objects ----
-    static GameObject Obj(string name, Transform parent = null, bool active = true)
-    {
-        GameObject go = new GameObject(name);
-        if (parent != null) go.transform.SetParent(parent, false);
-        if (!active) go.SetActive(false);
-        return go;
-    }
-
-    static GameObject Ui(string name, Transform parent, bool active = true)
-    {
-        GameObject go = new GameObject(name);
-        go.AddComponent<RectTransform>();
-        if (parent != null) go.transform.SetParent(parent, false);
-        if (!active) go.SetActive(false);
-        return go;
-    }
-
     static Text Label(Transform parent, string name, string text = "")
     {
         Text label = Ui(name, parent).AddComponent<Text>();
