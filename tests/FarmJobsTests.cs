@@ -62,14 +62,24 @@ public class FarmJobsTests
         return path;
     }
 
-    /// <summary>Speeds the game up with the cheat key (F8: ten times more a press) for the action, then back (F6).</summary>
-    static void Fast(int presses, Action action)
+    /// <summary>Changes the game's speed with the cheat keys: F8 ten times faster a press, F6 back.</summary>
+    static void Speed(int tens)
     {
-        for (int i = 0; i < presses; i++) Do("press F8");
+        for (int i = 0; i < Math.Abs(tens); i++)
+        {
+            Do(tens > 0 ? "press F8" : "press F6");
+            Do("frames 1");
+        }
+    }
+
+    /// <summary>Runs the action with the game sped up, then back at normal speed.</summary>
+    static void Fast(int tens, Action action)
+    {
+        Speed(tens);
         try { action(); }
         finally
         {
-            for (int i = 0; i < presses; i++) Do("press F6");
+            Speed(-tens);
             Do("wait 2");
         }
     }
@@ -129,5 +139,99 @@ public class FarmJobsTests
         Assert.Equal(2, player.Inventory.GetItemCount("Plank"));
         Assert.Equal(1, player.Inventory.GetItemCount("Seed_Palm"));
         Assert.True(palm == null && !plot.plantationSlots[1].busy);
+    }
+
+    static Vector3 RaftCenter => Object.FindObjectsOfType<Block>().Where(b => b.buildableItem?.UniqueName == "Block_Foundation").Aggregate(Vector3.zero, (sum, b) => sum + b.transform.position / 4f);
+
+    /// <summary>The index (for Place) of the starting foundation furthest along the direction from the raft's centre.</summary>
+    static int FoundationToward(Vector3 direction)
+    {
+        Vector3 center = RaftCenter;
+        var all = Object.FindObjectsOfType<Block>().Where(b => b.buildableItem?.UniqueName == "Block_Foundation").ToList();
+        return all.IndexOf(all.OrderByDescending(b => Vector3.Dot(b.transform.position - center, direction)).First());
+    }
+
+    /// <summary>Puts the player in the sea, 6 m off the raft's corner (away from what the seagulls go for).</summary>
+    static void Swim(Network_Player player)
+    {
+        player.transform.position = RaftCenter + new Vector3(-6f, 0.5f, -6f);
+        Do("wait 1");
+    }
+
+    /// <summary>Puts the player on the raft, the given horizontal distance from the point, toward the raft's centre.</summary>
+    static void StandNear(Network_Player player, Vector3 point, float distance)
+    {
+        Vector3 flat = new Vector3(point.x, RaftCenter.y, point.z);
+        player.transform.position = flat + (RaftCenter - flat).normalized * distance + Vector3.up * 0.9f;
+        Do("frames 2");
+    }
+
+    [Fact]
+    public void SeagullPecksTheCropThenTheScarecrowAndIsKilledForItsFeathers()
+    {
+        Network_Player player = CheatWorld();
+        Seagull gull = Object.FindObjectOfType<Seagull>();
+        Cropplot plot = Place<Cropplot>(player, "Placeable_Cropplot", FoundationToward(new Vector3(1f, 0f, 1f)));
+        player.Inventory.AddItem("Seed_Flower_Red", 2);
+        Hold(player, "Seed_Flower_Red");
+        Do("look " + PathOf(plot.transform));
+        Do("press E");
+        Plant plant = plot.plantationSlots[0].plant;
+        Swim(player);
+        Fast(3, () => Assert.True(WaitFor(() => plant == null, 40)));
+        Assert.False(plot.ContainsCrops);
+        Assert.Equal(0, player.Inventory.GetItemCount("Color_Red"));
+
+        // A scarecrow near the crops takes the seagull's pecks instead (a part a hit).
+        StandNear(player, plot.transform.position, 1f);
+        Scarecrow scarecrow = Place<Scarecrow>(player, "Placeable_Scarecrow", FoundationToward(new Vector3(1f, 0f, -1f)));
+        Hold(player, "Seed_Flower_Red");
+        Do("look " + PathOf(plot.transform));
+        Do("press E");
+        Swim(player);
+        Fast(3, () => Assert.True(WaitFor(() => scarecrow.Health < 3, 40)));
+        Assert.Equal(2, scarecrow.Health);
+        Assert.True(plot.ContainsCrops);
+
+        // Killed with the spear while it sits on the scarecrow; its carcass gives feathers.
+        player.Inventory.AddItem("Spear", 1);
+        Hold(player, "Spear");
+        Speed(3);
+        for (int i = 0; i < 2000 && gull.currentState != SeagullState.Dive; i++) Do("frames 1");
+        Speed(-3);
+        Assert.True(WaitFor(() => gull.Sitting, 10, 0.1f));
+        StandNear(player, gull.transform.position, 2.8f);
+        for (int i = 0; i < 5 && gull.currentState != SeagullState.Dead; i++)
+        {
+            Do("look " + PathOf(gull.transform));
+            Do("press Mouse0");
+            Do("wait 0.8");
+        }
+        Assert.Equal(SeagullState.Dead, gull.currentState);
+        Do("wait 2");
+        StandNear(player, gull.transform.position, 1.5f);
+        Do("look " + PathOf(gull.transform));
+        Do("press E");
+        Assert.Equal(2, player.Inventory.GetItemCount("Feather"));
+        Assert.True(gull == null);
+    }
+
+    [Fact]
+    public void SeagullBroodsANestAndLaysEggsAndFeathersThatArePickedUp()
+    {
+        Network_Player player = CheatWorld();
+        BirdsNest nest = Place<BirdsNest>(player, "Placeable_BirdsNest", FoundationToward(new Vector3(1f, 0f, 1f)));
+        Swim(player);
+        Fast(3, () => Assert.True(WaitFor(() => nest.HasEgg, 60)));
+        Assert.True(nest.HasFeather);
+        int eggs = nest.EggCount, feathers = nest.FeatherCount;
+
+        StandNear(player, nest.transform.position, 1.5f);
+        Hold(player, null);
+        Do("look " + PathOf(nest.transform));
+        Do("press E");
+        Assert.Equal(1, player.Inventory.GetItemCount("Raw_Egg"));
+        Assert.Equal(1, player.Inventory.GetItemCount("Feather"));
+        Assert.Equal((eggs - 1, feathers - 1), (nest.EggCount, nest.FeatherCount));
     }
 }
