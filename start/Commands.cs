@@ -181,6 +181,7 @@ public static class Commands
     static string Value(GameObject go)
     {
         if (go.GetComponent<Text>() is Text text) return "\"" + text.text + "\"";
+        if (go.GetComponent<TMPro.TMP_Text>() is TMPro.TMP_Text tmp) return "\"" + tmp.text + "\"";
         if (go.GetComponent<InputField>() is InputField field) return "\"" + field.text + "\"";
         if (go.GetComponent<Slider>() is Slider slider) return slider.value.ToString(Inv);
         if (go.GetComponent<Dropdown>() is Dropdown dropdown)

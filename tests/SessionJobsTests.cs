@@ -69,9 +69,9 @@ public class SessionJobsTests
         }
     }
 
-    static Instance Host(string world, bool allowFriends = true, string id = null)
+    static Instance Host(string world, bool allowFriends = true, string id = null, params string[] settings)
     {
-        Instance host = new Instance(id ?? HostId);
+        Instance host = new Instance(id ?? HostId, settings);
         string answer = host.Do("click " + Menu + "MainButtons/NewGameButton\ntype " + Menu + "NewGameBox/NameInput " + world
             + "\nset " + Menu + "NewGameBox/AllowFriends " + allowFriends + "\nclick " + Menu + "NewGameBox/NormalButton\nclick " + Menu + "NewGameBox/CreateButton\nwait 1\nshow");
         Assert.DoesNotContain("error:", answer);
@@ -94,13 +94,13 @@ public class SessionJobsTests
         throw new Xunit.Sdk.XunitException("never seen after " + look + ":\n" + watched.Do(look));
     }
 
-    static string Until(Instance watched, Instance other, string text) => Until(watched, other, s => s.Contains(text));
+    static string Until(Instance watched, Instance other, string text, string look = "show") => Until(watched, other, s => s.Contains(text), look);
 
     /// <summary>A host and a client that joined it through the launch argument Con:&lt;host id&gt;.</summary>
-    static (Instance host, Instance client) Pair(string world)
+    static (Instance host, Instance client) Pair(string world, bool hostCheats = false, bool clientCheats = false)
     {
-        Instance host = Host(world);
-        Instance client = new Instance(ClientId, Dravelin_Network.CONNECT + host.Id);
+        Instance host = hostCheats ? Host(world, true, null, "--cheats") : Host(world);
+        Instance client = clientCheats ? new Instance(ClientId, Dravelin_Network.CONNECT + host.Id, "--cheats") : new Instance(ClientId, Dravelin_Network.CONNECT + host.Id);
         Until(client, host, "others: P" + host.Id);
         return (host, client);
     }
@@ -153,6 +153,80 @@ public class SessionJobsTests
             host.Send("wait 1");
             Assert.True(host.Exited(20000));
             Until(client, null, "scene: Lobby");
+        }
+    }
+
+    /// <summary>A line typed into the cheat console (Shift+Return) of a game started with --cheats.</summary>
+    static string Cheat(Instance game, string line) => game.Do("key down LeftShift\npress Return\nkey up LeftShift\ntype Canvas/CheatInput " + line + "\npress Return");
+
+    static Vector3 Place(string answer, string label)
+    {
+        float[] v = answer.Split(label + "(")[1].Split(')')[0].Split(", ").Select(float.Parse).ToArray();
+        return new Vector3(v[0], v[1], v[2]);
+    }
+
+    [Fact]
+    public void TheHostCarriesTheDeadClientToABedWhereTheClientWakesUp()
+    {
+        var (host, client) = Pair("Carry", true, true);
+        using (host)
+        using (client)
+        {
+            Cheat(host, "give Placeable_Bed 1");
+            host.Do("press Alpha2\nlook " + Locked + "/Foundation(Clone)[1]/Quad_Top\nframes 1\npress Mouse0");
+            Cheat(client, "set health 0");
+            Until(client, host, "menu: DeathMenu");
+            // The host joined first: its own player is the first of the two. The dead body lies on the remote player layer.
+            Until(host, client, "[E] Carry", "look " + Locked + "/Player(Clone)[1]/PlayerPivot/Model/Incapacitated\nshow");
+            host.Do("press E");
+            Until(host, client, "[E] Find a bed");
+            Until(host, client, "[E] Place in bed", "look " + Locked + "/Bed(Clone)\nshow");
+            host.Do("press E");
+
+            string woken = Until(client, host, "texts: Wake up");
+            Assert.Contains("menu: None", woken);
+            Assert.DoesNotContain("health 0/", woken);
+            Vector3 bed = Place(client.Do("find " + Locked + "/Bed(Clone)"), "position: ");
+            Assert.InRange(Vector3.Distance(bed, Place(client.Do("show"), "player: ")), 0f, 1.5f);
+        }
+    }
+
+    [Fact]
+    public void AJoinedClientBuildsWritesASignAndResearchesThroughTheHost()
+    {
+        const string Research = "Canvas/InventoryParent/Inventory_ResearchTable/", HotSlot = "Canvas/HotbarParent/Hotbar(Clone)/HotSlots/HotSlot: ";
+        var (host, client) = Pair("Through", false, true);
+        using (host)
+        using (client)
+        {
+            foreach (string item in new[] { "Hammer 1", "Plank 3", "Placeable_Sign 1", "Placeable_ResearchTable 1", "Scrap 1", "MetalIngot 1" })
+                Cheat(client, "give " + item);
+            // Build (19): the client asks, the host places the wall and tells both.
+            client.Do("press Alpha2\nkey down Mouse1\nclick Canvas/BuildMenu/Panel/Blocks/Block_Wall\nkey up Mouse1");
+            client.Do("look " + Locked + "/Foundation(Clone)[1]/Quad_Top\nframes 1\npress Mouse0");
+            Until(host, client, "Wall(Clone)", "find " + Locked);
+            Until(client, host, "2:Plankx1 ");
+
+            // Sign (23): the text written on the client is seen on the host.
+            client.Do("press Alpha4\nlook " + Locked + "/Foundation(Clone)[2]/Quad_Top\nframes 1\npress Mouse0");
+            Until(client, host, "menu: TextWriter");
+            client.Do("type Canvas/TextWriterMenu/InputField Welcome aboard the raft\nclick Canvas/TextWriterMenu/DoneButton");
+            Until(host, client, "value: \"Welcome aboard t", "find " + Locked + "/Sign(Clone)/Text");
+
+            // Research (18): the table opens, researches and learns on the host's answers.
+            client.Do("press Alpha5\nlook " + Locked + "/Foundation(Clone)[3]/Quad_Top\nframes 1\npress Mouse0");
+            Until(client, host, "ResearchTable(Clone)", "find " + Locked);
+            client.Do("look " + Locked + "/ResearchTable(Clone)\nframes 1\npress E");
+            Until(client, host, "menu: Inventory");
+            foreach (string slot in new[] { "5", "6" })
+            {
+                client.Do("key down LeftShift\nclick " + HotSlot + slot + "\nkey up LeftShift\nclick " + Research + "ResearchButton");
+                Until(client, host, "ResearchButton(inactive) Researched(inactive)", "find " + Research);
+            }
+            // Scrap and metal ingot researched: the battery (sorted first) can be learned.
+            client.Do("click " + Research + "Content/ResearchMenuItem(Clone)[0]/LearnButton");
+            Until(client, host, "Research Battery");
+            Until(host, client, "Research Battery");
         }
     }
 
