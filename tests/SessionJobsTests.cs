@@ -186,8 +186,11 @@ public class SessionJobsTests
             string woken = Until(client, host, "texts: Wake up");
             Assert.Contains("menu: None", woken);
             Assert.DoesNotContain("health 0/", woken);
-            Vector3 bed = Place(client.Do("find " + Locked + "/Bed(Clone)"), "position: ");
-            Assert.InRange(Vector3.Distance(bed, Place(client.Do("show"), "player: ")), 0f, 1.5f);
+            foreach ((Instance game, string player) in new[] { (client, "player: "), (host, "others: P" + ClientId + " ") })
+            {
+                Vector3 bed = Place(game.Do("find " + Locked + "/Bed(Clone)"), "position: ");
+                Assert.InRange(Vector3.Distance(bed, Place(game.Do("show"), player)), 0f, 1.5f);
+            }
         }
     }
 
