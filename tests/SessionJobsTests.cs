@@ -159,7 +159,8 @@ public class SessionJobsTests
     /// <summary>A line typed into the cheat console (Shift+Return) of a game started with --cheats.</summary>
     static string Cheat(Instance game, string line) => game.Do("key down LeftShift\npress Return\nkey up LeftShift\ntype Canvas/CheatInput " + line + "\npress Return");
 
-    static Vector3 Place(string answer, string label)
+    /// <summary>The position printed after the label in an answer.</summary>
+    static Vector3 Position(string answer, string label)
     {
         float[] v = answer.Split(label + "(")[1].Split(')')[0].Split(", ").Select(float.Parse).ToArray();
         return new Vector3(v[0], v[1], v[2]);
@@ -188,8 +189,8 @@ public class SessionJobsTests
             Assert.DoesNotContain("health 0/", woken);
             foreach ((Instance game, string player) in new[] { (client, "player: "), (host, "others: P" + ClientId + " ") })
             {
-                Vector3 bed = Place(game.Do("find " + Locked + "/Bed(Clone)"), "position: ");
-                Assert.InRange(Vector3.Distance(bed, Place(game.Do("show"), player)), 0f, 1.5f);
+                Vector3 bed = Position(game.Do("find " + Locked + "/Bed(Clone)"), "position: ");
+                Assert.InRange(Vector3.Distance(bed, Position(game.Do("show"), player)), 0f, 1.5f);
             }
         }
     }
