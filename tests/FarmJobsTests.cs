@@ -151,6 +151,33 @@ public class FarmJobsTests
         return all.IndexOf(all.OrderByDescending(b => Vector3.Dot(b.transform.position - center, direction)).First());
     }
 
+    [Fact]
+    public void CropplotRefusesSaltWaterASeedWhenFullAndAHarvestBeforeGrown()
+    {
+        Network_Player player = CheatWorld();
+        Cropplot plot = Place<Cropplot>(player, "Placeable_Cropplot", 3);
+        player.Inventory.AddItem("Seed_Flower_Red", 3);
+        player.Inventory.AddItem("PlasticCup_SaltWater", 1);
+        Hold(player, "Seed_Flower_Red");
+        Do("look " + PathOf(plot.transform));
+        for (int i = 0; i < 3; i++) { Do("press E"); Do("frames 1"); }
+        Assert.Equal(1, player.Inventory.GetItemCount("Seed_Flower_Red"));
+        Assert.All(plot.plantationSlots, s => Assert.True(s.busy));
+
+        Hold(player, "PlasticCup_SaltWater");
+        Do("press E");
+        Assert.True(plot.SlotsNeedWater());
+        Assert.Equal(1, player.Inventory.GetSelectedHotbarSlot().itemInstance.Uses);
+
+        Plant plant = plot.plantationSlots[0].plant;
+        Hold(player, null);
+        Do("look " + PathOf(plant.transform));
+        Assert.DoesNotContain("Harvest", Do("show"));
+        Do("press E");
+        Assert.True(plant != null && plot.plantationSlots[0].busy);
+        Assert.Equal(0, player.Inventory.GetItemCount("Color_Red"));
+    }
+
     /// <summary>Puts the player in the sea, 6 m off the raft's corner (away from what the seagulls go for).</summary>
     static void Swim(Network_Player player)
     {
