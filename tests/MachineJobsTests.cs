@@ -1,0 +1,72 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static Play;
+using Object = UnityEngine.Object;
+
+public class MachineJobsTests
+{
+    // A new world with the player standing on the first foundation.
+    static Network_Player OnRaft()
+    {
+        Network_Player player = NewWorld();
+        player.transform.position = Foundation(0).transform.position + Vector3.up * 1.2f;
+        Do("frames 5");
+        return player;
+    }
+
+    static Block Foundation(int i) => Object.FindObjectsOfType<Block>().Where(b => b.buildableItem != null && b.buildableItem.UniqueName == "Block_Foundation").ElementAt(i);
+
+    // Gives the placeable item, takes it in hand, aims at a foundation's top and clicks, as a player places it.
+    static T Place<T>(Network_Player player, string item, int foundation) where T : Component
+    {
+        player.Inventory.AddItem(item, 1);
+        Hold(player, item);
+        Do("look " + PathOf(Foundation(foundation).transform));
+        Do("press Mouse0");
+        Do("frames 2");
+        return Object.FindObjectsOfType<T>().Single(t => t.GetComponentInParent<Block>().buildableItem?.UniqueName == item);
+    }
+
+    static void Hold(Network_Player player, string item)
+    {
+        int slot = Enumerable.Range(0, player.Inventory.hotslotCount).First(i => item == null ? player.Inventory.GetSlot(i).IsEmpty : !player.Inventory.GetSlot(i).IsEmpty && player.Inventory.GetSlot(i).itemInstance.UniqueName == item);
+        Do("press Alpha" + (slot + 1));
+    }
+
+    static string PathOf(Transform t)
+    {
+        string path = null;
+        for (; t != null; t = t.parent)
+        {
+            string part = t.name;
+            if (t.parent != null)
+            {
+                var same = t.parent.Cast<Transform>().Where(c => c.name == t.name).ToList();
+                if (same.Count > 1) part += "[" + same.IndexOf(t) + "]";
+            }
+            path = path == null ? part : part + "/" + path;
+        }
+        return path;
+    }
+
+    [Fact]
+    public void WaterExtractorFilledWithCupAndThatchGivesWaterWhenHeld()
+    {
+        Network_Player player = OnRaft();
+        WaterExtractor extractor = Place<WaterExtractor>(player, "Placeable_WaterExtractor", 1);
+        player.Inventory.AddItem("Thatch", 3);
+        player.Inventory.AddItem("PlasticCup_Empty", 1);
+        Do("look " + PathOf(extractor.transform));
+        Hold(player, "PlasticCup_Empty");
+        Do("press E");
+        Hold(player, "Thatch");
+        for (int i = 0; i < 3; i++) { Do("press E"); Do("frames 1"); }
+        Assert.Equal(0, player.Inventory.GetItemCount("Thatch"));
+        Assert.Equal(0, player.Inventory.GetItemCount("PlasticCup_Empty"));
+        Do("key down E");
+        Do("wait 5.5");
+        Do("key up E");
+        Assert.Equal(1, player.Inventory.GetItemCount("PlasticCup_Water"));
+    }
+}
