@@ -69,4 +69,22 @@ public class MachineJobsTests
         Do("key up E");
         Assert.Equal(1, player.Inventory.GetItemCount("PlasticCup_Water"));
     }
+
+    [Fact]
+    public void ItemNetCatchesFloatingDebrisAndInteractEmptiesIt()
+    {
+        Network_Player player = OnRaft();
+        ItemCollector net = Place<ItemNet>(player, "Placeable_ItemNet", 1).itemCollector;
+        PickupItem debris = Object.FindObjectsOfType<PickupItem>().First(p => p.transform.parent?.name == "FloatingObjectParent" && p.yield.Count == 1);
+        string item = debris.yield[0].item.UniqueName;
+        int had = player.Inventory.GetItemCount(item);
+        debris.transform.position = net.transform.position + Vector3.up * 0.5f;
+        Do("frames 3");
+        Assert.Equal(debris.networkID, Assert.Single(net.collectedItems));
+        Hold(player, null);
+        Do("look " + PathOf(net.transform));
+        Do("press E");
+        Assert.Empty(net.collectedItems);
+        Assert.Equal(had + debris.yield[0].amount, player.Inventory.GetItemCount(item));
+    }
 }
