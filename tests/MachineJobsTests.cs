@@ -87,4 +87,47 @@ public class MachineJobsTests
         Assert.Empty(net.collectedItems);
         Assert.Equal(had + debris.yield[0].amount, player.Inventory.GetItemCount(item));
     }
+
+    [Fact]
+    public void ColorMachineRunsWhileTheRaftMoves()
+    {
+        Network_Player player = OnRaft();
+        ColorMachine machine = Place<ColorMachine>(player, "Placeable_ColorMachine", 1);
+        Fuel fuel = machine.GetComponent<CookingStand>().fuel;
+        Raft raft = ComponentManager<Raft>.Value;
+        Assert.True(WaitFor(() => raft.Moving, 10));
+        Do("wait 1");
+        Assert.Equal(int.MaxValue, fuel.GetFuelCount());
+        Assert.True(machine.GetComponent<Animator>().GetFloat("WheelSpeed") > 0.1f);
+    }
+
+    [Fact]
+    public void StationaryAnchorDropsToTheBottomHoldsTheRaftAndIsWeighed()
+    {
+        Network_Player player = OnRaft();
+        Anchor_Stationary anchor = Place<Anchor_Stationary>(player, "Placeable_Anchor_Stationary", 1);
+        Raft raft = ComponentManager<Raft>.Value;
+        Hold(player, null);
+        Do("wait 1");
+        Assert.True(Vector3.Distance(anchor.RopeConnectionPoint.position, anchor.GetAnchorTransform().position) < 0.1f);
+        Do("look " + PathOf(anchor.transform));
+        Do("press E");
+        Assert.True(anchor.DroppingAnchor);
+        Assert.True(raft.IsAnchored);
+        Assert.True(WaitFor(() => anchor.AtBottom, 60));
+        Do("wait 3");
+        Assert.False(raft.Moving);
+        Do("look " + PathOf(anchor.transform));
+        Do("press E");
+        Assert.False(raft.IsAnchored);
+        Assert.True(WaitFor(() => anchor.CanUse, 60));
+        Assert.False(anchor.AtBottom);
+        Assert.True(Vector3.Distance(anchor.RopeConnectionPoint.position, anchor.GetAnchorTransform().position) < 0.1f);
+    }
+
+    static bool WaitFor(System.Func<bool> done, float seconds)
+    {
+        for (float t = 0; t < seconds && !done(); t += 0.5f) Do("wait 0.5");
+        return done();
+    }
 }
