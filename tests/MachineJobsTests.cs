@@ -105,6 +105,8 @@ public class MachineJobsTests
     public void StationaryAnchorDropsToTheBottomHoldsTheRaftAndIsWeighed()
     {
         Network_Player player = OnRaft();
+        // A colour machine on board stops with the raft (job 37's other side).
+        Fuel colorFuel = Place<ColorMachine>(player, "Placeable_ColorMachine", 2).GetComponent<CookingStand>().fuel;
         Anchor_Stationary anchor = Place<Anchor_Stationary>(player, "Placeable_Anchor_Stationary", 1);
         Raft raft = ComponentManager<Raft>.Value;
         Hold(player, null);
@@ -117,12 +119,43 @@ public class MachineJobsTests
         Assert.True(WaitFor(() => anchor.AtBottom, 60));
         Do("wait 3");
         Assert.False(raft.Moving);
+        Assert.Equal(0, colorFuel.GetFuelCount());
         Do("look " + PathOf(anchor.transform));
         Do("press E");
         Assert.False(raft.IsAnchored);
         Assert.True(WaitFor(() => anchor.CanUse, 60));
         Assert.False(anchor.AtBottom);
         Assert.True(Vector3.Distance(anchor.RopeConnectionPoint.position, anchor.GetAnchorTransform().position) < 0.1f);
+    }
+
+    [Fact]
+    public void ThrowableAnchorIsTakenFromItsStandThrownToTheBottomAndTheStandRemovedByHolding()
+    {
+        Network_Player player = OnRaft();
+        Anchor_Throwable_Stand stand = Place<Anchor_Throwable_Stand>(player, "Placeable_Anchor_Throwable", 1);
+        Raft raft = ComponentManager<Raft>.Value;
+        Hold(player, null);
+        Do("look " + PathOf(stand.transform));
+        Do("press E");
+        Assert.True(stand.IsBusy());
+        Assert.Equal("Anchor_Throwable", player.PlayerItemManager.useItemController.GetCurrentItemInHand()?.UniqueName);
+        Do("mouse 0 40");
+        Do("mouse -90 0");
+        Do("key down Mouse0");
+        Do("wait 1");
+        Do("key up Mouse0");
+        Do("frames 1");
+        Assert.True(stand.HasThrownAnchor);
+        Assert.True(WaitFor(() => stand.FullyAnchored, 20));
+        Assert.True(stand.GetThrownAnchor().position.y <= GameManager.OceanBottom);
+        Assert.True(raft.IsAnchored);
+        Do("wait 1");
+        Do("look " + PathOf(stand.transform));
+        Do("key down E");
+        Do("wait 1.5");
+        Do("key up E");
+        Assert.True(stand == null);
+        Assert.False(raft.IsAnchored);
     }
 
     static bool WaitFor(System.Func<bool> done, float seconds)
