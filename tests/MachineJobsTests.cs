@@ -20,12 +20,14 @@ public class MachineJobsTests
     // Gives the placeable item, takes it in hand, aims at a foundation's top and clicks, as a player places it.
     static T Place<T>(Network_Player player, string item, int foundation) where T : Component
     {
+        T[] before = Object.FindObjectsOfType<T>();
         player.Inventory.AddItem(item, 1);
         Hold(player, item);
         Do("look " + PathOf(Foundation(foundation).transform));
+        Do("frames 2");
         Do("press Mouse0");
         Do("frames 2");
-        return Object.FindObjectsOfType<T>().Single(t => t.GetComponentInParent<Block>().buildableItem?.UniqueName == item);
+        return Object.FindObjectsOfType<T>().Except(before).Single(t => t.GetComponentInParent<Block>().buildableItem?.UniqueName == item);
     }
 
     static void Hold(Network_Player player, string item)
@@ -156,6 +158,44 @@ public class MachineJobsTests
         Do("key up E");
         Assert.True(stand == null);
         Assert.False(raft.IsAnchored);
+    }
+
+    [Fact]
+    public void ReceiverWithBatteryAndAntennasFindsTheNextLandmark()
+    {
+        Network_Player player = OnRaft();
+        Reciever reciever = Place<Reciever>(player, "Placeable_Reciever", 1);
+        Reciever_Antenna[] antennas = { Place<Reciever_Antenna>(player, "Placeable_Reciever_Antenna", 2), Place<Reciever_Antenna>(player, "Placeable_Reciever_Antenna", 3), null };
+        player.transform.position = Foundation(2).transform.position + new Vector3(0.5f, 1.2f, 0f);
+        Do("frames 3");
+        antennas[2] = Place<Reciever_Antenna>(player, "Placeable_Reciever_Antenna", 0);
+        Do("frames 2");
+        Assert.All(antennas, a => Assert.True(a.HasValidConnection));
+        Assert.True(reciever.hasSignal);
+
+        player.transform.position = Foundation(0).transform.position + new Vector3(0.5f, 1.2f, 0f);
+        player.Inventory.AddItem("Battery", 1);
+        Hold(player, "Battery");
+        Do("look " + PathOf(reciever.battery.transform));
+        Do("press E");
+        Assert.Equal(0, player.Inventory.GetItemCount("Battery"));
+        Assert.True(reciever.battery.CanGiveElectricity);
+        Do("look " + PathOf(reciever.transform));
+        Do("press E");
+        Assert.True(reciever.battery.On);
+        Do("frames 2");
+        RecieverInfo info = ComponentManager<Network_Host>.Value.worldManager.recieverInfo;
+        Assert.True(info.HasSpawnPosition);
+        Material radar = reciever.transform.Find("radarImage").GetComponent<UnityEngine.UI.Image>().material;
+        Vector3 toTarget = Quaternion.Inverse(reciever.transform.rotation) * (info.spawnPosition - reciever.transform.position);
+        Assert.Equal(-toTarget.x / new Vector2(toTarget.x, toTarget.z).magnitude, radar.GetFloat("_Dot_U"), 2);
+
+        Do("press E");
+        Assert.False(reciever.battery.On);
+        Do("look " + PathOf(reciever.battery.transform));
+        Do("press E");
+        Assert.True(reciever.battery.BatterySlotIsEmpty);
+        Assert.Equal(1, player.Inventory.GetItemCount("Battery"));
     }
 
     static bool WaitFor(System.Func<bool> done, float seconds)
