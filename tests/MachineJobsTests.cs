@@ -198,6 +198,53 @@ public class MachineJobsTests
         Assert.Equal(1, player.Inventory.GetItemCount("Battery"));
     }
 
+    [Fact]
+    public void WaterExtractorTakesOnlyItsCostsUpToTheirAmountsAndExtractsOnlyWhenFull()
+    {
+        Network_Player player = OnRaft();
+        WaterExtractor extractor = Place<WaterExtractor>(player, "Placeable_WaterExtractor", 1);
+        player.Inventory.AddItem("Plank", 1);
+        player.Inventory.AddItem("Thatch", 4);
+        Do("look " + PathOf(extractor.transform));
+        Hold(player, "Plank");
+        Do("press E");
+        Do("frames 1");
+        Assert.Equal(1, player.Inventory.GetItemCount("Plank"));
+        Hold(player, "Thatch");
+        for (int i = 0; i < 4; i++) { Do("press E"); Do("frames 1"); }
+        Assert.Equal(1, player.Inventory.GetItemCount("Thatch"));
+        Do("key down E");
+        Do("wait 5.5");
+        Do("key up E");
+        Assert.Equal(0, player.Inventory.GetItemCount("PlasticCup_Water"));
+        Assert.Equal(1, player.Inventory.GetItemCount("Thatch"));
+    }
+
+    [Fact]
+    public void ReceiverWithoutAllAntennasHasNoSignalAndADrainedBatteryTurnsItOff()
+    {
+        Network_Player player = OnRaft();
+        Reciever reciever = Place<Reciever>(player, "Placeable_Reciever", 1);
+        Place<Reciever_Antenna>(player, "Placeable_Reciever_Antenna", 2);
+        Do("frames 2");
+        Assert.False(reciever.hasSignal);
+        player.Inventory.AddItem(new ItemInstance(ItemManager.GetItemByName("Battery"), 1, 1));
+        Hold(player, "Battery");
+        Do("look " + PathOf(reciever.battery.transform));
+        Do("press E");
+        Do("look " + PathOf(reciever.transform));
+        Do("press E");
+        Assert.True(reciever.battery.On);
+        Assert.True(reciever.transform.Find("altitudeSection").gameObject.activeSelf);
+        Assert.False(ComponentManager<Network_Host>.Value.worldManager.recieverInfo.HasSpawnPosition);
+        Do("wait 10.5");
+        Assert.False(reciever.battery.On);
+        Assert.False(reciever.battery.CanGiveElectricity);
+        Do("press E");
+        Assert.False(reciever.battery.On);
+        Assert.Contains("The battery is empty", Do("show"));
+    }
+
     static bool WaitFor(System.Func<bool> done, float seconds)
     {
         for (float t = 0; t < seconds && !done(); t += 0.5f) Do("wait 0.5");
