@@ -62,6 +62,8 @@ public static class GameScene
         GameObject bodyGo = Obj("RaftBody");
         bodyGo.layer = LayerMask.NameToLayer("Raft");
         Physics.IgnoreLayerCollision(bodyGo.layer, LayerMask.NameToLayer("Block"));
+        // Build quads are only aimed at by the builder's rays: in the layer matrix they touch nothing.
+        for (int layer = 0; layer < 32; layer++) Physics.IgnoreLayerCollision(LayerMask.NameToLayer("BuildQuad"), layer);
         Rigidbody body = bodyGo.AddComponent<Rigidbody>();
         body.useGravity = false;
         body.drag = 1f;

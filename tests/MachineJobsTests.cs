@@ -119,8 +119,8 @@ public class MachineJobsTests
         Assert.True(anchor.DroppingAnchor);
         Assert.True(raft.IsAnchored);
         Assert.True(WaitFor(() => anchor.AtBottom, 60));
-        Do("wait 3");
-        Assert.False(raft.Moving);
+        Assert.True(WaitFor(() => !raft.Moving, 10));
+        Do("frames 1");
         Assert.Equal(0, colorFuel.GetFuelCount());
         Do("look " + PathOf(anchor.transform));
         Do("press E");
