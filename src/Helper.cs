@@ -44,7 +44,7 @@ public static class Helper
     /// The translation of term; with useParameters the {[name]} parameters in it get the values of
     /// LocalizationParameters.
     /// </summary>
-    public static string GetTerm(string term, bool useParameters = false)
+    public static string GetTerm(string term, bool useParameters = true)
     {
         string text = I2.Loc.LocalizationManager.GetTranslation(term);
         if (string.IsNullOrEmpty(text))

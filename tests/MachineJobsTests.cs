@@ -85,6 +85,7 @@ public class MachineJobsTests
         Assert.Equal(debris.networkID, Assert.Single(net.collectedItems));
         Hold(player, null);
         Do("look " + PathOf(net.transform));
+        Assert.Contains("Collect 1 items", Do("show").Replace("[E] ", ""));
         Do("press E");
         Assert.Empty(net.collectedItems);
         Assert.Equal(had + debris.yield[0].amount, player.Inventory.GetItemCount(item));
