@@ -92,6 +92,21 @@ public class MachineJobsTests
     }
 
     [Fact]
+    public void ItemNetLeavesItemsThatNeedHandsAndAnEmptyNetOffersNothing()
+    {
+        Network_Player player = OnRaft();
+        ItemCollector net = Place<ItemNet>(player, "Placeable_ItemNet", 1).itemCollector;
+        ObjectSpawner spawner = Object.FindObjectOfType<ObjectSpawnerManager>().itemSpawner;
+        spawner.SpawnItemNetwork(net.transform.position, (int)spawner.spawnableObjects.First(o => o.prefab.name == "Floating_Barrel").uniqueIndex);
+        Do("frames 3");
+        Assert.Empty(net.collectedItems);
+        Assert.Contains(spawner.spawnedObjects, p => p.PickupItem.requiresHands && Vector3.Distance(p.transform.position, net.transform.position) < 1f);
+        Hold(player, null);
+        Do("look " + PathOf(net.transform));
+        Assert.DoesNotContain("Collect", Do("show"));
+    }
+
+    [Fact]
     public void ColorMachineRunsWhileTheRaftMoves()
     {
         Network_Player player = OnRaft();
