@@ -177,6 +177,36 @@ public class MachineJobsTests
     }
 
     [Fact]
+    public void ThrowableAnchorGoesBackOnRightClickAndAThrownOnesStandCantBeTakenFrom()
+    {
+        Network_Player player = OnRaft();
+        Anchor_Throwable_Stand stand = Place<Anchor_Throwable_Stand>(player, "Placeable_Anchor_Throwable", 1);
+        Hold(player, null);
+        Do("look " + PathOf(stand.transform));
+        Do("press E");
+        Assert.True(stand.IsBusy());
+        Do("press Mouse1");
+        Assert.False(stand.IsBusy());
+        Assert.True(stand.PickupModel.activeSelf);
+        Assert.Null(player.PlayerItemManager.useItemController.GetCurrentItemInHand());
+        Assert.False(PlayerItemManager.IsBusy);
+
+        Do("frames 1");
+        Do("press E");
+        Do("mouse 0 40");
+        Do("mouse -90 0");
+        Do("key down Mouse0");
+        Do("wait 1");
+        Do("key up Mouse0");
+        Do("wait 1");
+        Assert.True(stand.HasThrownAnchor);
+        Do("look " + PathOf(stand.transform));
+        Do("press E");
+        Assert.Null(player.GetComponentInChildren<Anchor_Throwable>(true).anchor_stand);
+        Assert.Null(player.PlayerItemManager.useItemController.GetCurrentItemInHand());
+    }
+
+    [Fact]
     public void ReceiverWithBatteryAndAntennasFindsTheNextLandmark()
     {
         Network_Player player = OnRaft();
