@@ -1,0 +1,299 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static Play;
+using Object = UnityEngine.Object;
+
+public class MachineJobsTests
+{
+    // A new world with the player standing on the first foundation.
+    static Network_Player OnRaft()
+    {
+        Network_Player player = NewWorld();
+        player.transform.position = Foundation(0).transform.position + Vector3.up * 1.2f;
+        Do("frames 5");
+        return player;
+    }
+
+    static Block Foundation(int i) => Object.FindObjectsOfType<Block>().Where(b => b.buildableItem != null && b.buildableItem.UniqueName == "Block_Foundation").ElementAt(i);
+
+    // Gives the placeable item, takes it in hand, aims at a foundation's top and clicks, as a player places it.
+    static T Place<T>(Network_Player player, string item, int foundation) where T : Component
+    {
+        T[] before = Object.FindObjectsOfType<T>();
+        player.Inventory.AddItem(item, 1);
+        Hold(player, item);
+        Do("look " + PathOf(Foundation(foundation).transform));
+        Do("frames 2");
+        Do("press Mouse0");
+        Do("frames 2");
+        return Object.FindObjectsOfType<T>().Except(before).Single(t => t.GetComponentInParent<Block>().buildableItem?.UniqueName == item);
+    }
+
+    static void Hold(Network_Player player, string item)
+    {
+        int slot = Enumerable.Range(0, player.Inventory.hotslotCount).First(i => item == null ? player.Inventory.GetSlot(i).IsEmpty : !player.Inventory.GetSlot(i).IsEmpty && player.Inventory.GetSlot(i).itemInstance.UniqueName == item);
+        Do("press Alpha" + (slot + 1));
+    }
+
+    static string PathOf(Transform t)
+    {
+        string path = null;
+        for (; t != null; t = t.parent)
+        {
+            string part = t.name;
+            if (t.parent != null)
+            {
+                var same = t.parent.Cast<Transform>().Where(c => c.name == t.name).ToList();
+                if (same.Count > 1) part += "[" + same.IndexOf(t) + "]";
+            }
+            path = path == null ? part : part + "/" + path;
+        }
+        return path;
+    }
+
+    [Fact]
+    public void WaterExtractorFilledWithCupAndThatchGivesWaterWhenHeld()
+    {
+        Network_Player player = OnRaft();
+        WaterExtractor extractor = Place<WaterExtractor>(player, "Placeable_WaterExtractor", 1);
+        player.Inventory.AddItem("Thatch", 3);
+        player.Inventory.AddItem("PlasticCup_Empty", 1);
+        Do("look " + PathOf(extractor.transform));
+        Hold(player, "PlasticCup_Empty");
+        Do("press E");
+        Hold(player, "Thatch");
+        for (int i = 0; i < 3; i++) { Do("press E"); Do("frames 1"); }
+        Assert.Equal(0, player.Inventory.GetItemCount("Thatch"));
+        Assert.Equal(0, player.Inventory.GetItemCount("PlasticCup_Empty"));
+        Do("key down E");
+        Do("wait 5.5");
+        Do("key up E");
+        Assert.Equal(1, player.Inventory.GetItemCount("PlasticCup_Water"));
+    }
+
+    [Fact]
+    public void ItemNetCatchesFloatingDebrisAndInteractEmptiesIt()
+    {
+        Network_Player player = OnRaft();
+        ItemCollector net = Place<ItemNet>(player, "Placeable_ItemNet", 1).itemCollector;
+        PickupItem debris = Object.FindObjectsOfType<PickupItem>().First(p => p.transform.parent?.name == "FloatingObjectParent" && p.yield.Count == 1);
+        string item = debris.yield[0].item.UniqueName;
+        int had = player.Inventory.GetItemCount(item);
+        debris.transform.position = net.transform.position + Vector3.up * 0.5f;
+        Do("frames 3");
+        Assert.Equal(debris.networkID, Assert.Single(net.collectedItems));
+        Hold(player, null);
+        Do("look " + PathOf(net.transform));
+        Assert.Contains("Collect 1 items", Do("show").Replace("[E] ", ""));
+        Do("press E");
+        Assert.Empty(net.collectedItems);
+        Assert.Equal(had + debris.yield[0].amount, player.Inventory.GetItemCount(item));
+    }
+
+    [Fact]
+    public void ItemNetLeavesItemsThatNeedHandsAndAnEmptyNetOffersNothing()
+    {
+        Network_Player player = OnRaft();
+        ItemCollector net = Place<ItemNet>(player, "Placeable_ItemNet", 1).itemCollector;
+        ObjectSpawner spawner = Object.FindObjectOfType<ObjectSpawnerManager>().itemSpawner;
+        spawner.SpawnItemNetwork(net.transform.position, (int)spawner.spawnableObjects.First(o => o.prefab.name == "Floating_Barrel").uniqueIndex);
+        Do("frames 3");
+        Assert.Empty(net.collectedItems);
+        Assert.Contains(spawner.spawnedObjects, p => p.PickupItem.requiresHands && Vector3.Distance(p.transform.position, net.transform.position) < 1f);
+        Hold(player, null);
+        Do("look " + PathOf(net.transform));
+        Assert.DoesNotContain("Collect", Do("show"));
+    }
+
+    [Fact]
+    public void ColorMachineRunsWhileTheRaftMoves()
+    {
+        Network_Player player = OnRaft();
+        ColorMachine machine = Place<ColorMachine>(player, "Placeable_ColorMachine", 1);
+        Fuel fuel = machine.GetComponent<CookingStand>().fuel;
+        Raft raft = ComponentManager<Raft>.Value;
+        Assert.True(WaitFor(() => raft.Moving, 10));
+        Do("wait 1");
+        Assert.Equal(int.MaxValue, fuel.GetFuelCount());
+        Assert.True(machine.GetComponent<Animator>().GetFloat("WheelSpeed") > 0.1f);
+    }
+
+    [Fact]
+    public void StationaryAnchorDropsToTheBottomHoldsTheRaftAndIsWeighed()
+    {
+        Network_Player player = OnRaft();
+        // A colour machine on board stops with the raft (job 37's other side).
+        Fuel colorFuel = Place<ColorMachine>(player, "Placeable_ColorMachine", 2).GetComponent<CookingStand>().fuel;
+        Anchor_Stationary anchor = Place<Anchor_Stationary>(player, "Placeable_Anchor_Stationary", 1);
+        Raft raft = ComponentManager<Raft>.Value;
+        Hold(player, null);
+        Do("wait 1");
+        Assert.True(Vector3.Distance(anchor.RopeConnectionPoint.position, anchor.GetAnchorTransform().position) < 0.1f);
+        Do("look " + PathOf(anchor.transform));
+        Do("press E");
+        Assert.True(anchor.DroppingAnchor);
+        Assert.True(raft.IsAnchored);
+        Assert.True(WaitFor(() => anchor.AtBottom, 60));
+        Assert.True(WaitFor(() => !raft.Moving, 10));
+        Do("frames 1");
+        Assert.Equal(0, colorFuel.GetFuelCount());
+        Do("look " + PathOf(anchor.transform));
+        Do("press E");
+        Assert.False(raft.IsAnchored);
+        Assert.True(WaitFor(() => anchor.CanUse, 60));
+        Assert.False(anchor.AtBottom);
+        Assert.True(Vector3.Distance(anchor.RopeConnectionPoint.position, anchor.GetAnchorTransform().position) < 0.1f);
+    }
+
+    [Fact]
+    public void ThrowableAnchorIsTakenFromItsStandThrownToTheBottomAndTheStandRemovedByHolding()
+    {
+        Network_Player player = OnRaft();
+        Anchor_Throwable_Stand stand = Place<Anchor_Throwable_Stand>(player, "Placeable_Anchor_Throwable", 1);
+        Raft raft = ComponentManager<Raft>.Value;
+        Hold(player, null);
+        Do("look " + PathOf(stand.transform));
+        Do("press E");
+        Assert.True(stand.IsBusy());
+        Assert.Equal("Anchor_Throwable", player.PlayerItemManager.useItemController.GetCurrentItemInHand()?.UniqueName);
+        Do("mouse 0 40");
+        Do("mouse -90 0");
+        Do("key down Mouse0");
+        Do("wait 1");
+        Do("key up Mouse0");
+        Do("frames 1");
+        Assert.True(stand.HasThrownAnchor);
+        Assert.True(WaitFor(() => stand.FullyAnchored, 20));
+        Assert.True(stand.GetThrownAnchor().position.y <= GameManager.OceanBottom);
+        Assert.True(raft.IsAnchored);
+        Do("wait 1");
+        Do("look " + PathOf(stand.transform));
+        Do("key down E");
+        Do("wait 1.5");
+        Do("key up E");
+        Assert.True(stand == null);
+        Assert.False(raft.IsAnchored);
+    }
+
+    [Fact]
+    public void ThrowableAnchorGoesBackOnRightClickAndAThrownOnesStandCantBeTakenFrom()
+    {
+        Network_Player player = OnRaft();
+        Anchor_Throwable_Stand stand = Place<Anchor_Throwable_Stand>(player, "Placeable_Anchor_Throwable", 1);
+        Hold(player, null);
+        Do("look " + PathOf(stand.transform));
+        Do("press E");
+        Assert.True(stand.IsBusy());
+        Do("press Mouse1");
+        Assert.False(stand.IsBusy());
+        Assert.True(stand.PickupModel.activeSelf);
+        Assert.Null(player.PlayerItemManager.useItemController.GetCurrentItemInHand());
+        Assert.False(PlayerItemManager.IsBusy);
+
+        Do("frames 1");
+        Do("press E");
+        Do("mouse 0 40");
+        Do("mouse -90 0");
+        Do("key down Mouse0");
+        Do("wait 1");
+        Do("key up Mouse0");
+        Do("wait 1");
+        Assert.True(stand.HasThrownAnchor);
+        Do("look " + PathOf(stand.transform));
+        Do("press E");
+        Assert.Null(player.GetComponentInChildren<Anchor_Throwable>(true).anchor_stand);
+        Assert.Null(player.PlayerItemManager.useItemController.GetCurrentItemInHand());
+    }
+
+    [Fact]
+    public void ReceiverWithBatteryAndAntennasFindsTheNextLandmark()
+    {
+        Network_Player player = OnRaft();
+        Reciever reciever = Place<Reciever>(player, "Placeable_Reciever", 1);
+        Reciever_Antenna[] antennas = { Place<Reciever_Antenna>(player, "Placeable_Reciever_Antenna", 2), Place<Reciever_Antenna>(player, "Placeable_Reciever_Antenna", 3), null };
+        player.transform.position = Foundation(2).transform.position + new Vector3(0.5f, 1.2f, 0f);
+        Do("frames 3");
+        antennas[2] = Place<Reciever_Antenna>(player, "Placeable_Reciever_Antenna", 0);
+        Do("frames 2");
+        Assert.All(antennas, a => Assert.True(a.HasValidConnection));
+        Assert.True(reciever.hasSignal);
+
+        player.transform.position = Foundation(0).transform.position + new Vector3(0.5f, 1.2f, 0f);
+        player.Inventory.AddItem("Battery", 1);
+        Hold(player, "Battery");
+        Do("look " + PathOf(reciever.battery.transform));
+        Do("press E");
+        Assert.Equal(0, player.Inventory.GetItemCount("Battery"));
+        Assert.True(reciever.battery.CanGiveElectricity);
+        Do("look " + PathOf(reciever.transform));
+        Do("press E");
+        Assert.True(reciever.battery.On);
+        Do("frames 2");
+        RecieverInfo info = ComponentManager<Network_Host>.Value.worldManager.recieverInfo;
+        Assert.True(info.HasSpawnPosition);
+        Material radar = reciever.transform.Find("radarImage").GetComponent<UnityEngine.UI.Image>().material;
+        Vector3 toTarget = Quaternion.Inverse(reciever.transform.rotation) * (info.spawnPosition - reciever.transform.position);
+        Assert.Equal(-toTarget.x / new Vector2(toTarget.x, toTarget.z).magnitude, radar.GetFloat("_Dot_U"), 2);
+
+        Do("press E");
+        Assert.False(reciever.battery.On);
+        Do("look " + PathOf(reciever.battery.transform));
+        Do("press E");
+        Assert.True(reciever.battery.BatterySlotIsEmpty);
+        Assert.Equal(1, player.Inventory.GetItemCount("Battery"));
+    }
+
+    [Fact]
+    public void WaterExtractorTakesOnlyItsCostsUpToTheirAmountsAndExtractsOnlyWhenFull()
+    {
+        Network_Player player = OnRaft();
+        WaterExtractor extractor = Place<WaterExtractor>(player, "Placeable_WaterExtractor", 1);
+        player.Inventory.AddItem("Plank", 1);
+        player.Inventory.AddItem("Thatch", 4);
+        Do("look " + PathOf(extractor.transform));
+        Hold(player, "Plank");
+        Do("press E");
+        Do("frames 1");
+        Assert.Equal(1, player.Inventory.GetItemCount("Plank"));
+        Hold(player, "Thatch");
+        for (int i = 0; i < 4; i++) { Do("press E"); Do("frames 1"); }
+        Assert.Equal(1, player.Inventory.GetItemCount("Thatch"));
+        Do("key down E");
+        Do("wait 5.5");
+        Do("key up E");
+        Assert.Equal(0, player.Inventory.GetItemCount("PlasticCup_Water"));
+        Assert.Equal(1, player.Inventory.GetItemCount("Thatch"));
+    }
+
+    [Fact]
+    public void ReceiverWithoutAllAntennasHasNoSignalAndADrainedBatteryTurnsItOff()
+    {
+        Network_Player player = OnRaft();
+        Reciever reciever = Place<Reciever>(player, "Placeable_Reciever", 1);
+        Place<Reciever_Antenna>(player, "Placeable_Reciever_Antenna", 2);
+        Do("frames 2");
+        Assert.False(reciever.hasSignal);
+        player.Inventory.AddItem(new ItemInstance(ItemManager.GetItemByName("Battery"), 1, 1));
+        Hold(player, "Battery");
+        Do("look " + PathOf(reciever.battery.transform));
+        Do("press E");
+        Do("look " + PathOf(reciever.transform));
+        Do("press E");
+        Assert.True(reciever.battery.On);
+        Assert.True(reciever.transform.Find("altitudeSection").gameObject.activeSelf);
+        Assert.False(ComponentManager<Network_Host>.Value.worldManager.recieverInfo.HasSpawnPosition);
+        Do("wait 10.5");
+        Assert.False(reciever.battery.On);
+        Assert.False(reciever.battery.CanGiveElectricity);
+        Do("press E");
+        Assert.False(reciever.battery.On);
+        Assert.Contains("The battery is empty", Do("show"));
+    }
+
+    static bool WaitFor(System.Func<bool> done, float seconds)
+    {
+        for (float t = 0; t < seconds && !done(); t += 0.5f) Do("wait 0.5");
+        return done();
+    }
+}
