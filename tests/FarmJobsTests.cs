@@ -88,9 +88,7 @@ public class FarmJobsTests
     static bool WaitFor(Func<bool> condition, float seconds, float step = 1f)
     {
         for (float t = 0; t < seconds && !condition(); t += step)
-        {
             Do("wait " + step.ToString(System.Globalization.CultureInfo.InvariantCulture));
-        }
         return condition();
     }
 
