@@ -234,10 +234,11 @@ public class FarmJobsTests
         }
         Assert.Equal(SeagullState.Dead, gull.currentState);
         Do("wait 2");
-        StandNear(player, gull.transform.position, 1.5f);
+        Vector3 carcass = gull.transform.position;
+        StandNear(player, carcass, 1.2f);
         Do("look " + PathOf(gull.transform));
         Do("press E");
-        Assert.Equal(2, player.Inventory.GetItemCount("Feather"));
+        Assert.True(2 == player.Inventory.GetItemCount("Feather"), "carcass at " + carcass + ", player at " + player.transform.position);
         Assert.True(gull == null);
     }
 
