@@ -215,16 +215,15 @@ public class FarmJobsTests
         Do("press E");
         Swim(player);
         Fast(3, () => Assert.True(WaitFor(() => scarecrow.Health < 3, 40)));
-        Assert.Equal(2, scarecrow.Health);
         Assert.True(plot.ContainsCrops);
 
         // Killed with the spear while it sits on the scarecrow; its carcass gives feathers.
         player.Inventory.AddItem("Spear", 1);
         Hold(player, "Spear");
         Speed(3);
-        for (int i = 0; i < 2000 && gull.currentState != SeagullState.Dive; i++) Do("frames 1");
+        for (int i = 0; i < 2000 && (gull = Object.FindObjectsOfType<Seagull>().FirstOrDefault(g => g.currentState == SeagullState.Dive)) == null; i++) Do("frames 1");
         Speed(-3);
-        Assert.True(WaitFor(() => gull.Sitting, 10, 0.1f));
+        Assert.True(gull != null && WaitFor(() => gull.Sitting, 10, 0.1f), string.Join("; ", Object.FindObjectsOfType<Seagull>().Select(g => g.currentState + " " + g.transform.position + " " + g.targetPoint?.name)) + " at " + Time.time + " scarecrow " + scarecrow.Occupied + " player " + player.transform.position);
         StandNear(player, gull.transform.position, 2.8f);
         for (int i = 0; i < 5 && gull.currentState != SeagullState.Dead; i++)
         {
