@@ -200,4 +200,21 @@ public class PlaceableJobsTests
         Do("press E");
         Assert.False(sail.open);
     }
+
+    [Fact]
+    public void WetBrickDriesThenIsPickedUpAsABrick()
+    {
+        Network_Player player = OnRaft();
+        Brick_Wet brick = Place<Brick_Wet>(player, "Placeable_Brick_Wet", 1);
+        Do("look " + PathOf(brick.transform));
+        Do("press E");
+        Assert.True(brick != null && !brick.Complete);
+        Do("wait " + (brick.dryTimeSeconds + 1f));
+        Assert.True(brick.Complete);
+        Do("look " + PathOf(brick.transform));
+        Do("press E");
+        Do("frames 1");
+        Assert.True(brick == null);
+        Assert.Equal(1, player.Inventory.GetItemCount("Brick_Dry"));
+    }
 }

@@ -35,6 +35,7 @@ public static class Play
             Do("wait 1");
         }
         Assert.Equal("Lobby", Scene);
+        foreach (KeyCode key in Enum.GetValues(typeof(KeyCode))) InputFeed.Release(key); // what a failed test left held
         foreach (MenuBox box in UnityEngine.Object.FindObjectsOfType<MenuBox>())
             if (box.gameObject.activeSelf && box.transform.parent != null && box.transform.parent.name == "StartMenu")
                 box.Close();
