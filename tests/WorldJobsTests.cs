@@ -236,4 +236,20 @@ public class WorldJobsTests
         Do("wait 3");
         Assert.True(raft == null || raft.transform.position.y < y - 0.5f);
     }
+
+    [Fact]
+    public void SharkBaitThrownLandsInTheWaterAndTheSharkGoesToIt()
+    {
+        Network_Player player = CheatWorld();
+        Hold(player, "SharkBait");
+        Do("key down Mouse0");
+        Do("wait 1");
+        Do("key up Mouse0");
+        Assert.True(WaitFor(() => Shark.sharkBaitInWorld.Count == 1, 5));
+        SharkBait bait = Shark.sharkBaitInWorld[0];
+        Assert.Equal(0, player.Inventory.GetItemCount("SharkBait"));
+        Assert.Null(bait.transform.parent);
+        Shark shark = Object.FindObjectOfType<Shark>();
+        Assert.True(WaitFor(() => shark.bitingRaft && shark.transform.parent == bait.transform, 60));
+    }
 }
