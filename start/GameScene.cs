@@ -192,6 +192,7 @@ public static class GameScene
             Pool(name, EngineHost.FindAsset(name) as GameObject, 10);
         Pool("Arrow_Stone", EngineHost.FindAsset("Arrow_Stone") as GameObject, 5);
         Pool("DropBarrel", EngineHost.FindAsset("DropBarrel") as GameObject, 3);
+        Pool("Landmark_Island", EngineHost.FindAsset("Landmark_Island") as GameObject, 1);
     }
 
     // ---- weather: a calm, a cloudy and a rainy weather; weather 0 is set at start ----
@@ -265,6 +266,9 @@ public static class GameScene
         manager.landmarkSpawner.maxSpawnedObjects = 1;
         manager.landmarkSpawner.spawnPositions = new[] { new SpawnPosition { horizontalOffset = 40f, horizontalSize = 15f, verticalSize = 20f } };
         manager.landmarkSpawner.gameObject.AddComponent<LandmarkSpawner>();
+        // The island is reused from its pool, its pickups reset by the landmark spawner on each spawn.
+        manager.landmarkSpawner.spawnableObjects[0].typeToSpawn = ObjectSpawnType.Pool;
+        manager.landmarkSpawner.spawnableObjects[0].poolName = "Landmark_Island";
 
         ObjectSpawner radar = Spawner("RadarSpawner", 3, "Spawner_Once", 250f, 400f, "Landmark_RadioTower", "Landmark_Island");
         radar.maxSpawnedObjects = 1;

@@ -252,4 +252,28 @@ public class WorldJobsTests
         Shark shark = Object.FindObjectOfType<Shark>();
         Assert.True(WaitFor(() => shark.bitingRaft && shark.transform.parent == bait.transform, 60));
     }
+
+    [Fact]
+    public void IslandPickupsResetWhenTheIslandComesBackAndTheRadioTowerTopIsReached()
+    {
+        Network_Player player = CheatWorld();
+        Cheat("spawn landmark");
+        Landmark island = Object.FindObjectsOfType<Landmark>().Single(l => l.name.StartsWith("Landmark_Island"));
+        PickupItem stone = island.items.Single(i => i.name == "Stone");
+        player.transform.position = stone.transform.position + new Vector3(1.5f, 1f, 0f);
+        Do("look " + Path(stone.transform));
+        Do("press E");
+        Assert.False(stone.gameObject.activeSelf);
+        Assert.Equal(1, player.Inventory.GetItemCount("Stone"));
+        Cheat("spawn landmark");
+        Assert.Same(island, Object.FindObjectsOfType<Landmark>().Single(l => l.name.StartsWith("Landmark_Island")));
+        Assert.True(stone.gameObject.activeSelf);
+
+        Object.FindObjectOfType<RadarSpawner>().spawner.SpawnItemNetwork(player.transform.position + new Vector3(0f, 0f, 80f), 0);
+        RadarLandmark tower = Object.FindObjectOfType<RadarLandmark>();
+        Assert.False(RadarSpawner.RadioTowerReached);
+        player.transform.position = tower.transform.position + new Vector3(0f, 26f, 0f);
+        Do("frames 2");
+        Assert.True(RadarSpawner.RadioTowerReached);
+    }
 }
