@@ -187,8 +187,7 @@ public class PlayerJobsTests
         ladder.transform.localPosition = p.transform.localPosition + p.transform.forward * 0.5f + Vector3.up * 3f;
         BoxCollider rungs = ladder.AddComponent<BoxCollider>();
         rungs.isTrigger = true;
-        // Deep rungs: the stand-in's controller may slip through the thin wall at some physics-step phases.
-        rungs.size = new Vector3(1f, 8f, 2f);
+        rungs.size = new Vector3(1f, 8f, 0.3f);
         GameObject wall = new GameObject("TestWall");
         wall.transform.SetParent(ladder.transform, false);
         wall.AddComponent<BoxCollider>().size = new Vector3(1f, 8f, 0.1f);

@@ -36,21 +36,28 @@ namespace UnityEngine
         }
 
         // Moves from 'from' along d as far as it is free, looking every half width; true when something was in the way.
-        // What it already overlaps at the start does not hold it.
+        // What it already overlaps at the start holds it only from going deeper (a stop at the contact tolerance is such an overlap).
         static bool Sweep(List<Shape> obstacles, Shape me, ref Vector3 from, Vector3 d)
         {
             Vector3 start = from;
-            obstacles = obstacles.FindAll(s => Shape.Separation(me.Moved(start), s) >= -1e-4f);
+            List<float> floor = obstacles.ConvertAll(s => System.Math.Min(0f, Shape.Separation(me.Moved(start), s)) - 1e-4f);
+            bool Stopped(Vector3 at)
+            {
+                Shape m = me.Moved(at);
+                for (int k = 0; k < obstacles.Count; k++)
+                    if (Shape.Separation(m, obstacles[k]) < floor[k]) return true;
+                return false;
+            }
             if (d == Vector3.zero) return false;
             int n = System.Math.Min(64, System.Math.Max(1, (int)System.Math.Ceiling(d.magnitude / System.Math.Max(0.02f, me.rad))));
             for (int i = 1; i <= n; i++)
             {
-                if (!Blocked(obstacles, me, from + d * (i / (float)n))) continue;
+                if (!Stopped(from + d * (i / (float)n))) continue;
                 float lo = (i - 1) / (float)n, hi = i / (float)n;
                 for (int it = 0; it < 14; it++)
                 {
                     float mid = (lo + hi) * 0.5f;
-                    if (Blocked(obstacles, me, from + d * mid)) hi = mid; else lo = mid;
+                    if (Stopped(from + d * mid)) hi = mid; else lo = mid;
                 }
                 from += d * lo;
                 return true;
