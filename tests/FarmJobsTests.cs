@@ -1,0 +1,263 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static Play;
+using Object = UnityEngine.Object;
+
+public class FarmJobsTests
+{
+    /// <summary>
+    /// A new creative world (the jobs take minutes of game time, in which a normal game's shark eats the
+    /// starting raft; creative keeps the shark passive and the raft anchored) with cheats on (the start's
+    /// --cheats, for the speed keys), the player put on the raft by the game's own spawn point.
+    /// </summary>
+    static Network_Player CheatWorld()
+    {
+        Lobby();
+        GameScene.Cheats = true;
+        try
+        {
+            Network_Player player = NewWorld("CreativeButton");
+            player.SetToValidSpawnPoint();
+            Do("wait 1");
+            return player;
+        }
+        finally { GameScene.Cheats = false; }
+    }
+
+    static Block Foundation(int i) => Object.FindObjectsOfType<Block>().Where(b => b.buildableItem != null && b.buildableItem.UniqueName == "Block_Foundation").ElementAt(i);
+
+    /// <summary>Takes the item in hand with its hotbar key (the first empty slot for null).</summary>
+    static void Hold(Network_Player player, string item)
+    {
+        int slot = Enumerable.Range(0, player.Inventory.hotslotCount).First(i => item == null ? player.Inventory.GetSlot(i).IsEmpty : !player.Inventory.GetSlot(i).IsEmpty && player.Inventory.GetSlot(i).itemInstance.UniqueName == item);
+        Do("press Alpha" + (slot + 1) % 10);
+    }
+
+    /// <summary>Gives the placeable item as the cheat keys do, takes it in hand, aims at a foundation's top and clicks.</summary>
+    static T Place<T>(Network_Player player, string item, int foundation) where T : Component
+    {
+        player.Inventory.AddItem(item, 1);
+        Hold(player, item);
+        Do("look " + PathOf(Foundation(foundation).transform));
+        Do("press Mouse0");
+        Do("frames 2");
+        return Object.FindObjectsOfType<T>().Single(t => t.GetComponent<Block>().buildableItem?.UniqueName == item);
+    }
+
+    static string PathOf(Transform t)
+    {
+        string path = null;
+        for (; t != null; t = t.parent)
+        {
+            string part = t.name;
+            if (t.parent != null)
+            {
+                var same = t.parent.Cast<Transform>().Where(c => c.name == t.name).ToList();
+                if (same.Count > 1) part += "[" + same.IndexOf(t) + "]";
+            }
+            path = path == null ? part : part + "/" + path;
+        }
+        return path;
+    }
+
+    /// <summary>Changes the game's speed with the cheat keys: F8 ten times faster a press, F6 back.</summary>
+    static void Speed(int tens)
+    {
+        for (int i = 0; i < Math.Abs(tens); i++)
+        {
+            Do(tens > 0 ? "press F8" : "press F6");
+            Do("frames 1");
+        }
+    }
+
+    /// <summary>Runs the action with the game sped up, then back at normal speed.</summary>
+    static void Fast(int tens, Action action)
+    {
+        Speed(tens);
+        try { action(); }
+        finally
+        {
+            Speed(-tens);
+            Do("wait 2");
+        }
+    }
+
+    /// <summary>Runs the game in steps until the condition holds (at most the given seconds).</summary>
+    static bool WaitFor(Func<bool> condition, float seconds, float step = 1f)
+    {
+        for (float t = 0; t < seconds && !condition(); t += step)
+            Do("wait " + step.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        return condition();
+    }
+
+    [Fact]
+    public void SeedPlantedInACropplotIsWateredGrowsAndIsHarvested()
+    {
+        Network_Player player = CheatWorld();
+        Cropplot plot = Place<Cropplot>(player, "Placeable_Cropplot", 3);
+        player.Inventory.AddItem("Seed_Flower_Red", 1);
+        player.Inventory.AddItem("Seed_Palm", 1);
+        player.Inventory.AddItem("PlasticCup_Water", 1);
+        player.Inventory.AddItem("Axe", 1);
+        Hold(player, "Seed_Flower_Red");
+        Do("look " + PathOf(plot.transform));
+        Do("press E");
+        Hold(player, "Seed_Palm");
+        Do("press E");
+        Assert.Equal(0, player.Inventory.GetItemCount("Seed_Flower_Red") + player.Inventory.GetItemCount("Seed_Palm"));
+        Plant flower = plot.plantationSlots[0].plant, palm = plot.plantationSlots[1].plant;
+        Assert.IsType<Plant_Palm>(palm);
+
+        Do("wait 5");
+        Assert.Equal(0f, flower.GrowTimer);
+        Hold(player, "PlasticCup_Water");
+        Do("press E");
+        Assert.True(plot.plantationSlots.All(s => s.hasWater));
+        Assert.Equal(1, player.Inventory.GetSelectedHotbarSlot().itemInstance.Uses);
+        Fast(2, () => Assert.True(WaitFor(() => palm.FullyGrown(), 40)));
+        Assert.True(flower.FullyGrown());
+
+        Hold(player, null);
+        Do("look " + PathOf(flower.transform));
+        Do("press E");
+        Assert.Equal(2, player.Inventory.GetItemCount("Seed_Flower_Red"));
+        Assert.Equal(5, player.Inventory.GetItemCount("Color_Red"));
+        Assert.True(flower == null && !plot.plantationSlots[0].busy);
+
+        Hold(player, "Axe");
+        Do("look " + PathOf(palm.transform) + "/Trunk");
+        for (int chop = 0; chop < 2; chop++)
+        {
+            Do("key down Mouse0");
+            Do("wait 2");
+            Do("key up Mouse0");
+        }
+        Assert.Equal(2, player.Inventory.GetItemCount("Plank"));
+        Assert.Equal(1, player.Inventory.GetItemCount("Seed_Palm"));
+        Assert.True(palm == null && !plot.plantationSlots[1].busy);
+    }
+
+    static Vector3 RaftCenter => Object.FindObjectsOfType<Block>().Where(b => b.buildableItem?.UniqueName == "Block_Foundation").Aggregate(Vector3.zero, (sum, b) => sum + b.transform.position / 4f);
+
+    /// <summary>The index (for Place) of the starting foundation furthest along the direction from the raft's centre.</summary>
+    static int FoundationToward(Vector3 direction)
+    {
+        Vector3 center = RaftCenter;
+        var all = Object.FindObjectsOfType<Block>().Where(b => b.buildableItem?.UniqueName == "Block_Foundation").ToList();
+        return all.IndexOf(all.OrderByDescending(b => Vector3.Dot(b.transform.position - center, direction)).First());
+    }
+
+    [Fact]
+    public void CropplotRefusesSaltWaterASeedWhenFullAndAHarvestBeforeGrown()
+    {
+        Network_Player player = CheatWorld();
+        Cropplot plot = Place<Cropplot>(player, "Placeable_Cropplot", 3);
+        player.Inventory.AddItem("Seed_Flower_Red", 3);
+        player.Inventory.AddItem("PlasticCup_SaltWater", 1);
+        Hold(player, "Seed_Flower_Red");
+        Do("look " + PathOf(plot.transform));
+        for (int i = 0; i < 3; i++) { Do("press E"); Do("frames 1"); }
+        Assert.Equal(1, player.Inventory.GetItemCount("Seed_Flower_Red"));
+        Assert.All(plot.plantationSlots, s => Assert.True(s.busy));
+
+        Hold(player, "PlasticCup_SaltWater");
+        Do("press E");
+        Assert.True(plot.SlotsNeedWater());
+        Assert.Equal(1, player.Inventory.GetSelectedHotbarSlot().itemInstance.Uses);
+
+        Plant plant = plot.plantationSlots[0].plant;
+        Hold(player, null);
+        Do("look " + PathOf(plant.transform));
+        Assert.DoesNotContain("Harvest", Do("show"));
+        Do("press E");
+        Assert.True(plant != null && plot.plantationSlots[0].busy);
+        Assert.Equal(0, player.Inventory.GetItemCount("Color_Red"));
+    }
+
+    /// <summary>Puts the player in the sea, 6 m off the raft's corner (away from what the seagulls go for).</summary>
+    static void Swim(Network_Player player)
+    {
+        player.transform.position = RaftCenter + new Vector3(-6f, 0.5f, -6f);
+        Do("wait 1");
+    }
+
+    /// <summary>Puts the player on the raft, the given horizontal distance from the point, toward the raft's centre.</summary>
+    static void StandNear(Network_Player player, Vector3 point, float distance)
+    {
+        Vector3 flat = new Vector3(point.x, RaftCenter.y, point.z);
+        player.transform.position = flat + (RaftCenter - flat).normalized * distance + Vector3.up * 0.9f;
+        Do("frames 2");
+    }
+
+    [Fact]
+    public void SeagullPecksTheCropThenTheScarecrowAndIsKilledForItsFeathers()
+    {
+        Network_Player player = CheatWorld();
+        Seagull gull = Object.FindObjectOfType<Seagull>();
+        Cropplot plot = Place<Cropplot>(player, "Placeable_Cropplot", FoundationToward(new Vector3(1f, 0f, 1f)));
+        player.Inventory.AddItem("Seed_Flower_Red", 2);
+        Hold(player, "Seed_Flower_Red");
+        Do("look " + PathOf(plot.transform));
+        Do("press E");
+        Plant plant = plot.plantationSlots[0].plant;
+        Swim(player);
+        Fast(3, () => Assert.True(WaitFor(() => plant == null, 40)));
+        Assert.False(plot.ContainsCrops);
+        Assert.Equal(0, player.Inventory.GetItemCount("Color_Red"));
+
+        // A scarecrow near the crops takes the seagull's pecks instead (a part a hit).
+        StandNear(player, plot.transform.position, 1f);
+        Scarecrow scarecrow = Place<Scarecrow>(player, "Placeable_Scarecrow", FoundationToward(new Vector3(1f, 0f, -1f)));
+        Hold(player, "Seed_Flower_Red");
+        Do("look " + PathOf(plot.transform));
+        Do("press E");
+        Swim(player);
+        Fast(3, () => Assert.True(WaitFor(() => scarecrow.Health < 3, 40)));
+        Assert.Equal(2, scarecrow.Health);
+        Assert.True(plot.ContainsCrops);
+
+        // Killed with the spear while it sits on the scarecrow; its carcass gives feathers.
+        player.Inventory.AddItem("Spear", 1);
+        Hold(player, "Spear");
+        Speed(3);
+        for (int i = 0; i < 2000 && gull.currentState != SeagullState.Dive; i++) Do("frames 1");
+        Speed(-3);
+        Assert.True(WaitFor(() => gull.Sitting, 10, 0.1f));
+        StandNear(player, gull.transform.position, 2.8f);
+        for (int i = 0; i < 5 && gull.currentState != SeagullState.Dead; i++)
+        {
+            Do("look " + PathOf(gull.transform));
+            Do("press Mouse0");
+            Do("wait 0.8");
+        }
+        Assert.Equal(SeagullState.Dead, gull.currentState);
+        Do("wait 2");
+        Vector3 carcass = gull.transform.position;
+        StandNear(player, carcass, 1.2f);
+        Do("look " + PathOf(gull.transform));
+        Do("press E");
+        Assert.True(2 == player.Inventory.GetItemCount("Feather"), "carcass at " + carcass + ", player at " + player.transform.position);
+        Assert.True(gull == null);
+    }
+
+    [Fact]
+    public void SeagullBroodsANestAndLaysEggsAndFeathersThatArePickedUp()
+    {
+        Network_Player player = CheatWorld();
+        BirdsNest nest = Place<BirdsNest>(player, "Placeable_BirdsNest", FoundationToward(new Vector3(1f, 0f, 1f)));
+        Swim(player);
+        Fast(3, () => Assert.True(WaitFor(() => nest.HasEgg, 60)));
+        Assert.True(nest.HasFeather);
+        int eggs = nest.EggCount, feathers = nest.FeatherCount;
+
+        StandNear(player, nest.transform.position, 1.5f);
+        Hold(player, null);
+        Do("look " + PathOf(nest.transform));
+        Do("press E");
+        Assert.Equal(1, player.Inventory.GetItemCount("Raw_Egg"));
+        Assert.Equal(1, player.Inventory.GetItemCount("Feather"));
+        Assert.Equal((eggs - 1, feathers - 1), (nest.EggCount, nest.FeatherCount));
+    }
+}
