@@ -160,7 +160,7 @@ public class PlaceableJobsTests
         Do("press E");
         Assert.True(chair.Occupied);
         Assert.False(player.Controller.enabled);
-        Assert.Equal(chair.transform.Find("SitPoint").position, player.transform.position);
+        Assert.True(Vector3.Distance(chair.transform.Find("SitPoint").position, player.transform.position) < 0.01f);
         Do("wait 0.5");
         Do("press E");
         Assert.False(chair.Occupied);

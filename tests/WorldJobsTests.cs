@@ -128,7 +128,7 @@ public class WorldJobsTests
         Vector3 before = raft.transform.position, debrisAt = debris.transform.position;
         Cheat("shift");
         Assert.True(raft.transform.position.magnitude < 1f);
-        Assert.Equal(debrisAt.z - before.z, debris.transform.position.z, 0);
+        Assert.InRange(debris.transform.position.z - (debrisAt.z - before.z), -0.5f, 0.5f); // it drifts on while the cheat is typed
     }
 
     [Fact]
