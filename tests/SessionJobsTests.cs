@@ -122,15 +122,26 @@ public class SessionJobsTests
     }
 
     [Fact]
-    public void ADroppedItemReachesTheClientAndALeavingClientIsRemovedOnTheHost()
+    public void ADroppedItemAndAThrownBeachBallReachTheClientAndALeavingClientIsRemovedOnTheHost()
     {
-        var (host, client) = Pair("Drops");
+        var (host, client) = Pair("Drops", true);
         using (host)
         using (client)
         {
             host.Do("press Q");
             Assert.Contains("hotbar: *0:- ", host.Do("show"));
             Until(client, host, s => s.Contains("PickupItem_Networked") && !s.Contains("(inactive)"), "find DropBarrel");
+
+            // Beach ball (42): the host throws it; the client spawns it and its body follows the host's physics.
+            const string Ball = "find " + Locked + "/BeachBall(Clone)/Body\nfind " + Locked;
+            Cheat(host, "give BeachBall 1");
+            host.Do("press Alpha2\npress Alpha1\nkey down Mouse0\nwait 1\nkey up Mouse0\nframes 1");
+            Vector3 Local(Instance game) { string[] at = game.Do(Ball).Split(Locked + "\n"); return Position(at[0], "position: ") - Position(at[1], "position: "); }
+            Vector3 thrown = Local(host);
+            Until(client, host, "Body", Ball);
+            host.Do("wait 2");
+            Assert.True(Vector3.Distance(thrown, Local(host)) > 1f);
+            Until(client, host, s => Vector3.Distance(Local(client), Local(host)) < 0.3f, "show");
 
             client.Do("press Escape");
             client.Do("click " + Pause + "Buttons/ExitToMenuButton");
