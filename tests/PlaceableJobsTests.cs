@@ -196,9 +196,16 @@ public class PlaceableJobsTests
         Do("mouse 30 0");
         Do("key up R");
         Assert.NotEqual(facing, sail.GetNormalizedDirection());
-        Do("wait 0.5");
+        // The open sail turned sideways pushes the raft sideways its way; closed, that drift fades.
+        Raft raft = ComponentManager<Raft>.Value;
+        float side = Mathf.Sign(sail.GetNormalizedDirection().x);
+        Do("wait 2");
+        float sideways = raft.Velocity.x * side;
+        Assert.True(sideways > 0.5f, "sideways drift " + sideways);
         Do("press E");
         Assert.False(sail.open);
+        Do("wait 3");
+        Assert.True(raft.Velocity.x * side < sideways / 2f);
     }
 
     [Fact]
