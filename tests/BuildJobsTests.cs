@@ -18,15 +18,6 @@ public class BuildJobsTests
         Do("press Alpha" + (player.Inventory.allSlots.FindIndex(s => s.GetItemBase()?.UniqueName == item) + 1) % 10);
     }
 
-    /// <summary>The path the typed commands take to an object ("Name[i]" where siblings share a name).</summary>
-    static string PathOf(Transform t)
-    {
-        string part = t.name;
-        if (t.parent == null) return part;
-        var same = t.parent.Cast<Transform>().Where(c => c.name == t.name).ToList();
-        return PathOf(t.parent) + "/" + part + (same.Count > 1 ? "[" + same.IndexOf(t) + "]" : "");
-    }
-
     static Block Foundation(int i) => BlockCreator.GetPlacedBlocks()[i];
 
     /// <summary>Aims at the foundation's top (or side quad) and clicks; returns the block placed, or null.</summary>

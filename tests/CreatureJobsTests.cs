@@ -14,11 +14,7 @@ public class CreatureJobsTests
         Network_Player player;
         try { player = NewWorld(); }
         finally { GameScene.Cheats = false; }
-        Do("key down LeftShift");
-        Do("press Return");
-        Do("key up LeftShift");
-        Do("type Canvas/CheatInput spawn landmark");
-        Do("press Return");
+        Cheat("spawn landmark");
         Do("frames 1");
         Landmark island = Object.FindObjectsOfType<Landmark>().Single(l => l.name.StartsWith("Landmark_Island"));
         AI_StateMachine_Puffer puffer = island.GetComponentInChildren<AI_StateMachine_Puffer>();

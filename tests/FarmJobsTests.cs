@@ -26,15 +26,6 @@ public class FarmJobsTests
         finally { GameScene.Cheats = false; }
     }
 
-    static Block Foundation(int i) => Object.FindObjectsOfType<Block>().Where(b => b.buildableItem != null && b.buildableItem.UniqueName == "Block_Foundation").ElementAt(i);
-
-    /// <summary>Takes the item in hand with its hotbar key (the first empty slot for null).</summary>
-    static void Hold(Network_Player player, string item)
-    {
-        int slot = Enumerable.Range(0, player.Inventory.hotslotCount).First(i => item == null ? player.Inventory.GetSlot(i).IsEmpty : !player.Inventory.GetSlot(i).IsEmpty && player.Inventory.GetSlot(i).itemInstance.UniqueName == item);
-        Do("press Alpha" + (slot + 1) % 10);
-    }
-
     /// <summary>Gives the placeable item as the cheat keys do, takes it in hand, aims at a foundation's top and clicks.</summary>
     static T Place<T>(Network_Player player, string item, int foundation) where T : Component
     {
@@ -44,22 +35,6 @@ public class FarmJobsTests
         Do("press Mouse0");
         Do("frames 2");
         return Object.FindObjectsOfType<T>().Single(t => t.GetComponent<Block>().buildableItem?.UniqueName == item);
-    }
-
-    static string PathOf(Transform t)
-    {
-        string path = null;
-        for (; t != null; t = t.parent)
-        {
-            string part = t.name;
-            if (t.parent != null)
-            {
-                var same = t.parent.Cast<Transform>().Where(c => c.name == t.name).ToList();
-                if (same.Count > 1) part += "[" + same.IndexOf(t) + "]";
-            }
-            path = path == null ? part : part + "/" + path;
-        }
-        return path;
     }
 
     /// <summary>Changes the game's speed with the cheat keys: F8 ten times faster a press, F6 back.</summary>

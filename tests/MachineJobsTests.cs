@@ -6,17 +6,6 @@ using Object = UnityEngine.Object;
 
 public class MachineJobsTests
 {
-    // A new world with the player standing on the first foundation.
-    static Network_Player OnRaft()
-    {
-        Network_Player player = NewWorld();
-        player.transform.position = Foundation(0).transform.position + Vector3.up * 1.2f;
-        Do("frames 5");
-        return player;
-    }
-
-    static Block Foundation(int i) => Object.FindObjectsOfType<Block>().Where(b => b.buildableItem != null && b.buildableItem.UniqueName == "Block_Foundation").ElementAt(i);
-
     // Gives the placeable item, takes it in hand, aims at a foundation's top and clicks, as a player places it.
     static T Place<T>(Network_Player player, string item, int foundation) where T : Component
     {
@@ -28,28 +17,6 @@ public class MachineJobsTests
         Do("press Mouse0");
         Do("frames 2");
         return Object.FindObjectsOfType<T>().Except(before).Single(t => t.GetComponentInParent<Block>().buildableItem?.UniqueName == item);
-    }
-
-    static void Hold(Network_Player player, string item)
-    {
-        int slot = Enumerable.Range(0, player.Inventory.hotslotCount).First(i => item == null ? player.Inventory.GetSlot(i).IsEmpty : !player.Inventory.GetSlot(i).IsEmpty && player.Inventory.GetSlot(i).itemInstance.UniqueName == item);
-        Do("press Alpha" + (slot + 1));
-    }
-
-    static string PathOf(Transform t)
-    {
-        string path = null;
-        for (; t != null; t = t.parent)
-        {
-            string part = t.name;
-            if (t.parent != null)
-            {
-                var same = t.parent.Cast<Transform>().Where(c => c.name == t.name).ToList();
-                if (same.Count > 1) part += "[" + same.IndexOf(t) + "]";
-            }
-            path = path == null ? part : part + "/" + path;
-        }
-        return path;
     }
 
     [Fact]

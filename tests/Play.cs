@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Steamworks;
 using UnityEngine;
 using Xunit;
@@ -68,4 +69,41 @@ public static class Play
     }
 
     public static T Find<T>(string path) where T : Component => GameObject.Find(path).GetComponent<T>();
+
+    /// <summary>The path the typed commands take to an object ("Name[i]" where siblings share a name).</summary>
+    public static string PathOf(Transform t)
+    {
+        string part = t.name;
+        if (t.parent == null) return part;
+        var same = t.parent.Cast<Transform>().Where(c => c.name == t.name).ToList();
+        return PathOf(t.parent) + "/" + part + (same.Count > 1 ? "[" + same.IndexOf(t) + "]" : "");
+    }
+
+    public static Block Foundation(int i) => UnityEngine.Object.FindObjectsOfType<Block>().Where(b => b.buildableItem != null && b.buildableItem.UniqueName == "Block_Foundation").ElementAt(i);
+
+    /// <summary>A new world with the player standing on the first foundation.</summary>
+    public static Network_Player OnRaft()
+    {
+        Network_Player player = NewWorld();
+        player.transform.position = Foundation(0).transform.position + Vector3.up * 1.2f;
+        Do("frames 5");
+        return player;
+    }
+
+    /// <summary>Takes the item in hand with its hotbar key (the first empty slot for null).</summary>
+    public static void Hold(Network_Player player, string item)
+    {
+        int slot = Enumerable.Range(0, player.Inventory.hotslotCount).First(i => item == null ? player.Inventory.GetSlot(i).IsEmpty : !player.Inventory.GetSlot(i).IsEmpty && player.Inventory.GetSlot(i).itemInstance.UniqueName == item);
+        Do("press Alpha" + (slot + 1) % 10);
+    }
+
+    /// <summary>Types a line into the cheat console (Shift+Enter, text, Enter).</summary>
+    public static void Cheat(string line)
+    {
+        Do("key down LeftShift");
+        Do("press Return");
+        Do("key up LeftShift");
+        Do("type Canvas/CheatInput " + line);
+        Do("press Return");
+    }
 }

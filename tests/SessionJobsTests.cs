@@ -374,15 +374,6 @@ public class SessionJobsTests
         finally { GameScene.Cheats = false; }
     }
 
-    static void Cheat(string line)
-    {
-        Do("key down LeftShift");
-        Do("press Return");
-        Do("key up LeftShift");
-        Do("type Canvas/CheatInput " + line);
-        Do("press Return");
-    }
-
     [Fact]
     public void BuildingCountsStatsAndUnlocksAchievementsStoredThroughSteam()
     {
@@ -435,14 +426,14 @@ public class SessionJobsTests
         Assert.Equal(MenuType.None, CanvasHelper.ActiveMenu);
 
         player = CheatWorld();
-        Cheat("give Plank 5");
+        Play.Cheat("give Plank 5");
         Assert.Equal(5, player.Inventory.GetItemCount("Plank"));
-        Cheat("set hunger 0.5");
+        Play.Cheat("set hunger 0.5");
         Assert.Equal(0.5f, player.Stats.stat_hunger.NormalValue, 2);
-        Cheat("spawn landmark");
+        Play.Cheat("spawn landmark");
         Assert.Contains(WorldManager.AllLandmarks, l => l.gameObject.activeInHierarchy);
         SteamUserStats.SetAchievement("ach_survivor_day");
-        Cheat("reset achievements");
+        Play.Cheat("reset achievements");
         Assert.True(SteamUserStats.GetAchievement("ach_survivor_day", out bool unlocked) && !unlocked);
         Do("press F1");
         Assert.True(player.Inventory.GetItemCount("Scrap") > 0);

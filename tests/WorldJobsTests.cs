@@ -29,16 +29,6 @@ public class WorldJobsTests
         Do("press Alpha" + (index + 1) % 10);
     }
 
-    /// <summary>Types a line into the cheat console (Shift+Enter, text, Enter).</summary>
-    static void Cheat(string line)
-    {
-        Do("key down LeftShift");
-        Do("press Return");
-        Do("key up LeftShift");
-        Do("type Canvas/CheatInput " + line);
-        Do("press Return");
-    }
-
     static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
 
     [Fact]
