@@ -11,13 +11,6 @@ public class BuildJobsTests
 
     const string Research = "Canvas/InventoryParent/Inventory_ResearchTable/";
 
-    /// <summary>Adds the item as the cheat keys do and takes it in hand with its hotbar key.</summary>
-    static void Hold(Network_Player player, string item, int amount = 1)
-    {
-        player.Inventory.AddItem(item, amount);
-        Do("press Alpha" + (player.Inventory.allSlots.FindIndex(s => s.GetItemBase()?.UniqueName == item) + 1) % 10);
-    }
-
     static Block Foundation(int i) => BlockCreator.GetPlacedBlocks()[i];
 
     /// <summary>Aims at the foundation's top (or side quad) and clicks; returns the block placed, or null.</summary>
@@ -97,7 +90,7 @@ public class BuildJobsTests
     {
         Network_Player player = NewWorld();
         player.Inventory.AddItem("Plank", 3);
-        Hold(player, "Hammer");
+        Hold(player, "Hammer", 1);
         BuildMenu("Block_Wall");
         Transform top = Foundation(1).transform.Find("Quad_Top");
         Do("look " + PathOf(top));
@@ -122,7 +115,7 @@ public class BuildJobsTests
     public void BuildingIsRefusedWhereABlockIsAndWithoutTheCost()
     {
         Network_Player player = NewWorld();
-        Hold(player, "Hammer");
+        Hold(player, "Hammer", 1);
         // Aimed where a foundation already is: no ghost, nothing built.
         Assert.Null(PlaceOn(Foundation(0).transform.Find("Quad_Side")));
         Assert.False(player.BlockCreator.selectedBlock.gameObject.activeSelf);
@@ -139,7 +132,7 @@ public class BuildJobsTests
     public void HoldingRemoveOnAPlaceableGivesBackHalfItsCost()
     {
         Network_Player player = NewWorld();
-        Hold(player, "Placeable_Chair");
+        Hold(player, "Placeable_Chair", 1);
         Block chair = PlaceOn(Foundation(1).transform.Find("Quad_Top"));
         Assert.Equal(0, player.Inventory.GetItemCount("Placeable_Chair"));
         Do("look " + PathOf(chair.transform));
@@ -155,7 +148,7 @@ public class BuildJobsTests
     public void HammerRepairsADamagedFoundationForItsCost()
     {
         Network_Player player = NewWorld();
-        Hold(player, "Hammer");
+        Hold(player, "Hammer", 1);
         Block foundation = Foundation(1);
         foundation.Damage(50);
         Do("look " + PathOf(foundation.transform));
@@ -173,7 +166,7 @@ public class BuildJobsTests
     {
         Network_Player player = NewWorld();
         player.Inventory.AddItem("Color_Red", 2);
-        Hold(player, "PaintBrush");
+        Hold(player, "PaintBrush", 1);
         Do("key down Mouse1");
         Do("frames 1");
         ColorButton red = Object.FindObjectsOfType<ColorButton>().Single(b => b.colorValues.name == "Paint_Red");
@@ -193,7 +186,7 @@ public class BuildJobsTests
     public void APlacedSignTakesTheWrittenTextCutToItsLineLength()
     {
         Network_Player player = NewWorld();
-        Hold(player, "Placeable_Sign");
+        Hold(player, "Placeable_Sign", 1);
         TextWriterObject sign = PlaceOn(Foundation(1).transform.Find("Quad_Top")).GetComponent<TextWriterObject>();
         Assert.Equal(MenuType.TextWriter, CanvasHelper.ActiveMenu);
         Do("type Canvas/TextWriterMenu/InputField Welcome aboard the raft");
@@ -208,7 +201,7 @@ public class BuildJobsTests
     {
         Network_Player player = NewWorld();
         Give(player, ("Scrap", 4), ("Nail", 4));
-        Hold(player, "Hammer");
+        Hold(player, "Hammer", 1);
         BuildMenu("Block_Reinforcement");
         Block foundation = Foundation(1);
         Assert.NotNull(PlaceOn(foundation.transform.Find("Quad_Top")));
@@ -223,7 +216,7 @@ public class BuildJobsTests
     {
         Network_Player player = NewWorld();
         Give(player, ("Scrap", 2), ("MetalIngot", 1));
-        Hold(player, "Placeable_ResearchTable");
+        Hold(player, "Placeable_ResearchTable", 1);
         Block table = PlaceOn(Foundation(1).transform.Find("Quad_Top"));
         Do("look " + PathOf(table.transform));
         Do("press E");

@@ -7,36 +7,6 @@ using Object = UnityEngine.Object;
 
 public class FarmJobsTests
 {
-    /// <summary>
-    /// A new creative world (the jobs take minutes of game time, in which a normal game's shark eats the
-    /// starting raft; creative keeps the shark passive and the raft anchored) with cheats on (the start's
-    /// --cheats, for the speed keys), the player put on the raft by the game's own spawn point.
-    /// </summary>
-    static Network_Player CheatWorld()
-    {
-        Lobby();
-        GameScene.Cheats = true;
-        try
-        {
-            Network_Player player = NewWorld("CreativeButton");
-            player.SetToValidSpawnPoint();
-            Do("wait 1");
-            return player;
-        }
-        finally { GameScene.Cheats = false; }
-    }
-
-    /// <summary>Gives the placeable item as the cheat keys do, takes it in hand, aims at a foundation's top and clicks.</summary>
-    static T Place<T>(Network_Player player, string item, int foundation) where T : Component
-    {
-        player.Inventory.AddItem(item, 1);
-        Hold(player, item);
-        Do("look " + PathOf(Foundation(foundation).transform));
-        Do("press Mouse0");
-        Do("frames 2");
-        return Object.FindObjectsOfType<T>().Single(t => t.GetComponent<Block>().buildableItem?.UniqueName == item);
-    }
-
     /// <summary>Changes the game's speed with the cheat keys: F8 ten times faster a press, F6 back.</summary>
     static void Speed(int tens)
     {
@@ -59,18 +29,10 @@ public class FarmJobsTests
         }
     }
 
-    /// <summary>Runs the game in steps until the condition holds (at most the given seconds).</summary>
-    static bool WaitFor(Func<bool> condition, float seconds, float step = 1f)
-    {
-        for (float t = 0; t < seconds && !condition(); t += step)
-            Do("wait " + step.ToString(System.Globalization.CultureInfo.InvariantCulture));
-        return condition();
-    }
-
     [Fact]
     public void SeedPlantedInACropplotIsWateredGrowsAndIsHarvested()
     {
-        Network_Player player = CheatWorld();
+        Network_Player player = CheatWorld("CreativeButton");
         Cropplot plot = Place<Cropplot>(player, "Placeable_Cropplot", 3);
         player.Inventory.AddItem("Seed_Flower_Red", 1);
         player.Inventory.AddItem("Seed_Palm", 1);
@@ -127,7 +89,7 @@ public class FarmJobsTests
     [Fact]
     public void CropplotRefusesSaltWaterASeedWhenFullAndAHarvestBeforeGrown()
     {
-        Network_Player player = CheatWorld();
+        Network_Player player = CheatWorld("CreativeButton");
         Cropplot plot = Place<Cropplot>(player, "Placeable_Cropplot", 3);
         player.Inventory.AddItem("Seed_Flower_Red", 3);
         player.Inventory.AddItem("PlasticCup_SaltWater", 1);
@@ -169,7 +131,7 @@ public class FarmJobsTests
     [Fact]
     public void SeagullPecksTheCropThenTheScarecrowAndIsKilledForItsFeathers()
     {
-        Network_Player player = CheatWorld();
+        Network_Player player = CheatWorld("CreativeButton");
         Seagull gull = Object.FindObjectOfType<Seagull>();
         Cropplot plot = Place<Cropplot>(player, "Placeable_Cropplot", FoundationToward(new Vector3(1f, 0f, 1f)));
         player.Inventory.AddItem("Seed_Flower_Red", 2);
@@ -219,7 +181,7 @@ public class FarmJobsTests
     [Fact]
     public void SeagullBroodsANestAndLaysEggsAndFeathersThatArePickedUp()
     {
-        Network_Player player = CheatWorld();
+        Network_Player player = CheatWorld("CreativeButton");
         BirdsNest nest = Place<BirdsNest>(player, "Placeable_BirdsNest", FoundationToward(new Vector3(1f, 0f, 1f)));
         Swim(player);
         Fast(3, () => Assert.True(WaitFor(() => nest.HasEgg, 60)));

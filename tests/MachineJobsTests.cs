@@ -6,19 +6,6 @@ using Object = UnityEngine.Object;
 
 public class MachineJobsTests
 {
-    // Gives the placeable item, takes it in hand, aims at a foundation's top and clicks, as a player places it.
-    static T Place<T>(Network_Player player, string item, int foundation) where T : Component
-    {
-        T[] before = Object.FindObjectsOfType<T>();
-        player.Inventory.AddItem(item, 1);
-        Hold(player, item);
-        Do("look " + PathOf(Foundation(foundation).transform));
-        Do("frames 2");
-        Do("press Mouse0");
-        Do("frames 2");
-        return Object.FindObjectsOfType<T>().Except(before).Single(t => t.GetComponentInParent<Block>().buildableItem?.UniqueName == item);
-    }
-
     [Fact]
     public void WaterExtractorFilledWithCupAndThatchGivesWaterWhenHeld()
     {
@@ -256,11 +243,5 @@ public class MachineJobsTests
         Do("press E");
         Assert.False(reciever.battery.On);
         Assert.Contains("The battery is empty", Do("show"));
-    }
-
-    static bool WaitFor(System.Func<bool> done, float seconds)
-    {
-        for (float t = 0; t < seconds && !done(); t += 0.5f) Do("wait 0.5");
-        return done();
     }
 }

@@ -8,18 +8,6 @@ public class PlaceableJobsTests
 {
     const string Pivot = "Raft/Buoyancy/BuoyancyPivot/LockedPivot/";
 
-    // Gives the placeable item, takes it in hand, aims at a foundation's top and clicks, as a player places it.
-    static T Place<T>(Network_Player player, string item, int foundation) where T : Component
-    {
-        player.Inventory.AddItem(item, 1);
-        int slot = Enumerable.Range(0, player.Inventory.hotslotCount).First(i => !player.Inventory.GetSlot(i).IsEmpty && player.Inventory.GetSlot(i).itemInstance.UniqueName == item);
-        Do("press Alpha" + (slot + 1));
-        Do("look " + PathOf(Foundation(foundation).transform));
-        Do("press Mouse0");
-        Do("frames 2");
-        return Object.FindObjectsOfType<T>().Single(t => t.GetComponent<Block>().buildableItem?.UniqueName == item);
-    }
-
     // Drags the items of one slot onto another with the mouse.
     static void Drag(Slot from, Slot to)
     {

@@ -90,11 +90,50 @@ public static class Play
         return player;
     }
 
-    /// <summary>Takes the item in hand with its hotbar key (the first empty slot for null).</summary>
-    public static void Hold(Network_Player player, string item)
+    /// <summary>
+    /// A new world with cheats on (the start's --cheats), the player put on the raft by the game's own spawn point.
+    /// A creative world keeps the shark passive and the raft anchored through minutes of game time.
+    /// </summary>
+    public static Network_Player CheatWorld(string modeButton = "NormalButton")
     {
+        Lobby();
+        GameScene.Cheats = true;
+        try
+        {
+            Network_Player player = NewWorld(modeButton);
+            player.SetToValidSpawnPoint();
+            Do("wait 1");
+            return player;
+        }
+        finally { GameScene.Cheats = false; }
+    }
+
+    /// <summary>Takes the item in hand with its hotbar key (the first empty slot for null), first adding the given amount as the cheat keys do.</summary>
+    public static void Hold(Network_Player player, string item, int give = 0)
+    {
+        if (give > 0) player.Inventory.AddItem(item, give);
         int slot = Enumerable.Range(0, player.Inventory.hotslotCount).First(i => item == null ? player.Inventory.GetSlot(i).IsEmpty : !player.Inventory.GetSlot(i).IsEmpty && player.Inventory.GetSlot(i).itemInstance.UniqueName == item);
         Do("press Alpha" + (slot + 1) % 10);
+    }
+
+    /// <summary>Gives the placeable item, takes it in hand, aims at a foundation's top and clicks, as a player places it.</summary>
+    public static T Place<T>(Network_Player player, string item, int foundation) where T : Component
+    {
+        T[] before = UnityEngine.Object.FindObjectsOfType<T>();
+        Hold(player, item, 1);
+        Do("look " + PathOf(Foundation(foundation).transform));
+        Do("frames 2");
+        Do("press Mouse0");
+        Do("frames 2");
+        return UnityEngine.Object.FindObjectsOfType<T>().Except(before).Single(t => t.GetComponentInParent<Block>().buildableItem?.UniqueName == item);
+    }
+
+    /// <summary>Runs the game in steps until the condition holds (at most the given seconds).</summary>
+    public static bool WaitFor(Func<bool> condition, float seconds, float step = 1f)
+    {
+        for (float t = 0; t < seconds && !condition(); t += step)
+            Do("wait " + step.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        return condition();
     }
 
     /// <summary>Types a line into the cheat console (Shift+Enter, text, Enter).</summary>

@@ -4,17 +4,10 @@ using static Play;
 
 public class PlayerJobsTests
 {
-    static string PathOf(Component c)
-    {
-        string path = c.name;
-        for (Transform t = c.transform.parent; t != null; t = t.parent) path = t.name + "/" + path;
-        return path;
-    }
-
     // Drags a slot's stack (or half of it with the right button) onto another slot, as the pointer does.
     static void Drag(Slot from, Slot to, bool right = false)
     {
-        string a = PathOf(from), b = PathOf(to);
+        string a = PathOf(from.transform), b = PathOf(to.transform);
         Do("enter " + a);
         Do((right ? "rdown " : "down ") + a);
         Do("exit " + a);
@@ -46,13 +39,13 @@ public class PlayerJobsTests
         Assert.Equal("Plankx10", Slot(a));
         Assert.Equal("-", Slot(b));
         Do("key down LeftShift");
-        Do("down " + PathOf(a));
-        Do("up " + PathOf(a));
+        Do("down " + PathOf(a.transform));
+        Do("up " + PathOf(a.transform));
         Do("key up LeftShift");
         Assert.Equal("-", Slot(a));
         Assert.Equal("Plankx10", Slot(hot1));
         Drag(inv.GetSlot(0), b);
-        Do("enter " + PathOf(b));
+        Do("enter " + PathOf(b.transform));
         Do("press Q");
         Assert.Equal("-", Slot(b));
         Do("press Tab");
@@ -78,7 +71,7 @@ public class PlayerJobsTests
         Do("wait 0.5");
         Assert.Equal(0, p.Inventory.GetItemCount("Plank"));
         PickupItem dropped = Assert.Single(Object.FindObjectsOfType<PickupItem>(), i => i.gameObject.activeInHierarchy && i.itemInstance?.UniqueName == "Plank");
-        Do("look " + PathOf(dropped));
+        Do("look " + PathOf(dropped.transform));
         Assert.Contains("[E] Pick up Plank", Do("show"));
         Do("press E");
         Assert.Equal(3, p.Inventory.GetItemCount("Plank"));

@@ -248,12 +248,17 @@ public class SessionJobsTests
     static string WorldFile(string name) => SaveAndLoad.WorldPath + name + ".rgd";
 
     [Fact]
-    public void LoadWorldListsNewestFirstAndRestoresTheWorldAndTheUser()
+    public void LoadWorldListsNewestFirstAndBringsBackBlocksStorageWorldStateAndTheUser()
     {
         Network_Player player = NewWorld();
         string first = SaveAndLoad.CurrentGameFileName;
-        player.Inventory.AddItem("Plank", 7);
-        int blocks = BlockCreator.GetPlacedBlocks().Count;
+        player.BlockCreator.CreateBlock(ItemManager.GetItemByName("Block_Foundation"), new Vector3(0f, 0f, 7.5f), Vector3.zero, DPS.None, false, 0);
+        Block storage = player.BlockCreator.CreateBlock(ItemManager.GetItemByName("Placeable_Storage_Small"), new Vector3(0f, 0.5f, 0f), Vector3.zero, DPS.None, false, 0);
+        storage.GetComponent<Storage_Small>().GetInventoryReference().AddItem("Rope", 4);
+        player.Inventory.AddItem("Stone", 3);
+        WorldManager.DayCounter = 4;
+        Guid guid = SaveAndLoad.WorldGuid;
+        Dictionary<string, int> kinds = BlockKinds();
         NewWorld();
         string second = SaveAndLoad.CurrentGameFileName;
         Lobby();
@@ -268,8 +273,12 @@ public class SessionJobsTests
 
         Assert.Equal("Game", Scene);
         Assert.Equal(first, SaveAndLoad.CurrentGameFileName);
-        Assert.Equal(7, ComponentManager<Network_Player>.Value.Inventory.GetItemCount("Plank"));
-        Assert.Equal(blocks, BlockCreator.GetPlacedBlocks().Count);
+        Assert.Equal(guid, SaveAndLoad.WorldGuid);
+        Assert.Equal(4, WorldManager.DayCounter);
+        Assert.Equal(kinds, BlockKinds());
+        Storage_Small restored = Object.FindObjectsOfType<Storage_Small>().Single();
+        Assert.Equal(4, restored.GetInventoryReference().GetItemCount("Rope"));
+        Assert.Equal(3, ComponentManager<Network_Player>.Value.Inventory.GetItemCount("Stone"));
     }
 
     [Fact]
@@ -364,14 +373,6 @@ public class SessionJobsTests
             Assert.Equal(InitiateResult.Fail_MissmatchAppBuildID, JoinAnswer(other));
         }
         finally { Settings.AppBuildID = SteamApps.GetAppBuildId(); }
-    }
-
-    static Network_Player CheatWorld()
-    {
-        Lobby();
-        GameScene.Cheats = true;
-        try { return NewWorld(); }
-        finally { GameScene.Cheats = false; }
     }
 
     [Fact]
@@ -498,32 +499,4 @@ public class SessionJobsTests
 
     static Dictionary<string, int> BlockKinds() => BlockCreator.GetPlacedBlocks().Where(b => b != null)
         .GroupBy(b => b.buildableItem.UniqueName).ToDictionary(g => g.Key, g => g.Count());
-
-    [Fact]
-    public void ASavedWorldBringsBackBlocksStorageWorldStateAndTheUser()
-    {
-        Network_Player player = NewWorld();
-        string name = SaveAndLoad.CurrentGameFileName;
-        player.BlockCreator.CreateBlock(ItemManager.GetItemByName("Block_Foundation"), new Vector3(0f, 0f, 7.5f), Vector3.zero, DPS.None, false, 0);
-        Block storage = player.BlockCreator.CreateBlock(ItemManager.GetItemByName("Placeable_Storage_Small"), new Vector3(0f, 0.5f, 0f), Vector3.zero, DPS.None, false, 0);
-        storage.GetComponent<Storage_Small>().GetInventoryReference().AddItem("Rope", 4);
-        player.Inventory.AddItem("Stone", 3);
-        WorldManager.DayCounter = 4;
-        Guid guid = SaveAndLoad.WorldGuid;
-        Dictionary<string, int> kinds = BlockKinds();
-        Lobby();
-
-        Do("click " + Menu + "MainButtons/LoadGameButton");
-        Assert.Contains("\"" + name + " | ", Do("find " + Menu + "LoadGameBox/Scroll/Content/LoadGame_Selection[0]"));
-        Do("click " + Menu + "LoadGameBox/Scroll/Content/LoadGame_Selection[0]");
-        Do("click " + Menu + "LoadGameBox/LoadButton");
-        Do("wait 1");
-
-        Assert.Equal(guid, SaveAndLoad.WorldGuid);
-        Assert.Equal(4, WorldManager.DayCounter);
-        Assert.Equal(kinds, BlockKinds());
-        Storage_Small restored = Object.FindObjectsOfType<Storage_Small>().Single();
-        Assert.Equal(4, restored.GetInventoryReference().GetItemCount("Rope"));
-        Assert.Equal(3, ComponentManager<Network_Player>.Value.Inventory.GetItemCount("Stone"));
-    }
 }

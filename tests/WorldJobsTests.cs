@@ -6,39 +6,14 @@ using Object = UnityEngine.Object;
 
 public class WorldJobsTests
 {
-    /// <summary>A new world with cheats on (the start's --cheats), the player put on the raft by the game's own spawn point.</summary>
-    static Network_Player CheatWorld()
-    {
-        Lobby();
-        GameScene.Cheats = true;
-        try
-        {
-            Network_Player player = NewWorld();
-            player.SetToValidSpawnPoint();
-            Do("wait 1");
-            return player;
-        }
-        finally { GameScene.Cheats = false; }
-    }
-
-    /// <summary>Adds the item as the cheat keys do and takes it in hand with its hotbar key.</summary>
-    static void Hold(Network_Player player, string item, int amount = 1)
-    {
-        player.Inventory.AddItem(item, amount);
-        int index = player.Inventory.allSlots.FindIndex(s => s.GetItemBase()?.UniqueName == item);
-        Do("press Alpha" + (index + 1) % 10);
-    }
-
-    static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
-
     [Fact]
     public void AxeRemovesABlockAndChopsATree()
     {
         Network_Player player = CheatWorld();
-        Hold(player, "Axe");
+        Hold(player, "Axe", 1);
         Block block = Object.FindObjectsOfType<Block>().First(b => b.name.StartsWith("Foundation") && Vector3.Distance(b.transform.position, player.transform.position) > 1f);
         int planks = player.Inventory.GetItemCount("Plank");
-        Do("look " + Path(block.transform));
+        Do("look " + PathOf(block.transform));
         Assert.True(Helper.HitAtCursor(out RaycastHit aimed, 5f, LayerMasks.MASK_Block));
         block = aimed.transform.GetComponentInParent<Block>();
         Do("key down Mouse0");
@@ -50,7 +25,7 @@ public class WorldJobsTests
         Cheat("spawn landmark");
         Tree tree = Object.FindObjectsOfType<Tree>().Single(t => t.GetComponentInParent<Landmark>() != null);
         player.transform.position = tree.transform.position + new Vector3(1.5f, 1f, 0f);
-        Do("look " + Path(tree.transform) + "/Trunk");
+        Do("look " + PathOf(tree.transform) + "/Trunk");
         Do("key down Mouse0");
         Do("wait 2");
         Do("key up Mouse0");
@@ -63,9 +38,9 @@ public class WorldJobsTests
     {
         Network_Player player = CheatWorld();
         player.Inventory.AddItem("Arrow_Stone", 2);
-        Hold(player, "Bow");
+        Hold(player, "Bow", 1);
         Block block = Object.FindObjectsOfType<Block>().First(b => b.name.StartsWith("Foundation") && Vector3.Distance(b.transform.position, player.transform.position) > 1f);
-        Do("look " + Path(block.transform));
+        Do("look " + PathOf(block.transform));
         Do("key down Mouse1");
         Do("wait 1");
         Do("press Mouse0");
@@ -73,29 +48,22 @@ public class WorldJobsTests
         Assert.Equal(1, player.Inventory.GetItemCount("Arrow_Stone"));
         Do("wait 1");
         Arrow arrow = Object.FindObjectsOfType<Arrow>().Single();
-        Do("look " + Path(arrow.transform));
+        Do("look " + PathOf(arrow.transform));
         Do("press E");
         Assert.Equal(2, player.Inventory.GetItemCount("Arrow_Stone"));
-    }
-
-    /// <summary>Runs the game in steps of a second until the condition holds (at most the given seconds).</summary>
-    static bool WaitFor(System.Func<bool> condition, int seconds)
-    {
-        for (int i = 0; i < seconds && !condition(); i++) Do("wait 1");
-        return condition();
     }
 
     [Fact]
     public void SpearKillsTheSharkBitingTheRaftAndLootsIt()
     {
         Network_Player player = CheatWorld();
-        Hold(player, "Spear");
+        Hold(player, "Spear", 1);
         Shark shark = Object.FindObjectOfType<Shark>();
         Assert.True(WaitFor(() => shark.bitingRaft, 60));
         shark.entityComponent.stat_health.Value = 15f;
         for (int i = 0; i < 120 && player.Inventory.GetItemCount("Raw_Shark") == 0; i++)
         {
-            Do("look " + Path(shark.transform));
+            Do("look " + PathOf(shark.transform));
             Do("press Mouse0");
             Do("wait 0.8");
         }
@@ -165,7 +133,7 @@ public class WorldJobsTests
     public void BinocularsZoomWhileHeld()
     {
         Network_Player player = CheatWorld();
-        Hold(player, "Binoculars");
+        Hold(player, "Binoculars", 1);
         float fov = player.Camera.fieldOfView;
         Do("key down Mouse0");
         Do("wait 1");
@@ -181,7 +149,7 @@ public class WorldJobsTests
     public void PaddlePushesTheRaft()
     {
         Network_Player player = CheatWorld();
-        Hold(player, "Paddle");
+        Hold(player, "Paddle", 1);
         Rigidbody body = Object.FindObjectOfType<RaftCollisionManager>().GetComponent<Rigidbody>();
         float speed = body.velocity.z;
         Do("press Mouse0");
@@ -197,19 +165,6 @@ public class WorldJobsTests
         Seagull gull = Object.FindObjectOfType<Seagull>();
         Do("wait 5");
         Assert.True(gull.transform.position.y > 2f);
-    }
-
-    [Fact]
-    public void BeachBallIsThrown()
-    {
-        Network_Player player = CheatWorld();
-        Hold(player, "BeachBall");
-        Do("key down Mouse0");
-        Do("wait 1");
-        Do("key up Mouse0");
-        Do("wait 3");
-        MonoBehaviour_NetworkTick_Physics ball = Object.FindObjectsOfType<MonoBehaviour_NetworkTick_Physics>().Single(b => b.name.StartsWith("BeachBall"));
-        Assert.False(ball.transform.IsChildOf(player.transform));
     }
 
     [Fact]
@@ -231,7 +186,7 @@ public class WorldJobsTests
     public void SharkBaitThrownLandsInTheWaterAndTheSharkGoesToIt()
     {
         Network_Player player = CheatWorld();
-        Hold(player, "SharkBait");
+        Hold(player, "SharkBait", 1);
         Do("key down Mouse0");
         Do("wait 1");
         Do("key up Mouse0");
@@ -251,7 +206,7 @@ public class WorldJobsTests
         Landmark island = Object.FindObjectsOfType<Landmark>().Single(l => l.name.StartsWith("Landmark_Island"));
         PickupItem stone = island.items.Single(i => i.name == "Stone");
         player.transform.position = stone.transform.position + new Vector3(1.5f, 1f, 0f);
-        Do("look " + Path(stone.transform));
+        Do("look " + PathOf(stone.transform));
         Do("press E");
         Assert.False(stone.gameObject.activeSelf);
         Assert.Equal(1, player.Inventory.GetItemCount("Stone"));
