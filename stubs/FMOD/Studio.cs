@@ -84,13 +84,6 @@ namespace FMOD.Studio
 		public RESULT triggerCue() => Do(s => s.cuesTriggered++);
 
 		public RESULT setParameterValue(string name, float value) => Do(s => s.parameters[name] = value);
-
-		public RESULT getParameterValue(string name, out float value, out float finalvalue)
-		{
-			State s = Get();
-			value = finalvalue = s != null && s.parameters.TryGetValue(name, out float v) ? v : 0f;
-			return s == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
-		}
 	}
 
 	public struct VCA
@@ -102,12 +95,6 @@ namespace FMOD.Studio
 		public RESULT setVolume(float volume)
 		{
 			volumes[path] = volume;
-			return RESULT.OK;
-		}
-
-		public RESULT getVolume(out float volume)
-		{
-			if (!volumes.TryGetValue(path, out volume)) volume = 1f;
 			return RESULT.OK;
 		}
 	}

@@ -16,8 +16,6 @@ namespace I2.Loc
 
 		static Dictionary<string, string> terms;
 
-		public static string CurrentLanguage => "English";
-
 		public static string CurrentLanguageCode => "en";
 
 		/// <summary>The term's text, or null when there is no such term.</summary>

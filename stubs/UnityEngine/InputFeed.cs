@@ -16,7 +16,6 @@ namespace UnityEngine
         public static void Press(KeyCode key) => pressed.Add(key);
         public static void MoveMouse(float deltaX, float deltaY) { dx += deltaX; dy += deltaY; }
         public static void Scroll(float amount) => scroll += amount;
-        public static void SetMousePosition(Vector3 position) => mousePosition = position;
         public static void Type(string text) => typed += text;
 
         internal static void Reset()

@@ -20,7 +20,6 @@ namespace UnityEngine
         public static implicit operator LayerMask(int mask) => new LayerMask { m_Mask = mask };
 
         public static int NameToLayer(string layerName) => string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(names, layerName);
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? names[layer] : "";
         public static int GetMask(params string[] layerNames)
         {
             int mask = 0;

@@ -7,11 +7,9 @@ namespace UnityEngine
         internal static bool inFixedStep;
         internal static float frameDelta, levelLoadTime;
         public static float deltaTime => inFixedStep ? fixedDeltaTime : frameDelta * scale;
-        public static float unscaledDeltaTime => frameDelta;
         public static float time => inFixedStep ? fixedTime : gameTime;
         internal static float gameTime;
         public static float unscaledTime { get; internal set; }
-        public static float realtimeSinceStartup => unscaledTime;
         public static float timeSinceLevelLoad => time - levelLoadTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float fixedTime { get; internal set; }

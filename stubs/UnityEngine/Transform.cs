@@ -99,7 +99,6 @@ namespace UnityEngine
             return t;
         }
 
-        public int GetSiblingIndex() => m_parent != null ? m_parent.children.IndexOf(this) : Engine.roots.IndexOf(go);
         public void SetSiblingIndex(int index)
         {
             if (m_parent == null) return;

@@ -21,10 +21,7 @@ namespace UnityEngine
 
     public struct ContactPoint
     {
-        internal Collider m_This, m_Other;
         public Vector3 point, normal;
-        public Collider thisCollider => m_This;
-        public Collider otherCollider => m_Other;
     }
 
     public class Collision

@@ -199,7 +199,7 @@ namespace UnityEngine
                 arg = new Collision
                 {
                     m_Collider = other,
-                    m_Contacts = new[] { new ContactPoint { m_This = self, m_Other = other, point = point, normal = n } },
+                    m_Contacts = new[] { new ContactPoint { point = point, normal = n } },
                     relativeVelocity = (rs != null ? rs.velocity : Vector3.zero) - (ro != null ? ro.velocity : Vector3.zero)
                 };
             }

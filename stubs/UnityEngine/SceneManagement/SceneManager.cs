@@ -12,8 +12,6 @@ namespace UnityEngine.SceneManagement
         public string name { get; internal set; }
         public int buildIndex { get; internal set; }
         public bool IsValid() => name != null;
-        /// <summary>The scene's root objects; those kept over loads stand apart, as in the engine.</summary>
-        public GameObject[] GetRootGameObjects() => Engine.roots.FindAll(g => !g.dontDestroy).ToArray();
     }
 
     public static class SceneManager

@@ -65,16 +65,6 @@ namespace UnityEngine.EventSystems
             PointerFeed.Execute<ISelectHandler>(selected, h => h.OnSelect(pointer));
             m_Selecting = false;
         }
-
-        // True while the pointer is over a graphic that takes raycasts.
-        public bool IsPointerOverGameObject()
-        {
-            for (Transform t = PointerFeed.Hovered != null ? PointerFeed.Hovered.transform : null; t != null; t = t.parent)
-                foreach (UnityEngine.UI.Graphic g in t.GetComponents<UnityEngine.UI.Graphic>())
-                    if (g.raycastTarget && g.isActiveAndEnabled)
-                        return true;
-            return false;
-        }
     }
 
     public enum EventTriggerType

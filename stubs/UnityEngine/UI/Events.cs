@@ -17,7 +17,6 @@ namespace UnityEngine.Events
 
         protected void AddCall(Delegate call) { if (call != null) m_Calls.Add(call); }
         protected void RemoveCall(Delegate call) { m_Calls.RemoveAll(c => c.Equals(call)); }
-        public void RemoveAllListeners() { m_Calls.Clear(); }
         protected void InvokeAll(Action<Delegate> call)
         {
             foreach (Delegate d in m_Calls.ToArray())

@@ -27,7 +27,6 @@ namespace UnityEngine.UI
         public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
         public bool isFocused => m_Focused;
         public string text { get { return m_Text; } set { SetText(value, true); } }
-        public void SetTextWithoutNotify(string input) { SetText(input, false); }
 
         private void SetText(string value, bool sendCallback)
         {
@@ -118,13 +117,6 @@ namespace UnityEngine.UI
         {
             foreach (string option in options)
                 this.options.Add(new OptionData(option));
-            RefreshShownValue();
-        }
-
-        public void ClearOptions()
-        {
-            options.Clear();
-            m_Value = 0;
             RefreshShownValue();
         }
     }

@@ -47,7 +47,6 @@ namespace UnityEngine.UI
     {
         public enum FitMode { Unconstrained, MinSize, PreferredSize }
 
-        public FitMode horizontalFit { get; set; }
         public FitMode verticalFit { get; set; }
 
         // Preferred size: the height of its text or layout group; min size: none.
