@@ -683,16 +683,4 @@ public static class GameScene
         EngineHost.RegisterPrefab(name, prefab);
         return prefab;
     }
-
-    static FieldInfo Field(object target, string name)
-    {
-        for (Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) return f;
-        }
-        throw new MissingFieldException(target.GetType().Name, name);
-    }
-
-    static void Set(object target, string field, object value) => Field(target, field).SetValue(target, value);
 }

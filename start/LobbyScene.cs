@@ -1,6 +1,6 @@
+using static Prefabs;
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using FMODUnity;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -318,17 +318,4 @@ public static class LobbyScene
         dropdown.onValueChanged.AddListener(i => onChange());
         return dropdown;
     }
-
-    // ---- inspector values ----
-    static FieldInfo Field(object target, string name)
-    {
-        for (Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) return f;
-        }
-        throw new MissingFieldException(target.GetType().Name, name);
-    }
-
-    internal static void Set(object target, string field, object value) => Field(target, field).SetValue(target, value);
 }
