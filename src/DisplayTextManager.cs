@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -59,13 +58,5 @@ public class DisplayTextManager : MonoBehaviour
     {
         if (index < displayTexts.Count)
             displayTexts[index] = null;
-    }
-
-    /// <summary>
-    /// The prompts on screen, in index order.
-    /// </summary>
-    public List<string> GetShownTexts()
-    {
-        return displayTexts.Where(t => t != null).Select(t => t.text).ToList();
     }
 }

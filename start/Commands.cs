@@ -211,7 +211,8 @@ public static class Commands
             foreach (GameObject box in open) Widgets(box, sb, false);
         }
         DisplayTextManager texts = ComponentManager<DisplayTextManager>.Value;
-        if (texts != null) sb.AppendLine("texts: " + string.Join(" | ", texts.GetShownTexts()));
+        if (texts != null) sb.AppendLine("texts: " + string.Join(" | ", ((System.Collections.IList)Prefabs.Field(texts, "displayTexts").GetValue(texts))
+            .Cast<object>().Where(t => t != null).Select(t => Prefabs.Field(t, "text").GetValue(t))));
         List<string> notes = UnityEngine.Object.FindObjectsOfType<Notification>().Where(n => n.active)
             .Select(n => n.identifier + " " + string.Join(" ", n.GetComponentsInChildren<Text>().Select(t => t.text).Where(t => t != ""))).ToList();
         if (notes.Count > 0) sb.AppendLine("notifications: " + string.Join(" | ", notes));
