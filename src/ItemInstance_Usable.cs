@@ -17,7 +17,7 @@ public class ItemInstance_Usable
     /// These defaults apply only to instances Unity creates itself; the constructor overwrites
     /// every field.
     /// </summary>
-    [SerializeField] private string useButtonName = "LMB";
+    [SerializeField] private string useButtonName = "LeftClick";
     [SerializeField] private float useButtonCooldown = 0.2f;
     [SerializeField] private PlayerAnimation animationOnSelect = PlayerAnimation.None;
     [SerializeField] private PlayerAnimation animationOnUse = PlayerAnimation.None;
