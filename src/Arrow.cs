@@ -324,7 +324,7 @@ public class Arrow : MonoBehaviour_Network
             }
         }
 
-        StopArrow(Quaternion.Euler(msg.rotation.Value) * Vector3.back, transform.parent, msg.hitEntity);
+        StopArrow(msg.rotation.Value, transform.parent, msg.hitEntity);
     }
 
     public void Shoot(Vector3 force, Network_Player playerNetwork)
