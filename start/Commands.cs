@@ -74,7 +74,7 @@ public static class Commands
             case "frames": EngineHost.RunFrames(int.Parse(w[1], Inv)); return "";
             case "quit": Application.Quit(); EngineHost.Frame(); return "";
             case "show": return Show();
-            case "find": return Describe(Find(w[1]));
+            case "find": return Describe(Path(w, line));
             default: return "error: unknown command " + w[0];
         }
     }
