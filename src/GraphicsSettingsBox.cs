@@ -147,10 +147,10 @@ public class GraphicsSettingsBox : OptionsMenuBox
     {
         base.Save(settings);
 
-        // Reads the live engine values rather than the dropdowns, so changes made elsewhere are
-        // saved too.
+        // Reads the live engine value rather than the dropdown, so changes made elsewhere are
+        // saved too. Water quality is the level chosen: the lobby has no water to set it on.
         settings.graphics.overallQuality = QualitySettings.GetQualityLevel();
-        settings.graphics.waterQuality = UltimateWater.WaterQualitySettings.Instance.GetQualityLevel();
+        settings.graphics.waterQuality = waterQualityDropdown.value;
 
         settings.graphics.resolutionIndex = resolutionDropdown.value;
         // Stores the monitor's current mode, which may differ from the window size set by

@@ -48,16 +48,20 @@ public class LobbyTests
         Do("click " + Menu + "MainButtons/OptionsButton");
         Do("set " + controls + "Sensitivity 2.5");
         Do("set " + controls + "InvertY true");
+        Do("set Settings/OptionsCanvas/Panel/Graphics/WaterQuality 1");
         Slider sensitivity = Find<Slider>(controls + "Sensitivity");
         Toggle invert = Find<Toggle>(controls + "InvertY");
+        Dropdown water = Find<Dropdown>("Settings/OptionsCanvas/Panel/Graphics/WaterQuality");
         Do("click Settings/OptionsCanvas/Panel/CloseButton");
         Assert.True(File.Exists(SaveAndLoad.PlayerPath + "Settings.rgd"));
 
         sensitivity.value = 1f;
         invert.isOn = false;
+        water.value = 2;
         Do("click " + Menu + "MainButtons/OptionsButton");
         Assert.Equal(2.5f, sensitivity.value);
         Assert.True(invert.isOn);
+        Assert.Equal(1, water.value);
         Do("click Settings/OptionsCanvas/Panel/CloseButton");
     }
 
