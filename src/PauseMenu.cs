@@ -35,6 +35,11 @@ public class PauseMenu : MonoBehaviour, LocalizeEventInterface
     private CanvasHelper canvas;
     private Settings settings;
     private SaveAndLoad saveandload;
+    /// <summary>
+    /// Options as they were at the end of the last frame: Settings closes itself on the same Escape,
+    /// and may do so before this Update runs.
+    /// </summary>
+    private bool optionsWereOpen;
 
     private void Start()
     {
@@ -84,7 +89,7 @@ public class PauseMenu : MonoBehaviour, LocalizeEventInterface
                 // Time is frozen only in single player. Online, the world keeps running.
                 if(Dravelin_Network.InSinglePlayerMode) Time.timeScale = 0f;
             }
-            else if (CanvasHelper.ActiveMenu == MenuType.PauseMenu && !yesNoPanel.activeInHierarchy && !settings.IsOpen)
+            else if (CanvasHelper.ActiveMenu == MenuType.PauseMenu && !yesNoPanel.activeInHierarchy && !optionsWereOpen)
             {
                 //If the pausemenu is open and yesno is hidden, close it
 
@@ -92,6 +97,11 @@ public class PauseMenu : MonoBehaviour, LocalizeEventInterface
                 canvas.CloseMenu(MenuType.PauseMenu);
             }
         }
+    }
+
+    private void LateUpdate()
+    {
+        optionsWereOpen = settings.IsOpen;
     }
 
     /// <summary>

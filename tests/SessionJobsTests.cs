@@ -318,6 +318,11 @@ public class SessionJobsTests
         Assert.True(ComponentManager<Settings>.Value.IsOpen);
         Do("click " + Pause + "Buttons/OptionsButton");
         Assert.False(ComponentManager<Settings>.Value.IsOpen);
+        // One Escape closes the options only.
+        Do("click " + Pause + "Buttons/OptionsButton");
+        Do("press Escape");
+        Assert.False(ComponentManager<Settings>.Value.IsOpen);
+        Assert.Equal(MenuType.PauseMenu, CanvasHelper.ActiveMenu);
 
         DateTime before = DateTime.Now.AddSeconds(-1);
         Do("click " + Pause + "Buttons/SaveButton");
