@@ -92,6 +92,11 @@ public class JoinGameBox : MenuBox
         }
         else
         {
+            // If it's the selected one ... remove the 'Selected'
+            // (before the row is looked for: a refresh drops every row first)
+            if (selectedSteamID == steamID)
+                selectedSteamID.Clear();
+
             for (int i = 0; i < joinGameSelections.Count; i++)
             {
                 JoinGame_Selection selection = joinGameSelections[i];
@@ -101,10 +106,6 @@ public class JoinGameBox : MenuBox
                 {
                     // This is the one we want to unlist
                     
-                    // If it's the selected one ... remove the 'Selected'
-                    if (selectedSteamID == steamID)
-                        selectedSteamID.Clear();
-
                     Destroy(selection.gameObject);
                     // The loop breaks right after RemoveAt, because the index no longer lines up
                     // with the list.

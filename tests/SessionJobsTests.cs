@@ -122,6 +122,30 @@ public class SessionJobsTests
     }
 
     [Fact]
+    public void TheJoinBoxShowsNoGamesOnceTheChosenHostHasLeft()
+    {
+        Lobby();
+        Do("click " + Menu + "MainButtons/JoinGameButton");
+        using (Instance host = Host("Left"))
+        {
+            string row = "button \"P" + host.Id + "\"", shown = "";
+            for (int i = 0; i < 120 && !(shown = Do("show")).Contains(row); i++)
+            {
+                host.Do("wait 0.25");
+                Do("wait 0.25");
+            }
+            Do("click " + shown.Split('\n').First(l => l.Contains(row)).Trim().Split(" = ")[0]);
+            host.Do("press Escape\nclick " + Pause + "Buttons/ExitGameButton");
+            host.Send("click " + Pause + "YesNoPanel/YesButton\nwait 1");
+            Assert.True(host.Exited(20000));
+        }
+        Do("click " + Menu + "JoinGameBox/RefreshButton");
+        string refreshed = Do("show");
+        Assert.Contains("JoinGameBox/NoGamesFound = ", refreshed);
+        Assert.Contains("JoinGameBox/JoinButton = button \"JoinButton\" (disabled)", refreshed);
+    }
+
+    [Fact]
     public void ADroppedItemAndAThrownBeachBallReachTheClientAndALeavingClientIsRemovedOnTheHost()
     {
         var (host, client) = Pair("Drops", true);

@@ -21,9 +21,9 @@ namespace Steamworks
 		public static void Shutdown()
 		{
 			if (!IsRunning) return;
+			SteamFriends.ClearRichPresence(); // offline: still a friend, with no presence
 			IsRunning = false;
 			P2PTransport.Stop();
-			SteamFriends.RemoveOwnRecord();
 		}
 
 		public static void RunCallbacks()

@@ -1,5 +1,6 @@
-// Stand-in for Steamworks.NET SteamFriends: the other instances on this machine are the friends; names
-// and rich presence are shared through one small file a user under SteamSettings.SharedFolder/users.
+// Stand-in for Steamworks.NET SteamFriends: the other users that ran on this machine are the friends (online
+// while their instance runs); names and rich presence are shared through one small file a user under
+// SteamSettings.SharedFolder/users.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -33,7 +34,7 @@ namespace Steamworks
 
 		public static int GetFriendCount(EFriendFlags iFriendFlags)
 		{
-			friends = LiveFriends().Keys.OrderBy(id => id).ToList();
+			friends = Friends().Keys.OrderBy(id => id).ToList();
 			return friends.Count;
 		}
 
@@ -79,18 +80,12 @@ namespace Steamworks
 			catch (IOException e) { Console.Error.WriteLine("Steam stand-in: " + e.Message); }
 		}
 
-		internal static void RemoveOwnRecord()
-		{
-			try { File.Delete(Path.Combine(UsersFolder, Self + ".json")); }
-			catch (IOException) { }
-		}
-
 		/// <summary>Raises FriendRichPresenceUpdate_t for each friend whose presence changed (or who came or went).</summary>
 		internal static void PollPresence()
 		{
 			if (Environment.TickCount64 < nextPoll) return;
 			nextPoll = Environment.TickCount64 + 500;
-			var now = LiveFriends().ToDictionary(p => p.Key, p => JsonSerializer.Serialize(p.Value.Presence));
+			var now = Friends().ToDictionary(p => p.Key, p => JsonSerializer.Serialize(p.Value.Presence));
 			foreach (ulong id in now.Keys.Union(seenPresence.Keys))
 			{
 				now.TryGetValue(id, out string a);
@@ -100,7 +95,7 @@ namespace Steamworks
 			seenPresence = now;
 		}
 
-		static Dictionary<ulong, UserRecord> LiveFriends()
+		static Dictionary<ulong, UserRecord> Friends()
 		{
 			var result = new Dictionary<ulong, UserRecord>();
 			if (!Directory.Exists(UsersFolder)) return result;
@@ -110,15 +105,15 @@ namespace Steamworks
 			return result;
 		}
 
-		/// <summary>The user's record, or null if there is none or its instance is no longer running.</summary>
+		/// <summary>The user's record, or null if there is none. A user whose instance has ended stays a friend, offline: with no presence.</summary>
 		static UserRecord Read(ulong id)
 		{
-			try
-			{
-				var r = JsonSerializer.Deserialize<UserRecord>(File.ReadAllText(Path.Combine(UsersFolder, id + ".json")));
-				using (Process p = Process.GetProcessById(r.Pid)) return p.HasExited ? null : r;
-			}
-			catch (Exception e) when (e is IOException || e is JsonException || e is ArgumentException || e is UnauthorizedAccessException || e is InvalidOperationException) { return null; }
+			UserRecord r;
+			try { r = JsonSerializer.Deserialize<UserRecord>(File.ReadAllText(Path.Combine(UsersFolder, id + ".json"))); }
+			catch (Exception e) when (e is IOException || e is JsonException || e is UnauthorizedAccessException) { return null; }
+			try { using (Process p = Process.GetProcessById(r.Pid)) if (p.HasExited) r.Presence.Clear(); }
+			catch (Exception e) when (e is ArgumentException || e is InvalidOperationException) { r.Presence.Clear(); }
+			return r;
 		}
 	}
 }
