@@ -70,6 +70,9 @@ public static class Commands
                 return null;
             }
             case "set": return SetValue(Find(w[1]), w[2]);
+            case "overlay":
+                if (w[1] != "join") return "error: overlay join <steam id>";
+                return Steamworks.SteamSettings.JoinFriend(new Steamworks.CSteamID(ulong.Parse(w[2], Inv))) ? null : "error: no game to join";
             case "wait": EngineHost.RunSeconds(Num(w[1])); return "";
             case "frames": EngineHost.RunFrames(int.Parse(w[1], Inv)); return "";
             case "quit": Application.Quit(); EngineHost.Frame(); return "";

@@ -96,6 +96,19 @@ public class SessionJobsTests
 
     static string Until(Instance watched, Instance other, string text, string look = "show") => Until(watched, other, s => s.Contains(text), look);
 
+    /// <summary>Runs this process's game beside the other instance until what it shows holds the text; returns that.</summary>
+    static string Until(Instance other, string text)
+    {
+        for (int i = 0; i < 120; i++)
+        {
+            string shown = Do("show");
+            if (shown.Contains(text)) return shown;
+            other.Do("wait 0.25");
+            Do("wait 0.25");
+        }
+        throw new Xunit.Sdk.XunitException("never seen " + text + ":\n" + Do("show"));
+    }
+
     /// <summary>A host and a client that joined it through the launch argument Con:&lt;host id&gt;.</summary>
     static (Instance host, Instance client) Pair(string world, bool hostCheats = false, bool clientCheats = false)
     {
@@ -119,6 +132,11 @@ public class SessionJobsTests
         Until(host, client, "others: P" + ClientId);
         Assert.Contains("Foundation(Clone) Foundation(Clone)", client.Do("find " + Locked));
         string shown = client.Do("show"); Assert.True(shown.Contains("Hook_Plasticx1"), shown);
+
+        // The Steam overlay's "Join Game" on the hosting friend: this process's game joins too.
+        Lobby();
+        Do("overlay join " + HostId);
+        Until(host, " P" + HostId + " ("); // on the others line, beside the client
     }
 
     [Fact]
@@ -128,13 +146,8 @@ public class SessionJobsTests
         Do("click " + Menu + "MainButtons/JoinGameButton");
         using (Instance host = Host("Left"))
         {
-            string row = "button \"P" + host.Id + "\"", shown = "";
-            for (int i = 0; i < 120 && !(shown = Do("show")).Contains(row); i++)
-            {
-                host.Do("wait 0.25");
-                Do("wait 0.25");
-            }
-            Do("click " + shown.Split('\n').First(l => l.Contains(row)).Trim().Split(" = ")[0]);
+            string row = "button \"P" + host.Id + "\"";
+            Do("click " + Until(host, row).Split('\n').First(l => l.Contains(row)).Trim().Split(" = ")[0]);
             host.Do("press Escape\nclick " + Pause + "Buttons/ExitGameButton");
             host.Send("click " + Pause + "YesNoPanel/YesButton\nwait 1");
             Assert.True(host.Exited(20000));
