@@ -13,24 +13,6 @@ public class BuildJobsTests
 
     static Block Foundation(int i) => BlockCreator.GetPlacedBlocks()[i];
 
-    /// <summary>Aims at the foundation's top (or side quad) and clicks; returns the block placed, or null.</summary>
-    static Block PlaceOn(Transform quad)
-    {
-        int placed = BlockCreator.GetPlacedBlocks().Count;
-        Do("look " + PathOf(quad));
-        Do("frames 1");
-        Do("press Mouse0");
-        return BlockCreator.GetPlacedBlocks().Count > placed ? BlockCreator.GetPlacedBlocks().Last() : null;
-    }
-
-    /// <summary>Picks a block in the hammer's build menu (held right mouse button).</summary>
-    static void BuildMenu(string block)
-    {
-        Do("key down Mouse1");
-        Do("click Canvas/BuildMenu/Panel/Blocks/" + block);
-        Do("key up Mouse1");
-    }
-
     static PlayerInventory Give(Network_Player player, params (string item, int amount)[] items)
     {
         foreach ((string item, int amount) in items) player.Inventory.AddItem(item, amount);
@@ -86,10 +68,10 @@ public class BuildJobsTests
     }
 
     [Fact]
-    public void HammerBuildsAWallFromTheBuildMenuRotatedWhereTheGhostIs()
+    public void HammerBuildsAWallFromTheBuildMenuRotatedWhereTheGhostIsAndAFloorOnItsTop()
     {
         Network_Player player = NewWorld();
-        player.Inventory.AddItem("Plank", 3);
+        player.Inventory.AddItem("Plank", 5);
         Hold(player, "Hammer", 1);
         BuildMenu("Block_Wall");
         Transform top = Foundation(1).transform.Find("Quad_Top");
@@ -108,6 +90,13 @@ public class BuildJobsTests
         Assert.Equal("Block_Wall", wall.buildableItem.UniqueName);
         Assert.Equal(Foundation(1).transform.localPosition, wall.transform.localPosition);
         Assert.Equal((yaw + 90f) % 360f, wall.transform.localEulerAngles.y, 1);
+        Assert.Equal(3, player.Inventory.GetItemCount("Plank"));
+
+        // A floor goes on the wall's top, a full floor up.
+        BuildMenu("Block_Floor");
+        Block floor = PlaceOn(wall.transform.Find("Quad_Floor"));
+        Assert.Equal("Block_Floor", floor.buildableItem.UniqueName);
+        Assert.Equal(wall.transform.localPosition + Vector3.up * BlockCreator.FullFloorHeight, floor.transform.localPosition);
         Assert.Equal(1, player.Inventory.GetItemCount("Plank"));
     }
 

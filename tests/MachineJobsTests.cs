@@ -161,19 +161,29 @@ public class MachineJobsTests
     }
 
     [Fact]
-    public void ReceiverWithBatteryAndAntennasFindsTheNextLandmark()
+    public void ReceiverWithBatteryAndAntennasFindsTheNextLandmarkAFloorUp()
     {
-        Network_Player player = OnRaft();
-        Reciever reciever = Place<Reciever>(player, "Placeable_Reciever", 1);
-        Reciever_Antenna[] antennas = { Place<Reciever_Antenna>(player, "Placeable_Reciever_Antenna", 2), Place<Reciever_Antenna>(player, "Placeable_Reciever_Antenna", 3), null };
-        player.transform.position = Foundation(2).transform.position + new Vector3(0.5f, 1.2f, 0f);
+        // A floor a full floor up on a pillar over each foundation, built from the raft's middle.
+        Network_Player player = NewWorld();
+        player.Inventory.AddItem("Plank", 16);
+        Hold(player, "Hammer", 1);
+        BuildMenu("Block_Pillar");
+        Block[] pillars = Enumerable.Range(0, 4).Select(i => PlaceOn(Foundation(i).transform.Find("Quad_Top"))).ToArray();
+        BuildMenu("Block_Floor");
+        Transform[] floors = pillars.Select(p => PlaceOn(p.transform.Find("Quad_Floor")).transform).ToArray();
+
+        player.transform.position = floors[0].position + Vector3.up * 1.2f;
+        Do("frames 5");
+        Reciever reciever = Place<Reciever>(player, "Placeable_Reciever", floors[1]);
+        Reciever_Antenna[] antennas = { Place<Reciever_Antenna>(player, "Placeable_Reciever_Antenna", floors[2]), Place<Reciever_Antenna>(player, "Placeable_Reciever_Antenna", floors[3]), null };
+        player.transform.position = floors[2].position + new Vector3(0.5f, 1.2f, 0f);
         Do("frames 3");
-        antennas[2] = Place<Reciever_Antenna>(player, "Placeable_Reciever_Antenna", 0);
+        antennas[2] = Place<Reciever_Antenna>(player, "Placeable_Reciever_Antenna", floors[0]);
         Do("frames 2");
         Assert.All(antennas, a => Assert.True(a.HasValidConnection));
         Assert.True(reciever.hasSignal);
 
-        player.transform.position = Foundation(0).transform.position + new Vector3(0.5f, 1.2f, 0f);
+        player.transform.position = floors[0].position + new Vector3(0.5f, 1.2f, 0f);
         player.Inventory.AddItem("Battery", 1);
         Hold(player, "Battery");
         Do("look " + PathOf(reciever.battery.transform));
@@ -189,6 +199,10 @@ public class MachineJobsTests
         Material radar = reciever.transform.Find("radarImage").GetComponent<UnityEngine.UI.Image>().material;
         Vector3 toTarget = Quaternion.Inverse(reciever.transform.rotation) * (info.spawnPosition - reciever.transform.position);
         Assert.Equal(-toTarget.x / new Vector2(toTarget.x, toTarget.z).magnitude, radar.GetFloat("_Dot_U"), 2);
+        // A floor up, the screen shows the radar and the distance to it, not "wrong altitude".
+        Assert.True(reciever.transform.Find("radarSection").gameObject.activeSelf);
+        Assert.False(reciever.transform.Find("altitudeSection").gameObject.activeSelf);
+        Assert.Equal(new Vector2(toTarget.x, toTarget.z).magnitude.ToString("F0"), reciever.transform.Find("distanceText").GetComponent<UnityEngine.UI.Text>().text);
 
         Do("press E");
         Assert.False(reciever.battery.On);

@@ -117,15 +117,36 @@ public static class Play
     }
 
     /// <summary>Gives the placeable item, takes it in hand, aims at a foundation's top and clicks, as a player places it.</summary>
-    public static T Place<T>(Network_Player player, string item, int foundation) where T : Component
+    public static T Place<T>(Network_Player player, string item, int foundation) where T : Component => Place<T>(player, item, Foundation(foundation).transform);
+
+    /// <summary>Gives the placeable item, takes it in hand, aims at the block's top and clicks, as a player places it.</summary>
+    public static T Place<T>(Network_Player player, string item, Transform block) where T : Component
     {
         T[] before = UnityEngine.Object.FindObjectsOfType<T>();
         Hold(player, item, 1);
-        Do("look " + PathOf(Foundation(foundation).transform));
+        Do("look " + PathOf(block));
         Do("frames 2");
         Do("press Mouse0");
         Do("frames 2");
         return UnityEngine.Object.FindObjectsOfType<T>().Except(before).Single(t => t.GetComponentInParent<Block>().buildableItem?.UniqueName == item);
+    }
+
+    /// <summary>Picks a block in the hammer's build menu (held right mouse button).</summary>
+    public static void BuildMenu(string block)
+    {
+        Do("key down Mouse1");
+        Do("click Canvas/BuildMenu/Panel/Blocks/" + block);
+        Do("key up Mouse1");
+    }
+
+    /// <summary>Aims at a block's quad and clicks; returns the block placed, or null.</summary>
+    public static Block PlaceOn(Transform quad)
+    {
+        int placed = BlockCreator.GetPlacedBlocks().Count;
+        Do("look " + PathOf(quad));
+        Do("frames 1");
+        Do("press Mouse0");
+        return BlockCreator.GetPlacedBlocks().Count > placed ? BlockCreator.GetPlacedBlocks().Last() : null;
     }
 
     /// <summary>Runs the game in steps until the condition holds (at most the given seconds).</summary>
