@@ -151,7 +151,7 @@ public class PlayerJobsTests
     }
 
     [Fact]
-    public void PlayerStandsOnTheRaftWalksLooksJumpsClimbsAndSwims()
+    public void PlayerStandsOnTheRaftWalksLooksJumpsSwimsAndClimbsTheRadioTowersLadder()
     {
         Network_Player p = NewWorld();
         PersonController pc = p.GetComponent<PersonController>();
@@ -175,23 +175,6 @@ public class PlayerJobsTests
         Assert.True(p.transform.localPosition.y > 1.2f);
         Do("wait 1");
 
-        GameObject ladder = new GameObject("TestLadder") { tag = "Ladder" };
-        ladder.transform.SetParent(p.transform.parent, false);
-        ladder.transform.localPosition = p.transform.localPosition + p.transform.forward * 0.5f + Vector3.up * 3f;
-        BoxCollider rungs = ladder.AddComponent<BoxCollider>();
-        rungs.isTrigger = true;
-        rungs.size = new Vector3(1f, 8f, 0.3f);
-        GameObject wall = new GameObject("TestWall");
-        wall.transform.SetParent(ladder.transform, false);
-        wall.AddComponent<BoxCollider>().size = new Vector3(1f, 8f, 0.1f);
-        Do("key down W");
-        Do("wait 1");
-        Assert.True(pc.climbing);
-        Assert.True(p.transform.localPosition.y > 2f);
-        Do("key up W");
-        Object.Destroy(ladder);
-        Do("wait 1");
-
         Do("key down LeftShift");
         Do("key down W");
         Do("wait 1");
@@ -206,6 +189,19 @@ public class PlayerJobsTests
         Do("key up Space");
         Assert.Equal(UltimateWater.SubmersionState.None, pc.SubmersionState);
         Assert.True(p.Stats.stat_oxygen.Value > oxygen);
+
+        // The radio tower's ladder: from the water in front of it, swim in, jump out onto it and climb.
+        Object.FindObjectOfType<RadarSpawner>().spawner.SpawnItemNetwork(p.transform.position + new Vector3(0f, 0f, 30f), 0);
+        Transform tower = Object.FindObjectOfType<RadarLandmark>().transform;
+        p.transform.position = tower.TransformPoint(0f, 0f, 7f);
+        Do("look " + PathOf(tower.Find("Ladder")));
+        Do("key down W");
+        Do("wait 1");
+        Do("press Space");
+        Do("wait 2");
+        Do("key up W");
+        Assert.True(pc.climbing);
+        Assert.True(p.transform.position.y > tower.position.y + 4f); // higher than a jump out of the water
     }
 
     [Fact]
