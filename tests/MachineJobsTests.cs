@@ -6,6 +6,19 @@ using Object = UnityEngine.Object;
 
 public class MachineJobsTests
 {
+    /// <summary>
+    /// A raft that drifts with no shark after it, for the jobs that take a minute: a creative world (its shark stays
+    /// passive, where a normal one's may eat the foundation under the player or a machine) let go of its own anchor
+    /// with the cheat, the player on the first foundation.
+    /// </summary>
+    static Network_Player DriftingRaft()
+    {
+        Network_Player player = CheatWorld("CreativeButton");
+        Cheat("set anchor false");
+        player.transform.position = Foundation(0).transform.position + Vector3.up * 1.2f;
+        Do("frames 5");
+        return player;
+    }
     [Fact]
     public void WaterExtractorFilledWithCupAndThatchGivesWaterWhenHeld()
     {
@@ -76,7 +89,7 @@ public class MachineJobsTests
     [Fact]
     public void StationaryAnchorDropsToTheBottomHoldsTheRaftAndIsWeighed()
     {
-        Network_Player player = OnRaft();
+        Network_Player player = DriftingRaft();
         // A colour machine on board stops with the raft (job 37's other side).
         Fuel colorFuel = Place<ColorMachine>(player, "Placeable_ColorMachine", 2).GetComponent<CookingStand>().fuel;
         Anchor_Stationary anchor = Place<Anchor_Stationary>(player, "Placeable_Anchor_Stationary", 1);
@@ -103,7 +116,7 @@ public class MachineJobsTests
     [Fact]
     public void ThrowableAnchorIsTakenFromItsStandThrownToTheBottomAndTheStandRemovedByHolding()
     {
-        Network_Player player = OnRaft();
+        Network_Player player = DriftingRaft();
         Anchor_Throwable_Stand stand = Place<Anchor_Throwable_Stand>(player, "Placeable_Anchor_Throwable", 1);
         Raft raft = ComponentManager<Raft>.Value;
         Hold(player, null);
