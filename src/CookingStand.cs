@@ -70,7 +70,7 @@ public class CookingStand : Block {
 		}
 
 		if (fuel.IsBurning()) {
-			if (!RawItemIsOnSlot()) {
+			if (!RawItemIsOnSlot() || fuel.GetFuelCount() == 0) {
 				fuel.StopBurning();
 				if (soundEmitter != null) { soundEmitter.Stop(); }
 				if (particleController != null) { particleController.SetActive(false); }

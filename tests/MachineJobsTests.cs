@@ -61,16 +61,43 @@ public class MachineJobsTests
     }
 
     [Fact]
-    public void ColorMachineRunsWhileTheRaftMoves()
+    public void ColorMachineCooksASeedIntoItsColourWhileTheRaftMovesAndStopsWhenAnchored()
     {
         Network_Player player = OnRaft();
         ColorMachine machine = Place<ColorMachine>(player, "Placeable_ColorMachine", 1);
-        Fuel fuel = machine.GetComponent<CookingStand>().fuel;
+        CookingSlot slot = machine.GetComponent<CookingStand>().cookingSlots[0];
+        Animator animator = machine.GetComponent<Animator>();
         Raft raft = ComponentManager<Raft>.Value;
         Assert.True(WaitFor(() => raft.Moving, 10));
+        Hold(player, "Seed_Flower_Red", 2);
+        Do("look " + PathOf(machine.transform));
+        Do("press E");
         Do("wait 1");
-        Assert.Equal(int.MaxValue, fuel.GetFuelCount());
-        Assert.True(machine.GetComponent<Animator>().GetFloat("WheelSpeed") > 0.1f);
+        Assert.Equal(1, player.Inventory.GetItemCount("Seed_Flower_Red"));
+        Assert.True(animator.GetFloat("WheelSpeed") > 0.1f);
+        Assert.True(animator.GetFloat("BarrelSpeed") > 1f);
+        Assert.False(animator.GetBool("Open"));
+        Assert.True(WaitFor(() => slot.IsComplete, 15));
+        Do("look " + PathOf(slot.transform));
+        Do("press E");
+        Assert.Equal(5, player.Inventory.GetItemCount("Color_Red"));
+
+        // The second seed goes in while the raft drifts; anchored, the raft stops and so does the barrel.
+        Do("look " + PathOf(machine.transform));
+        Do("press E");
+        Assert.Equal(0, player.Inventory.GetItemCount("Seed_Flower_Red"));
+        Anchor_Stationary anchor = Place<Anchor_Stationary>(player, "Placeable_Anchor_Stationary", 2);
+        Hold(player, null);
+        Do("look " + PathOf(anchor.transform));
+        Do("press E");
+        Assert.True(WaitFor(() => !raft.Moving, 60));
+        Do("frames 2");
+        Assert.Equal(0f, animator.GetFloat("BarrelSpeed"));
+        Assert.True(animator.GetBool("Open"));
+        float timer = slot.CookTimer;
+        Do("wait 5");
+        Assert.False(slot.IsComplete);
+        Assert.Equal(timer, slot.CookTimer);
     }
 
     [Fact]
