@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using static Play;
@@ -77,6 +78,46 @@ public class PlayerJobsTests
         Assert.Equal(3, p.Inventory.GetItemCount("Plank"));
         Assert.False(dropped.gameObject.activeInHierarchy);
         Assert.Contains(Object.FindObjectsOfType<InventoryPickupMenuItem>(), m => m.gameObject.activeInHierarchy && m.index == 0);
+    }
+
+    [Fact]
+    public void BarrelsPickedUpAfterThePlayedTimeGiveOnceAResearchItemNeitherHeldNorResearched()
+    {
+        Network_Player player = OnRaft();
+        ObjectSpawner spawner = Object.FindObjectOfType<ObjectSpawnerManager>().itemSpawner;
+        uint barrel = spawner.spawnableObjects.First(o => o.prefab.name == "Floating_Barrel").uniqueIndex;
+        int Held() => player.Inventory.GetItemCount("MetalIngot") + player.Inventory.GetItemCount("Rope");
+        void PickUpBarrel()
+        {
+            spawner.SpawnItemNetwork(player.transform.position + player.transform.forward, (int)barrel);
+            Do("frames 2");
+            PickupItem_Networked spawned = spawner.spawnedObjects.Last();
+            Do("look " + PathOf(spawned.transform));
+            Do("press E");
+            Assert.DoesNotContain(spawned, spawner.spawnedObjects);
+        }
+        PickUpBarrel();
+        Assert.Equal(0, Held());
+
+        // The table researches a metal ingot, which the barrels then never give.
+        ResearchTable table = Place<ResearchTable>(player, "Placeable_ResearchTable", 1);
+        player.Inventory.AddItem("MetalIngot", 1);
+        Do("look " + PathOf(table.transform));
+        Do("press E");
+        Do("key down LeftShift");
+        Do("click " + PathOf(player.Inventory.allSlots.First(s => s.GetItemBase()?.UniqueName == "MetalIngot").transform));
+        Do("key up LeftShift");
+        Do("click Canvas/InventoryParent/Inventory_ResearchTable/ResearchButton");
+        Do("press Tab");
+        Assert.True(ComponentManager<Inventory_ResearchTable>.Value.HasBeenResearched(ItemManager.GetItemByName("MetalIngot")));
+        Assert.Equal(0, Held());
+
+        // Ten minutes played (the barrels' required time), as a saved world's played time is restored when loaded.
+        GameManager.TimePlayed = 600f;
+        for (int i = 0; i < 20 && Held() == 0; i++) PickUpBarrel();
+        Assert.Equal(1, player.Inventory.GetItemCount("Rope"));
+        for (int i = 0; i < 5; i++) PickUpBarrel();
+        Assert.Equal(1, Held());
     }
 
     [Fact]
