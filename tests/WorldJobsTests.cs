@@ -114,19 +114,28 @@ public class WorldJobsTests
     }
 
     [Fact]
-    public void SkyTimeRunsAndTheDayCounterTicksAtMidnight()
+    public void SkyTimeRunsAndTheDayCounterTicksAtMidnightOnAPlacedCalendarAndClock()
     {
         Network_Player player = CheatWorld();
+        TMPro.TextMeshPro calendar = Place<Calendar>(player, "Placeable_Calendar", 1).GetComponentInChildren<TMPro.TextMeshPro>();
+        Transform pointer = Place<Clock>(player, "Placeable_Clock", 2).transform.Find("pointer");
         AzureSkyController sky = Object.FindObjectOfType<AzureSkyController>();
+        // The pointer goes round a twelve-hour dial, 30 degrees an hour.
+        void PointerShowsTheTime() => Assert.True(Mathf.Abs(Mathf.DeltaAngle(sky.Azure_Timeline % 12f * 30f, pointer.localEulerAngles.z)) < 0.5f);
+        Assert.Equal("0", calendar.text);
         float time = sky.Azure_Timeline;
         Do("wait 2");
         Assert.True(sky.Azure_Timeline > time);
+        PointerShowsTheTime();
         Do("key down LeftShift");
         Do("key down RightArrow");
         Do("frames " + (int)((23.9f - sky.Azure_Timeline) / 0.2f));
         Do("key up RightArrow");
         Do("key up LeftShift");
+        PointerShowsTheTime();
         Assert.True(WaitFor(() => WorldManager.DayCounter == 1, 60));
+        Assert.Equal("1", calendar.text);
+        PointerShowsTheTime();
     }
 
     [Fact]
