@@ -76,7 +76,7 @@ public class MachineJobsTests
     [Fact]
     public void ColorMachineCooksASeedIntoItsColourWhileTheRaftMovesAndStopsWhenAnchored()
     {
-        Network_Player player = OnRaft();
+        Network_Player player = DriftingRaft();
         ColorMachine machine = Place<ColorMachine>(player, "Placeable_ColorMachine", 1);
         CookingSlot slot = machine.GetComponent<CookingStand>().cookingSlots[0];
         Animator animator = machine.GetComponent<Animator>();
@@ -117,8 +117,6 @@ public class MachineJobsTests
     public void StationaryAnchorDropsToTheBottomHoldsTheRaftAndIsWeighed()
     {
         Network_Player player = DriftingRaft();
-        // A colour machine on board stops with the raft (job 37's other side).
-        Fuel colorFuel = Place<ColorMachine>(player, "Placeable_ColorMachine", 2).GetComponent<CookingStand>().fuel;
         Anchor_Stationary anchor = Place<Anchor_Stationary>(player, "Placeable_Anchor_Stationary", 1);
         Raft raft = ComponentManager<Raft>.Value;
         Hold(player, null);
@@ -130,8 +128,6 @@ public class MachineJobsTests
         Assert.True(raft.IsAnchored);
         Assert.True(WaitFor(() => anchor.AtBottom, 60));
         Assert.True(WaitFor(() => !raft.Moving, 10));
-        Do("frames 1");
-        Assert.Equal(0, colorFuel.GetFuelCount());
         Do("look " + PathOf(anchor.transform));
         Do("press E");
         Assert.False(raft.IsAnchored);
