@@ -114,7 +114,7 @@ public class ResearchTable : MonoBehaviour_Network, SceneEventInterface
 	}
 	private void Update()
 	{
-		if (IsOccupied && canClose && !(occupyingPlayerID != localPlayer.steamID) && (MyInput.GetButtonDown("Interact") || MyInput.GetButtonDown("Cancel") || MyInput.GetButtonDown("Inventory")))
+		if (IsOccupied && !(occupyingPlayerID != localPlayer.steamID) && (MyInput.GetButtonDown("Interact") && canClose || MyInput.GetButtonDown("Cancel") || MyInput.GetButtonDown("Inventory")))
 		{
 			Message_ResearchTable_Close message_ResearchTable_Close = new Message_ResearchTable_Close(Messages.ResearchTable_Close, this, slot);
 			if (Dravelin_Network.IsHost)

@@ -242,6 +242,12 @@ public class BuildJobsTests
         Assert.True(battery.GetItem().settings_recipe.CanCraft);
         Assert.Contains("Battery", Do("show"));
         Do("press E");
+        // Tab at once after opening closes the table with the inventory; Escape opens the pause menu after.
+        Do("look " + PathOf(table.transform));
+        Do("press E");
+        Do("press Tab");
+        Do("press Escape");
+        Assert.Equal(MenuType.PauseMenu, CanvasHelper.ActiveMenu);
 
         NewWorld("CreativeButton");
         Assert.All(ComponentManager<Inventory_ResearchTable>.Value.GetMenuItems(), m => Assert.True(m.Learned));
