@@ -93,6 +93,8 @@ public class Network_Player : MonoBehaviour_NetworkTick
 
         if (IsLocalPlayer)
             ComponentManager<Network_Player>.Value = this;
+        else
+            Camera.enabled = false; // only the local player's camera sees and picks what the mouse is over
 
         if (!Dravelin_Network.IsHost)
             return;

@@ -15,6 +15,7 @@ public class SessionJobsTests
 {
     const string Locked = "Raft/Buoyancy/BuoyancyPivot/LockedPivot";
     const string Pause = "Canvas/PauseMenu/PausePanel/";
+    const string HotSlot = "Canvas/HotbarParent/Hotbar(Clone)/HotSlots/HotSlot: ";
     // Steam IDs (and so P2P ports) of this test process's own start processes, apart from other test runs.
     static readonly int FirstId = 43000 + Environment.ProcessId % 7000 * 3;
     static readonly string HostId = FirstId.ToString(), ClientId = (FirstId + 1).ToString(), ThirdId = (FirstId + 2).ToString();
@@ -209,7 +210,7 @@ public class SessionJobsTests
     [Fact]
     public void AJoinedClientBuildsWritesASignAndResearchesThroughTheHost()
     {
-        const string Research = "Canvas/InventoryParent/Inventory_ResearchTable/", HotSlot = "Canvas/HotbarParent/Hotbar(Clone)/HotSlots/HotSlot: ";
+        const string Research = "Canvas/InventoryParent/Inventory_ResearchTable/";
         var (host, client) = Pair("Through", false, true);
         using (host)
         using (client)
@@ -243,6 +244,25 @@ public class SessionJobsTests
             Until(client, host, "Research Battery");
             Until(host, client, "Research Battery");
         }
+    }
+
+    [Fact]
+    public void StoragesTheHostFilledOpenWithTheirItemsForAClientThatJoinsLater()
+    {
+        using Instance host = Host("Stored", true, null, "--cheats");
+        Cheat(host, "give Placeable_Storage_Small 1");
+        Cheat(host, "give Plank 2");
+        host.Do("press Alpha2\nlook " + Locked + "/Foundation(Clone)[1]/Quad_Top\nframes 1\npress Mouse0");
+        host.Do("look " + Locked + "/Storage_Small(Clone)\nframes 1\npress E\nkey down LeftShift\nclick " + HotSlot + "2\nkey up LeftShift\npress Tab");
+        host.Do("look " + Locked + "/Foundation(Clone)[3]"); // looks away: only the client's own aim may find the storage
+        using Instance client = new Instance(ClientId, Dravelin_Network.CONNECT + host.Id);
+        // The host plays on at its own pace while the client loads, as a running game does.
+        for (int i = 0; i < 120 && !client.Do("frames 1\nshow").Contains("others: P" + host.Id); i++) host.Do("frames 8");
+        Until(client, host, "[E] Open", "look " + Locked + "/Storage_Small(Clone)\nframes 1\nshow");
+        client.Do("press E");
+        Until(client, host, "menu: Inventory");
+        client.Do("key down LeftShift\nclick Canvas/InventoryParent/Inventory_Storage_Small(Clone)/Slots/Slot: 0\nkey up LeftShift");
+        Assert.Contains("1:Plankx2 ", client.Do("show"));
     }
 
     static string WorldFile(string name) => SaveAndLoad.WorldPath + name + ".rgd";
