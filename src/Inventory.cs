@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -141,13 +142,14 @@ public class Inventory : MonoBehaviour
     }
 
     /// <summary>
-    /// Takes from the last slots first. Stops quietly when fewer are held.
+    /// Takes from the item in hand (a player's selected hot slot) first, then from the last slots.
+    /// Stops quietly when fewer are held.
     /// </summary>
     public void RemoveItem(string uniqueName, int amount)
     {
-        for (int i = allSlots.Count - 1; i >= 0 && amount > 0; i--)
+        Slot held = this is PlayerInventory player ? player.GetSlot(player.hotbar.GetSelectedSlotIndex()) : null;
+        foreach (Slot slot in Enumerable.Reverse(allSlots).OrderBy(s => s != held).TakeWhile(s => amount > 0))
         {
-            Slot slot = allSlots[i];
             if (slot.IsEmpty || slot.itemInstance.UniqueName != uniqueName)
             {
                 continue;

@@ -129,6 +129,15 @@ public class BuildJobsTests
     }
 
     [Fact]
+    public void APlaceableIsPaidFromTheSlotInHand()
+    {
+        Network_Player player = NewWorld();
+        Hold(player, "Placeable_Chair", 2); // one a slot: the first is in hand
+        Assert.NotNull(PlaceOn(Foundation(1).transform.Find("Quad_Top")));
+        Assert.Contains("*1:- 2:Placeable_Chairx1 ", Do("show"));
+    }
+
+    [Fact]
     public void HoldingRemoveOnAPlaceableGivesBackHalfItsCost()
     {
         Network_Player player = NewWorld();
