@@ -226,4 +226,20 @@ public class PlayerJobsTests
         Assert.True(p.Controller.HasRaftAsParent);
         Assert.InRange(p.transform.localPosition.y, 0.85f, 0.95f);
     }
+
+    [Fact]
+    public void APlayerRespawnsInABedAtTheRaftsEdgeAndWakesOnItsFoundation()
+    {
+        Network_Player p = NewWorld();
+        Bed bed = Place<Bed>(p, "Placeable_Bed", 2);
+        p.Stats.stat_hunger.Value = 0f;
+        p.Stats.stat_health.Value = 0.2f;
+        Do("wait 1");
+        Do("click Canvas/DeathMenu/Button_Respawn");
+        Do("wait 4");
+        Do("press Space");
+        Do("wait 2");
+        Assert.Equal(ControllerType.Ground, p.Controller.controllerType);
+        Assert.True(p.transform.position.y > bed.transform.position.y);
+    }
 }
