@@ -40,17 +40,22 @@ public class WorldJobsTests
         player.Inventory.AddItem("Arrow_Stone", 2);
         Hold(player, "Bow", 1);
         Block block = Object.FindObjectsOfType<Block>().First(b => b.name.StartsWith("Foundation") && Vector3.Distance(b.transform.position, player.transform.position) > 1f);
-        Do("look " + PathOf(block.transform));
-        Do("key down Mouse1");
-        Do("wait 1");
-        Do("press Mouse0");
-        Do("key up Mouse1");
-        Assert.Equal(1, player.Inventory.GetItemCount("Arrow_Stone"));
-        Do("wait 1");
-        Arrow arrow = Object.FindObjectsOfType<Arrow>().Single();
-        Do("look " + PathOf(arrow.transform));
-        Do("press E");
-        Assert.Equal(2, player.Inventory.GetItemCount("Arrow_Stone"));
+        // The second shot, once the first arrow is back in its pool, reuses that arrow: it is picked up too.
+        for (int shot = 0; shot < 2; shot++)
+        {
+            Do("look " + PathOf(block.transform));
+            Do("key down Mouse1");
+            Do("wait 1");
+            Do("press Mouse0");
+            Do("key up Mouse1");
+            Assert.Equal(1, player.Inventory.GetItemCount("Arrow_Stone"));
+            Do("wait 1");
+            Arrow arrow = Object.FindObjectsOfType<Arrow>().Single();
+            Do("look " + PathOf(arrow.transform));
+            Do("press E");
+            Assert.Equal(2, player.Inventory.GetItemCount("Arrow_Stone"));
+            Do("wait 10");
+        }
     }
 
     [Fact]

@@ -47,7 +47,8 @@ namespace UnityEngine
         {
             Vector3 v = rb.velocity + rb.deltaV, f = rb.force, w = rb.angularVelocity;
             rb.deltaV = rb.force = Vector3.zero;
-            if (rb.isKinematic) return;
+            // A kinematic body holds no velocity: made dynamic again, it starts from rest.
+            if (rb.isKinematic) { rb.velocity = rb.angularVelocity = Vector3.zero; return; }
             if (rb.useGravity) v += gravity * dt;
             v = (v + f / rb.mass * dt) * Mathf.Clamp01(1f - rb.drag * dt);
             w *= Mathf.Clamp01(1f - 0.05f * dt);
