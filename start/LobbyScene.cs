@@ -112,7 +112,7 @@ public static class LobbyScene
         (string id, KeyCode main, KeyCode alt)[] binds =
         {
             ("Interact", KeyCode.E, KeyCode.None), ("LMB", KeyCode.Mouse0, KeyCode.None), ("RMB", KeyCode.Mouse1, KeyCode.None),
-            ("MMB", KeyCode.Mouse2, KeyCode.None), ("Rotate", KeyCode.R, KeyCode.None), ("Inventory", KeyCode.Tab, KeyCode.I),
+            ("MMB", KeyCode.Mouse2, KeyCode.None), ("Rotate", KeyCode.R, KeyCode.None), ("Inventory", KeyCode.Tab, KeyCode.None),
             ("Cancel", KeyCode.Escape, KeyCode.None), ("Drop", KeyCode.Q, KeyCode.None), ("Remove", KeyCode.X, KeyCode.None),
             ("Jump", KeyCode.Space, KeyCode.None), ("Sprint", KeyCode.LeftShift, KeyCode.None), ("Strafe", KeyCode.D, KeyCode.A),
             ("Walk", KeyCode.W, KeyCode.S), ("LeftControl", KeyCode.LeftControl, KeyCode.None)

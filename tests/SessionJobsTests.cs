@@ -477,6 +477,7 @@ public class SessionJobsTests
         Assert.DoesNotContain("(inactive)", overlay);
         Assert.Contains("Key/B=", overlay);
         Assert.Contains("LocalUser = Tester", Do("find Dravelin_Network/NetworkUI/Canvas/Info"));
+        Assert.Equal(MenuType.None, CanvasHelper.ActiveMenu); // no inventory with it
         Do("key down LeftControl");
         Do("press I");
         Do("key up LeftControl");
