@@ -118,6 +118,15 @@ public class BuildJobsTests
     }
 
     [Fact]
+    public void APlaceableIsPaidFromTheSlotInHand()
+    {
+        Network_Player player = NewWorld();
+        Hold(player, "Placeable_Chair", 2); // one a slot: the first is in hand
+        Assert.NotNull(PlaceOn(Foundation(1).transform.Find("Quad_Top")));
+        Assert.Contains("*1:- 2:Placeable_Chairx1 ", Do("show"));
+    }
+
+    [Fact]
     public void HoldingRemoveOnAPlaceableGivesBackHalfItsCost()
     {
         Network_Player player = NewWorld();
@@ -231,6 +240,12 @@ public class BuildJobsTests
         Assert.True(battery.GetItem().settings_recipe.CanCraft);
         Assert.Contains("Battery", Do("show"));
         Do("press E");
+        // Tab at once after opening closes the table with the inventory; Escape opens the pause menu after.
+        Do("look " + PathOf(table.transform));
+        Do("press E");
+        Do("press Tab");
+        Do("press Escape");
+        Assert.Equal(MenuType.PauseMenu, CanvasHelper.ActiveMenu);
 
         NewWorld("CreativeButton");
         Assert.All(ComponentManager<Inventory_ResearchTable>.Value.GetMenuItems(), m => Assert.True(m.Learned));
