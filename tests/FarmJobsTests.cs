@@ -7,12 +7,28 @@ using Object = UnityEngine.Object;
 
 public class FarmJobsTests
 {
-    /// <summary>Changes the game's speed with the cheat keys: F8 ten times faster a press, F6 back.</summary>
+    /// <summary>
+    /// Speeds the game up with the cheat keys: F8 ten times faster a press (at most twice for seagulls: at thirty times
+    /// a diving seagull's step can pass over the distance at which it stops diving, and it circles its target).
+    /// </summary>
     static void Speed(int tens)
     {
-        for (int i = 0; i < Math.Abs(tens); i++)
+        for (int i = 0; i < tens; i++)
         {
-            Do(tens > 0 ? "press F8" : "press F6");
+            Do("press F8");
+            Do("frames 1");
+        }
+    }
+
+    /// <summary>
+    /// Back at normal speed at once with the cheat keys: F7 pauses and, pressed again, resumes at normal speed
+    /// (F6 eases the speed down over seconds, in which a swimmer put on the raft sank into a foundation).
+    /// </summary>
+    static void NormalSpeed()
+    {
+        for (int i = 0; i < 2; i++)
+        {
+            Do("press F7");
             Do("frames 1");
         }
     }
@@ -22,11 +38,7 @@ public class FarmJobsTests
     {
         Speed(tens);
         try { action(); }
-        finally
-        {
-            Speed(-tens);
-            Do("wait 2");
-        }
+        finally { NormalSpeed(); }
     }
 
     [Fact]
@@ -134,32 +146,40 @@ public class FarmJobsTests
         Network_Player player = CheatWorld("CreativeButton");
         Seagull gull = Object.FindObjectOfType<Seagull>();
         Cropplot plot = Place<Cropplot>(player, "Placeable_Cropplot", FoundationToward(new Vector3(1f, 0f, 1f)));
-        player.Inventory.AddItem("Seed_Flower_Red", 2);
-        Hold(player, "Seed_Flower_Red");
-        Do("look " + PathOf(plot.transform));
-        Do("press E");
+        player.Inventory.AddItem("Seed_Flower_Red", 6);
+        // Plants a seed in the crop plot and swims off, out of the seagulls' way.
+        void PlantAndSwim()
+        {
+            StandNear(player, plot.transform.position, 1f);
+            Hold(player, "Seed_Flower_Red");
+            Do("look " + PathOf(plot.transform));
+            Do("press E");
+            Swim(player);
+        }
+        PlantAndSwim();
         Plant plant = plot.plantationSlots[0].plant;
-        Swim(player);
-        Fast(3, () => Assert.True(WaitFor(() => plant == null, 40)));
+        Fast(2, () => Assert.True(WaitFor(() => plant == null, 40)));
         Assert.False(plot.ContainsCrops);
         Assert.Equal(0, player.Inventory.GetItemCount("Color_Red"));
 
-        // A scarecrow near the crops takes the seagull's pecks instead (a part a hit).
+        // A scarecrow near the crops takes the pecks of a seagull that comes for them (a part a hit). A seagull that
+        // doesn't see it, or finds it taken by another, eats the crop instead, and the crop is planted again.
         StandNear(player, plot.transform.position, 1f);
         Scarecrow scarecrow = Place<Scarecrow>(player, "Placeable_Scarecrow", FoundationToward(new Vector3(1f, 0f, -1f)));
-        Hold(player, "Seed_Flower_Red");
-        Do("look " + PathOf(plot.transform));
-        Do("press E");
-        Swim(player);
-        Fast(3, () => Assert.True(WaitFor(() => scarecrow.Health < 3, 40)));
-        Assert.True(plot.ContainsCrops);
+        for (int i = 0; i < 4 && scarecrow.Health == 3; i++)
+        {
+            PlantAndSwim();
+            Fast(2, () => WaitFor(() => scarecrow.Health < 3 || !plot.ContainsCrops, 40));
+        }
+        Assert.True(scarecrow.Health < 3);
 
-        // Killed with the spear while it sits on the scarecrow; its carcass gives feathers.
+        // Killed with the spear where it sits (the scarecrow or the crop, planted once more); its carcass gives feathers.
+        PlantAndSwim();
         player.Inventory.AddItem("Spear", 1);
         Hold(player, "Spear");
-        Speed(3);
+        Speed(2);
         for (int i = 0; i < 2000 && (gull = Object.FindObjectsOfType<Seagull>().FirstOrDefault(g => g.currentState == SeagullState.Dive)) == null; i++) Do("frames 1");
-        Speed(-3);
+        NormalSpeed();
         Assert.True(gull != null && WaitFor(() => gull.Sitting, 10, 0.1f), string.Join("; ", Object.FindObjectsOfType<Seagull>().Select(g => g.currentState + " " + g.transform.position + " " + g.targetPoint?.name)) + " at " + Time.time + " scarecrow " + scarecrow.Occupied + " player " + player.transform.position);
         StandNear(player, gull.transform.position, 2.8f);
         for (int i = 0; i < 5 && gull.currentState != SeagullState.Dead; i++)
@@ -184,7 +204,7 @@ public class FarmJobsTests
         Network_Player player = CheatWorld("CreativeButton");
         BirdsNest nest = Place<BirdsNest>(player, "Placeable_BirdsNest", FoundationToward(new Vector3(1f, 0f, 1f)));
         Swim(player);
-        Fast(3, () => Assert.True(WaitFor(() => nest.HasEgg, 60)));
+        Fast(2, () => Assert.True(WaitFor(() => nest.HasEgg, 60)));
         Assert.True(nest.HasFeather);
         int eggs = nest.EggCount, feathers = nest.FeatherCount;
 
