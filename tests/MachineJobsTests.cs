@@ -15,10 +15,9 @@ public class MachineJobsTests
     {
         Network_Player player = CheatWorld("CreativeButton");
         Cheat("set anchor false");
-        player.transform.position = Foundation(0).transform.position + Vector3.up * 1.2f;
-        Do("frames 5");
-        return player;
+        return StandOnRaft(player);
     }
+
     [Fact]
     public void WaterExtractorFilledWithCupAndThatchGivesWaterWhenHeld()
     {

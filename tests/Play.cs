@@ -82,9 +82,11 @@ public static class Play
     public static Block Foundation(int i) => UnityEngine.Object.FindObjectsOfType<Block>().Where(b => b.buildableItem != null && b.buildableItem.UniqueName == "Block_Foundation").ElementAt(i);
 
     /// <summary>A new world with the player standing on the first foundation.</summary>
-    public static Network_Player OnRaft()
+    public static Network_Player OnRaft() => StandOnRaft(NewWorld());
+
+    /// <summary>Puts the player standing on the first foundation.</summary>
+    public static Network_Player StandOnRaft(Network_Player player)
     {
-        Network_Player player = NewWorld();
         player.transform.position = Foundation(0).transform.position + Vector3.up * 1.2f;
         Do("frames 5");
         return player;
