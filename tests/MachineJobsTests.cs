@@ -195,30 +195,51 @@ public class MachineJobsTests
         Assert.Null(player.PlayerItemManager.useItemController.GetCurrentItemInHand());
     }
 
+    /// <summary>Faces the object and holds W until the condition holds.</summary>
+    static void Walk(Transform toward, System.Func<bool> arrived)
+    {
+        Do("look " + PathOf(toward));
+        Do("key down W");
+        Assert.True(WaitFor(arrived, 5, 0.1f));
+        Do("key up W");
+    }
+
     [Fact]
     public void ReceiverWithBatteryAndAntennasFindsTheNextLandmarkAFloorUp()
     {
         // A floor a full floor up on a pillar over each foundation, built from the raft's middle.
-        Network_Player player = NewWorld();
-        player.Inventory.AddItem("Plank", 16);
+        Network_Player player = NewWorld("CreativeButton");
+        player.Inventory.AddItem("Plank", 28);
+        player.Inventory.AddItem("Plastic", 4);
         Hold(player, "Hammer", 1);
         BuildMenu("Block_Pillar");
         Block[] pillars = Enumerable.Range(0, 4).Select(i => PlaceOn(Foundation(i).transform.Find("Quad_Top"))).ToArray();
         BuildMenu("Block_Floor");
         Transform[] floors = pillars.Select(p => PlaceOn(p.transform.Find("Quad_Floor")).transform).ToArray();
 
-        player.transform.position = floors[0].position + Vector3.up * 1.2f;
-        Do("frames 5");
+        // Two foundations off the raft's north side: the player walks onto the far one and builds stairs on the
+        // near one, turned (R twice) to rise south onto the floor beside it, then walks up them with W.
+        BuildMenu("Block_Foundation");
+        Block stairsFoundation = PlaceOn(Foundation(2).transform.Find("Quad_Side"));
+        Transform approach = PlaceOn(stairsFoundation.transform.Find("Quad_Side")).transform;
+        Walk(approach.Find("Quad_Top"), () => Vector3.Distance(player.transform.position, approach.position + Vector3.up * 0.9f) < 0.4f);
+        BuildMenu("Block_Stairs");
+        Do("look " + PathOf(stairsFoundation.transform.Find("Quad_Top")));
+        Do("frames 1");
+        Do("press R");
+        Do("frames 1");
+        Do("press R");
+        Do("press Mouse0");
+        Assert.True(Vector3.Dot(BlockCreator.GetPlacedBlocks().Last().transform.forward, Vector3.back) > 0.99f);
+        Walk(floors[2].Find("Quad_Top"), () => player.transform.position.z < floors[2].position.z + 0.5f);
+        Assert.Equal(floors[2].position.y + 0.9f, player.transform.position.y, 1);
+
         Reciever reciever = Place<Reciever>(player, "Placeable_Reciever", floors[1]);
-        Reciever_Antenna[] antennas = { Place<Reciever_Antenna>(player, "Placeable_Reciever_Antenna", floors[2]), Place<Reciever_Antenna>(player, "Placeable_Reciever_Antenna", floors[3]), null };
-        player.transform.position = floors[2].position + new Vector3(0.5f, 1.2f, 0f);
-        Do("frames 3");
-        antennas[2] = Place<Reciever_Antenna>(player, "Placeable_Reciever_Antenna", floors[0]);
+        Reciever_Antenna[] antennas = { Place<Reciever_Antenna>(player, "Placeable_Reciever_Antenna", floors[2]), Place<Reciever_Antenna>(player, "Placeable_Reciever_Antenna", floors[3]), Place<Reciever_Antenna>(player, "Placeable_Reciever_Antenna", floors[0]) };
         Do("frames 2");
         Assert.All(antennas, a => Assert.True(a.HasValidConnection));
         Assert.True(reciever.hasSignal);
 
-        player.transform.position = floors[0].position + new Vector3(0.5f, 1.2f, 0f);
         player.Inventory.AddItem("Battery", 1);
         Hold(player, "Battery");
         Do("look " + PathOf(reciever.battery.transform));
