@@ -66,6 +66,11 @@ public class Network_Player : MonoBehaviour_NetworkTick
         return component;
     }
 
+    private void Start()
+    {
+        WorldManager.OnWorldOriginShiftEvent += OnWorldShift;
+    }
+
     private void Update()
     {
         if (IsLocalPlayer)
@@ -74,6 +79,7 @@ public class Network_Player : MonoBehaviour_NetworkTick
 
     private void OnDestroy()
     {
+        WorldManager.OnWorldOriginShiftEvent -= OnWorldShift;
         if (registeredBehaviours != null)
         {
             foreach (MonoBehaviour_Network behaviour in registeredBehaviours)
@@ -151,6 +157,18 @@ public class Network_Player : MonoBehaviour_NetworkTick
         transform.SetParent(pivot);
         transform.position = (foundation != null ? foundation.transform.position : pivot.position) + Vector3.up;
         PlayerScript.MakeUnStuck();
+    }
+
+    /// <summary>
+    /// A player with no parent (in the sea, in the air, on an island) is in world space and is shifted with the
+    /// origin, the remote copies' lerp target too; on the raft he moves with it.
+    /// </summary>
+    private void OnWorldShift(Vector3 shift)
+    {
+        if (transform.parent != null)
+            return;
+        transform.position -= shift;
+        Controller.SetNetworkPosition(transform.position);
     }
 
     public void SendP2P(Message message, EP2PSend sendType, NetworkChannel channel)

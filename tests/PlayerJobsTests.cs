@@ -192,7 +192,7 @@ public class PlayerJobsTests
     }
 
     [Fact]
-    public void PlayerStandsOnTheRaftWalksLooksJumpsSwimsAndClimbsTheRadioTowersLadder()
+    public void PlayerStandsOnTheRaftWalksLooksJumpsAndSwims()
     {
         Network_Player p = NewWorld();
         PersonController pc = p.GetComponent<PersonController>();
@@ -230,19 +230,44 @@ public class PlayerJobsTests
         Do("key up Space");
         Assert.Equal(UltimateWater.SubmersionState.None, pc.SubmersionState);
         Assert.True(p.Stats.stat_oxygen.Value > oxygen);
+    }
 
-        // The radio tower's ladder: from the water in front of it, swim in, jump out onto it and climb.
-        Object.FindObjectOfType<RadarSpawner>().spawner.SpawnItemNetwork(p.transform.position + new Vector3(0f, 0f, 30f), 0);
-        Transform tower = Object.FindObjectOfType<RadarLandmark>().transform;
-        p.transform.position = tower.TransformPoint(0f, 0f, 7f);
-        Do("look " + PathOf(tower.Find("Ladder")));
+    [Fact]
+    public void APlayerWalksOffADriftingRaftSwimsToTheRadioTowersLadderAndClimbsIt()
+    {
+        // A creative world (its shark passive) with its anchor let go; the radar spawner puts the tower ahead and to
+        // the side, turned with its ladder toward the raft (a tower's turn is otherwise random).
+        Network_Player p = CheatWorld("CreativeButton");
+        Cheat("set anchor false");
+        Raft raft = Object.FindObjectOfType<Raft>();
+        Assert.True(WaitFor(() => raft.Moving, 10));
+        PersonController pc = p.Controller;
+        ObjectSpawner spawner = Object.FindObjectOfType<RadarSpawner>().spawner;
+        Vector3 toRaft = new Vector3(22f, 0f, -15f);
+        spawner.spawnableObjects[0].minRotation = spawner.spawnableObjects[0].maxRotation = Quaternion.LookRotation(toRaft).eulerAngles;
+        spawner.SpawnItemNetwork(p.transform.position - toRaft, 0);
+        Transform ladder = Object.FindObjectOfType<RadarLandmark>().transform.Find("Ladder");
+        string look = "look " + PathOf(ladder);
+
+        Do(look);
         Do("key down W");
-        Do("wait 1");
+        Assert.True(WaitFor(() => pc.controllerType == ControllerType.Water, 5, 0.1f));
+        Assert.Null(p.transform.parent);
+        // The world's origin shifts back to the raft, as it does 2000 m out: the swimmer goes with the world.
+        Do("key up W");
+        Vector3 Flat(Vector3 v) => new Vector3(v.x, 0f, v.z);
+        Vector3 toLadder = Flat(ladder.position - p.transform.position);
+        Cheat("shift");
+        Assert.True(Vector3.Distance(toLadder, Flat(ladder.position - p.transform.position)) < 0.5f);
+
+        // On to the ladder, out of the water onto it and up.
+        Do("key down W");
+        Assert.True(WaitFor(() => { Do(look); return pc.climbing; }, 20, 0.2f));
         Do("press Space");
         Do("wait 2");
         Do("key up W");
         Assert.True(pc.climbing);
-        Assert.True(p.transform.position.y > tower.position.y + 4f); // higher than a jump out of the water
+        Assert.True(p.transform.position.y > ladder.parent.position.y + 4f); // higher than a jump out of the water
     }
 
     [Fact]
