@@ -6,17 +6,8 @@ using Object = UnityEngine.Object;
 
 public class MachineJobsTests
 {
-    /// <summary>
-    /// A raft that drifts with no shark after it, for the jobs that take a minute: a creative world (its shark stays
-    /// passive, where a normal one's may eat the foundation under the player or a machine) let go of its own anchor
-    /// with the cheat, the player on the first foundation.
-    /// </summary>
-    static Network_Player DriftingRaft()
-    {
-        Network_Player player = CheatWorld("CreativeButton");
-        Cheat("set anchor false");
-        return StandOnRaft(player);
-    }
+    /// <summary>A raft that drifts with no shark after it (Play.DriftingWorld), the player on the first foundation.</summary>
+    static Network_Player DriftingRaft() => StandOnRaft(DriftingWorld());
 
     [Fact]
     public void WaterExtractorFilledWithCupAndThatchGivesWaterWhenHeld()

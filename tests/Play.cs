@@ -110,6 +110,18 @@ public static class Play
         finally { GameScene.Cheats = false; }
     }
 
+    /// <summary>
+    /// A world whose raft drifts with no shark after it, for the jobs that take a minute: a creative world (its shark
+    /// stays passive, where a normal one's may eat the foundation under the player or a machine) let go of its own
+    /// anchor with the cheat.
+    /// </summary>
+    public static Network_Player DriftingWorld()
+    {
+        Network_Player player = CheatWorld("CreativeButton");
+        Cheat("set anchor false");
+        return player;
+    }
+
     /// <summary>Takes the item in hand with its hotbar key (the first empty slot for null), first adding the given amount as the cheat keys do.</summary>
     public static void Hold(Network_Player player, string item, int give = 0)
     {

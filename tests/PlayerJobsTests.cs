@@ -235,10 +235,9 @@ public class PlayerJobsTests
     [Fact]
     public void APlayerWalksOffADriftingRaftSwimsToTheRadioTowersLadderAndClimbsIt()
     {
-        // A creative world (its shark passive) with its anchor let go; the radar spawner puts the tower ahead and to
-        // the side, turned with its ladder toward the raft (a tower's turn is otherwise random).
-        Network_Player p = CheatWorld("CreativeButton");
-        Cheat("set anchor false");
+        // The radar spawner puts the tower ahead and to the side, turned with its ladder toward the raft (a tower's
+        // turn is otherwise random).
+        Network_Player p = DriftingWorld();
         Raft raft = Object.FindObjectOfType<Raft>();
         Assert.True(WaitFor(() => raft.Moving, 10));
         PersonController pc = p.Controller;
