@@ -123,11 +123,11 @@ public class AudioSettingsBox : OptionsMenuBox
     {
         base.Load(settings);
 
-        MasterVolume = settings.audio.masterVolume * masterVolumeSlider.MaxValue;
-        MusicVolume = settings.audio.musicVolume * masterVolumeSlider.MaxValue;
-        AmbienceVolume = settings.audio.ambienceVolume * masterVolumeSlider.MaxValue;
-        SFXVolume = settings.audio.sfxVolume * masterVolumeSlider.MaxValue;
-        UIVolume = settings.audio.uiVolume * masterVolumeSlider.MaxValue;
+        MasterVolume = settings.audio.masterVolume;
+        MusicVolume = settings.audio.musicVolume;
+        AmbienceVolume = settings.audio.ambienceVolume;
+        SFXVolume = settings.audio.sfxVolume;
+        UIVolume = settings.audio.uiVolume;
 
         // This is used to make sure the RuntimeManager.StudioSystem has been created
         if (firstTime)
