@@ -34,6 +34,11 @@ public class ColorButton : MonoBehaviour
         }
 
         colorPicker.OnButtonHover(this);
+        // A button with no colour is ignored, as the picker ignores it.
+        if (colorValues == null)
+        {
+            return;
+        }
         invertImage.gameObject.SetActive(true);
         invertImage.color = colorValues.buttonColor;
         // While hovered the colours swap: the inverted image shows the colour and the button turns
@@ -43,6 +48,9 @@ public class ColorButton : MonoBehaviour
     public void OnPointerExit()
     {
         invertImage.gameObject.SetActive(false);
-        button.targetGraphic.color = colorValues.buttonColor;
+        if (colorValues != null)
+        {
+            button.targetGraphic.color = colorValues.buttonColor;
+        }
     }
 }
