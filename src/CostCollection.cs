@@ -38,7 +38,7 @@ public class CostCollection : MonoBehaviour {
 		}
 
 		foreach (BuildingUI_CostBox costBox in this.costBoxes) {
-			if (costBox.RequiresItem(item)) {
+			if (costBox.gameObject.activeSelf && costBox.RequiresItem(item)) {
 				return !costBox.MeetsRequirements();
 			}
 		}
@@ -48,6 +48,11 @@ public class CostCollection : MonoBehaviour {
 
 	#region Show
 	public void ShowCost(Cost cost) {
+		// Add new costbox
+		if (this.costBoxes.Count < 1) {
+			this.SetNewLength(1);
+		}
+
 		// Clear
 		for (int i = 0; i < this.costBoxes.Count; i++) {
 			if (i < 1) {
