@@ -20,7 +20,7 @@ public class GraphicsSettingsAsset : ScriptableObject
     }
     public void CopyToCurrentQuality()
     {
-        textureQuality = (TextureQuality)QualitySettings.masterTextureLimit;
+        textureQuality = (TextureQuality)(3 - QualitySettings.masterTextureLimit);
 
         shadowQuality = QualitySettings.shadows;
         shadowCascadeType = (ShadowCascadeType)QualitySettings.shadowCascades;

@@ -548,9 +548,11 @@ public class SessionJobsTests
         GraphicsSettingsAsset asset = ScriptableObject.CreateInstance<GraphicsSettingsAsset>();
         asset.shadowQuality = ShadowQuality.HardOnly;
         asset.shadowDistance = 42f;
+        asset.textureQuality = TextureQuality.HalfRes;
         asset.ApplyGraphicsSettingsToEngine();
         GraphicsSettingsAsset copy = ScriptableObject.CreateInstance<GraphicsSettingsAsset>();
         copy.CopyToCurrentQuality();
+        Assert.Equal(TextureQuality.HalfRes, copy.textureQuality);
         Assert.Equal(ShadowQuality.HardOnly, copy.shadowQuality);
         Assert.Equal(42f, copy.shadowDistance);
         QualitySettings.shadows = shadows;
