@@ -100,10 +100,10 @@ public class RecipeMenuItem : MonoBehaviour
             textTransform.gameObject.SetActive(true);
         }
 
-        var recipe = recipes[0];
+        var recipe = recipes.Find(r => r.settings_recipe.CanCraft) ?? recipes[0];
 
-        // The heading always describes recipes[0]. Its item name is shown unless it has a sub
-        // category and at least two recipes are learned.
+        // The heading describes the first learned recipe (recipes[0] when none is). Its item name
+        // is shown unless it has a sub category and at least two recipes are learned.
         if (string.IsNullOrEmpty(recipe.settings_recipe.SubCategory) || learnedRecipesCount < 2)
         {
             text_subCategory.text = recipe.settings_Inventory.DisplayName;
@@ -113,8 +113,8 @@ public class RecipeMenuItem : MonoBehaviour
             text_subCategory.text = Helper.GetTerm("CraftingSub/" + recipe.settings_recipe.SubCategory, false);
         }
 
-        // Moves the heading after any sub-items instantiated above in sibling order.
-        textTransform.transform.SetAsLastSibling();
+        // Keeps the heading before the sub-items in sibling order.
+        textTransform.transform.SetAsFirstSibling();
     }
 
     public void OnClickItemText()
@@ -125,9 +125,11 @@ public class RecipeMenuItem : MonoBehaviour
             craftingMenu = ComponentManager<CraftingMenu>.Value;
         }
 
-        if (subItems != null && subItems.Count > 0 && subItems[0] != null)
+        // The first shown sub-item: an unlearned recipe's slot is hidden.
+        var shownItem = subItems.Find(s => s != null && s.gameObject.activeSelf);
+        if (shownItem != null)
         {
-            craftingMenu.SelectRecipe(subItems[0].recipeItem, false);
+            craftingMenu.SelectRecipe(shownItem.recipeItem, false);
         }
     }
 }

@@ -25,6 +25,7 @@ public class BuildJobsTests
         PlayerInventory inventory = Give(NewWorld(), ("Plank", 5), ("Scrap", 1), ("Thatch", 3));
         Do("press Tab");
         Do("click " + Craft + "Categories/Tools");
+        Assert.Contains("children: SubCategory SubItems", Do("find " + Craft + "Recipes/RecipeMenuItem[1]")); // the heading first
         Do("click " + Craft + "Recipes/RecipeMenuItem[1]/SubItems/RecipeMenuSubItem");
         Assert.Equal("Hammer", Find<UnityEngine.UI.Text>(Craft + "SelectedRecipeBox/Label").text);
         Do("click " + Craft + "SelectedRecipeBox/CraftButton");
