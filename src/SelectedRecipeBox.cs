@@ -49,6 +49,11 @@ public class SelectedRecipeBox : MonoBehaviour
         CanvasHelper.MenuOpenEvent += OnMenuOpen;
     }
 
+    private void OnDestroy()
+    {
+        CanvasHelper.MenuOpenEvent -= OnMenuOpen;
+    }
+
     void Update()
     {
         if (selectedRecipeItem == null)
