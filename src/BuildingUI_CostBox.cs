@@ -76,7 +76,7 @@ public class BuildingUI_CostBox : MonoBehaviour
                     sub.itemImage.sprite = item.settings_Inventory.Sprite;
                 }
 
-                if(displayName != null && displayName.gameObject.activeInHierarchy && i == 0)
+                if(displayName != null && displayName.gameObject.activeSelf && i == 0)
                 {
                     displayName.text = item.settings_Inventory.DisplayName;
                 }

@@ -12,6 +12,12 @@ public class CanvasDisabler : MonoBehaviour
         CanvasHelper.MenuCloseEvent += CanvasHelper_MenuCloseEvent;
     }
 
+    private void OnDestroy()
+    {
+        CanvasHelper.MenuOpenEvent -= CanvasHelper_MenuOpenEvent;
+        CanvasHelper.MenuCloseEvent -= CanvasHelper_MenuCloseEvent;
+    }
+
     private void CanvasHelper_MenuOpenEvent(MenuType menuType)
     {
     }

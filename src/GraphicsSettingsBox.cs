@@ -500,9 +500,6 @@ public class GraphicsSettingsBox : OptionsMenuBox
                     volumeResolution = VolumetricLightRenderer.VolumtericResolution.Full;
                     break;
                 default:
-                    // This default branch sets enabled to true, overriding the level check for
-                    // those qualities.
-                    enabled = true;
                     break;
             }
 
