@@ -72,7 +72,7 @@ public class ObjectSpawner : MonoBehaviour
     {
         // Normalising a zero vector gives zero, so spawning and removal both pause while the raft
         // has no direction.
-        if (Raft.direction.normalized.magnitude < 1f) return;
+        if (Raft.direction.normalized == Vector3.zero) return;
         if (!Dravelin_Network.IsHost) return;
 
         if (!currentSettings.PlayerCountWithinRange(network.PlayerCount))
@@ -182,11 +182,14 @@ public class ObjectSpawner : MonoBehaviour
         int randomSpawnAmount = currentSettings.spawnAmount.GetRandomValue();
         for (int i = 0; i < randomSpawnAmount; i++)
         {
+            // Stops at the spawner's total limit, however many items were rolled.
+            if (maxSpawnedObjects != -1 && spawnedObjects.Count >= maxSpawnedObjects) break;
+
             SpawnableFloatingObject spawnableObj = GetObjectToSpawn();
             if (spawnableObj == null)
             {
-                // Repeats this turn when nothing was picked. If spawnableObjects is empty or every
-                // chance is zero, this loops forever.
+                // Nothing is picked only when spawnableObjects is empty or every chance is zero.
+                if (!spawnableObjects.Exists(s => s.spawnChance > 0f)) break;
                 i--; continue;
             }
 
@@ -226,9 +229,9 @@ public class ObjectSpawner : MonoBehaviour
             PickupItem_Networked spawnedPickup = SpawnItem(spawnPos, randomRotation, spawnableObj, spawnUniqueObjIndex, spawnUniqueBehaviourIndex, poolDuplicateIndex);
 
             //Spawn the object remotely on all client
-            if(!setIndexOnSpawn)
+            // With no PickupItem_Networked (or nothing spawned) the zero indices are sent as they are.
+            if(!setIndexOnSpawn && spawnedPickup != null)
             {
-                // Throws if SpawnItem returned null or the object has no PickupItem_Networked.
                 spawnUniqueObjIndex = spawnedPickup.ObjectIndex;
 
                 if(spawnableObj.hasNetworkBehaviour)
@@ -284,7 +287,7 @@ public class ObjectSpawner : MonoBehaviour
         PickupItem_Networked spawnedPickup = SpawnItem(spawnPosition, randomRotation, spawnableObj, spawnUniqueObjIndex, spawnUniqueBehaviourIndex, poolDuplicateIndex);
 
         //Spawn the object remotely on all client
-        if (!setIndexOnSpawn)
+        if (!setIndexOnSpawn && spawnedPickup != null)
         {
             spawnUniqueObjIndex = spawnedPickup.ObjectIndex;
 
@@ -454,8 +457,8 @@ public class ObjectSpawner : MonoBehaviour
             maxChance += obj.spawnChance;
         }
 
-        // The float Random.Range can return maxChance itself; no entry is then below the total and
-        // null is returned.
+        // The float Random.Range can return maxChance itself; the last entry with a chance then
+        // takes it.
         float randomChance = UnityEngine.Random.Range(0.0f, maxChance); //Random spawn chance between 0{%} and maxChance{%}
         float chanceAdd = 0; //Used to add x% to each object in-case of missing the spawn chance.
 
@@ -463,8 +466,8 @@ public class ObjectSpawner : MonoBehaviour
         {
             chanceAdd += obj.spawnChance;
 
-            // The strict less-than means an entry with zero chance is never picked.
-            if (randomChance < chanceAdd)
+            // An entry with zero chance is never picked.
+            if (obj.spawnChance > 0f && randomChance <= chanceAdd)
             {
                 return obj;
             }
