@@ -31,8 +31,6 @@ public class ObjectSpawnerManager : MonoBehaviour_Network
 		// before Awake runs.
 		floatingObjectParent = GameObject.FindWithTag("FloatingObjectParent").transform;
 		spawners = GetComponentsInChildren<ObjectSpawner>().ToList();
-		// Subscribed here but never removed in OnDestroy; only the origin-shift handler is
-		// unsubscribed.
 		Dravelin_Network.OnWorldReceivedLate += OnWorldRecievedLate;
 	}
 
@@ -63,6 +61,7 @@ public class ObjectSpawnerManager : MonoBehaviour_Network
 	private void OnDestroy()
 	{
 		WorldManager.OnWorldOriginShiftEvent -= OnWorldShift;
+		Dravelin_Network.OnWorldReceivedLate -= OnWorldRecievedLate;
 	}
 
 	private void Update()

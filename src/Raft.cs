@@ -172,7 +172,8 @@ public class Raft : MonoBehaviour
     private void Update()
     {
         
-        // previousPosition is recorded at the end of the host's FixedUpdate.
+        // previousPosition is recorded at the end of the host's FixedUpdate, and on clients before
+        // the body follows the network pose below.
         direction = ((body.transform.position - previousPosition)).normalized;
         direction.y = 0;
 
@@ -192,6 +193,7 @@ public class Raft : MonoBehaviour
                 Quaternion.Euler(homemadeRotation));
 
             // Keeps the rigidbody aligned with the network-driven transform on clients.
+            previousPosition = body.transform.position;
             body.transform.SetPositionAndRotation(transform.position, transform.rotation);
         }
         else
