@@ -63,7 +63,7 @@ public class Buoyancy : MonoBehaviour
             Vector3 right = Vector3.Cross(sideNormal, normalDirection);
 
             // If the points coincide or line up, the vectors are zero and LookRotation has no
-            // valid basis, so no tilt is returned.
+            // valid basis, so no tilt is returned and the pivot keeps its yaw.
             if (sideNormal != Vector3.zero && right != Vector3.zero)
             {
                 Quaternion rotation = Quaternion.LookRotation(sideNormal, right);
@@ -74,7 +74,7 @@ public class Buoyancy : MonoBehaviour
                 return targetRotation;
             }
 
-            return Vector3.zero;
+            return new Vector3(0f, rotatePivot.eulerAngles.y, 0f);
         }
     }
 

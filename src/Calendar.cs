@@ -10,7 +10,7 @@ public class Calendar : MonoBehaviour
 
     private void Start()
     {
-        if(textMesh.text != null)
+        if(textMesh != null)
         {
             textMesh.text = WorldManager.DayCounter.ToString();
         }

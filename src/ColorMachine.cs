@@ -54,6 +54,6 @@ public class ColorMachine : MonoBehaviour {
 			}
 		}
 		animator.SetFloat("BarrelSpeed", barrelSpeed);
-		animator.SetBool("Open", barrelSpeed <= 0.05f);
+		animator.SetBool("Open", barrelSpeed <= 0f);
 	}
 }

@@ -72,7 +72,7 @@ public class ObjectPool
 
         // if we get here, no inactive objects are in the pool
         // we can optionally add more to the pool
-        if (canGrow)
+        if (canGrow && objectPrefab != null)
         {
             var newObj = AddObjectToPool();
 

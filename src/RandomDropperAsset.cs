@@ -82,7 +82,8 @@ public class RandomDropperAsset : ScriptableObject
         {
             currentWeight += item.weight;
 
-            if(usedWeight < currentWeight)
+            // The draw can land on totalWeight itself, which the last item then takes.
+            if(usedWeight <= currentWeight)
             {
                 return item.item;
             }
