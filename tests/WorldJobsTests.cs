@@ -116,6 +116,12 @@ public class WorldJobsTests
         Do("wait 3");
         Assert.Equal(2, weather.GetCurrentWeatherIndex());
         Assert.True(GameObject.Find("RainParticles").GetComponent<ParticleController>().IsPlaying);
+
+        // Faded back to calm over its fade time, the sea's roughness ends on the calm weather's own.
+        WeatherAsset calm = GameObject.Find("WeatherManager/Weather_Calm").GetComponent<Weather>().weatherAsset;
+        Cheat("set weather Calm lerp");
+        Do("wait " + (calm.fadeInDuration + 1f));
+        Assert.Equal(calm.oceanRoughness, WeatherManager.WeatherRoughness);
     }
 
     [Fact]
