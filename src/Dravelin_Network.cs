@@ -483,8 +483,23 @@ public class Dravelin_Network : MonoBehaviour, SceneEventInterface
                 // Deserialize the packet
                 MemoryStream ms = new MemoryStream(bytes);
                 BinaryFormatter bf = new BinaryFormatter();
+                bf.Binder = new GameTypesBinder();
 
-                Packet packetType = (bf.Deserialize(ms) as Packet);
+                Packet packetType = null;
+                try
+                {
+                    packetType = (bf.Deserialize(ms) as Packet);
+                }
+                catch (Exception e)
+                {
+                    Debug.Log(e);
+                }
+
+                // Bytes that are no packet of the game's messages are dropped
+                if (packetType == null)
+                {
+                    return;
+                }
 
                 Packet_Single packetSingle = null;
                 Packet_Multiple packetMulti = null;
@@ -602,11 +617,32 @@ public class Dravelin_Network : MonoBehaviour, SceneEventInterface
             // Read the actual packet using SteamNetworks's ReadP2PPacket method
             if (SteamNetworking.ReadP2PPacket(bytes, bytesSized, out messageSize, out remoteID, (int)NetworkChannel.Channel_Game))
             {
+                // Game messages are read only from the host and the players in this game
+                if (remoteID != hostID && !remoteUsers.ContainsKey(remoteID))
+                {
+                    continue;
+                }
+
                 // Deserialize the packet
                 MemoryStream ms = new MemoryStream(bytes);
                 BinaryFormatter bf = new BinaryFormatter();
+                bf.Binder = new GameTypesBinder();
 
-                Packet packetType = (bf.Deserialize(ms) as Packet);
+                Packet packetType = null;
+                try
+                {
+                    packetType = (bf.Deserialize(ms) as Packet);
+                }
+                catch (Exception e)
+                {
+                    Debug.Log(e);
+                }
+
+                // Bytes that are no packet of the game's messages are dropped
+                if (packetType == null)
+                {
+                    continue;
+                }
 
                 Packet_Single packetSingle = null;
                 Packet_Multiple packetMulti = null;

@@ -322,6 +322,7 @@ public class SaveAndLoad : MonoBehaviour, SceneEventInterface
         if (File.Exists(filename))
         {
             BinaryFormatter bf = new BinaryFormatter();
+            bf.Binder = new GameTypesBinder();
             FileStream file = File.Open(filename, FileMode.Open);
             long size = file.Length;
             T data = default(T);
