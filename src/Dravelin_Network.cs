@@ -573,7 +573,7 @@ public class Dravelin_Network : MonoBehaviour, SceneEventInterface
                                 break;
                             }
                         case Messages.RequestWorld:
-                            if (IsHost)
+                            if (IsHost && remoteUsers.ContainsKey(remoteID))
                             {
                                 List<Message> worldMessages = GetWorld();
                                 SendP2P(remoteID, worldMessages, EP2PSend.k_EP2PSendReliable, NetworkChannel.Channel_Game); 
@@ -588,6 +588,12 @@ public class Dravelin_Network : MonoBehaviour, SceneEventInterface
                             break;
                         case Messages.Disconnect_Notify:
                             Message_DisconnectNotify disconnectNotify = msg as Message_DisconnectNotify;
+
+                            // A peer tells only of itself; the host tells of anyone
+                            if (remoteID != disconnectNotify.GetCSteamID() && remoteID != hostID)
+                            {
+                                break;
+                            }
 
                             if (IsHost)
                             {
@@ -1236,10 +1242,13 @@ public class Dravelin_Network : MonoBehaviour, SceneEventInterface
             // accept an incoming remote users connection
             else
             {
-                if (connectingUsers.Contains(remoteID))
+                // Only a user whose join the host accepted (CanUserJoinMe) is added
+                if (!connectingUsers.Contains(remoteID))
                 {
-                    connectingUsers.Remove(remoteID);
+                    return;
                 }
+
+                connectingUsers.Remove(remoteID);
 
                 bool connected = SteamNetworking.AcceptP2PSessionWithUser(remoteID);
 
