@@ -82,8 +82,11 @@ public class RGD_World : SerializableBehaviour
         raft.transform.position = new Vector3(raftXPos, 0f, raftZPos);
         raftCollisionManager.transform.position = new Vector3(raftXPos, 0f, raftZPos);
         
-        // Restore GUID
-        SaveAndLoad.WorldGuid = new System.Guid(worldGuid);
+        // Restore GUID (a save without one gets a fresh one, as a new world does)
+        if (!System.Guid.TryParse(worldGuid, out SaveAndLoad.WorldGuid))
+        {
+            SaveAndLoad.WorldGuid = System.Guid.NewGuid();
+        }
 
         // Restore Timeline
         skyController.AzureSetTime(timeOfDay, 0.0f);
@@ -309,9 +312,10 @@ public class SaveAndLoad : MonoBehaviour, SceneEventInterface
             filename = filename + ".rgd";
 
         BinaryFormatter bf = new BinaryFormatter();
-        FileStream file = File.Create(filename);
-        bf.Serialize(file, raftgamedata);
-        file.Close();
+        using (FileStream file = File.Create(filename))
+        {
+            bf.Serialize(file, raftgamedata);
+        }
     }
 
     public T Load<T>(string filename)
@@ -462,7 +466,7 @@ public class SaveAndLoad : MonoBehaviour, SceneEventInterface
                     {
                         SpawnableFloatingObject spawnable = spawner.GetSpawnableFromIndex(rgdItem.uniqueSpawnableIndex);
 
-                        if(spawner != null)
+                        if(spawnable != null)
                         {
                             spawner.SpawnItem(rgdItem.Position.Value, rgdItem.Rotation.Value, spawnable, rgdItem.floatingObjectIndex, rgdItem.behaviourIndex, rgdItem.poolDuplicateIndex);
                         }
@@ -663,6 +667,12 @@ public class SaveAndLoad : MonoBehaviour, SceneEventInterface
         if(rgd_users == null)
         {
             LoadRGDUsers();
+        }
+
+        // A users file that could not be read has no user to restore
+        if (rgd_users == null)
+        {
+            return;
         }
 
         Network_Player player = ComponentManager<Network_Player>.Value;

@@ -190,6 +190,20 @@ public class SessionJobsTests
     }
 
     [Fact]
+    public void AHostWhoseUserFileCannotBeReadLoadsItsWorldAndAClientJoinsIt()
+    {
+        using Instance host = new Instance(HostId);
+        host.Do("frames 1");
+        // As a write cut short leaves it.
+        File.WriteAllBytes(Path.Combine(Data, "net-" + HostId, "Persistent", "User", "User_" + HostId, "Player", "RGD_Users.rgd"), new byte[0]);
+        host.Do("click " + Menu + "MainButtons/NewGameButton\ntype " + Menu + "NewGameBox/NameInput Unread\nclick " + Menu + "NewGameBox/CreateButton\nwait 1");
+        host.Do("press Escape\nclick " + Pause + "Buttons/ExitToMenuButton\nclick " + Pause + "YesNoPanel/YesButton\nwait 1");
+        host.Do("click " + Menu + "MainButtons/LoadGameButton\nclick " + Menu + "LoadGameBox/Scroll/Content/LoadGame_Selection[0]\nclick " + Menu + "LoadGameBox/LoadButton\nwait 1");
+        using Instance client = new Instance(ClientId, Dravelin_Network.CONNECT + host.Id);
+        Until(client, host, "others: P" + host.Id);
+    }
+
+    [Fact]
     public void WhenTheHostExitsTheGameTheClientIsBackInTheLobby()
     {
         var (host, client) = Pair("Gone");
