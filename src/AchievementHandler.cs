@@ -102,6 +102,7 @@ public static class AchievementHandler
 			return;
 
 		SteamUserStats.SetStat(type.ToString(), value);
+		storeStats = true;
 	}
 
 	public static void SetStat(StatType type, float value)
@@ -113,6 +114,7 @@ public static class AchievementHandler
 			return;
 
 		SteamUserStats.SetStat(type.ToString(), value);
+		storeStats = true;
 	}
 
 	public static bool UnlockAchievement(AchievementType type)

@@ -20,9 +20,18 @@ public class JoinGame_Selection : MonoBehaviour
     static JoinGame_Selection selectedSelection;
     static JoinGameBox joinGameBox;
 
+    Texture2D avatarTexture;
+
     void Awake()
     {
         joinGameBox = GetComponentInParent<JoinGameBox>();
+    }
+
+    void OnDestroy()
+    {
+        // The avatar's texture was made for this row alone
+        if (avatarTexture != null)
+            Destroy(avatarTexture);
     }
 
     public void OnSelected()
@@ -77,8 +86,15 @@ public class JoinGame_Selection : MonoBehaviour
                 // The buffer holds four bytes per pixel, so a 64 x 64 avatar needs 16384 bytes.
                 succes = SteamUtils.GetImageRGBA(friendImage, image, (int)(width * height) * 4);
 
+                // Steam's rows run top first, a texture's bottom first
+                byte[] flipped = new byte[image.Length];
+                int rowBytes = (int)width * 4;
+                for (int row = 0; row < height; row++)
+                    System.Array.Copy(image, row * rowBytes, flipped, ((int)height - 1 - row) * rowBytes, rowBytes);
+
                 Texture2D texture = new Texture2D((int)width, (int)height, TextureFormat.RGBA32, false, true);
-                texture.LoadRawTextureData(image);
+                avatarTexture = texture;
+                texture.LoadRawTextureData(flipped);
                 texture.Apply();
 
                 // Set sprite

@@ -67,6 +67,8 @@ public class PickupObjectManager : MonoBehaviour_Network, SceneEventInterface {
 	public static void RemovePickupItemNetwork (PickupItem_Networked pickupNetwork, CSteamID pickupPlayerID) {
 		if (self == null)
 			self = ComponentManager<PickupObjectManager>.Value;
+		if (network == null)
+			network = ComponentManager<Dravelin_Network>.Value;
 
 		Message_PickupObjectManager_RemoveItem serializedMessage = new Message_PickupObjectManager_RemoveItem(Messages.RemoveItem, self, pickupPlayerID, pickupNetwork.ObjectIndex);
 		if (Dravelin_Network.IsHost) {

@@ -163,6 +163,8 @@ public class Message_Storage_Create : Message_NetworkBehaviour {
 		for (int i = 0; i < msgCreate.rgdInventories.Count; i++) {
 			RGD_Storage rgd = msgCreate.rgdInventories[i];
 			Storage_Small storage = storageManager.GetStorageByObjectIndex(rgd.storageObjectIndex);
+			if (storage == null)
+				continue;
 
 			if (rgd.isOpen) {
 				storage.Open(null);
