@@ -66,15 +66,15 @@ public class MouseLook : MonoBehaviour
 			// Mouse Y is negated by default so that moving the mouse up pitches the view up;
 			// InvertMouseY removes the negation.
 			float xDelta = Input.GetAxis("Mouse Y") * Sensitivity * (InveryMouseY? 1 : -1);
-			transform.Rotate(transform.right, xDelta); // x right
+			transform.Rotate(Vector3.right, xDelta); // x right
 		}
 		// both
 		else
 		{
 			float yDelta = Input.GetAxis("Mouse X") * Sensitivity;
-			transform.Rotate(Vector3.up, yDelta); // y up
+			transform.Rotate(Vector3.up, yDelta, Space.World); // y up
 			float xDelta = Input.GetAxis("Mouse Y") * Sensitivity * (InveryMouseY ? 1 : -1);
-			transform.Rotate(transform.right, xDelta); // x right
+			transform.Rotate(Vector3.right, xDelta); // x right
 		}
 
 	}
