@@ -43,10 +43,6 @@ public class Arrow : MonoBehaviour_Network
     {
         if (hostNetwork == null)
             hostNetwork = ComponentManager<Network_Host>.Value;
-
-        // Fallback lifetime of three times the post-hit delay. With removeTime 10, an arrow that
-        // never hits returns to the pool after 30 s.
-        StartCoroutine(Remove(removeTime * 3));
     }
 
     private void Update()
@@ -330,6 +326,11 @@ public class Arrow : MonoBehaviour_Network
     public void Shoot(Vector3 force, Network_Player playerNetwork)
     {
         shootingPlayer = playerNetwork;
+
+        // Fallback lifetime of three times the post-hit delay, started on every shot (a pooled
+        // arrow starts only once). With removeTime 10, an arrow that never hits returns to the
+        // pool after 30 s.
+        StartCoroutine(Remove(removeTime * 3));
 
         body.AddForce(force, ForceMode.Impulse);
 

@@ -62,7 +62,10 @@ public class Bow : UsableTool
             if (CanvasHelper.ActiveMenu != MenuType.None)
             {
                 if (chargeMeter.ChargeNormal != 0)
+                {
+                    PlayerItemManager.IsBusy = false;
                     ResetBow();
+                }
                 return;
             }
 

@@ -56,6 +56,23 @@ public class WorldJobsTests
             Assert.Equal(2, player.Inventory.GetItemCount("Arrow_Stone"));
             Do("wait 10");
         }
+        // A reused arrow shot out to sea hits nothing: it sinks and goes back to its pool half a minute after the shot.
+        Do("mouse 0 40");
+        Do("key down Mouse1");
+        Do("wait 1");
+        Do("press Mouse0");
+        Do("key up Mouse1");
+        Do("wait 31");
+        Assert.Empty(Object.FindObjectsOfType<Arrow>());
+
+        // The inventory opened while the bow is drawn lets the draw go; closed, the player can change items.
+        Do("key down Mouse1");
+        Do("wait 0.5");
+        Do("press Tab");
+        Do("key up Mouse1");
+        Do("press Tab");
+        Hold(player, null);
+        Assert.Null(player.PlayerItemManager.useItemController.GetCurrentItemInHand());
     }
 
     [Fact]
