@@ -129,6 +129,7 @@ public class Binoculars : UsableTool
     /// </summary>
     private void ResetBinoculars()
     {
+        active = false;
         PlayerItemManager.IsBusy = false;
         if (playerAnimator != null)
             playerAnimator.anim.SetBool("ItemHit", false);

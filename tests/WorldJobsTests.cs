@@ -180,6 +180,24 @@ public class WorldJobsTests
         Do("key up Mouse0");
         Do("wait 1");
         Assert.Equal(fov, player.Camera.fieldOfView, 1);
+
+        // Dropped from the inventory while held to the eye, picked up and taken again, they zoom on the next press.
+        string slot = PathOf(player.Inventory.GetSelectedHotbarSlot().transform);
+        Do("key down Mouse0");
+        Do("press Tab");
+        Do("enter " + slot);
+        Do("press Q");
+        Do("exit " + slot);
+        Do("press Tab");
+        Do("key up Mouse0");
+        Do("wait 1");
+        Do("look " + PathOf(Object.FindObjectsOfType<PickupItem>().Single(i => i.itemInstance?.UniqueName == "Binoculars").transform));
+        Do("press E");
+        Hold(player, "Binoculars");
+        Do("key down Mouse0");
+        Do("wait 2");
+        Assert.True(player.Camera.fieldOfView < fov);
+        Do("key up Mouse0");
     }
 
     [Fact]
