@@ -69,7 +69,7 @@ public class Anchor_Throwable : MonoBehaviour
                     if (MyInput.GetButton("Interact"))
                     {
                         // Hold to remove. Frame time accumulates, so removal happens after about
-                        // one second of continuous holding. Releasing resets the timer.
+                        // one second of continuous holding. Releasing or removing resets the timer.
                         holdRemoveValue += Time.deltaTime;
                         canvas.SetLoadCircle(holdRemoveValue);
 
@@ -78,6 +78,7 @@ public class Anchor_Throwable : MonoBehaviour
                             canvas.SetLoadCircle(false);
                             canvas.displayTextManager.HideDisplayTexts(0);
                             localStand.DestroyStand();
+                            holdRemoveValue = 0f;
                         }
                     }
                     else if (holdRemoveValue > 0f)

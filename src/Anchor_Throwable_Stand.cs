@@ -49,11 +49,11 @@ public class Anchor_Throwable_Stand : MonoBehaviour_Network
             rope.SetPosition(0, anchor_Throwable.anchorParent);
             rope.SetPosition(1, ropeConnectionTransform.position);
 
-            if(MyInput.GetButtonDown("LMB"))
+            if(playerNetwork.IsLocalPlayer && MyInput.GetButtonDown("LMB"))
             {
                 playerNetwork.Animator.anim.SetBool("HookThrow", true);
             }
-            else if(MyInput.GetButtonDown("RMB") &&!MyInput.GetButton("LMB")) // RMB is also held down as it's the throwable, wait until this is pressed.
+            else if(playerNetwork.IsLocalPlayer && MyInput.GetButtonDown("RMB") &&!MyInput.GetButton("LMB")) // RMB is also held down as it's the throwable, wait until this is pressed.
             {
                 if (Dravelin_Network.IsHost)
                 {
@@ -263,7 +263,7 @@ public class Anchor_Throwable_Stand : MonoBehaviour_Network
 
             case Messages.ThrowableStandCreate:
                 if (thrownAnchor != null)
-                    Destroy(thrownAnchor);
+                    Destroy(thrownAnchor.gameObject);
                 Message_ThrowableStandCreate tmsg = (Message_ThrowableStandCreate)msg;
                 pickupModel.SetActive(true);
                 pickupModel.transform.SetParent(null);

@@ -298,6 +298,30 @@ public class SessionJobsTests
     }
 
     [Fact]
+    public void AClientTakesAThrowableAnchorThatTheHostsClicksLeaveInItsHandAndThrowsItToTheBottom()
+    {
+        const string Stand = Locked + "/Anchor_Throwable_Stand(Clone)";
+        var (host, client) = Pair("Thrown", true, true);
+        using (host)
+        using (client)
+        {
+            Cheat(client, "give Placeable_Anchor_Throwable 1");
+            client.Do("press Alpha2\nlook " + Locked + "/Foundation(Clone)[1]/Quad_Top\nframes 1\npress Mouse0");
+            Until(client, host, "Anchor_Throwable_Stand(Clone)", "find " + Locked);
+            client.Do("press Alpha3\nlook " + Stand + "\nframes 1\npress E");
+            Until(host, client, "pickupModel(inactive)", "find " + Stand);
+            // The host's own right click puts back no anchor the client holds.
+            host.Do("press Mouse1\nwait 0.5");
+            Assert.Contains("pickupModel(inactive)", host.Do("find " + Stand));
+
+            // Thrown, then anchored on the host's word: the client shows it once, as the stand's model where it lies.
+            client.Do("mouse 0 40\nmouse -90 0\nkey down Mouse0\nwait 1\nkey up Mouse0");
+            Until(client, host, "pickupModel\n", "find pickupModel");
+            Assert.Equal("not found", client.Do("find Anchor").Trim());
+        }
+    }
+
+    [Fact]
     public void StoragesTheHostFilledOpenWithTheirItemsForAClientThatJoinsLater()
     {
         using Instance host = Host("Stored", true, null, "--cheats");
