@@ -27,7 +27,7 @@ public class AdvancedCollision : MonoBehaviour
                         return OverlappType.Overlapp;
                     if (block == parentBlock)
                         continue;
-                    if (block.blockCollisionMask == null || !block.blockCollisionMask.ignoreAll || !block.blockCollisionMask.IgnoresBlock(parentBlock.buildableItem))
+                    if (block.blockCollisionMask == null || !block.blockCollisionMask.ignoreAll && !block.blockCollisionMask.IgnoresBlock(parentBlock.buildableItem))
                     {
                         bool samePos = Vector3.Distance(block.transform.localPosition, parentBlock.transform.localPosition) < 0.05f;
                         if (samePos)

@@ -178,7 +178,7 @@ public class CookingStand : Block {
 
 		fuel.AddFuel(incrementAmount);
 		if (localPlayer && incrementAmount > 0) {
-			playerNetwork.Inventory.RemoveItem(fuel.fuelItem.name, incrementAmount);
+			playerNetwork.Inventory.RemoveItem(fuel.fuelItem.UniqueName, incrementAmount);
 		}
 		return true;
 	}

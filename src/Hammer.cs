@@ -75,9 +75,9 @@ public class Hammer : MonoBehaviour
         if (Helper.HitAtCursor(out RaycastHit hit, Player.UseDistance, LayerMasks.MASK_Block))
         {
             Block currentBlock = hit.transform.GetComponentInParent<Block>();
-            int uniqueIndex = currentBlock.buildableItem.UniqueIndex;
+            int uniqueIndex = currentBlock != null ? currentBlock.buildableItem.UniqueIndex : 0;
 
-            if (currentBlock != null && uniqueIndex == 2 || uniqueIndex == 8)
+            if (currentBlock != null && (uniqueIndex == 2 || uniqueIndex == 8))
             {
                 if (currentBlock.CanBeRepaired())
                 {

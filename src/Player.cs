@@ -393,6 +393,7 @@ public class Player : MonoBehaviour, SceneEventInterface
             playerNetwork.cameraBobAnimator.SetFloat("Speed", 0);
         }
 
+        characterControllerCollider.enabled = false;
         incapacitatedCollider.enabled = true;
 
         //Play respective animations

@@ -295,11 +295,13 @@ public class PlayerStats : Network_Entity
         //Heavy breathing/drowning
         if (stat_oxygen.NormalValue == 0)
         {
+            if (coroutine_lowBreathSound != null) { StopCoroutine(coroutine_lowBreathSound); coroutine_lowBreathSound = null; }
             if (coroutine_drowningSound == null)
                 coroutine_drowningSound = StartCoroutine(PlaySoundOnInterval(eventEmitter_Drowning));
         }
         else if (!stat_oxygen.MeetsWellBeing)
         {
+            if (coroutine_drowningSound != null) { StopCoroutine(coroutine_drowningSound); coroutine_drowningSound = null; }
             if (coroutine_lowBreathSound == null)
                 coroutine_lowBreathSound = StartCoroutine(PlaySoundOnInterval(eventEmitter_LowBreath));
         }

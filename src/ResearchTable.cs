@@ -177,7 +177,7 @@ public class ResearchTable : MonoBehaviour_Network, SceneEventInterface
 	}
 	private void OnClientDisconnect(CSteamID steamID, DisconnectReason reason)
 	{
-		if (reason == DisconnectReason.Timeout && occupyingPlayerID.IsValid() && occupyingPlayerID == steamID)
+		if (occupyingPlayerID.IsValid() && occupyingPlayerID == steamID)
 		{
 			Close();
 		}
