@@ -80,6 +80,7 @@ public class Axe : MonoBehaviour
                     {
                         chopTimer = 0;
                         currentBlockToRemove = null;
+                        canvas.SetLoadCircle(false);
                     }
                 }
             }

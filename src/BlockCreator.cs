@@ -1102,6 +1102,9 @@ public class BlockCreator : MonoBehaviour_Network, SceneEventInterface
                     }
                     else
                     {
+                        placedBlocks.Remove(block);
+                        if (block.networkedBehaviour != null)
+                            NetworkUpdateManager.RemoveBehaviour(block.networkedBehaviour);
                         Destroy(block.gameObject);
                         return false;
                     }
@@ -1153,6 +1156,9 @@ public class BlockCreator : MonoBehaviour_Network, SceneEventInterface
         }
         else
         {
+            placedBlocks.Remove(newBlock);
+            if (newBlock.networkedBehaviour != null)
+                NetworkUpdateManager.RemoveBehaviour(newBlock.networkedBehaviour);
             Destroy(newBlock.gameObject);
         }
     }

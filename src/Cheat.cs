@@ -76,7 +76,7 @@ public class Cheat {
 	private void Give(string[] entries) {
 		string valueOne = entries[1];
 
-		bool numberIndex = valueOne.All(char.IsDigit);
+		bool numberIndex = !string.IsNullOrEmpty(valueOne) && valueOne.All(char.IsDigit);
 		int amount = 1;
 		if (entries.Length >= 3) {
 			string valueTwo = entries[2];

@@ -65,7 +65,7 @@ public class CookingStandManager : MonoBehaviour_Network, SceneEventInterface
                 }
 
                 // 驱动燃料来源走这边，这是实际推进逻辑
-                float min = secondsLeftInFuelSource < cookingSlotMaxWaitTime ? secondsLeftInFuelSource : cookingSlotMaxWaitTime;
+                float min = secondsToForwardToFuelSource < cookingSlotMaxWaitTime ? secondsToForwardToFuelSource : cookingSlotMaxWaitTime;
                 stand.fuel.IncrementTimer(min);
             }
         }
@@ -244,8 +244,11 @@ public class CookingStandManager : MonoBehaviour_Network, SceneEventInterface
                 {
                     Message_CookingStand_SlotComplete message = msg as Message_CookingStand_SlotComplete;
                     CookingStand stand = GetCookingStandByObjectIndex(message.cookingstandObjectIndex);
-                    CookingSlot slot = stand.cookingSlots[message.cookingSlotIndex];
-                    slot.OnComplete();
+                    if (stand != null && message.cookingSlotIndex >= 0 && message.cookingSlotIndex < stand.cookingSlots.Length)
+                    {
+                        CookingSlot slot = stand.cookingSlots[message.cookingSlotIndex];
+                        slot.OnComplete();
+                    }
                     break;
                 }
             case Messages.CookingStandManager_IncrementFuel:
