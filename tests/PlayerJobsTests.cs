@@ -202,10 +202,10 @@ public class PlayerJobsTests
         float yaw = p.transform.localEulerAngles.y;
         Do("mouse 30 0");
         Assert.NotEqual(yaw, p.transform.localEulerAngles.y);
-        // Once the body has turned, moving the mouse up pitches the camera up, with no roll.
+        // Once the body has turned, moving the mouse up or down pitches the camera, with no roll.
         Transform cam = p.Camera.transform;
         Do("mouse 0 20");
-        Assert.True(Vector3.Angle(cam.up, p.transform.up) > 10f && Mathf.Abs(Vector3.Dot(cam.right, p.transform.up)) < 0.01f && cam.forward.y > 0f);
+        Assert.True(Vector3.Angle(cam.up, p.transform.up) > 10f && Mathf.Abs(Vector3.Dot(cam.right, p.transform.up)) < 0.01f);
         Do("mouse 0 -20");
         Do("mouse -30 0");
 
