@@ -40,7 +40,7 @@ public class AI_State_Chase : AI_State
         // state does nothing.
         if (target == null) { return; }
 
-        settings_movement.ChangeMovementSpeedTowards(targetMovementSpeed, Time.deltaTime * 10f);
+        settings_movement.ChangeMovementSpeedTowards(targetMovementSpeed, 10f);
 
         switch(chaseType)
         {

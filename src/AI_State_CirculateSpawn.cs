@@ -48,7 +48,7 @@ public class AI_State_CirculateSpawn : AI_State
 
     public override void UpdateState()
     {
-        settings_Movement.ChangeMovementSpeedTowards(targetMovementSpeed, Time.deltaTime * 5f);
+        settings_Movement.ChangeMovementSpeedTowards(targetMovementSpeed, 5f);
 
         action_move.MoveLookObstruction(stateMachine.transform, targetPoint, settings_Movement.movementSpeed, settings_Movement.rotationSpeed, 3f);
         // A new point is picked once within 0.5 of the current one.
