@@ -215,14 +215,15 @@ public class Shark : MonoBehaviour_NetworkTick, SceneEventInterface
             // Excludes Ocean state
             if (GameManager.GameMode == GameMode.Creative && targetToAttack != null)
             {
-                // Creative mode keeps the shark passive near players, but PassiveWater and Ocean
-                // are left as they are.
-                if (state != SharkState.PassiveWater && state != SharkState.NoTarget)
+                // Creative mode keeps the shark passive near players, but PassiveWater, Ocean, a dive
+                // and a dead or sinking shark are left as they are.
+                if (state != SharkState.PassiveWater && state != SharkState.NoTarget && state != SharkState.Dive
+                    && state != SharkState.Dead && state != SharkState.DeadSink)
                     ChangeState(SharkState.PassiveSurface);
             }
 
-            // If targetToAttack (playerToAttack) doesn't exists, swim without a target
-            if (targetToAttack == null && state != SharkState.NoTarget)
+            // If targetToAttack (playerToAttack) doesn't exists, swim without a target; a dead shark stays dead
+            if (targetToAttack == null && state != SharkState.NoTarget && state != SharkState.Dead && state != SharkState.DeadSink)
                 ChangeState(SharkState.NoTarget);
 
             switch (state)

@@ -91,6 +91,7 @@ public class WorldJobsTests
         }
         Assert.Equal(1, player.Inventory.GetItemCount("Raw_Shark"));
         Assert.Equal(SharkState.DeadSink, shark.state);
+        Cheat("set gamemode 0"); // the player beside it turned creative: the dead shark sinks on
         Assert.True(WaitFor(() => shark == null, 60));
         Assert.True(WaitFor(() => Object.FindObjectOfType<Shark>() != null, 70));
     }
