@@ -66,11 +66,11 @@ public class AI_Action_Move : AI_Action
             {
                 // When blocked ahead, it turns away from a left hit at ten times rotation speed,
                 // e.g. 2 gives 20 degrees per second.
-                self.Rotate(self.up, Time.deltaTime * rotationSpeed * 10f);
+                self.Rotate(Vector3.up, Time.deltaTime * rotationSpeed * 10f);
             }
             else
             {
-                self.Rotate(self.up, -Time.deltaTime * rotationSpeed * 10f);
+                self.Rotate(Vector3.up, -Time.deltaTime * rotationSpeed * 10f);
             }
             MoveForward(self, movementSpeed);
         }
