@@ -816,12 +816,11 @@ public class Shark : MonoBehaviour_NetworkTick, SceneEventInterface
 
                     if (targetBlock.Health <= resetCondition)
                     {
-                        ChangeState(SharkState.Dive);
-                        // Dive clears targetBlock, so this check normally fails and health sync
-                        // happens only where targetBlock still exists.
+                        // The last bite's health is sent before Dive clears targetBlock.
                         if (targetBlock != null)
                             if (targetBlock.Health > 0 && !sharkBaitBeingAttacked)
                                 BlockCreator.UpdateHealthNetwork(targetBlock);
+                        ChangeState(SharkState.Dive);
                         return;
                     }
                 }
@@ -1123,8 +1122,8 @@ public class Shark : MonoBehaviour_NetworkTick, SceneEventInterface
                 }
                 else
                 {
-                    // Use a normal check otherwise
-                    if (currenPlayerDist < nearestPControllerDist)
+                    // Use a normal check otherwise, between players alike: one on land never replaces one in the water
+                    if (currenPlayerDist < nearestPControllerDist && controller.controllerType == nearestPController.Controller.controllerType)
                     {
                         nearestPController = user.Value;
                         nearestPControllerDist = currenPlayerDist;
