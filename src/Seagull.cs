@@ -188,12 +188,7 @@ public class Seagull : MonoBehaviour_NetworkTick
 
         Network_Host_Entities.RemoveNetworkEntity(entityComponent);
 
-        // Only clients unsubscribe here, so on the host the world shift handler stays registered
-        // after destroy.
-        if (!Dravelin_Network.IsHost)
-        {
-            WorldManager.OnWorldOriginShiftEvent -= OnWorldShift;
-        }
+        WorldManager.OnWorldOriginShiftEvent -= OnWorldShift;
     }
 
     void OnDrawGizmosSelected()
@@ -220,9 +215,10 @@ public class Seagull : MonoBehaviour_NetworkTick
             transform.position -= shift;
         }
 
-        // The synced position is shifted on every origin shift, so a value sent before the shift
-        // still lands in the right place.
-        networkPosition -= shift;
+        // The synced position is shifted when it is in world space (unparented), so a value sent
+        // before the shift still lands in the right place; a local one moves with its parent.
+        if (transform.parent == null)
+            networkPosition -= shift;
     }
 
     #region Update states
