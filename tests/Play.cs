@@ -24,6 +24,7 @@ public static class Play
         if (!booted)
         {
             booted = true;
+            if (Directory.Exists(Data)) Directory.Delete(Data, true); // left by an earlier test process with this process's ID
             SteamSettings.SharedFolder = Path.Combine(Data, "steam");
             Launcher.Boot(new[] { "--steam-id", (30000 + Environment.ProcessId % 9000).ToString(), "--name", "Tester", "--data", Data });
         }

@@ -242,6 +242,10 @@ public class WorldJobsTests
     public void SharkBaitThrownLandsInTheWaterAndTheSharkGoesToIt()
     {
         Network_Player player = CheatWorld();
+        // In the raft's middle, over all four foundations: a shark that eats one before it sees the bait (it bites the raft
+        // when the bait lands out of its sight) leaves him on the others, not in the sea, where it would go for him instead.
+        player.transform.localPosition = new Vector3(0f, player.transform.localPosition.y, 0f);
+        Do("wait 0.5");
         Hold(player, "SharkBait", 1);
         Do("key down Mouse0");
         Do("wait 1");
