@@ -464,6 +464,26 @@ public class Dravelin_Network : MonoBehaviour, SceneEventInterface
         }
     }
 
+    /// <summary>
+    /// Reads a packet with the game's own types alone; null for bytes that are no packet of the game's messages
+    /// </summary>
+    private Packet DeserializePacket(byte[] bytes)
+    {
+        MemoryStream ms = new MemoryStream(bytes);
+        BinaryFormatter bf = new BinaryFormatter();
+        bf.Binder = new GameTypesBinder();
+
+        try
+        {
+            return bf.Deserialize(ms) as Packet;
+        }
+        catch (Exception e)
+        {
+            Debug.Log(e);
+            return null;
+        }
+    }
+
     private void ReadP2P_Channel_Connecting()
     {
         // Get the size of the packet
@@ -480,22 +500,8 @@ public class Dravelin_Network : MonoBehaviour, SceneEventInterface
             // Read the actual packet using SteamNetworks's ReadP2PPacket method
             if (SteamNetworking.ReadP2PPacket(bytes, bytesSized, out messageSize, out remoteID, (int)NetworkChannel.Channel_Session))
             {
-                // Deserialize the packet
-                MemoryStream ms = new MemoryStream(bytes);
-                BinaryFormatter bf = new BinaryFormatter();
-                bf.Binder = new GameTypesBinder();
-
-                Packet packetType = null;
-                try
-                {
-                    packetType = (bf.Deserialize(ms) as Packet);
-                }
-                catch (Exception e)
-                {
-                    Debug.Log(e);
-                }
-
-                // Bytes that are no packet of the game's messages are dropped
+                // Deserialize the packet; bytes that are no packet of the game's messages are dropped
+                Packet packetType = DeserializePacket(bytes);
                 if (packetType == null)
                 {
                     return;
@@ -629,22 +635,8 @@ public class Dravelin_Network : MonoBehaviour, SceneEventInterface
                     continue;
                 }
 
-                // Deserialize the packet
-                MemoryStream ms = new MemoryStream(bytes);
-                BinaryFormatter bf = new BinaryFormatter();
-                bf.Binder = new GameTypesBinder();
-
-                Packet packetType = null;
-                try
-                {
-                    packetType = (bf.Deserialize(ms) as Packet);
-                }
-                catch (Exception e)
-                {
-                    Debug.Log(e);
-                }
-
-                // Bytes that are no packet of the game's messages are dropped
+                // Deserialize the packet; bytes that are no packet of the game's messages are dropped
+                Packet packetType = DeserializePacket(bytes);
                 if (packetType == null)
                 {
                     continue;
