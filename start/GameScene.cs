@@ -280,7 +280,8 @@ public static class GameScene
         ObjectSpawner story = Spawner("FjuttSpawner", 4, "Spawner_Once", 100f, 400f, "Landmark_Raft");
         story.maxSpawnedObjects = 1;
         story.spawnPositions = new[] { new SpawnPosition { horizontalOffset = 20f, horizontalSize = 5f, verticalSize = 10f } };
-        story.spawnStart = true;
+        story.spawnStart = GameManager.IsInNewGame; // once a save: a loaded world brings back its own from the save
+        story.spawnableObjects[0].hasNetworkBehaviour = true;
         story.gameObject.AddComponent<FjuttSpawner>();
 
         go.AddComponent<FloatingObjectRotator>();

@@ -190,6 +190,27 @@ public class SessionJobsTests
     }
 
     [Fact]
+    public void AClientSeesTheDriftingRaftAndItSinksForBothWhenHeBoardsIt()
+    {
+        const string Raft = "FloatingObjectParent/Landmark_Raft";
+        var (host, client) = Pair("Drifting");
+        using (host)
+        using (client)
+        {
+            // The client swims aboard: he asks the host, which sinks it and sends that on to every peer.
+            client.Do("key down W");
+            for (int i = 0; i < 240 && Position(client.Do("look " + Raft + "\nfind " + Raft), "position: ").y > -2f; i++)
+            {
+                host.Send("wait 0.5");
+                client.Do("wait 0.5");
+                host.Read();
+            }
+            Assert.True(Position(client.Do("find " + Raft), "position: ").y < -1f);
+            Assert.True(Position(host.Do("find " + Raft), "position: ").y < -1f);
+        }
+    }
+
+    [Fact]
     public void AHostWhoseUserFileCannotBeReadLoadsItsWorldAndAClientJoinsIt()
     {
         using Instance host = new Instance(HostId);
@@ -374,6 +395,7 @@ public class SessionJobsTests
         Storage_Small restored = Object.FindObjectsOfType<Storage_Small>().Single();
         Assert.Equal(4, restored.GetInventoryReference().GetItemCount("Rope"));
         Assert.Equal(3, ComponentManager<Network_Player>.Value.Inventory.GetItemCount("Stone"));
+        Assert.Single(Object.FindObjectsOfType<RaftLandmark>()); // the saved one, not one more
     }
 
     [Fact]
