@@ -30,7 +30,7 @@ public static class Play
         }
         if (Scene == "Game")
         {
-            // The pause menu's "exit to menu" (job 6 has its own test of the buttons): saves and leaves,
+            // The pause menu's "exit to menu" (its buttons have tests of their own): saves and leaves,
             // whatever menu a test left open.
             UnityEngine.Object.FindObjectOfType<PauseMenu>().ExitToMainMenu();
             Time.timeScale = 1f;
@@ -112,7 +112,7 @@ public static class Play
     }
 
     /// <summary>
-    /// A world whose raft drifts with no shark after it, for the jobs that take a minute: a creative world (its shark
+    /// A world whose raft drifts with no shark after it, for the tests that take a minute: a creative world (its shark
     /// stays passive, where a normal one's may eat the foundation under the player or a machine) let go of its own
     /// anchor with the cheat.
     /// </summary>

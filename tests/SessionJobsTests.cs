@@ -170,7 +170,7 @@ public class SessionJobsTests
             Assert.Contains("hotbar: *0:- ", host.Do("show"));
             Until(client, host, s => s.Contains("PickupItem_Networked") && !s.Contains("(inactive)"), "find DropBarrel");
 
-            // Beach ball (42): the host throws it; the client spawns it and its body follows the host's physics.
+            // Beach ball: the host throws it; the client spawns it and its body follows the host's physics.
             const string Ball = "find " + Locked + "/BeachBall(Clone)/Body\nfind " + Locked;
             Cheat(host, "give BeachBall 1");
             host.Do("press Alpha2\npress Alpha1\nkey down Mouse0\nwait 1\nkey up Mouse0\nframes 1");
@@ -289,19 +289,19 @@ public class SessionJobsTests
         {
             foreach (string item in new[] { "Hammer 1", "Plank 3", "Placeable_Sign 1", "Placeable_ResearchTable 1", "Scrap 1", "MetalIngot 1" })
                 Cheat(client, "give " + item);
-            // Build (19): the client asks, the host places the wall and tells both.
+            // Build: the client asks, the host places the wall and tells both.
             client.Do("press Alpha2\nkey down Mouse1\nclick Canvas/BuildMenu/Panel/Blocks/Block_Wall\nkey up Mouse1");
             client.Do("look " + Locked + "/Foundation(Clone)[1]/Quad_Top\nframes 1\npress Mouse0");
             Until(host, client, "Wall(Clone)", "find " + Locked);
             Until(client, host, "2:Plankx1 ");
 
-            // Sign (23): the text written on the client is seen on the host.
+            // Sign: the text written on the client is seen on the host.
             client.Do("press Alpha4\nlook " + Locked + "/Foundation(Clone)[2]/Quad_Top\nframes 1\npress Mouse0");
             Until(client, host, "menu: TextWriter");
             client.Do("type Canvas/TextWriterMenu/InputField Welcome aboard the raft\nclick Canvas/TextWriterMenu/DoneButton");
             Until(host, client, "value: \"Welcome aboard t", "find " + Locked + "/Sign(Clone)/Text");
 
-            // Research (18): the table opens, researches and learns on the host's answers.
+            // Research: the table opens, researches and learns on the host's answers.
             client.Do("press Alpha5\nlook " + Locked + "/Foundation(Clone)[3]/Quad_Top\nframes 1\npress Mouse0");
             Until(client, host, "ResearchTable(Clone)", "find " + Locked);
             client.Do("look " + Locked + "/ResearchTable(Clone)\nframes 1\npress E");
