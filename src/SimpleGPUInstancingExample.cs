@@ -14,7 +14,7 @@ public class SimpleGPUInstancingExample : MonoBehaviour {
 		int arrayDimensions = 5;
 		for (int i = 0; i < 1000; ++i) {
 			// Integer Random.Range excludes the max: x and z fall in -5..4, y in 0..9.
-			Transform Obj = (Transform) Instantiate(Prefab, new Vector3(Random.Range(-arrayDimensions,arrayDimensions),arrayDimensions + Random.Range(-arrayDimensions,arrayDimensions),Random.Range(-arrayDimensions,arrayDimensions)), Quaternion.identity);
+			Transform Obj = Instantiate(Prefab, new Vector3(Random.Range(-arrayDimensions,arrayDimensions),arrayDimensions + Random.Range(-arrayDimensions,arrayDimensions),Random.Range(-arrayDimensions,arrayDimensions)), Quaternion.identity);
 			// A per-object property block gives each instance its own colour while sharing one
 			// material.
 			MaterialPropertyBlock props = new MaterialPropertyBlock();

@@ -18,7 +18,7 @@ public class ForceShieldShootBall : MonoBehaviour {
 			Vector3 target = new Vector3(Input.mousePosition.x,Input.mousePosition.y,distance);
 			target  = Camera.main.ScreenToWorldPoint( target);
 			
-			Rigidbody newbullet = Instantiate(bullet, transform.position  , Quaternion.identity) as Rigidbody;
+			Rigidbody newbullet = Instantiate(bullet, transform.position  , Quaternion.identity);
 			// Aiming comes before the force, so the ball flies toward that point.
 			newbullet.transform.LookAt(target);
             newbullet.AddForce(newbullet.transform.forward * speed);
