@@ -18,8 +18,7 @@ public class SimpleGPUInstancingExample : MonoBehaviour {
 			// A per-object property block gives each instance its own colour while sharing one
 			// material.
 			MaterialPropertyBlock props = new MaterialPropertyBlock();
-			Color color = new Color(Random.Range(0f,1f),Random.Range(0f,1f),Random.Range(0f,1f));
-			props.SetColor("_Color", color);
+			props.SetColor("_Color", new Color(Random.Range(0f,1f),Random.Range(0f,1f),Random.Range(0f,1f)));
 			Obj.GetComponent<MeshRenderer>().SetPropertyBlock(props);
 		}
         }

@@ -394,8 +394,7 @@ public static class GameScene
 
         // Text writer menu: the sign text being written and the button that finishes it.
         GameObject writerPanel = Ui("TextWriterMenu", c, false);
-        InputField signText = Ui("InputField", writerPanel.transform).AddComponent<InputField>();
-        Set(textWriter, "inputField", signText);
+        Set(textWriter, "inputField", Ui("InputField", writerPanel.transform).AddComponent<InputField>());
         Btn(writerPanel.transform, "DoneButton", textWriter.Button_Finished);
         Menu(MenuType.TextWriter, writerPanel);
 

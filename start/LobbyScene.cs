@@ -190,8 +190,7 @@ public static class LobbyScene
 
         NewGameBox newGame = Box<NewGameBox>(menu.transform, "NewGameBox");
         Transform n = newGame.transform;
-        InputField nameField = Node("NameInput", n).AddComponent<InputField>();
-        Set(newGame, "inputfield_GameName", nameField);
+        Set(newGame, "inputfield_GameName", Node("NameInput", n).AddComponent<InputField>());
         Set(newGame, "toggle_AllowFriends", Check(n, "AllowFriends", true));
         Set(newGame, "toggle_FriendlyFire", Check(n, "FriendlyFire", true));
         Set(newGame, "text_nameFeedback", Label(n, "NameFeedback", ""));
