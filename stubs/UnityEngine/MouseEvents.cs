@@ -13,7 +13,7 @@ namespace UnityEngine
             if (cam != null)
             {
                 Ray ray = Cursor.lockState == CursorLockMode.Locked ? cam.ViewportPointToRay(new Vector3(0.5f, 0.5f, 0)) : cam.ScreenPointToRay(Input.mousePosition);
-                if (Physics.Raycast(ray, out RaycastHit hit, cam.farClipPlane - cam.nearClipPlane, cam.cullingMask & ~(1 << 2), QueryTriggerInteraction.Collide))
+                if (Physics.Raycast(ray, out RaycastHit hit, cam.farClipPlane - cam.nearClipPlane, cam.cullingMask & ~Physics.IgnoreRaycastLayer, QueryTriggerInteraction.Collide))
                     hitGo = hit.rigidbody != null ? hit.rigidbody.gameObject : hit.collider.gameObject;
             }
             if (hitGo != over)
