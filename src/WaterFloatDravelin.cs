@@ -48,13 +48,13 @@ public class WaterFloatDravelin : MonoBehaviour
 	{
 		// updatePerSecond of 0 makes the interval infinite, so the height is never refreshed and
 		// stays at 0. A rate of 4 samples every 0.25 s.
-		float num = 1f / updatePerSecond;
+		float updateInterval = 1f / updatePerSecond;
 		updateTimer += Time.deltaTime;
-		if (updateTimer >= num)
+		if (updateTimer >= updateInterval)
 		{
 			// Subtracting instead of zeroing keeps the average rate steady despite uneven frame
 			// times.
-			updateTimer -= num;
+			updateTimer -= updateInterval;
 			lastKnownWaterPos = waterPointGetter.GetWaterPoint(base.transform.position);
 		}
 	}

@@ -110,24 +110,24 @@ public class WaterFloatDravelin2 : MonoBehaviour
 			// Carries this frame's movement into the sample point, measured from the last surface
 			// point.
 			initialPosition += base.transform.position - previousPosition;
-			Vector3 andReset = sample.GetAndReset(initialPosition.x, initialPosition.z, WaterSample.ComputationsMode.ForceCompletion);
-			andReset.y += surfaceOffset;
+			Vector3 surfacePoint = sample.GetAndReset(initialPosition.x, initialPosition.z, WaterSample.ComputationsMode.ForceCompletion);
+			surfacePoint.y += surfaceOffset;
 			if (setToSurface)
 			{
 				Vector3 position = base.transform.position;
 				// In Height mode only y follows the water; x and z keep the object's own position.
 				if (_DisplacementMode == DisplacementMode.Height)
 				{
-					andReset.x = position.x;
-					andReset.z = position.z;
+					surfacePoint.x = position.x;
+					surfacePoint.z = position.z;
 				}
 				// Eased toward the surface; with lerpSpeed 10 at 60 fps each frame covers about
 				// 17% of the gap.
-				base.transform.position = Vector3.Lerp(base.transform.position, andReset, Time.deltaTime * lerpSpeed);
+				base.transform.position = Vector3.Lerp(base.transform.position, surfacePoint, Time.deltaTime * lerpSpeed);
 			}
 			// Stored even when setToSurface is false, which lets subclasses compare against the
 			// water line.
-			previousPosition = andReset;
+			previousPosition = surfacePoint;
 		}
 	}
 

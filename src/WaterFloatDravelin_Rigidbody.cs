@@ -41,8 +41,7 @@ public class WaterFloatDravelin_Rigidbody : WaterFloatDravelin2
 		{
 			// Objects dropped from the air regain full lerp speed at 2 per second; ones already in
 			// the water at only 0.1 per second.
-			float num = (cameFromAir ? 2f : 0.1f);
-			lerpSpeed = Mathf.MoveTowards(lerpSpeed, originalLerpSpeed, Time.deltaTime * num);
+			lerpSpeed = Mathf.MoveTowards(lerpSpeed, originalLerpSpeed, Time.deltaTime * (cameFromAir ? 2f : 0.1f));
 		}
 		base.LateUpdate();
 		// Damping starts only once the body is non-kinematic and below the sampled surface.
