@@ -20,7 +20,7 @@ public class Weather : MonoBehaviour
 
 	private float startTime;
 
-	private float deltaTime;
+	private float fadeProgress;
 
 	private Coroutine coroutine_water;
 
@@ -50,16 +50,16 @@ public class Weather : MonoBehaviour
 	public virtual IEnumerator StartWeather()
 	{
 		startTime = Time.time;
-		// deltaTime is fade progress, 0 at start and 1 after fadeInDuration. With a 10 s fade, 4 s
+		// fadeProgress is 0 at start and 1 after fadeInDuration. With a 10 s fade, 4 s
 		// in gives 0.4. A duration of 0 gives NaN or infinity.
-		deltaTime = (Time.time - startTime) / weatherAsset.fadeInDuration;
+		fadeProgress = (Time.time - startTime) / weatherAsset.fadeInDuration;
 		coroutine_water = StartCoroutine(LerpWater());
 		coroutine_fog = StartCoroutine(LerpFog());
 		coroutine_cloud = StartCoroutine(LerpCloud());
 		coroutine_sound = StartCoroutine(LerpSound());
 		while (true)
 		{
-			deltaTime = (Time.time - startTime) / weatherAsset.fadeInDuration;
+			fadeProgress = (Time.time - startTime) / weatherAsset.fadeInDuration;
 			// Each child coroutine nulls its own handle when it finishes; the fade is done when
 			// all four are null.
 			if (coroutine_water == null && coroutine_fog == null && coroutine_cloud == null && coroutine_sound == null)
@@ -101,7 +101,7 @@ public class Weather : MonoBehaviour
 					{
 						// Lerp clamps t to 1, so once progress reaches 1 the weight lands exactly
 						// on 1 and the profile counts as done.
-						weights[i] = Mathf.Lerp(originalWeights[i], 1f, deltaTime);
+						weights[i] = Mathf.Lerp(originalWeights[i], 1f, fadeProgress);
 						if (weights[i] >= 1f)
 						{
 							completeProfileCount++;
@@ -115,7 +115,7 @@ public class Weather : MonoBehaviour
 				}
 				else
 				{
-					weights[i] = Mathf.Lerp(originalWeights[i], 0f, deltaTime);
+					weights[i] = Mathf.Lerp(originalWeights[i], 0f, fadeProgress);
 					if (weights[i] <= 0f)
 					{
 						completeProfileCount++;
@@ -147,7 +147,7 @@ public class Weather : MonoBehaviour
 		// Stops within 0.1 of the target, then snaps to the exact value.
 		while (Mathf.Abs(azureSkyController.Azure_FogDistance - weatherAsset.fogDistance) > 0.1f)
 		{
-			azureSkyController.Azure_FogDistance = Mathf.Lerp(startFogValue, weatherAsset.fogDistance, deltaTime);
+			azureSkyController.Azure_FogDistance = Mathf.Lerp(startFogValue, weatherAsset.fogDistance, fadeProgress);
 			yield return null;
 		}
 		azureSkyController.Azure_FogDistance = weatherAsset.fogDistance;
@@ -167,7 +167,7 @@ public class Weather : MonoBehaviour
 		float startCloudValue = azureSkyController.Azure_DynamicCloudDensity;
 		while (Mathf.Abs(azureSkyController.Azure_DynamicCloudDensity - weatherAsset.cloudDensity) > 0.1f)
 		{
-			azureSkyController.Azure_DynamicCloudDensity = Mathf.Lerp(startCloudValue, weatherAsset.cloudDensity, deltaTime);
+			azureSkyController.Azure_DynamicCloudDensity = Mathf.Lerp(startCloudValue, weatherAsset.cloudDensity, fadeProgress);
 			yield return null;
 		}
 		azureSkyController.Azure_DynamicCloudDensity = weatherAsset.cloudDensity;
@@ -191,9 +191,9 @@ public class Weather : MonoBehaviour
 		}
 		float startOceanValue = soundManager.GetOceanRoughness();
 		float oceanRoughness = startOceanValue;
-		while (deltaTime < 1f)
+		while (fadeProgress < 1f)
 		{
-			oceanRoughness = Mathf.Lerp(startOceanValue, weatherAsset.oceanRoughness, deltaTime);
+			oceanRoughness = Mathf.Lerp(startOceanValue, weatherAsset.oceanRoughness, fadeProgress);
 			soundManager.SetOceanRoughness(oceanRoughness);
 			WeatherManager.WeatherRoughness = Mathf.Clamp(oceanRoughness, 0f, 1f);
 			yield return null;

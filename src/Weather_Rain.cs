@@ -28,8 +28,7 @@ public class Weather_Rain : Weather
 		// moved.
 		if (particleController.transform.parent == base.transform)
 		{
-			Network_Player value = ComponentManager<Network_Player>.Value;
-			particleController.transform.SetParent(value.transform);
+			particleController.transform.SetParent(ComponentManager<Network_Player>.Value.transform);
 			particleController.transform.localPosition = localOffsetFromPlayer;
 		}
 		yield return base.StartWeather();

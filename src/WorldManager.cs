@@ -72,10 +72,10 @@ public class WorldManager : MonoBehaviour, SceneEventInterface
 
     private void Update()
     {
-        float deltaTime = network_host.skyController.Azure_Timeline;
+        float timeOfDay = network_host.skyController.Azure_Timeline;
         // A day ticks when the timeline wraps from the 23..24 hour range to 0..1; e.g. 23.98 then
         // 0.02 adds one.
-        if (previousTime > 23f && previousTime < 24f && deltaTime < 1f && deltaTime >= 0f)
+        if (previousTime > 23f && previousTime < 24f && timeOfDay < 1f && timeOfDay >= 0f)
         {
             DayCounter += 1;
         }
@@ -87,8 +87,8 @@ public class WorldManager : MonoBehaviour, SceneEventInterface
             Vector3 offset = raft.transform.position;
             offset.y = 0f;
 
-            float xzMagnitude = (offset).sqrMagnitude;
-            if (xzMagnitude >= MaxDistanceFromCenter)
+            float xzSqrMagnitude = (offset).sqrMagnitude;
+            if (xzSqrMagnitude >= MaxDistanceFromCenter)
             {
                 // Clients receive the shift first with the next counter value; then the host
                 // shifts itself and bumps its counter.
@@ -100,8 +100,7 @@ public class WorldManager : MonoBehaviour, SceneEventInterface
 
     public void ResetToCenter(float xOffset, float zOffset)
     {
-        Vector3 shift = new Vector3(xOffset, 0f, zOffset);
-        ResetToCenter(shift);
+        ResetToCenter(new Vector3(xOffset, 0f, zOffset));
     }
 
     /// <summary>
