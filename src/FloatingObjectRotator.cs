@@ -25,11 +25,11 @@ public class FloatingObjectRotator : MonoBehaviour
 	{
 		for (int i = 0; i < spawner.spawnedObjects.Count; i++)
 		{
-			PickupItem_Networked pickupItem_Networked = spawner.spawnedObjects[i];
+			PickupItem_Networked pickup = spawner.spawnedObjects[i];
 			// Skips destroyed pickups still held in the list.
-			if (!(pickupItem_Networked == null))
+			if (!(pickup == null))
 			{
-				pickupItem_Networked.transform.Rotate(Vector3.up, rotateSpeed * pickupItem_Networked.rotateDir * Time.deltaTime);
+				pickup.transform.Rotate(Vector3.up, rotateSpeed * pickup.rotateDir * Time.deltaTime);
 			}
 		}
 	}

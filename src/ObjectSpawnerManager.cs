@@ -68,7 +68,7 @@ public class ObjectSpawnerManager : MonoBehaviour_Network
 	{
 		// Spawners only run while the raft drifts freely: moving, not anchored, and outside
 		// Creative mode.
-		bool flag = raft.Moving && !raft.IsAnchored && GameManager.GameMode != GameMode.Creative;
+		bool spawnersEnabled = raft.Moving && !raft.IsAnchored && GameManager.GameMode != GameMode.Creative;
 		for (int i = 0; i < spawners.Count; i++)
 		{
 			// Destroyed spawners are dropped from the list; the index steps back so the element
@@ -80,7 +80,7 @@ public class ObjectSpawnerManager : MonoBehaviour_Network
 			}
 			else
 			{
-				spawners[i].enabled = flag;
+				spawners[i].enabled = spawnersEnabled;
 			}
 		}
 	}
@@ -100,12 +100,12 @@ public class ObjectSpawnerManager : MonoBehaviour_Network
 	/// </summary>
 	public void PrewarmStart()
 	{
-		float num = plankSpawner.spawnDistanceFromRaft;
-		floatingObjectParent.position -= Vector3.forward * (num / 2f);
+		float spawnDistance = plankSpawner.spawnDistanceFromRaft;
+		floatingObjectParent.position -= Vector3.forward * (spawnDistance / 2f);
 		plankSpawner.SpawnNewItems();
 		itemSpawner.SpawnNewItems();
 		// The parent ends a full spawn distance back from where it began and is not restored here.
-		floatingObjectParent.position -= Vector3.forward * (num / 2f);
+		floatingObjectParent.position -= Vector3.forward * (spawnDistance / 2f);
 		plankSpawner.SpawnNewItems();
 		itemSpawner.SpawnNewItems();
 	}
@@ -148,53 +148,53 @@ public class ObjectSpawnerManager : MonoBehaviour_Network
 		{
 		case Messages.ObjectSpawner_Create:
 		{
-			Message_SpawnerManager_Create message_SpawnerManager_Create = msg as Message_SpawnerManager_Create;
-			if (message_SpawnerManager_Create == null || message_SpawnerManager_Create.floatingItems == null)
+			Message_SpawnerManager_Create createMessage = msg as Message_SpawnerManager_Create;
+			if (createMessage == null || createMessage.floatingItems == null)
 			{
 				break;
 			}
-			RGD_FloatingItem[] floatingItems = message_SpawnerManager_Create.floatingItems;
+			RGD_FloatingItem[] floatingItems = createMessage.floatingItems;
 			for (int i = 0; i < floatingItems.Length; i++)
 			{
-				RGD_FloatingItem rGD_FloatingItem = floatingItems[i];
-				if (rGD_FloatingItem == null)
+				RGD_FloatingItem floatingItem = floatingItems[i];
+				if (floatingItem == null)
 				{
 					continue;
 				}
-				ObjectSpawner spawner = spawners.Find((ObjectSpawner s) => s != null && s.UniqueIndex == rGD_FloatingItem.spawnerIndex);
+				ObjectSpawner spawner = spawners.Find((ObjectSpawner s) => s != null && s.UniqueIndex == floatingItem.spawnerIndex);
 				if (spawner == null)
 				{
 					continue;
 				}
-				SpawnableFloatingObject spawnableFromIndex = spawner.GetSpawnableFromIndex(rGD_FloatingItem.uniqueSpawnableIndex);
-				if (spawnableFromIndex == null)
+				SpawnableFloatingObject spawnable = spawner.GetSpawnableFromIndex(floatingItem.uniqueSpawnableIndex);
+				if (spawnable == null)
 				{
 					continue;
 				}
 				// Replays each object with its original network, behaviour and pool indices so
 				// host and client refer to the same instances.
-				spawner.SpawnItem(rGD_FloatingItem.Position.Value, rGD_FloatingItem.Rotation.Value, spawnableFromIndex, rGD_FloatingItem.floatingObjectIndex, rGD_FloatingItem.behaviourIndex, rGD_FloatingItem.poolDuplicateIndex);
+				spawner.SpawnItem(floatingItem.Position.Value, floatingItem.Rotation.Value, spawnable, floatingItem.floatingObjectIndex, floatingItem.behaviourIndex, floatingItem.poolDuplicateIndex);
 			}
 			break;
 		}
 		case Messages.ObjectSpawner_SpawnItem:
 		{
-			Message_ObjectSpawner_SpawnItem message_ObjectSpawner_SpawnItem = msg as Message_ObjectSpawner_SpawnItem;
-			if (message_ObjectSpawner_SpawnItem == null)
+			Message_ObjectSpawner_SpawnItem spawnMessage = msg as Message_ObjectSpawner_SpawnItem;
+			if (spawnMessage == null)
 			{
 				break;
 			}
-			ObjectSpawner spawner2 = spawners.Find((ObjectSpawner s) => s != null && s.UniqueIndex == message_ObjectSpawner_SpawnItem.uniqueSpawnerIndex);
-			if (spawner2 == null)
+			ObjectSpawner spawner = spawners.Find((ObjectSpawner s) => s != null && s.UniqueIndex == spawnMessage.uniqueSpawnerIndex);
+			if (spawner == null)
 			{
 				break;
 			}
-			SpawnableFloatingObject spawnableFromIndex2 = spawner2.GetSpawnableFromIndex(message_ObjectSpawner_SpawnItem.uniqueSpawnableIndex);
-			if (spawnableFromIndex2 == null)
+			SpawnableFloatingObject spawnable = spawner.GetSpawnableFromIndex(spawnMessage.uniqueSpawnableIndex);
+			if (spawnable == null)
 			{
 				break;
 			}
-			spawner2.SpawnItem(message_ObjectSpawner_SpawnItem.SpawnPosition, message_ObjectSpawner_SpawnItem.SpawnRotation, spawnableFromIndex2, message_ObjectSpawner_SpawnItem.spawnedObjectIndex, message_ObjectSpawner_SpawnItem.spawnedBehaviourIndex, message_ObjectSpawner_SpawnItem.poolDuplicateIndex);
+			spawner.SpawnItem(spawnMessage.SpawnPosition, spawnMessage.SpawnRotation, spawnable, spawnMessage.spawnedObjectIndex, spawnMessage.spawnedBehaviourIndex, spawnMessage.poolDuplicateIndex);
 			break;
 		}
 		}
