@@ -107,16 +107,16 @@ public class ObjectSpawner : MonoBehaviour
             Vector3 raftMiddle = transform.position + Raft.direction.normalized * spawnDistanceFromRaft;
             // The cross product with up is a sideways vector, and its length follows the raft
             // direction because it is not normalised here.
-            Vector3 middleSize = Vector3.Cross(Raft.direction, Vector3.up);
+            Vector3 sideDirection = Vector3.Cross(Raft.direction, Vector3.up);
 
             for (int i = 0; i < spawnPositions.Length; i++)
             {
                 var spawnPos = spawnPositions[i];
                 if (spawnPos != null)
                 {
-                    Vector3 size = raftMiddle + middleSize * spawnPos.horizontalOffset;
+                    Vector3 boxCenter = raftMiddle + sideDirection * spawnPos.horizontalOffset;
                     Gizmos.color = Color.green;
-                    Gizmos.DrawWireCube(size, new Vector3(spawnPos.horizontalSize, 1, spawnPos.verticalSize) * 2);
+                    Gizmos.DrawWireCube(boxCenter, new Vector3(spawnPos.horizontalSize, 1, spawnPos.verticalSize) * 2);
                 }
             }
         }
@@ -193,7 +193,7 @@ public class ObjectSpawner : MonoBehaviour
                 i--; continue;
             }
 
-            Vector3 middleSize = Vector3.Cross(Raft.direction, Vector3.up);
+            Vector3 sideDirection = Vector3.Cross(Raft.direction, Vector3.up);
 
             Vector3 randomRotation = new Vector3(
                 UnityEngine.Random.Range(spawnableObj.minRotation.x, spawnableObj.maxRotation.x),
@@ -209,7 +209,7 @@ public class ObjectSpawner : MonoBehaviour
             SpawnPosition spawnablePosition = GetRandomSpawnPosition();
             if (spawnablePosition != null)
             {
-                spawnPos += middleSize.normalized * spawnablePosition.horizontalOffset + middleSize.normalized * spawnablePosition.RandomHorizontalSize;
+                spawnPos += sideDirection.normalized * spawnablePosition.horizontalOffset + sideDirection.normalized * spawnablePosition.RandomHorizontalSize;
                 spawnPos += raftDirection * spawnablePosition.RandomVerticalSize;
             }
 
@@ -436,9 +436,8 @@ public class ObjectSpawner : MonoBehaviour
             Vector3 itemPos = item.transform.position; itemPos.y = 0;
             Vector3 spawnerPos = transform.position; spawnerPos.y = 0;
             float distance = Vector3.Distance(itemPos, spawnerPos);
-            float maxDistance = removeDistanceFromRaft;
 
-            if (distance >= maxDistance)
+            if (distance >= removeDistanceFromRaft)
             {
                 PickupObjectManager.RemovePickupItemNetwork(item);
                 // Steps back because the removal is expected to take the item out of
