@@ -57,16 +57,16 @@ public class Buoyancy : MonoBehaviour
         {
             // T-B serves as the forward axis and R-L as the sideways axis. Their cross product is
             // used as the up vector for LookRotation.
-            Vector3 sideNormal = pointT.position - pointB.position;
-            Vector3 normalDirection = pointR.position - pointL.position;
+            Vector3 forward = pointT.position - pointB.position;
+            Vector3 sideways = pointR.position - pointL.position;
 
-            Vector3 right = Vector3.Cross(sideNormal, normalDirection);
+            Vector3 up = Vector3.Cross(forward, sideways);
 
             // If the points coincide or line up, the vectors are zero and LookRotation has no
             // valid basis, so no tilt is returned and the pivot keeps its yaw.
-            if (sideNormal != Vector3.zero && right != Vector3.zero)
+            if (forward != Vector3.zero && up != Vector3.zero)
             {
-                Quaternion rotation = Quaternion.LookRotation(sideNormal, right);
+                Quaternion rotation = Quaternion.LookRotation(forward, up);
                 Vector3 targetRotation = rotation.eulerAngles;
                 // The yaw is replaced with the pivot's own yaw, so buoyancy only changes pitch and
                 // roll.

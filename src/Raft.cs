@@ -321,11 +321,11 @@ public class Raft : MonoBehaviour
             Vector3 horizontalPosition = new Vector3(transform.position.x, 0f, transform.position.z);
             Vector3 anchorPositionFlat = AnchorPosition;
 
-            float sqrMag = Vector3.Distance(anchorPositionFlat, horizontalPosition);
+            float distance = Vector3.Distance(anchorPositionFlat, horizontalPosition);
 
             // Inside the radius the raft floats freely. Beyond it, a constant force of 2 pulls it
             // towards the anchor average.
-            if (sqrMag > maxDistanceFromAnchorPoint)
+            if (distance > maxDistanceFromAnchorPoint)
             {
                 Vector3 directionToAchor = (anchorPositionFlat - horizontalPosition);
                 body.AddForce(directionToAchor.normalized * 2);
