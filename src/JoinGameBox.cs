@@ -47,7 +47,7 @@ public class JoinGameBox : MenuBox
 
 	void RefreshGames ()
 	{
-        int gameCount = SteamFriends.GetFriendCount((EFriendFlags) 65535);
+        int friendCount = SteamFriends.GetFriendCount(EFriendFlags.k_EFriendFlagAll);
 
         // Old rows are destroyed before rebuilding, so a refresh never shows duplicates.
         for (int i = 0; i < joinGameSelections.Count; i++)
@@ -56,9 +56,9 @@ public class JoinGameBox : MenuBox
         }
         joinGameSelections.Clear();
 
-		for (int i = 0; i < gameCount; i++)
+		for (int i = 0; i < friendCount; i++)
 		{
-			CSteamID id = SteamFriends.GetFriendByIndex(i, (EFriendFlags)65535);
+			CSteamID id = SteamFriends.GetFriendByIndex(i, EFriendFlags.k_EFriendFlagAll);
 			string status = SteamFriends.GetFriendRichPresence(id, "status");
 			HandleFriendInfo(id, status);
 		}
