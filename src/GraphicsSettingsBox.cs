@@ -104,7 +104,7 @@ public class GraphicsSettingsBox : OptionsMenuBox
                     if (volumetricLightRenderer.enabled)
                         volumetricLightRenderer.enabled = false;
                 }
-                else if (submersionState == default(UltimateWater.SubmersionState))
+                else if (submersionState == UltimateWater.SubmersionState.None)
                 {
                     if (!volumetricLightRenderer.enabled)
                         volumetricLightRenderer.enabled = true;
@@ -119,7 +119,7 @@ public class GraphicsSettingsBox : OptionsMenuBox
                     if (skyFog.enabled)
                         skyFog.enabled = false;
                 }
-                else if (submersionState == default(UltimateWater.SubmersionState))
+                else if (submersionState == UltimateWater.SubmersionState.None)
                 {
                     if (!skyFog.enabled)
                         skyFog.enabled = true;
