@@ -47,8 +47,7 @@ public class ControlsSettingsBox : OptionsMenuBox
         controlSettings.keybinds = new Keybind[keybindInterfaces.Length];
         for (int i = 0; i < controlSettings.keybinds.Length; i++)
         {
-            KeybindInterface delegator = keybindInterfaces[i];
-            controlSettings.keybinds[i] = delegator.Keybind;
+            controlSettings.keybinds[i] = keybindInterfaces[i].Keybind;
         }
     }
 
@@ -73,7 +72,7 @@ public class ControlsSettingsBox : OptionsMenuBox
         MyInput.Keybinds.Clear();
         for (int i = 0; i < keybindInterfaces.Length; i++)
         {
-            KeybindInterface delegator = keybindInterfaces[i];
+            KeybindInterface keybindInterface = keybindInterfaces[i];
 
             bool settingFound = false;
             // A record with no saved bindings (null after defaults) leaves every binding on its
@@ -85,21 +84,21 @@ public class ControlsSettingsBox : OptionsMenuBox
                     Keybind keybind = controlSettings.keybinds[j];
                     // Matching is by identifier, not position, so saved order may differ from
                     // child order; the first match wins if identifiers repeat.
-                    if (delegator.Identifier == keybind.Identifier)
+                    if (keybindInterface.Identifier == keybind.Identifier)
                     {
                         settingFound = true;
-                        delegator.Set(keybind);
+                        keybindInterface.Set(keybind);
                         break;
                     }
                 }
             }
 
             if (!settingFound)
-                delegator.SetDefaultKeys();
+                keybindInterface.SetDefaultKeys();
 
             // Add throws on a duplicate key, so two bindings in the panel must never share an
             // identifier.
-            MyInput.Keybinds.Add(delegator.Identifier, delegator.Keybind);
+            MyInput.Keybinds.Add(keybindInterface.Identifier, keybindInterface.Keybind);
         }
     }
 
