@@ -31,8 +31,7 @@ public class AudioSettingsBox : OptionsMenuBox
         set
         {
             // The value is normalised, so 0.5 on a slider with a max of 10 sets it to 5.
-            float newValue = masterVolumeSlider.MaxValue * value;
-            masterVolumeSlider.SetValue(newValue);
+            masterVolumeSlider.SetValue(masterVolumeSlider.MaxValue * value);
         }
     }
 
@@ -44,8 +43,7 @@ public class AudioSettingsBox : OptionsMenuBox
         }
         set
         {
-            float newValue = musicVolumeSlider.MaxValue * value;
-            musicVolumeSlider.SetValue(newValue);
+            musicVolumeSlider.SetValue(musicVolumeSlider.MaxValue * value);
         }
     }
 
@@ -57,8 +55,7 @@ public class AudioSettingsBox : OptionsMenuBox
         }
         set
         {
-            float newValue = ambienceVolumeSlider.MaxValue * value;
-            ambienceVolumeSlider.SetValue(newValue);
+            ambienceVolumeSlider.SetValue(ambienceVolumeSlider.MaxValue * value);
         }
     }
 
@@ -70,8 +67,7 @@ public class AudioSettingsBox : OptionsMenuBox
         }
         set
         {
-            float newValue = sfxVolumeSlider.MaxValue * value;
-            sfxVolumeSlider.SetValue(newValue);
+            sfxVolumeSlider.SetValue(sfxVolumeSlider.MaxValue * value);
         }
     }
 
@@ -83,8 +79,7 @@ public class AudioSettingsBox : OptionsMenuBox
         }
         set
         {
-            float newValue = uiVolumeSlider.MaxValue * value;
-            uiVolumeSlider.SetValue(newValue);
+            uiVolumeSlider.SetValue(uiVolumeSlider.MaxValue * value);
         }
     }
 

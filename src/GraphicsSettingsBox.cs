@@ -400,8 +400,7 @@ public class GraphicsSettingsBox : OptionsMenuBox
             for (int i = 0; i < Screen.resolutions.Length; i++)
             {
                 Resolution res = Screen.resolutions[i];
-                string option = res.ToString();
-                resolutionOptions.Add(option);
+                resolutionOptions.Add(res.ToString());
             }
             resolutionDropdown.AddOptions(resolutionOptions);
         }

@@ -66,8 +66,7 @@ public class SelectedRecipeBox : MonoBehaviour
         {
             return;
         }
-        CostMultiple[] cost = selectedRecipeItem.settings_recipe.NewCost;
-        costCollection.ShowCost(cost);
+        costCollection.ShowCost(selectedRecipeItem.settings_recipe.NewCost);
         craftButton.interactable = costCollection.MeetsRequirements();
 
         // With cheats on, Ctrl+C adds one of the selected item without paying its cost.
