@@ -104,7 +104,7 @@ public class GraphicsSettingsBox : OptionsMenuBox
                     if (volumetricLightRenderer.enabled)
                         volumetricLightRenderer.enabled = false;
                 }
-                else if (submersionState == default(UltimateWater.SubmersionState))
+                else if (submersionState == UltimateWater.SubmersionState.None)
                 {
                     if (!volumetricLightRenderer.enabled)
                         volumetricLightRenderer.enabled = true;
@@ -119,7 +119,7 @@ public class GraphicsSettingsBox : OptionsMenuBox
                     if (skyFog.enabled)
                         skyFog.enabled = false;
                 }
-                else if (submersionState == default(UltimateWater.SubmersionState))
+                else if (submersionState == UltimateWater.SubmersionState.None)
                 {
                     if (!skyFog.enabled)
                         skyFog.enabled = true;
@@ -400,8 +400,7 @@ public class GraphicsSettingsBox : OptionsMenuBox
             for (int i = 0; i < Screen.resolutions.Length; i++)
             {
                 Resolution res = Screen.resolutions[i];
-                string option = res.ToString();
-                resolutionOptions.Add(option);
+                resolutionOptions.Add(res.ToString());
             }
             resolutionDropdown.AddOptions(resolutionOptions);
         }
