@@ -896,7 +896,7 @@ public class BlockCreator : MonoBehaviour_Network, SceneEventInterface
     #region QuadHit
     private BlockQuad GetQuadAtCursor()
     {
-        RaycastHit[] hitArray = Physics.RaycastAll(playerNetwork.CameraTransform.position, playerNetwork.CameraTransform.forward, Player.UseDistance * 2f, (int)LayerMasks.MASK_BuildQuad).OrderBy((RaycastHit h) => h.distance).ToArray();
+        RaycastHit[] hitArray = Physics.RaycastAll(playerNetwork.CameraTransform.position, playerNetwork.CameraTransform.forward, Player.UseDistance * 2f, LayerMasks.MASK_BuildQuad).OrderBy((RaycastHit h) => h.distance).ToArray();
         if (hitArray.Length > 0)
         {
             BlockQuadHitInfo blockQuadHitInfo = new BlockQuadHitInfo();

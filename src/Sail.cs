@@ -101,7 +101,7 @@ public class Sail : MonoBehaviour_Network, SceneEventInterface
 
 	private void OnMouseOver()
 	{
-		if (Helper.LocalPlayerIsWithinDistance(((Component)this).transform.position, Player.UseDistance) && CanvasHelper.ActiveMenu == MenuType.None)
+		if (Helper.LocalPlayerIsWithinDistance(transform.position, Player.UseDistance) && CanvasHelper.ActiveMenu == MenuType.None)
 		{
 			if (!open)
 			{
@@ -200,7 +200,7 @@ public class Sail : MonoBehaviour_Network, SceneEventInterface
 		open = true;
 		animator.SetBool("SailDown", open);
 		eventEmitter_sailFlap.Play();
-		RuntimeManager.PlayOneShot(eventRef_SetSail, ((Component)this).transform.position);
+		RuntimeManager.PlayOneShot(eventRef_SetSail, transform.position);
 	}
 
 	private void Close()
@@ -208,12 +208,12 @@ public class Sail : MonoBehaviour_Network, SceneEventInterface
 		open = false;
 		animator.SetBool("SailDown", open);
 		eventEmitter_sailFlap.Stop();
-		RuntimeManager.PlayOneShot(eventRef_SetSail, ((Component)this).transform.position);
+		RuntimeManager.PlayOneShot(eventRef_SetSail, transform.position);
 	}
 
 	private void CalculateForceMultiplier()
 	{
-		if ((Object)rotationTransform == (Object)null)
+		if (rotationTransform == null)
 		{
 			forceMultiplier = 0f;
 			return;
@@ -257,7 +257,7 @@ public class Sail : MonoBehaviour_Network, SceneEventInterface
 
 	public override bool Deserialize(Message_NetworkBehaviour msg, CSteamID remoteID)
 	{
-		if ((Object)network == (Object)null)
+		if (network == null)
 		{
 			network = ComponentManager<Dravelin_Network>.Value;
 		}

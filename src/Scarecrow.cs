@@ -51,7 +51,7 @@ public class Scarecrow : MonoBehaviour_Network
 	private void Start()
 	{
 		network = ComponentManager<Dravelin_Network>.Value;
-		block = ((Component)this).GetComponent<Block>();
+		block = GetComponent<Block>();
 	}
 
 	public void DamageScarecrow()
@@ -77,16 +77,16 @@ public class Scarecrow : MonoBehaviour_Network
 		{
 			return;
 		}
-		if ((Object)block == (Object)null)
+		if (block == null)
 		{
-			block = ((Component)this).GetComponent<Block>();
+			block = GetComponent<Block>();
 		}
 		block.itemToReturnOnDestroy = null;
 		Rigidbody rigidbody = parts[0];
-		if ((Object)rigidbody != (Object)null)
+		if (rigidbody != null)
 		{
 			parts.RemoveAt(0);
-			Object.Destroy(((Component)rigidbody).gameObject);
+			Object.Destroy(rigidbody.gameObject);
 		}
 	}
 
@@ -98,20 +98,20 @@ public class Scarecrow : MonoBehaviour_Network
 		}
 		block.itemToReturnOnDestroy = null;
 		Rigidbody rigidbody = parts[0];
-		if ((Object)rigidbody != (Object)null)
+		if (rigidbody != null)
 		{
-			RuntimeManager.PlayOneShotAttached(eventRef_break, ((Component)rigidbody).gameObject);
+			RuntimeManager.PlayOneShotAttached(eventRef_break, rigidbody.gameObject);
 			rigidbody.isKinematic = false;
-			((Component)rigidbody).GetComponent<OnCollisionPlaySound>().active = true;
-			((Behaviour)((Component)rigidbody).GetComponent<WaterFloatDravelin_Rigidbody>()).enabled = true;
+			rigidbody.GetComponent<OnCollisionPlaySound>().active = true;
+			rigidbody.GetComponent<WaterFloatDravelin_Rigidbody>().enabled = true;
 			parts.RemoveAt(0);
-			Object.Destroy(((Component)rigidbody).gameObject, 10f);
+			Object.Destroy(rigidbody.gameObject, 10f);
 		}
 	}
 
 	public override RGD Serialize_Save()
 	{
-		return new RGD_Scarecrow(RGDType.Block_Scarecrow, ((Component)this).GetComponent<Block>(), this);
+		return new RGD_Scarecrow(RGDType.Block_Scarecrow, GetComponent<Block>(), this);
 	}
 
 	public override void Serialize_Create()

@@ -70,8 +70,8 @@ public class Storage_Small : Block
 		canvas = ComponentManager<CanvasHelper>.Value;
 		network = ComponentManager<Dravelin_Network>.Value;
 		inventoryReference = Object.Instantiate(inventoryPrefab, Inventory.Parent);
-		((Component)inventoryReference).transform.localScale = ((Component)inventoryPrefab).transform.localScale;
-		((Component)inventoryReference).transform.localPosition = ((Component)inventoryPrefab).transform.localPosition;
+		inventoryReference.transform.localScale = inventoryPrefab.transform.localScale;
+		inventoryReference.transform.localPosition = inventoryPrefab.transform.localPosition;
 	}
 
 	private void OnMouseOver()
@@ -81,16 +81,16 @@ public class Storage_Small : Block
 			canvas.displayTextManager.HideDisplayTexts();
 			return;
 		}
-		if ((Object)storageManager == (Object)null)
+		if (storageManager == null)
 		{
 			Network_Player value = ComponentManager<Network_Player>.Value;
-			if ((Object)value != (Object)null)
+			if (value != null)
 			{
 				storageManager = value.StorageManager;
 			}
 			return;
 		}
-		if (!IsOpen && !PlayerItemManager.IsBusy && canvas.CanOpenMenu && Helper.LocalPlayerIsWithinDistance(((Component)this).transform.position, Player.UseDistance + 0.5f))
+		if (!IsOpen && !PlayerItemManager.IsBusy && canvas.CanOpenMenu && Helper.LocalPlayerIsWithinDistance(transform.position, Player.UseDistance + 0.5f))
 		{
 			canvas.displayTextManager.ShowText(Helper.GetTerm("Game/Open"), MyInput.Keybinds["Interact"].MainKey);
 			if (MyInput.GetButtonDown("Interact"))
@@ -120,7 +120,7 @@ public class Storage_Small : Block
 
 	private void OnDestroy()
 	{
-		if ((Object)currentPlayer != (Object)null)
+		if (currentPlayer != null)
 		{
 			currentPlayer.StorageManager.CloseStorage(this);
 		}
@@ -128,9 +128,9 @@ public class Storage_Small : Block
 		{
 			StorageManager.allStorages.Remove(this);
 		}
-		if ((bool)inventoryReference)
+		if (inventoryReference)
 		{
-			Object.Destroy(((Component)inventoryReference).gameObject);
+			Object.Destroy(inventoryReference.gameObject);
 		}
 	}
 
@@ -143,9 +143,9 @@ public class Storage_Small : Block
 	{
 		IsOpen = true;
 		currentPlayer = player;
-		RuntimeManager.PlayOneShot(eventRef_open, ((Component)this).transform.position);
+		RuntimeManager.PlayOneShot(eventRef_open, transform.position);
 		anim.SetBool("IsOpen", IsOpen);
-		if ((Object)player != (Object)null && player.IsLocalPlayer)
+		if (player != null && player.IsLocalPlayer)
 		{
 			inventoryReference.Show();
 			canvas.OpenMenu(MenuType.Inventory);
@@ -160,9 +160,9 @@ public class Storage_Small : Block
 	{
 		IsOpen = false;
 		CanCloseWithUseButton = false;
-		RuntimeManager.PlayOneShot(eventRef_close_squeal, ((Component)this).transform.position);
+		RuntimeManager.PlayOneShot(eventRef_close_squeal, transform.position);
 		anim.SetBool("IsOpen", IsOpen);
-		if ((Object)player != (Object)null && player.IsLocalPlayer)
+		if (player != null && player.IsLocalPlayer)
 		{
 			inventoryReference.Hide();
 			canvas.CloseMenu(MenuType.Inventory);
@@ -178,9 +178,9 @@ public class Storage_Small : Block
 
 	public void Animation_CloseStorage()
 	{
-		if ((bool)inventoryReference)
+		if (inventoryReference)
 		{
-			RuntimeManager.PlayOneShot(eventRef_close, ((Component)this).transform.position);
+			RuntimeManager.PlayOneShot(eventRef_close, transform.position);
 		}
 	}
 
