@@ -58,15 +58,15 @@ public class Scarecrow : MonoBehaviour_Network
 	{
 		if (!Destroyed)
 		{
-			Message_NetworkBehaviour message_NetworkBehaviour = new Message_NetworkBehaviour(Messages.Scarecrow_Damage, this);
+			Message_NetworkBehaviour message = new Message_NetworkBehaviour(Messages.Scarecrow_Damage, this);
 			if (Dravelin_Network.IsHost)
 			{
-				network.RPC(message_NetworkBehaviour, Target.Other, EP2PSend.k_EP2PSendReliable, NetworkChannel.Channel_Game);
+				network.RPC(message, Target.Other, EP2PSend.k_EP2PSendReliable, NetworkChannel.Channel_Game);
 				RemovePart();
 			}
 			else
 			{
-				network.SendP2P(network.HostID, message_NetworkBehaviour, EP2PSend.k_EP2PSendReliable, NetworkChannel.Channel_Game);
+				network.SendP2P(network.HostID, message, EP2PSend.k_EP2PSendReliable, NetworkChannel.Channel_Game);
 			}
 		}
 	}
@@ -82,11 +82,11 @@ public class Scarecrow : MonoBehaviour_Network
 			block = GetComponent<Block>();
 		}
 		block.itemToReturnOnDestroy = null;
-		Rigidbody rigidbody = parts[0];
-		if (rigidbody != null)
+		Rigidbody part = parts[0];
+		if (part != null)
 		{
 			parts.RemoveAt(0);
-			Object.Destroy(rigidbody.gameObject);
+			Object.Destroy(part.gameObject);
 		}
 	}
 
@@ -97,15 +97,15 @@ public class Scarecrow : MonoBehaviour_Network
 			return;
 		}
 		block.itemToReturnOnDestroy = null;
-		Rigidbody rigidbody = parts[0];
-		if (rigidbody != null)
+		Rigidbody part = parts[0];
+		if (part != null)
 		{
-			RuntimeManager.PlayOneShotAttached(eventRef_break, rigidbody.gameObject);
-			rigidbody.isKinematic = false;
-			rigidbody.GetComponent<OnCollisionPlaySound>().active = true;
-			rigidbody.GetComponent<WaterFloatDravelin_Rigidbody>().enabled = true;
+			RuntimeManager.PlayOneShotAttached(eventRef_break, part.gameObject);
+			part.isKinematic = false;
+			part.GetComponent<OnCollisionPlaySound>().active = true;
+			part.GetComponent<WaterFloatDravelin_Rigidbody>().enabled = true;
 			parts.RemoveAt(0);
-			Object.Destroy(rigidbody.gameObject, 10f);
+			Object.Destroy(part.gameObject, 10f);
 		}
 	}
 
@@ -125,8 +125,8 @@ public class Scarecrow : MonoBehaviour_Network
 		{
 		case Messages.Scarecrow_Create:
 		{
-			Message_Scarecrow_Create message_Scarecrow_Create = msg as Message_Scarecrow_Create;
-			while (Health > message_Scarecrow_Create.health)
+			Message_Scarecrow_Create msgCreate = msg as Message_Scarecrow_Create;
+			while (Health > msgCreate.health)
 			{
 				DestroyPartInstantly();
 			}

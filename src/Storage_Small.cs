@@ -83,10 +83,10 @@ public class Storage_Small : Block
 		}
 		if (storageManager == null)
 		{
-			Network_Player value = ComponentManager<Network_Player>.Value;
-			if (value != null)
+			Network_Player localPlayer = ComponentManager<Network_Player>.Value;
+			if (localPlayer != null)
 			{
-				storageManager = value.StorageManager;
+				storageManager = localPlayer.StorageManager;
 			}
 			return;
 		}
