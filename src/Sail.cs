@@ -113,7 +113,7 @@ public class Sail : MonoBehaviour_Network, SceneEventInterface
 			}
 			if (MyInput.GetButtonDown("Interact"))
 			{
-				Message_NetworkBehaviour message_NetworkBehaviour = new Message_NetworkBehaviour(open ? Messages.Sail_Close : Messages.Sail_Open, this);
+				Message_NetworkBehaviour message = new Message_NetworkBehaviour(open ? Messages.Sail_Close : Messages.Sail_Open, this);
 				if (Dravelin_Network.IsHost)
 				{
 					if (open)
@@ -124,11 +124,11 @@ public class Sail : MonoBehaviour_Network, SceneEventInterface
 					{
 						Open();
 					}
-					network.RPC(message_NetworkBehaviour, Target.Other, EP2PSend.k_EP2PSendReliable, NetworkChannel.Channel_Game);
+					network.RPC(message, Target.Other, EP2PSend.k_EP2PSendReliable, NetworkChannel.Channel_Game);
 				}
 				else
 				{
-					network.SendP2P(network.HostID, message_NetworkBehaviour, EP2PSend.k_EP2PSendReliable, NetworkChannel.Channel_Game);
+					network.SendP2P(network.HostID, message, EP2PSend.k_EP2PSendReliable, NetworkChannel.Channel_Game);
 				}
 			}
 			if (MyInput.GetButtonDown("Rotate"))
@@ -141,14 +141,13 @@ public class Sail : MonoBehaviour_Network, SceneEventInterface
 			}
 			if (MyInput.GetButton("Rotate"))
 			{
-				float num = Input.GetAxis("Mouse X");
+				float mouseX = Input.GetAxis("Mouse X");
 				if (Dravelin_Network.IsHost)
 				{
-					Rotate(num);
+					Rotate(mouseX);
 					return;
 				}
-				Message_Sail_Rotate message_Sail_Rotate = new Message_Sail_Rotate(Messages.Sail_Rotate, this, num);
-				network.SendP2P(network.HostID, message_Sail_Rotate, EP2PSend.k_EP2PSendReliable, NetworkChannel.Channel_Game);
+				network.SendP2P(network.HostID, new Message_Sail_Rotate(Messages.Sail_Rotate, this, mouseX), EP2PSend.k_EP2PSendReliable, NetworkChannel.Channel_Game);
 			}
 		}
 		else
@@ -168,8 +167,8 @@ public class Sail : MonoBehaviour_Network, SceneEventInterface
 		if (!Dravelin_Network.IsHost)
 		{
 			Vector3 localEulerAngles = rotationTransform.localEulerAngles;
-			float num = Mathf.Abs(localEulerAngles.y - targetLocalEulerY);
-			if (num < 1f)
+			float angleDifference = Mathf.Abs(localEulerAngles.y - targetLocalEulerY);
+			if (angleDifference < 1f)
 			{
 				localEulerAngles.y = targetLocalEulerY;
 			}
@@ -183,9 +182,8 @@ public class Sail : MonoBehaviour_Network, SceneEventInterface
 
 	public Vector3 GetNormalizedDirection()
 	{
-		float y = rotationTransform.eulerAngles.y;
-		float f = y * ((float)System.Math.PI / 180f);
-		return new Vector3(Mathf.Sin(f), 0f, Mathf.Cos(f)).normalized;
+		float yawRadians = rotationTransform.eulerAngles.y * Mathf.Deg2Rad;
+		return new Vector3(Mathf.Sin(yawRadians), 0f, Mathf.Cos(yawRadians)).normalized;
 	}
 
 	public void SetRotation(float localEulerY)
@@ -218,9 +216,9 @@ public class Sail : MonoBehaviour_Network, SceneEventInterface
 			forceMultiplier = 0f;
 			return;
 		}
-		float z = rotationTransform.eulerAngles.y;
-		lookingBakward = (z < backwardAngle.maxValue && z > backwardAngle.minValue);
-		lookingForward = (z > forwardAngle.maxValue || z < forwardAngle.minValue);
+		float yaw = rotationTransform.eulerAngles.y;
+		lookingBakward = (yaw < backwardAngle.maxValue && yaw > backwardAngle.minValue);
+		lookingForward = (yaw > forwardAngle.maxValue || yaw < forwardAngle.minValue);
 		if (lookingForward)
 		{
 			forceMultiplier = 0.2f;
@@ -240,8 +238,7 @@ public class Sail : MonoBehaviour_Network, SceneEventInterface
 		rotationTransform.Rotate(rotationTransform.up, degree);
 		if (Dravelin_Network.IsHost)
 		{
-			Message_Sail_Rotate message_Sail_Rotate = new Message_Sail_Rotate(Messages.Sail_Rotate, this, rotationTransform.localEulerAngles.y);
-			network.RPC(message_Sail_Rotate, Target.Other, EP2PSend.k_EP2PSendReliable, NetworkChannel.Channel_Game);
+			network.RPC(new Message_Sail_Rotate(Messages.Sail_Rotate, this, rotationTransform.localEulerAngles.y), Target.Other, EP2PSend.k_EP2PSendReliable, NetworkChannel.Channel_Game);
 		}
 	}
 
@@ -265,8 +262,8 @@ public class Sail : MonoBehaviour_Network, SceneEventInterface
 		{
 		case Messages.Sail_Create:
 		{
-			Message_Sail_Create message_Sail_Create = msg as Message_Sail_Create;
-			message_Sail_Create.rgdSail.RestoreSail(this);
+			Message_Sail_Create msgCreate = msg as Message_Sail_Create;
+			msgCreate.rgdSail.RestoreSail(this);
 			break;
 		}
 		case Messages.Sail_Open:
@@ -277,14 +274,14 @@ public class Sail : MonoBehaviour_Network, SceneEventInterface
 			return true;
 		case Messages.Sail_Rotate:
 		{
-			Message_Sail_Rotate message_Sail_Rotate = msg as Message_Sail_Rotate;
+			Message_Sail_Rotate msgRotate = msg as Message_Sail_Rotate;
 			if (Dravelin_Network.IsHost)
 			{
-				Rotate(message_Sail_Rotate.rotationDegree);
+				Rotate(msgRotate.rotationDegree);
 			}
 			else
 			{
-				targetLocalEulerY = message_Sail_Rotate.rotationDegree;
+				targetLocalEulerY = msgRotate.rotationDegree;
 			}
 			break;
 		}
