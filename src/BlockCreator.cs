@@ -374,7 +374,7 @@ public class BlockCreator : MonoBehaviour_Network, SceneEventInterface
 
     public static Block ClosestFoundationToPosition(Vector3 position, bool ignoreYPosition = false)
     {
-        float num = float.MaxValue;
+        float closestDistance = float.MaxValue;
         Block result = null;
         for (int i = 0; i < placedBlocks.Count; i++)
         {
@@ -387,23 +387,23 @@ public class BlockCreator : MonoBehaviour_Network, SceneEventInterface
 
             if (block.buildableItem.UniqueIndex == 2)
             {
-                Vector3 b = block.transform.position;
+                Vector3 blockPosition = block.transform.position;
                 if (ignoreYPosition)
                 {
-                    b.y = position.y;
+                    blockPosition.y = position.y;
                 }
 
                 if (!result)
                 {
                     result = block;
-                    num = Vector3.Distance(b, position);
+                    closestDistance = Vector3.Distance(blockPosition, position);
                 }
                 else
                 {
-                    float num2 = Vector3.Distance(b, position);
-                    if (num2 < num)
+                    float distance = Vector3.Distance(blockPosition, position);
+                    if (distance < closestDistance)
                     {
-                        num = num2;
+                        closestDistance = distance;
                         result = block;
                     }
                 }
@@ -432,8 +432,7 @@ public class BlockCreator : MonoBehaviour_Network, SceneEventInterface
             Destroy(selectedBlock.gameObject);
         }
 
-        Block newBlock = Instantiate(prefab, Vector3.zero, prefab.transform.rotation, lockedBuildPivot);
-        selectedBlock = newBlock;
+        selectedBlock = Instantiate(prefab, Vector3.zero, prefab.transform.rotation, lockedBuildPivot);
         if (selectedBlock.transform.parent != null)
         {
             selectedBlock.transform.eulerAngles = new Vector3(selectedBlock.transform.parent.eulerAngles.x, prefab.transform.eulerAngles.y, selectedBlock.transform.parent.eulerAngles.z);
@@ -779,8 +778,7 @@ public class BlockCreator : MonoBehaviour_Network, SceneEventInterface
                     rotationKeyAccumulation += Time.deltaTime;
                     if (rotationKeyAccumulation >= overrideTime)
                     {
-                        float value = Input.GetAxis("Mouse X");
-                        RotateBlock(selectedBlock, value * rotateDegreeSmooth, false);
+                        RotateBlock(selectedBlock, Input.GetAxis("Mouse X") * rotateDegreeSmooth, false);
                     }
                 }
                 if (MyInput.GetButtonUp("Rotate"))
@@ -903,25 +901,25 @@ public class BlockCreator : MonoBehaviour_Network, SceneEventInterface
             float currentDistance = float.MaxValue;
             for (int i = 0; i < hitArray.Length; i++)
             {
-                RaycastHit home = hitArray[i];
-                if (home.transform == null)
+                RaycastHit hit = hitArray[i];
+                if (hit.transform == null)
                 {
                     continue;
                 }
 
-                BlockQuad component = home.collider.transform.GetComponent<BlockQuad>();
-                if (component && component.quadType.AcceptsBlock(selectedBuildableItem) && component.CanBuildOnSurface(home.normal))
+                BlockQuad quad = hit.collider.transform.GetComponent<BlockQuad>();
+                if (quad && quad.quadType.AcceptsBlock(selectedBuildableItem) && quad.CanBuildOnSurface(hit.normal))
                 {
-                    float distance = Vector3.Distance(transform.position, component.transform.position);
+                    float distance = Vector3.Distance(transform.position, quad.transform.position);
 
                     //Checking for cases where other surfaces cut in fron't of the wanted quad by a tiny fracture
                     if (currentDistance == float.MaxValue || Mathf.Abs(distance - currentDistance) <= 0.05f)
                     {
                         //Checking if wrong parent
-                        if (blockQuadHitInfo.valid && blockQuadHitInfo.quad.ParentBlock != null && component.ParentBlock != null)
+                        if (blockQuadHitInfo.valid && blockQuadHitInfo.quad.ParentBlock != null && quad.ParentBlock != null)
                         {
                             float assignedDistance = Vector3.Distance(blockQuadHitInfo.quad.ParentBlock.transform.position, transform.position);
-                            float newDistance = Vector3.Distance(component.ParentBlock.transform.position, transform.position);
+                            float newDistance = Vector3.Distance(quad.ParentBlock.transform.position, transform.position);
 
                             if (newDistance < assignedDistance)
                             {
@@ -934,8 +932,8 @@ public class BlockCreator : MonoBehaviour_Network, SceneEventInterface
                         {
                             blockQuadHitInfo.valid = true;
                             currentDistance = distance;
-                            blockQuadHitInfo.quad = component;
-                            blockQuadHitInfo.hit = home;
+                            blockQuadHitInfo.quad = quad;
+                            blockQuadHitInfo.hit = hit;
                         }
                     }
                 }
