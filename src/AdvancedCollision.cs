@@ -75,8 +75,8 @@ public class AdvancedCollision : MonoBehaviour
         return OverlappType.None;
     }
 
-    private bool HasSamePosition(Block block, Block block2)
+    private bool HasSamePosition(Block block, Block otherBlock)
     {
-        return Vector3.Distance(block.transform.localPosition, block2.transform.localPosition) < 0.05f;
+        return Vector3.Distance(block.transform.localPosition, otherBlock.transform.localPosition) < 0.05f;
     }
 }

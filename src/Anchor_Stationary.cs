@@ -223,8 +223,8 @@ public class Anchor_Stationary : MonoBehaviour_Network
         switch (msg.type)
         {
             case Messages.StationaryAnchorCreate:
-                Message_StationaryAnchorCreate t = (Message_StationaryAnchorCreate)msg;
-                if (t.atBottom)
+                Message_StationaryAnchorCreate msgCreate = (Message_StationaryAnchorCreate)msg;
+                if (msgCreate.atBottom)
                 {
                     SetAnimSpeed(0f, 0f);
                     atBottom = true;
@@ -232,11 +232,11 @@ public class Anchor_Stationary : MonoBehaviour_Network
                     droppingAnchor = false;
                     anchorBody.isKinematic = true;
                     anchorBody.transform.SetParent(null);
-                    anchorBody.transform.position = t.Position;
-                    anchorBody.transform.eulerAngles = t.Rotation;
+                    anchorBody.transform.position = msgCreate.Position;
+                    anchorBody.transform.eulerAngles = msgCreate.Rotation;
                     rope.SetPosition(0, anchorBody.transform);
                     rope.SetPosition(1, ropeConnectionPoint);
-                    joint.minDistance = t.jointDistance;
+                    joint.minDistance = msgCreate.jointDistance;
                     if (raft == null)
                         raft = ComponentManager<Raft>.Value;
                     if (raft != null)

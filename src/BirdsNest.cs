@@ -57,9 +57,9 @@ public class BirdsNest : MonoBehaviour_Network
         {
             var count = 0;
 
-            foreach (var egg in feathers)
+            foreach (var feather in feathers)
             {
-                if (egg.activeInHierarchy)
+                if (feather.activeInHierarchy)
                 {
                     count++;
                 }
@@ -185,11 +185,11 @@ public class BirdsNest : MonoBehaviour_Network
     /// </summary>
     public bool PickupFeather(Network_Player player)
     {
-        foreach (var egg in feathers)
+        foreach (var feather in feathers)
         {
-            if (egg.activeInHierarchy)
+            if (feather.activeInHierarchy)
             {
-                egg.SetActive(false);
+                feather.SetActive(false);
 
                 if (player != null && player.IsLocalPlayer)
                 {

@@ -141,9 +141,9 @@ public class Bow : UsableTool
             }
 
             // The draw pose shows only while charged and able to load.
-            bool aState = chargeMeter.ChargeNormal != 0 && canLoadArrow;
-            bowAnimator.SetBool("ItemHit", aState);
-            playerNetwork.Animator.anim.SetBool("ItemHit", aState);
+            bool showDrawPose = chargeMeter.ChargeNormal != 0 && canLoadArrow;
+            bowAnimator.SetBool("ItemHit", showDrawPose);
+            playerNetwork.Animator.anim.SetBool("ItemHit", showDrawPose);
         }
     }
     protected override void OnToolSelect()

@@ -156,11 +156,11 @@ public class ColorPicker : MonoBehaviour
             return;
         }
         // Exits every other button so only the hovered one stays highlighted.
-        foreach (var item in colorButtons)
+        foreach (var button in colorButtons)
         {
-            if (item != colorButton)
+            if (button != colorButton)
             {
-                item.OnPointerExit();
+                button.OnPointerExit();
             }
         }
         selectedColorValue = colorButton.colorValues;

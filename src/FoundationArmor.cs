@@ -11,15 +11,15 @@ public class FoundationArmor : Block
     {
         base.OnFinishedPlacement();
 
-        Collider[] blocks = Physics.OverlapBox(transform.position, new Vector3(0.1f, 0.25f, 0.1f), transform.rotation);
-        if (blocks != null && blocks.Length > 0)
+        Collider[] colliders = Physics.OverlapBox(transform.position, new Vector3(0.1f, 0.25f, 0.1f), transform.rotation);
+        if (colliders != null && colliders.Length > 0)
         {
-            for(int j = 0; j < blocks.Length; j++)
+            for(int j = 0; j < colliders.Length; j++)
             {
                 //寻找下方的地基，也就是护甲所放置在上面的那个方块
-                if (blocks[j].CompareTag("Foundation"))
+                if (colliders[j].CompareTag("Foundation"))
                 {
-                    Block foundation = blocks[j].transform.GetComponent<Block>();
+                    Block foundation = colliders[j].transform.GetComponent<Block>();
                     if (foundation == null)
                     {
                         Debug.LogError("Could not find block component when placing armor");

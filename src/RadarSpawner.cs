@@ -31,10 +31,10 @@ public class RadarSpawner : LandmarkSpawner
 		{
 			return;
 		}
-		Vector3 vector = (recieverInfo.HasSpawnPoint ? recieverInfo.spawnPoint.position : recieverInfo.spawnPosition);
+		Vector3 targetPosition = (recieverInfo.HasSpawnPoint ? recieverInfo.spawnPoint.position : recieverInfo.spawnPosition);
 		// The landmark is removed once it falls removeDistanceFromRaft behind the raft, or once
 		// the raft is more than 100 units past it and that far off to the side.
-		if (vector.z <= raft.transform.position.z - spawner.removeDistanceFromRaft || (raft.transform.position.z > vector.z + 100f && Mathf.Abs(raft.transform.position.x - vector.x) >= spawner.removeDistanceFromRaft))
+		if (targetPosition.z <= raft.transform.position.z - spawner.removeDistanceFromRaft || (raft.transform.position.z > targetPosition.z + 100f && Mathf.Abs(raft.transform.position.x - targetPosition.x) >= spawner.removeDistanceFromRaft))
 		{
 			if (recieverInfo.HasSpawnPoint)
 			{

@@ -827,7 +827,7 @@ public class Reciever_Antenna : MonoBehaviour
             SetLight(AntennaLightState.Off);
 
             Reciever foundReciever = null;
-            float found = float.MaxValue;
+            float closestDistance = float.MaxValue;
 
             for (int a = 0; a < Reciever.allRecievers.Count; a++)
             {
@@ -844,9 +844,9 @@ public class Reciever_Antenna : MonoBehaviour
 
                     float dist = Vector3.Distance(transform.position, rec.transform.position);
 
-                    if (dist < found)
+                    if (dist < closestDistance)
                     {
-                        found = dist;
+                        closestDistance = dist;
                         foundReciever = rec;
                     }
                 }

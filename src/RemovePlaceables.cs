@@ -78,12 +78,12 @@ public class RemovePlaceables : MonoBehaviour
             // Creative mode refunds nothing when there is no return item.
             if (GameManager.GameMode != GameMode.Creative)
             {
-                foreach (var item in block.buildableItem.settings_recipe.NewCost)
+                foreach (var cost in block.buildableItem.settings_recipe.NewCost)
                 {
                     // Ceil means half rounds up: a cost of 3 gives 2 back and 1 gives 1. Only the
                     // first item of each cost entry is given.
-                    int amount = Mathf.CeilToInt(item.amount * 0.5f);
-                    player.Inventory.AddItem(item.items[0].UniqueName, amount);
+                    int amount = Mathf.CeilToInt(cost.amount * 0.5f);
+                    player.Inventory.AddItem(cost.items[0].UniqueName, amount);
                 }
             }
         }

@@ -43,8 +43,8 @@ public class TextWriterManager : MonoBehaviour
             if (!inputField.isFocused)
                 inputField.ActivateInputField();
 
-            var text = inputField.text.Split('\n');
-            var lineCount = text.Length;
+            var lines = inputField.text.Split('\n');
+            var lineCount = lines.Length;
 
             // Once the line limit is reached, Enter submits instead of adding a new line. This
             // caps the line count at maxLineCount.
@@ -56,9 +56,9 @@ public class TextWriterManager : MonoBehaviour
 
             bool textWasLimited = false;
 
-            for (int i = 0; i < text.Length; i++)
+            for (int i = 0; i < lines.Length; i++)
             {
-                string line = text[i];
+                string line = lines[i];
 
                 // Each line is cut to maxLineCharacterCount. The field is rewritten only when
                 // something was cut, so the caret is not reset on normal typing.

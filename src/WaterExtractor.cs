@@ -82,10 +82,10 @@ public class WaterExtractor : MonoBehaviour {
 		this.buildingUI.cost.IncrementItem("Thatch", 1);
 	}
 	private void InitializeExtractItems() {
-		Transform transform = base.transform.Find("ExtractItemParent");
-		this.extractItems = new GameObject[transform.childCount];
+		Transform extractItemParent = base.transform.Find("ExtractItemParent");
+		this.extractItems = new GameObject[extractItemParent.childCount];
 		for (int i = 0; i < this.extractItems.Length; i++) {
-			this.extractItems[i] = transform.GetChild(i).gameObject;
+			this.extractItems[i] = extractItemParent.GetChild(i).gameObject;
 		}
 	}
 	private void HideAllExtractItems() {
