@@ -244,8 +244,7 @@ public class Anchor_Throwable_Stand : MonoBehaviour_Network
     {
         if (HasThrownAnchor && FullyAnchored)
         {
-            Transform t = thrownAnchor == null ? PickupModel.transform : thrownAnchor.transform;
-            AddMessage(new Message_ThrowableStandCreate(Messages.ThrowableStandCreate, this, t));
+            AddMessage(new Message_ThrowableStandCreate(Messages.ThrowableStandCreate, this, thrownAnchor == null ? PickupModel.transform : thrownAnchor.transform));
         }
         if(IsConnected())
         {

@@ -154,9 +154,7 @@ public class Brick_Wet : Block
         // Only the host broadcasts completion; clients calling this never echo it back.
         if (Dravelin_Network.IsHost)
         {
-            Message_Brick brickMsg = new Message_Brick(Messages.Brick_Complete, playerNetworkManager, ObjectIndex);
-
-            network.RPC(brickMsg, Target.Other, EP2PSend.k_EP2PSendReliable, NetworkChannel.Channel_Game);
+            network.RPC(new Message_Brick(Messages.Brick_Complete, playerNetworkManager, ObjectIndex), Target.Other, EP2PSend.k_EP2PSendReliable, NetworkChannel.Channel_Game);
         }
     }
 

@@ -65,8 +65,7 @@ public class CookingStandManager : MonoBehaviour_Network, SceneEventInterface
                 }
 
                 // 驱动燃料来源走这边，这是实际推进逻辑
-                float min = secondsToForwardToFuelSource < cookingSlotMaxWaitTime ? secondsToForwardToFuelSource : cookingSlotMaxWaitTime;
-                stand.fuel.IncrementTimer(min);
+                stand.fuel.IncrementTimer(secondsToForwardToFuelSource < cookingSlotMaxWaitTime ? secondsToForwardToFuelSource : cookingSlotMaxWaitTime);
             }
         }
     }
@@ -288,8 +287,7 @@ public class Message_CookingStand_Create : Message_NetworkBehaviour
             CookingStand stand = CookingStandManager.allCookingStands[j];
             if (stand != null)
             {
-                RGD_CookingStand data = new RGD_CookingStand(RGDType.Block_CookingStand, stand);
-                rgdCookingStands.Add(data);
+                rgdCookingStands.Add(new RGD_CookingStand(RGDType.Block_CookingStand, stand));
             }
         }
     }

@@ -45,8 +45,7 @@ public class Plant : MonoBehaviour
         if (Dravelin_Network.IsHost && growTimer >= growTime)
         {
             Network_Player localPlayer = ComponentManager<Network_Player>.Value;
-            Message_Plant_Complete msg = new Message_Plant_Complete(Messages.PlantManager_PlantComplete, localPlayer.PlantManager, cropplot, this);
-            localPlayer.Network.RPC(msg, Target.Other, EP2PSend.k_EP2PSendReliable, NetworkChannel.Channel_Game);
+            localPlayer.Network.RPC(new Message_Plant_Complete(Messages.PlantManager_PlantComplete, localPlayer.PlantManager, cropplot, this), Target.Other, EP2PSend.k_EP2PSendReliable, NetworkChannel.Channel_Game);
             cropplot.SetPlantComplete(plantationSlotIndex);
         }
     }

@@ -265,8 +265,7 @@ public class Message_PlantManagerCreate : Message_NetworkBehaviour
         for (int i = 0; i < PlantManager.allCropplots.Count; i++)
         {
             Cropplot cropplot = PlantManager.allCropplots[i];
-            RGD_Cropplot rgdCropplot = new RGD_Cropplot(RGDType.Block_Cropplot, cropplot);
-            rgdCropplots.Add(rgdCropplot);
+            rgdCropplots.Add(new RGD_Cropplot(RGDType.Block_Cropplot, cropplot));
         }
     }
 }

@@ -103,8 +103,7 @@ public class Reciever : MonoBehaviour_Network, SceneEventInterface
                 network.RPC(new Message_Reciever_SpawnPos(Messages.Reciever_SpawnPos, this, recieverInfo.spawnPosition), Target.Other, EP2PSend.k_EP2PSendReliable, NetworkChannel.Channel_Game);
             }
 
-            Vector3 raftPos = transform.position;
-            float dist = Vector3.Distance(raftPos, recieverInfo.spawnPosition);
+            float dist = Vector3.Distance(transform.position, recieverInfo.spawnPosition);
 
             if (dist <= recieverInfo.radarSpawner.spawner.spawnDistanceFromRaft)
             {
@@ -440,7 +439,6 @@ public class Reciever : MonoBehaviour_Network, SceneEventInterface
     {
         Vector2 origin = new Vector2(transform.position.x, transform.position.z);
         Vector2 target = new Vector2(targetPos.x, targetPos.z);
-        Vector2 dirOrigin = new Vector2(transform.forward.x, transform.forward.z);
 
         Vector2 localDir = Vector2.zero;
         Vector2 dirToTarget = target - origin;
@@ -449,7 +447,6 @@ public class Reciever : MonoBehaviour_Network, SceneEventInterface
         float angleUp = GetAngle(Vector2.up, dirToTarget);
 
         // Get rotation
-        float rot = transform.eulerAngles.y;
         float inversedRot = 360 - transform.eulerAngles.y;
 
         // angleUp is measured clockwise from world north; adding 360 minus the receiver's yaw

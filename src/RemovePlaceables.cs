@@ -63,8 +63,7 @@ public class RemovePlaceables : MonoBehaviour
                             //Check if the slot isn't empty
                             if (slot != null && !slot.IsEmpty)
                             {
-                                ItemInstance instance = slot.itemInstance;
-                                player.Inventory.AddItem(instance);
+                                player.Inventory.AddItem(slot.itemInstance);
                             }
                         }
                         break;
