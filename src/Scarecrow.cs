@@ -51,22 +51,22 @@ public class Scarecrow : MonoBehaviour_Network
 	private void Start()
 	{
 		network = ComponentManager<Dravelin_Network>.Value;
-		block = ((Component)this).GetComponent<Block>();
+		block = GetComponent<Block>();
 	}
 
 	public void DamageScarecrow()
 	{
 		if (!Destroyed)
 		{
-			Message_NetworkBehaviour message_NetworkBehaviour = new Message_NetworkBehaviour(Messages.Scarecrow_Damage, this);
+			Message_NetworkBehaviour message = new Message_NetworkBehaviour(Messages.Scarecrow_Damage, this);
 			if (Dravelin_Network.IsHost)
 			{
-				network.RPC(message_NetworkBehaviour, Target.Other, EP2PSend.k_EP2PSendReliable, NetworkChannel.Channel_Game);
+				network.RPC(message, Target.Other, EP2PSend.k_EP2PSendReliable, NetworkChannel.Channel_Game);
 				RemovePart();
 			}
 			else
 			{
-				network.SendP2P(network.HostID, message_NetworkBehaviour, EP2PSend.k_EP2PSendReliable, NetworkChannel.Channel_Game);
+				network.SendP2P(network.HostID, message, EP2PSend.k_EP2PSendReliable, NetworkChannel.Channel_Game);
 			}
 		}
 	}
@@ -77,16 +77,16 @@ public class Scarecrow : MonoBehaviour_Network
 		{
 			return;
 		}
-		if ((Object)block == (Object)null)
+		if (block == null)
 		{
-			block = ((Component)this).GetComponent<Block>();
+			block = GetComponent<Block>();
 		}
 		block.itemToReturnOnDestroy = null;
-		Rigidbody rigidbody = parts[0];
-		if ((Object)rigidbody != (Object)null)
+		Rigidbody part = parts[0];
+		if (part != null)
 		{
 			parts.RemoveAt(0);
-			Object.Destroy(((Component)rigidbody).gameObject);
+			Object.Destroy(part.gameObject);
 		}
 	}
 
@@ -97,21 +97,21 @@ public class Scarecrow : MonoBehaviour_Network
 			return;
 		}
 		block.itemToReturnOnDestroy = null;
-		Rigidbody rigidbody = parts[0];
-		if ((Object)rigidbody != (Object)null)
+		Rigidbody part = parts[0];
+		if (part != null)
 		{
-			RuntimeManager.PlayOneShotAttached(eventRef_break, ((Component)rigidbody).gameObject);
-			rigidbody.isKinematic = false;
-			((Component)rigidbody).GetComponent<OnCollisionPlaySound>().active = true;
-			((Behaviour)((Component)rigidbody).GetComponent<WaterFloatDravelin_Rigidbody>()).enabled = true;
+			RuntimeManager.PlayOneShotAttached(eventRef_break, part.gameObject);
+			part.isKinematic = false;
+			part.GetComponent<OnCollisionPlaySound>().active = true;
+			part.GetComponent<WaterFloatDravelin_Rigidbody>().enabled = true;
 			parts.RemoveAt(0);
-			Object.Destroy(((Component)rigidbody).gameObject, 10f);
+			Object.Destroy(part.gameObject, 10f);
 		}
 	}
 
 	public override RGD Serialize_Save()
 	{
-		return new RGD_Scarecrow(RGDType.Block_Scarecrow, ((Component)this).GetComponent<Block>(), this);
+		return new RGD_Scarecrow(RGDType.Block_Scarecrow, GetComponent<Block>(), this);
 	}
 
 	public override void Serialize_Create()
@@ -125,8 +125,8 @@ public class Scarecrow : MonoBehaviour_Network
 		{
 		case Messages.Scarecrow_Create:
 		{
-			Message_Scarecrow_Create message_Scarecrow_Create = msg as Message_Scarecrow_Create;
-			while (Health > message_Scarecrow_Create.health)
+			Message_Scarecrow_Create msgCreate = msg as Message_Scarecrow_Create;
+			while (Health > msgCreate.health)
 			{
 				DestroyPartInstantly();
 			}
