@@ -501,8 +501,8 @@ public class Dravelin_Network : MonoBehaviour, SceneEventInterface
             if (SteamNetworking.ReadP2PPacket(bytes, bytesSized, out messageSize, out remoteID, (int)NetworkChannel.Channel_Session))
             {
                 // Deserialize the packet; bytes that are no packet of the game's messages are dropped
-                Packet packetType = DeserializePacket(bytes);
-                if (packetType == null)
+                Packet packet = DeserializePacket(bytes);
+                if (packet == null)
                 {
                     return;
                 }
@@ -510,15 +510,15 @@ public class Dravelin_Network : MonoBehaviour, SceneEventInterface
                 Packet_Single packetSingle = null;
                 Packet_Multiple packetMulti = null;
 
-                if (packetType.packetType == PacketType.Single)
+                if (packet.packetType == PacketType.Single)
                 {
-                    packetSingle = packetType as Packet_Single;
+                    packetSingle = packet as Packet_Single;
                     packetMulti = new Packet_Multiple(packetSingle.sendType);
                     packetMulti.messages = new Message[] { packetSingle.message };
                 }
                 else
                 {
-                    packetMulti = packetType as Packet_Multiple;
+                    packetMulti = packet as Packet_Multiple;
                 }
 
                 foreach (Message msg in packetMulti.messages)
@@ -636,8 +636,8 @@ public class Dravelin_Network : MonoBehaviour, SceneEventInterface
                 }
 
                 // Deserialize the packet; bytes that are no packet of the game's messages are dropped
-                Packet packetType = DeserializePacket(bytes);
-                if (packetType == null)
+                Packet packet = DeserializePacket(bytes);
+                if (packet == null)
                 {
                     continue;
                 }
@@ -645,15 +645,15 @@ public class Dravelin_Network : MonoBehaviour, SceneEventInterface
                 Packet_Single packetSingle = null;
                 Packet_Multiple packetMulti = null;
 
-                if (packetType.packetType == PacketType.Single)
+                if (packet.packetType == PacketType.Single)
                 {
-                    packetSingle = packetType as Packet_Single;
+                    packetSingle = packet as Packet_Single;
                     packetMulti = new Packet_Multiple(packetSingle.sendType);
                     packetMulti.messages = new Message[] { packetSingle.message };
                 }
                 else
                 {
-                    packetMulti = packetType as Packet_Multiple;
+                    packetMulti = packet as Packet_Multiple;
                 }
 
                 bool hasWorldGuid = false;
