@@ -5,7 +5,7 @@ using UnityEngine;
 
 public class NetworkUpdateManager : MonoBehaviour, SceneEventInterface {
 	public static SortedDictionary<uint, MonoBehaviour_Network> NetworkedBehaviours = new SortedDictionary<uint, MonoBehaviour_Network>();
-	static List<MonoBehaviour_Network> NetworkedBehaviours2 = new List<MonoBehaviour_Network>();
+	static List<MonoBehaviour_Network> NetworkedBehaviourList = new List<MonoBehaviour_Network>();
 
 	static Dravelin_Network network;
 	static uint globalBehaviourIndex = 0;
@@ -17,7 +17,7 @@ public class NetworkUpdateManager : MonoBehaviour, SceneEventInterface {
 	void SceneEventInterface.OnSceneEvent (SceneEvent sceneEvent) {
 		if (sceneEvent == SceneEvent.OnStart) {
 			NetworkedBehaviours.Clear();
-			NetworkedBehaviours2.Clear();
+			NetworkedBehaviourList.Clear();
 			globalBehaviourIndex = 0;
 		}
 	}
@@ -26,8 +26,8 @@ public class NetworkUpdateManager : MonoBehaviour, SceneEventInterface {
 		List<Message> outgoingReliable = new List<Message>();
 		List<Message> outgoingUnreliable = new List<Message>();
 
-		for (int i = 0; i < NetworkedBehaviours2.Count; i++) {
-			MonoBehaviour_Network behaviour = NetworkedBehaviours2[i];
+		for (int i = 0; i < NetworkedBehaviourList.Count; i++) {
+			MonoBehaviour_Network behaviour = NetworkedBehaviourList[i];
 			if (behaviour.IsKilled && (Dravelin_Network.IsHost)) {
 				//Destroyed item on host, revive, send kill msg, remove from collection
 				uint oldIndex = behaviour.BehaviourIndex;
@@ -36,7 +36,7 @@ public class NetworkUpdateManager : MonoBehaviour, SceneEventInterface {
 				outgoingReliable.Add(serializedMessage);
 				behaviour.Deserialize(serializedMessage, new CSteamID(0));
 				NetworkedBehaviours.Remove(oldIndex);
-				NetworkedBehaviours2.Remove(behaviour);
+				NetworkedBehaviourList.Remove(behaviour);
 				i--;
 			}
 			else if (behaviour.IsDirty) {
@@ -69,7 +69,7 @@ public class NetworkUpdateManager : MonoBehaviour, SceneEventInterface {
 			Debug.LogWarning("Key already present: " + behaviour.transform.name + " conflict with " + NetworkedBehaviours[behaviour.BehaviourIndex].transform.name, behaviour);
 		} else {
 			NetworkedBehaviours.Add(behaviour.BehaviourIndex, behaviour);
-			NetworkedBehaviours2.Add(behaviour);
+			NetworkedBehaviourList.Add(behaviour);
 		}
 	}
 	public static void SetBehaviourDead (MonoBehaviour_Network behaviour) {
@@ -92,7 +92,7 @@ public class NetworkUpdateManager : MonoBehaviour, SceneEventInterface {
 	public static void RemoveBehaviour (MonoBehaviour_Network behaviour) {
 		if (NetworkedBehaviours.ContainsKey(behaviour.BehaviourIndex)) {
 			NetworkedBehaviours.Remove(behaviour.BehaviourIndex);
-			NetworkedBehaviours2.Remove(behaviour);
+			NetworkedBehaviourList.Remove(behaviour);
 		}
 	}
 	public static void Deserialize (Packet_Multiple packet, CSteamID remoteID) {
@@ -113,7 +113,7 @@ public class NetworkUpdateManager : MonoBehaviour, SceneEventInterface {
 							behaviour.Revive();
 							bool serializedMessageChanged = behaviour.Deserialize(unknownMsg, remoteID);
 							NetworkedBehaviours.Remove(behaviour.BehaviourIndex);
-							NetworkedBehaviours2.Remove(behaviour);
+							NetworkedBehaviourList.Remove(behaviour);
 							if (Dravelin_Network.IsHost && !serializedMessageChanged) {
 								msgsCopyCaniRemove.RemoveAt(i);
 								i--;
