@@ -15,7 +15,7 @@ public class Message_SpawnerManager_Create : Message_NetworkBehaviour
 	public Message_SpawnerManager_Create(Messages type, ObjectSpawnerManager manager)
 		: base(type, manager)
 	{
-		List<RGD_FloatingItem> list = new List<RGD_FloatingItem>();
+		List<RGD_FloatingItem> items = new List<RGD_FloatingItem>();
 		foreach (ObjectSpawner spawner in manager.spawners)
 		{
 			foreach (PickupItem_Networked spawnedObject in spawner.spawnedObjects)
@@ -24,10 +24,10 @@ public class Message_SpawnerManager_Create : Message_NetworkBehaviour
 				if (!(spawnedObject == null))
 				{
 					RGD_FloatingItem item = new RGD_FloatingItem(spawnedObject);
-					list.Add(item);
+					items.Add(item);
 				}
 			}
 		}
-		floatingItems = list.ToArray();
+		floatingItems = items.ToArray();
 	}
 }

@@ -98,10 +98,10 @@ public class RGD_Reciever : RGD_Block
 
 				if (block != null)
 				{
-					Reciever_Antenna reciever_Antenna = block.GetComponent<Reciever_Antenna>();
+					Reciever_Antenna antenna = block.GetComponent<Reciever_Antenna>();
 
-					if (reciever_Antenna != null)
-						reciever_Antenna.ConnectToReciever(reciever);
+					if (antenna != null)
+						antenna.ConnectToReciever(reciever);
 				}
 			}
 		}

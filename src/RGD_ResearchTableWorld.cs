@@ -23,18 +23,18 @@ public class RGD_ResearchTableWorld : SerializableBehaviour
 		// Sets the static hasBeenSaved flag as soon as a snapshot is built.
 		Inventory_ResearchTable.hasBeenSaved = true;
 
-		List<ResearchMenuItem> list = inventoryRef.GetMenuItems();
+		List<ResearchMenuItem> menuItems = inventoryRef.GetMenuItems();
 
-		for (int i = 0; i < list.Count; i++)
+		for (int i = 0; i < menuItems.Count; i++)
 		{
-			if (list[i].Learned)
-				learnedItems.Add(list[i].GetItem().UniqueIndex);
+			if (menuItems[i].Learned)
+				learnedItems.Add(menuItems[i].GetItem().UniqueIndex);
 		}
 
-		List<Item_Base> list2 = inventoryRef.GetResearchedItems();
+		List<Item_Base> researched = inventoryRef.GetResearchedItems();
 
-		for (int i = 0; i < list2.Count; i++)
-			researchedItems.Add(list2[i].UniqueIndex);
+		for (int i = 0; i < researched.Count; i++)
+			researchedItems.Add(researched[i].UniqueIndex);
 	}
 
 	public RGD_ResearchTableWorld(SerializationInfo info, StreamingContext sc) : base(info, sc)
@@ -71,13 +71,13 @@ public class RGD_ResearchTableWorld : SerializableBehaviour
 
 		if (learnedItems != null)
 		{
-			List<ResearchMenuItem> list = inventoryRef.GetMenuItems();
+			List<ResearchMenuItem> menuItems = inventoryRef.GetMenuItems();
 
-			for (int i = 0; i < list.Count; i++)
+			for (int i = 0; i < menuItems.Count; i++)
 			{
 				// Linear Contains per menu item; duplicate indexes just match again.
-				if (learnedItems.Contains(list[i].GetItem().UniqueIndex))
-					list[i].LearnInstantly();
+				if (learnedItems.Contains(menuItems[i].GetItem().UniqueIndex))
+					menuItems[i].LearnInstantly();
 			}
 		}
 
