@@ -23,8 +23,7 @@ public class Message_SpawnerManager_Create : Message_NetworkBehaviour
 				// Destroyed entries still in spawnedObjects are left out of the snapshot.
 				if (!(spawnedObject == null))
 				{
-					RGD_FloatingItem item = new RGD_FloatingItem(spawnedObject);
-					items.Add(item);
+					items.Add(new RGD_FloatingItem(spawnedObject));
 				}
 			}
 		}

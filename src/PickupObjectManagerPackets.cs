@@ -16,8 +16,7 @@ public class Message_PickupManager_Create : Message_NetworkBehaviour {
 			if (!item.PickupItem.isDropped)
 				continue;
 
-			RGD_PickupItem rgdPickup = new RGD_PickupItem(item.PickupItem);
-			pickupItems.Add(rgdPickup);
+			pickupItems.Add(new RGD_PickupItem(item.PickupItem));
 		}
 	}
 }

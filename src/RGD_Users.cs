@@ -50,8 +50,7 @@ public class RGD_Users : RGD
 
 		if (existingUser == null)
 		{
-			RGD_User rgdUser = new RGD_User(worldGuid.ToString(), player);
-			users.Add(rgdUser);
+			users.Add(new RGD_User(worldGuid.ToString(), player));
 		}
 		else
 			existingUser.ReSave(player);

@@ -389,8 +389,7 @@ public class SaveAndLoad : MonoBehaviour, SceneEventInterface
             {
                 foreach (PickupItem_Networked item in sp.spawnedObjects)
                 {
-                    RGD_FloatingItem newItem = new RGD_FloatingItem(item);
-                    rgdGame.floatingItems.Add(newItem);
+                    rgdGame.floatingItems.Add(new RGD_FloatingItem(item));
                 }
             }
         }
@@ -433,11 +432,9 @@ public class SaveAndLoad : MonoBehaviour, SceneEventInterface
 
         // World/Enviroment Data
         Network_Host host = ComponentManager<Network_Host>.Value;
-        RGD_World rgd_world = new RGD_World(host.skyController, host.raft, host.raftCollisionManager, host.weatherManager);
-        rgdGame.world = rgd_world;
+        rgdGame.world = new RGD_World(host.skyController, host.raft, host.raftCollisionManager, host.weatherManager);
 
-        RGD_ResearchTableWorld rgd_ResearchTableWorld = new RGD_ResearchTableWorld(ComponentManager<Inventory_ResearchTable>.Value);
-        rgdGame.researchTableWorld = rgd_ResearchTableWorld;
+        rgdGame.researchTableWorld = new RGD_ResearchTableWorld(ComponentManager<Inventory_ResearchTable>.Value);
 
 
         return rgdGame;

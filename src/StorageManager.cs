@@ -151,9 +151,7 @@ public class Message_Storage_Create : Message_NetworkBehaviour {
 		for (int i = 0; i < StorageManager.allStorages.Count; i++) {
 			Storage_Small storage = StorageManager.allStorages[i];
 			Inventory inventory = storage.GetInventoryReference();
-			RGD_Storage rgd = new RGD_Storage(RGDType.Block_Storage, storage, storage.ObjectIndex, inventory, storage.IsOpen);
-
-			this.rgdInventories.Add(rgd);
+			this.rgdInventories.Add(new RGD_Storage(RGDType.Block_Storage, storage, storage.ObjectIndex, inventory, storage.IsOpen));
 		}
 	}
 
