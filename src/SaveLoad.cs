@@ -481,7 +481,7 @@ public class SaveAndLoad : MonoBehaviour, SceneEventInterface
                 if (rgdLandmark != null)
                 {
                     Landmark landmark = WorldManager.AllLandmarks.Find(
-                       l => ((uint)l.uniqueLandmarkIndex) == rgdLandmark.uniqueLandmarkIndex);
+                       l => l.uniqueLandmarkIndex == rgdLandmark.uniqueLandmarkIndex);
 
                     if (landmark != null)
                     {
