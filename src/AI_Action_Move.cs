@@ -41,9 +41,9 @@ public class AI_Action_Move : AI_Action
         Vector3 rightPoint = self.position + self.forward + self.right * 0.5f;
 
         // All three casts share hit, and only their bool results are used.
-        bool middle = Physics.BoxCast(self.transform.position, boxSize, self.forward, out hit, Quaternion.identity, rayLength, (int)obstructionLayer);
-        bool left = Physics.Raycast(self.transform.position, (leftPoint - self.position), out hit, rayLength, (int)obstructionLayer);
-        bool right = Physics.Raycast(self.transform.position, (rightPoint - self.position), out hit, rayLength, (int)obstructionLayer);
+        bool middle = Physics.BoxCast(self.transform.position, boxSize, self.forward, out hit, Quaternion.identity, rayLength, obstructionLayer);
+        bool left = Physics.Raycast(self.transform.position, (leftPoint - self.position), out hit, rayLength, obstructionLayer);
+        bool right = Physics.Raycast(self.transform.position, (rightPoint - self.position), out hit, rayLength, obstructionLayer);
         
         if (debug) { Debug.DrawRay(self.transform.position, (leftPoint - self.position), left?Color.red:Color.green, 1f); }
         if (debug) { Debug.DrawRay(self.transform.position, (rightPoint - self.position), right?Color.red:Color.green, 1f); }

@@ -49,7 +49,7 @@ public class AI_State_Puffer_Explode : AI_State
             {
                 Vector3 dirToPlayer = player.transform.position - stateMachine.transform.position;
                 // Players within the radius but behind an obstruction take no damage.
-                if (!Physics.Raycast(stateMachine.transform.position, dirToPlayer, dirToPlayer.magnitude, (int)LayerMasks.MASK_Obstruction))
+                if (!Physics.Raycast(stateMachine.transform.position, dirToPlayer, dirToPlayer.magnitude, LayerMasks.MASK_Obstruction))
                 {
                     networkHost.DamageEntity(player.Stats, null, explosionDamage, player.transform.position, -dirToPlayer, EntityType.Enemy);
                 }

@@ -335,7 +335,7 @@ public class Seagull : MonoBehaviour_NetworkTick
         // A short ray downward against block colliders decides whether the carcass rests on the
         // raft, in which case gravity is used and it is parented to the pivot, or floats on water,
         // unparented.
-        var isOnLand = Physics.Raycast(transform.position, Vector3.down, 0.5f, (int)LayerMasks.MASK_Block);
+        var isOnLand = Physics.Raycast(transform.position, Vector3.down, 0.5f, LayerMasks.MASK_Block);
 
         if(isOnLand)
         {
