@@ -728,11 +728,11 @@ public class Shark : MonoBehaviour_NetworkTick, SceneEventInterface
                     bitingRaft = true;
 
                     // playback state
-                    PLAYBACK_STATE state;
-                    eventInstance_biteRaft.getPlaybackState(out state);
+                    PLAYBACK_STATE playbackState;
+                    eventInstance_biteRaft.getPlaybackState(out playbackState);
                     // Starts the bite sound only if it is not already playing, so a new block does
                     // not restart the loop.
-                    if (state != PLAYBACK_STATE.PLAYING)
+                    if (playbackState != PLAYBACK_STATE.PLAYING)
                     {
                         RuntimeManager.AttachInstanceToGameObject(eventInstance_biteRaft, targetBlock.transform);
                         eventInstance_biteRaft.start();
@@ -946,10 +946,10 @@ public class Shark : MonoBehaviour_NetworkTick, SceneEventInterface
             if (networkBlock == null)
                 continue;
 
-            var networkID = networkBlock.buildableItem.UniqueIndex;
+            var uniqueIndex = networkBlock.buildableItem.UniqueIndex;
             // Only items with index 8 (bait) or 2 (raft) are chosen as bite targets.
-            bool isSharkBait = networkID == 8; // blueprint shark bait
-            bool isRaft = networkID == 2; // Raft block
+            bool isSharkBait = uniqueIndex == 8; // blueprint shark bait
+            bool isRaft = uniqueIndex == 2; // Raft block
             if (!isRaft && !isSharkBait)
                 continue;
 
@@ -1317,9 +1317,9 @@ public class Shark : MonoBehaviour_NetworkTick, SceneEventInterface
                         // Attach soundemitter_biteRaft and start playing sound
                         soundemitter_idle.Stop();
 
-                        PLAYBACK_STATE state;
-                        eventInstance_biteRaft.getPlaybackState(out state);
-                        if (state != PLAYBACK_STATE.PLAYING)
+                        PLAYBACK_STATE playbackState;
+                        eventInstance_biteRaft.getPlaybackState(out playbackState);
+                        if (playbackState != PLAYBACK_STATE.PLAYING)
                         {
                             RuntimeManager.AttachInstanceToGameObject(eventInstance_biteRaft, transform);
                             eventInstance_biteRaft.start();
