@@ -111,15 +111,15 @@ public class SeagullParent : MonoBehaviour
             raftTransform = ComponentManager<Raft>.Value.transform;
         }
 
-        int randomSign = Random.Range(0, 2) == 0 ? -1 : 1;
-        int randomSign2 = Random.Range(0, 2) == 0 ? -1 : 1;
+        int randomSignX = Random.Range(0, 2) == 0 ? -1 : 1;
+        int randomSignZ = Random.Range(0, 2) == 0 ? -1 : 1;
 
         Vector3 spawnPos = raftTransform.position;
 
         // This picks one of four diagonal corners. With the raft at the origin and MaxHeight 3, it
         // spawns at (±50, 13, ±50).
-        spawnPos += Vector3.right * 50 * randomSign;
-        spawnPos += Vector3.forward * 50 * randomSign2;
+        spawnPos += Vector3.right * 50 * randomSignX;
+        spawnPos += Vector3.forward * 50 * randomSignZ;
 
         spawnPos += Vector3.up * 10 + Vector3.up * BlockCreator.MaxHeight;
         networkEntities.CreateSeagull(spawnPos, SaveAndLoad.GetUniqueObjectIndex(), SaveAndLoad.GetUniqueObjectIndex(), NetworkUpdateManager.GetUniqueBehaviourIndex());
