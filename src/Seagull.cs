@@ -804,9 +804,7 @@ public class Seagull : MonoBehaviour_NetworkTick
 
     bool PlayerIsWithinVicinity(Vector3 point, float radius)
     {
-        var hit = Physics.CheckSphere(point, radius, playerSearchMask);
-
-        return hit;
+        return Physics.CheckSphere(point, radius, playerSearchMask);
     }
 
     IEnumerator SetFlySpeed()

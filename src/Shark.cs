@@ -190,9 +190,7 @@ public class Shark : MonoBehaviour_NetworkTick, SceneEventInterface
             if (swimcurveTimer > animationCurveTime)
                 swimcurveTimer = 0f;
 
-            float mappedValue = swimcurveTimer / animationCurveTime;
-            float swimCurve = swimSpeedCurve.Evaluate(mappedValue);
-            animator.SetFloat("SwimSpeed", swimCurve);
+            animator.SetFloat("SwimSpeed", swimSpeedCurve.Evaluate(swimcurveTimer / animationCurveTime));
 
             // Eases a boosted attack speed back down by roughly deltaTime of the gap each frame;
             // speeds at or below the original are left alone.
@@ -633,8 +631,7 @@ public class Shark : MonoBehaviour_NetworkTick, SceneEventInterface
                 Debug.DrawRay(transform.position, dir, Color.white);
                 // Aims 5 units past the player's middle so the shark lunges through instead of
                 // stopping at the body.
-                Vector3 newTargetPos = playerMiddlePoint + (dir.normalized * 5f);
-                targetPoint = newTargetPos;  // Keep updating the target position 
+                targetPoint = playerMiddlePoint + (dir.normalized * 5f);  // Keep updating the target position 
                 // Within triggerAttackRange the attack animation starts and speed doubles by
                 // default; the bite itself is applied later by the Attack animation event.
                 if (MoveTowards(targetPoint, triggerAttackRange))
