@@ -190,9 +190,7 @@ public class Shark : MonoBehaviour_NetworkTick, SceneEventInterface
             if (swimcurveTimer > animationCurveTime)
                 swimcurveTimer = 0f;
 
-            float mappedValue = swimcurveTimer / animationCurveTime;
-            float swimCurve = swimSpeedCurve.Evaluate(mappedValue);
-            animator.SetFloat("SwimSpeed", swimCurve);
+            animator.SetFloat("SwimSpeed", swimSpeedCurve.Evaluate(swimcurveTimer / animationCurveTime));
 
             // Eases a boosted attack speed back down by roughly deltaTime of the gap each frame;
             // speeds at or below the original are left alone.
@@ -633,8 +631,7 @@ public class Shark : MonoBehaviour_NetworkTick, SceneEventInterface
                 Debug.DrawRay(transform.position, dir, Color.white);
                 // Aims 5 units past the player's middle so the shark lunges through instead of
                 // stopping at the body.
-                Vector3 newTargetPos = playerMiddlePoint + (dir.normalized * 5f);
-                targetPoint = newTargetPos;  // Keep updating the target position 
+                targetPoint = playerMiddlePoint + (dir.normalized * 5f);  // Keep updating the target position 
                 // Within triggerAttackRange the attack animation starts and speed doubles by
                 // default; the bite itself is applied later by the Attack animation event.
                 if (MoveTowards(targetPoint, triggerAttackRange))
@@ -728,11 +725,11 @@ public class Shark : MonoBehaviour_NetworkTick, SceneEventInterface
                     bitingRaft = true;
 
                     // playback state
-                    PLAYBACK_STATE state;
-                    eventInstance_biteRaft.getPlaybackState(out state);
+                    PLAYBACK_STATE playbackState;
+                    eventInstance_biteRaft.getPlaybackState(out playbackState);
                     // Starts the bite sound only if it is not already playing, so a new block does
                     // not restart the loop.
-                    if (state != PLAYBACK_STATE.PLAYING)
+                    if (playbackState != PLAYBACK_STATE.PLAYING)
                     {
                         RuntimeManager.AttachInstanceToGameObject(eventInstance_biteRaft, targetBlock.transform);
                         eventInstance_biteRaft.start();
@@ -946,10 +943,10 @@ public class Shark : MonoBehaviour_NetworkTick, SceneEventInterface
             if (networkBlock == null)
                 continue;
 
-            var networkID = networkBlock.buildableItem.UniqueIndex;
+            var uniqueIndex = networkBlock.buildableItem.UniqueIndex;
             // Only items with index 8 (bait) or 2 (raft) are chosen as bite targets.
-            bool isSharkBait = networkID == 8; // blueprint shark bait
-            bool isRaft = networkID == 2; // Raft block
+            bool isSharkBait = uniqueIndex == 8; // blueprint shark bait
+            bool isRaft = uniqueIndex == 2; // Raft block
             if (!isRaft && !isSharkBait)
                 continue;
 
@@ -1317,9 +1314,9 @@ public class Shark : MonoBehaviour_NetworkTick, SceneEventInterface
                         // Attach soundemitter_biteRaft and start playing sound
                         soundemitter_idle.Stop();
 
-                        PLAYBACK_STATE state;
-                        eventInstance_biteRaft.getPlaybackState(out state);
-                        if (state != PLAYBACK_STATE.PLAYING)
+                        PLAYBACK_STATE playbackState;
+                        eventInstance_biteRaft.getPlaybackState(out playbackState);
+                        if (playbackState != PLAYBACK_STATE.PLAYING)
                         {
                             RuntimeManager.AttachInstanceToGameObject(eventInstance_biteRaft, transform);
                             eventInstance_biteRaft.start();
