@@ -61,19 +61,19 @@ public class PlayerAnimator : MonoBehaviour
         if (split.Length == 0)
             return;
 
-        string val0 = split[0];
-        if (val0 == "Index" && split.Length == 3)
+        string kind = split[0];
+        if (kind == "Index" && split.Length == 3)
         {
-            int val1 = int.Parse(split[1]);
-            SetAnimationIndex(val1, false);
+            int index = int.Parse(split[1]);
+            SetAnimationIndex(index, false);
         }
-        else if (val0 == "Trigger" && split.Length == 2)
+        else if (kind == "Trigger" && split.Length == 2)
         {
-            string val1 = split[1];
-            anim.SetTrigger(val1);
+            string trigger = split[1];
+            anim.SetTrigger(trigger);
             // Triggers are kept without duplicates so they can be sent to other players.
-            if (!networkAnimTriggers.Contains(val1))
-                networkAnimTriggers.Add(val1);
+            if (!networkAnimTriggers.Contains(trigger))
+                networkAnimTriggers.Add(trigger);
             if (triggering)
                 anim.SetBool("Triggering", triggering);
         }
@@ -88,18 +88,18 @@ public class PlayerAnimator : MonoBehaviour
         if (split.Length == 0)
             return;
 
-        string val0 = split[0];
-        if (val0 == "Index" && split.Length == 3)
+        string kind = split[0];
+        if (kind == "Index" && split.Length == 3)
         {
-            int val1 = int.Parse(split[1]);
-            SetAnimationIndex(val1, overrideIndex);
+            int index = int.Parse(split[1]);
+            SetAnimationIndex(index, overrideIndex);
         }
-        else if (val0 == "Trigger" && split.Length == 2)
+        else if (kind == "Trigger" && split.Length == 2)
         {
-            string val1 = split[1];
-            anim.SetTrigger(val1);
-            if (!networkAnimTriggers.Contains(val1))
-                networkAnimTriggers.Add(val1);
+            string trigger = split[1];
+            anim.SetTrigger(trigger);
+            if (!networkAnimTriggers.Contains(trigger))
+                networkAnimTriggers.Add(trigger);
             if (triggering)
                 anim.SetBool("Triggering", triggering);
         }
