@@ -48,15 +48,15 @@ public class ResearchTable : MonoBehaviour_Network, SceneEventInterface
 		inventoryReference = ComponentManager<Inventory_ResearchTable>.Value;
 		localPlayer = network.GetLocalPlayer();
 		Dravelin_Network.OnDisconnectEvent += OnClientDisconnect;
-		GameObject gameObject = Object.Instantiate(inventoryReference.slotPrefab, inventoryReference.slotParent);
-		RectTransform component = gameObject.GetComponent<RectTransform>();
-		gameObject.name = "ResearchSlot " + ObjectIndex;
-		gameObject.transform.localScale = inventoryReference.slotPrefab.transform.localScale;
-		component.localPosition = new Vector3(0f, 0f);
-		component.sizeDelta = new Vector2(inventoryReference.slotSize, inventoryReference.slotSize);
-		slot = gameObject.GetComponent<Slot>();
+		GameObject newSlot = Object.Instantiate(inventoryReference.slotPrefab, inventoryReference.slotParent);
+		RectTransform slotRect = newSlot.GetComponent<RectTransform>();
+		newSlot.name = "ResearchSlot " + ObjectIndex;
+		newSlot.transform.localScale = inventoryReference.slotPrefab.transform.localScale;
+		slotRect.localPosition = new Vector3(0f, 0f);
+		slotRect.sizeDelta = new Vector2(inventoryReference.slotSize, inventoryReference.slotSize);
+		slot = newSlot.GetComponent<Slot>();
 		slot.InitializeEventListeners(inventoryReference);
-		((Component)slot).gameObject.SetActive(false);
+		slot.gameObject.SetActive(false);
 		inventoryReference.allSlots.Add(slot);
 	}
 	private void OnMouseOver()
@@ -69,21 +69,21 @@ public class ResearchTable : MonoBehaviour_Network, SceneEventInterface
 		{
 			canvas.displayTextManager.HideDisplayTexts();
 		}
-		else if (!PlayerItemManager.IsBusy && canvas.CanOpenMenu && Helper.LocalPlayerIsWithinDistance(((Component)this).transform.position, Player.UseDistance))
+		else if (!PlayerItemManager.IsBusy && canvas.CanOpenMenu && Helper.LocalPlayerIsWithinDistance(transform.position, Player.UseDistance))
 		{
 			canvas.displayTextManager.ShowText(Helper.GetTerm("Game/Open"), MyInput.Keybinds["Interact"].MainKey);
 			if (MyInput.GetButtonDown("Interact"))
 			{
 				canvas.displayTextManager.HideDisplayTexts();
-				Message_NetworkBehaviour_SteamID message_NetworkBehaviour_SteamID = new Message_NetworkBehaviour_SteamID(Messages.ResearchTable_Open, this, localPlayer.steamID);
+				Message_NetworkBehaviour_SteamID openMessage = new Message_NetworkBehaviour_SteamID(Messages.ResearchTable_Open, this, localPlayer.steamID);
 				if (Dravelin_Network.IsHost)
 				{
-					network.RPC(message_NetworkBehaviour_SteamID, Target.Other, EP2PSend.k_EP2PSendReliable, NetworkChannel.Channel_Game);
+					network.RPC(openMessage, Target.Other, EP2PSend.k_EP2PSendReliable, NetworkChannel.Channel_Game);
 					Open(true, localPlayer.steamID);
 				}
 				else
 				{
-					network.SendP2P(network.HostID, message_NetworkBehaviour_SteamID, EP2PSend.k_EP2PSendReliable, NetworkChannel.Channel_Game);
+					network.SendP2P(network.HostID, openMessage, EP2PSend.k_EP2PSendReliable, NetworkChannel.Channel_Game);
 				}
 			}
 		}
@@ -102,7 +102,7 @@ public class ResearchTable : MonoBehaviour_Network, SceneEventInterface
 		if ((bool)slot && (bool)inventoryReference && inventoryReference.allSlots.Contains(slot))
 		{
 			inventoryReference.allSlots.Remove(slot);
-			Object.Destroy(((Component)slot).gameObject);
+			Object.Destroy(slot.gameObject);
 		}
 	}
 	void SceneEventInterface.OnSceneEvent(SceneEvent sceneEvent)
@@ -116,15 +116,15 @@ public class ResearchTable : MonoBehaviour_Network, SceneEventInterface
 	{
 		if (IsOccupied && !(occupyingPlayerID != localPlayer.steamID) && (MyInput.GetButtonDown("Interact") && canClose || MyInput.GetButtonDown("Cancel") || MyInput.GetButtonDown("Inventory")))
 		{
-			Message_ResearchTable_Close message_ResearchTable_Close = new Message_ResearchTable_Close(Messages.ResearchTable_Close, this, slot);
+			Message_ResearchTable_Close closeMessage = new Message_ResearchTable_Close(Messages.ResearchTable_Close, this, slot);
 			if (Dravelin_Network.IsHost)
 			{
-				network.RPC(message_ResearchTable_Close, Target.Other, EP2PSend.k_EP2PSendReliable, NetworkChannel.Channel_Game);
+				network.RPC(closeMessage, Target.Other, EP2PSend.k_EP2PSendReliable, NetworkChannel.Channel_Game);
 				Close();
 			}
 			else
 			{
-				network.SendP2P(network.HostID, message_ResearchTable_Close, EP2PSend.k_EP2PSendReliable, NetworkChannel.Channel_Game);
+				network.SendP2P(network.HostID, closeMessage, EP2PSend.k_EP2PSendReliable, NetworkChannel.Channel_Game);
 			}
 		}
 	}
@@ -139,7 +139,7 @@ public class ResearchTable : MonoBehaviour_Network, SceneEventInterface
 		if (asLocalPlayer)
 		{
 			inventoryReference.SetTable(this);
-			((Component)slot).gameObject.SetActive(true);
+			slot.gameObject.SetActive(true);
 			canvas.OpenMenu(MenuType.Inventory);
 			inventoryReference.Show();
 			PlayerItemManager.IsBusy = true;
@@ -147,7 +147,7 @@ public class ResearchTable : MonoBehaviour_Network, SceneEventInterface
 			Invoke("AllowCloseWithUseButton", 0.1f);
 			localPlayer.Inventory.secondInventory = inventoryReference;
 			inventoryReference.secondInventory = localPlayer.Inventory;
-			((Behaviour)this).enabled = true;
+			enabled = true;
 		}
 		return true;
 	}
@@ -158,14 +158,14 @@ public class ResearchTable : MonoBehaviour_Network, SceneEventInterface
 			if (localPlayer.steamID == occupyingPlayerID)
 			{
 				localPlayer.Inventory.secondInventory = (inventoryReference.secondInventory = null);
-				((Component)slot).gameObject.SetActive(false);
+				slot.gameObject.SetActive(false);
 				inventoryReference.SetTable(null);
 				inventoryReference.Hide();
 				canvas.CloseMenu(MenuType.Inventory);
 				PlayerItemManager.IsBusy = false;
 				canClose = false;
 				CancelInvoke();
-				((Behaviour)this).enabled = false;
+				enabled = false;
 			}
 			animator.SetBool("Open", false);
 			occupyingPlayerID.Clear();
@@ -184,7 +184,7 @@ public class ResearchTable : MonoBehaviour_Network, SceneEventInterface
 	}
 	public override RGD Serialize_Save()
 	{
-		return new RGD_ResearchTable(RGDType.Block_ResearchTable, ((Component)this).GetComponent<Block>(), this);
+		return new RGD_ResearchTable(RGDType.Block_ResearchTable, GetComponent<Block>(), this);
 	}
 	public override void Serialize_Create()
 	{
@@ -196,20 +196,20 @@ public class ResearchTable : MonoBehaviour_Network, SceneEventInterface
 		{
 		case Messages.ResearchTable_Create:
 		{
-			Message_ResearchTable_Create message_ResearchTable_Create = msg as Message_ResearchTable_Create;
-			CSteamID steamID = message_ResearchTable_Create.SteamID;
+			Message_ResearchTable_Create createMessage = msg as Message_ResearchTable_Create;
+			CSteamID steamID = createMessage.SteamID;
 			if (steamID.IsValid())
 			{
 				Open(false, steamID);
 			}
-			message_ResearchTable_Create.rgdSlot.RestoreSlot(slot);
-			message_ResearchTable_Create.rgdResearchTableWorld.RestoreResearchTableWorld(inventoryReference);
+			createMessage.rgdSlot.RestoreSlot(slot);
+			createMessage.rgdResearchTableWorld.RestoreResearchTableWorld(inventoryReference);
 			break;
 		}
 		case Messages.ResearchTable_Open:
 		{
-			Message_NetworkBehaviour_SteamID message_NetworkBehaviour_SteamID = msg as Message_NetworkBehaviour_SteamID;
-			CSteamID steamID = message_NetworkBehaviour_SteamID.SteamID;
+			Message_NetworkBehaviour_SteamID openMessage = msg as Message_NetworkBehaviour_SteamID;
+			CSteamID steamID = openMessage.SteamID;
 			if (steamID.IsValid())
 			{
 				return Open(steamID == localPlayer.steamID, steamID);
@@ -218,9 +218,9 @@ public class ResearchTable : MonoBehaviour_Network, SceneEventInterface
 		}
 		case Messages.ResearchTable_Close:
 		{
-			Message_ResearchTable_Close message_ResearchTable_Close = msg as Message_ResearchTable_Close;
+			Message_ResearchTable_Close closeMessage = msg as Message_ResearchTable_Close;
 			Close();
-			message_ResearchTable_Close.rgdSlot.RestoreSlot(slot);
+			closeMessage.rgdSlot.RestoreSlot(slot);
 			return true;
 		}
 		case Messages.ResearchTable_Research:
@@ -239,11 +239,11 @@ public class ResearchTable : MonoBehaviour_Network, SceneEventInterface
 		}
 		case Messages.ResearchTable_Learn:
 		{
-			Message_ResearchTable_ResearchOrLearn message_ResearchTable_ResearchOrLearn = msg as Message_ResearchTable_ResearchOrLearn;
-			Item_Base itemByIndex = ItemManager.GetItemByIndex(message_ResearchTable_ResearchOrLearn.itemIndex);
-			if ((bool)itemByIndex)
+			Message_ResearchTable_ResearchOrLearn learnMessage = msg as Message_ResearchTable_ResearchOrLearn;
+			Item_Base learnedItem = ItemManager.GetItemByIndex(learnMessage.itemIndex);
+			if ((bool)learnedItem)
 			{
-				return inventoryReference.LearnItem(itemByIndex, message_ResearchTable_ResearchOrLearn.SteamID);
+				return inventoryReference.LearnItem(learnedItem, learnMessage.SteamID);
 			}
 			break;
 		}
