@@ -74,35 +74,34 @@ public class Cheat {
 	}
 
 	private void Give(string[] entries) {
-		string valueOne = entries[1];
+		string itemText = entries[1];
 
-		bool numberIndex = !string.IsNullOrEmpty(valueOne) && valueOne.All(char.IsDigit);
+		bool numberIndex = !string.IsNullOrEmpty(itemText) && itemText.All(char.IsDigit);
 		int amount = 1;
 		if (entries.Length >= 3) {
-			string valueTwo = entries[2];
-			if (!string.IsNullOrEmpty(valueTwo) && valueTwo.All(char.IsDigit)) {
-				amount = int.Parse(valueTwo);
+			string amountText = entries[2];
+			if (!string.IsNullOrEmpty(amountText) && amountText.All(char.IsDigit)) {
+				amount = int.Parse(amountText);
 			}
 		}
 
 		if (numberIndex) {
-			int index = int.Parse(valueOne);
-			Item_Base item = ItemManager.GetItemByIndex(index);
+			Item_Base item = ItemManager.GetItemByIndex(int.Parse(itemText));
 			if (item != null) {
 				this.player.Inventory.AddItem(item.UniqueName, amount);
 			}
 		}
 		else {
-			Item_Base item = ItemManager.GetItemByNameContains(valueOne);
+			Item_Base item = ItemManager.GetItemByNameContains(itemText);
 			if (item != null) {
 				this.player.Inventory.AddItem(item.UniqueName, amount);
 			}
 		}
 	}
 	private void Spawn(string[] entries) {
-		string valueOne = entries[1];
+		string objectName = entries[1];
 
-		if ("landmark".Contains(valueOne, StringComparison.OrdinalIgnoreCase)) {
+		if ("landmark".Contains(objectName, StringComparison.OrdinalIgnoreCase)) {
 			ObjectSpawner landmarkSpawner = ComponentManager<ObjectSpawnerManager>.Value.landmarkSpawner;
 
 			landmarkSpawner.ClearItems(true);
@@ -111,29 +110,29 @@ public class Cheat {
 	}
 
 	private void Set(string[] entries) {
-		string valueOne = entries[1];
+		string setting = entries[1];
 
-		if (valueOne.All(char.IsDigit)) {
+		if (setting.All(char.IsDigit)) {
 			return;
 		}
-		float valueTwoFloat = 1f;
-		string valueTwo = entries[2];
-		if (!string.IsNullOrEmpty(valueTwo)) {
+		float value = 1f;
+		string valueText = entries[2];
+		if (!string.IsNullOrEmpty(valueText)) {
 			try {
-				valueTwoFloat = float.Parse(valueTwo);
+				value = float.Parse(valueText);
 			}
 			catch (Exception) { }
 		}
 
-		switch (valueOne) {
+		switch (setting) {
 			case "thirst":
-				this.player.Stats.stat_thirst.NormalValue = valueTwoFloat;
+				this.player.Stats.stat_thirst.NormalValue = value;
 				break;
 			case "hunger":
-				this.player.Stats.stat_hunger.NormalValue = valueTwoFloat;
+				this.player.Stats.stat_hunger.NormalValue = value;
 				break;
 			case "health":
-				if (valueTwoFloat == 0f) {
+				if (value == 0f) {
 					Message_NetworkBehaviour msg = new Message_NetworkBehaviour(Messages.PlayerKilled, this.player);
 					// RPC / P2P
 					if (Dravelin_Network.IsHost) {
@@ -145,44 +144,43 @@ public class Cheat {
 						this.player.SendP2P(msg, EP2PSend.k_EP2PSendReliable, NetworkChannel.Channel_Game);
 					}
 				}
-				this.player.Stats.stat_health.NormalValue = valueTwoFloat;
+				this.player.Stats.stat_health.NormalValue = value;
 				break;
 			case "oxygen":
-				this.player.Stats.stat_oxygen.NormalValue = valueTwoFloat;
+				this.player.Stats.stat_oxygen.NormalValue = value;
 				break;
 			case "weather":
 				bool lerpWeather = true;
 				if (entries.Length > 3 && entries[3].Contains("lerp", StringComparison.OrdinalIgnoreCase)) {
 					lerpWeather = false;
 				}
-				this.weatherManager.SetWeather(valueTwo, lerpWeather);
+				this.weatherManager.SetWeather(valueText, lerpWeather);
 				break;
 			case "blockhealth":
-				SetBlockHealth(valueTwoFloat);
+				SetBlockHealth(value);
 				break;
 			case "gamemode":
-				GameManager.GameMode = (GameMode)Mathf.RoundToInt(valueTwoFloat);
+				GameManager.GameMode = (GameMode)Mathf.RoundToInt(value);
 				break;
 			case "anchor":
-				if (valueTwo.Contains("true", StringComparison.OrdinalIgnoreCase)) {
+				if (valueText.Contains("true", StringComparison.OrdinalIgnoreCase)) {
 					this.raft.AddAnchor(raft.transform, false, null);
 				}
-				else if (valueTwo.Contains("false", StringComparison.OrdinalIgnoreCase)) {
+				else if (valueText.Contains("false", StringComparison.OrdinalIgnoreCase)) {
 					this.raft.RemoveAnchor(raft.transform);
 				}
 				break;
 			case "fps":
-				GameManager.targetFrameRate = (int)valueTwoFloat;
-				Application.targetFrameRate = (int)valueTwoFloat;
+				GameManager.targetFrameRate = (int)value;
+				Application.targetFrameRate = (int)value;
 				break;
 		}
 	}
 
 	void Reset(string[] entries) {
-		string valueOne = entries[1];
+		string resetName = entries[1];
 
-		string achievements = "achievements";
-		if (achievements.Contains(valueOne, StringComparison.OrdinalIgnoreCase)) {
+		if ("achievements".Contains(resetName, StringComparison.OrdinalIgnoreCase)) {
 			AchievementHandler.ResetAchievements();
 		}
 	}
