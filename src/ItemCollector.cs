@@ -110,12 +110,12 @@ public class ItemCollector : MonoBehaviour_Network
     {
         if(item == null) { return false; }
 
-        WaterFloatDravelin2 dravelin = item.GetComponent<WaterFloatDravelin2>();
-        if(dravelin == null || !dravelin.enabled)
+        WaterFloatDravelin2 waterFloat = item.GetComponent<WaterFloatDravelin2>();
+        if(waterFloat == null || !waterFloat.enabled)
         {
             return false;
         }
-        dravelin.enabled = false;
+        waterFloat.enabled = false;
         // Detaches the item from its spawner so the spawner stops tracking it as floating.
         if(item.spawner != null && item.spawner.spawnedObjects.Contains(item))
         {
@@ -253,8 +253,7 @@ public class ItemCollector : MonoBehaviour_Network
                 Message_NetworkBehaviour_SteamID _clear = msg as Message_NetworkBehaviour_SteamID;
                 if (network != null)
                 {
-                    Network_Player p = network.GetPlayerFromID(_clear.SteamID);
-                    return ClearCollectedItems(p);
+                    return ClearCollectedItems(network.GetPlayerFromID(_clear.SteamID));
                 }
 
                 return false;
