@@ -225,15 +225,15 @@ public class RessurectComponent : MonoBehaviour
                     aimingAtDead = false;
                     displayTextManager.HideDisplayTexts();
 
-                    Message_NetworkBehaviour_SteamID carryI = new Message_NetworkBehaviour_SteamID(Messages.RessurectComponent_StartCarry, playerNetwork, incapacitatedPlayerAtCursor.steamID);
+                    Message_NetworkBehaviour_SteamID startCarry = new Message_NetworkBehaviour_SteamID(Messages.RessurectComponent_StartCarry, playerNetwork, incapacitatedPlayerAtCursor.steamID);
                     if (Dravelin_Network.IsHost)
                     {
-                        playerNetwork.Network.RPC(carryI, Target.Other, Steamworks.EP2PSend.k_EP2PSendReliable, NetworkChannel.Channel_Game);
+                        playerNetwork.Network.RPC(startCarry, Target.Other, Steamworks.EP2PSend.k_EP2PSendReliable, NetworkChannel.Channel_Game);
                         StartCarryingPlayer(incapacitatedPlayerAtCursor);
                     }
                     else
                     {
-                        playerNetwork.SendP2P(carryI, Steamworks.EP2PSend.k_EP2PSendReliable, NetworkChannel.Channel_Game);
+                        playerNetwork.SendP2P(startCarry, Steamworks.EP2PSend.k_EP2PSendReliable, NetworkChannel.Channel_Game);
                     }
                 }
             }
