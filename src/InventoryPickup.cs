@@ -83,13 +83,13 @@ public class InventoryPickup : MonoBehaviour
             GameObject item = Instantiate(menuItemPrefab.gameObject, transform);
             item.transform.localScale = menuItemPrefab.transform.localScale;
 
-            InventoryPickupMenuItem component = item.GetComponent<InventoryPickupMenuItem>();
+            InventoryPickupMenuItem menuItem = item.GetComponent<InventoryPickupMenuItem>();
 
             // Starts two item heights below the origin, the same spot ShowItem uses for a new
             // pop-up.
-            component.rect.localPosition = new Vector3(0, -2 * component.rect.sizeDelta.y, 0);
+            menuItem.rect.localPosition = new Vector3(0, -2 * menuItem.rect.sizeDelta.y, 0);
 
-            items.Add(component);
+            items.Add(menuItem);
             item.SetActive(false);
         }
     }
