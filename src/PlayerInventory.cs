@@ -113,7 +113,7 @@ public class PlayerInventory : Inventory
 
             // Slot i sits at the left edge + i * (size + padding) + padding. With the numbers
             // above, slot 2 sits at -185 + 140 + 10 = -35.
-            slotRect.localPosition = new Vector3(x + ((float)i * slotSize + paddingLeft * (float)i) + paddingLeft, y);
+            slotRect.localPosition = new Vector3(x + (i * slotSize + paddingLeft * i) + paddingLeft, y);
             slotRect.sizeDelta = new Vector2(slotSize, slotSize);
 
             Slot newSlotComponent = newSlot.GetComponent<Slot>();
@@ -149,12 +149,12 @@ public class PlayerInventory : Inventory
         }
 
         // If the add fills the selected hot slot, it is reselected so the held item updates.
-        Slot firstHotSlot = GetSelectedHotbarSlot();
-        bool firstHotSlotEmpty = firstHotSlot.IsEmpty;
+        Slot selectedHotSlot = GetSelectedHotbarSlot();
+        bool selectedHotSlotEmpty = selectedHotSlot.IsEmpty;
 
         base.AddItem(uniqueItemName, amount);
 
-        if (firstHotSlotEmpty && !firstHotSlot.IsEmpty)
+        if (selectedHotSlotEmpty && !selectedHotSlot.IsEmpty)
         {
             hotbar.ReselectCurrentSlot();
         }
@@ -169,12 +169,12 @@ public class PlayerInventory : Inventory
             return;
         }
 
-        Slot firstHotSlot = GetSelectedHotbarSlot();
-        bool firstHotSlotEmpty = firstHotSlot.IsEmpty;
+        Slot selectedHotSlot = GetSelectedHotbarSlot();
+        bool selectedHotSlotEmpty = selectedHotSlot.IsEmpty;
 
         base.AddItem(uniqueItemName, slot, amount);
 
-        if (firstHotSlotEmpty && !firstHotSlot.IsEmpty)
+        if (selectedHotSlotEmpty && !selectedHotSlot.IsEmpty)
         {
             hotbar.ReselectCurrentSlot();
         }
@@ -184,13 +184,13 @@ public class PlayerInventory : Inventory
 
     public override void AddItem(ItemInstance itemInstance, bool dropIfFull = true)
     {
-        Slot firstHotSlot = GetSelectedHotbarSlot();
-        bool firstHotSlotEmpty = firstHotSlot.IsEmpty;
+        Slot selectedHotSlot = GetSelectedHotbarSlot();
+        bool selectedHotSlotEmpty = selectedHotSlot.IsEmpty;
         int addItemAmount = itemInstance.Amount;
 
         base.AddItem(itemInstance, dropIfFull);
 
-        if (firstHotSlotEmpty && !firstHotSlot.IsEmpty)
+        if (selectedHotSlotEmpty && !selectedHotSlot.IsEmpty)
         {
             hotbar.ReselectCurrentSlot();
         }
@@ -206,9 +206,9 @@ public class PlayerInventory : Inventory
     {
         base.Clear();
 
-        foreach (Slot_Equip item in equipSlots)
+        foreach (Slot_Equip slot in equipSlots)
         {
-            item.Reset();
+            slot.Reset();
         }
     }
 
