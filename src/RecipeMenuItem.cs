@@ -67,7 +67,7 @@ public class RecipeMenuItem : MonoBehaviour
         }
 
         int learnedRecipesCount = 0; // Is used to determine whether to display the sub category or the item name IF more than 1 recipe is available
-        bool hasUncraftableRecipes = false; // Hide the sub category if one of the shown recipes has a hidden sub category
+        bool hasHiddenSubCategory = false; // Hide the sub category if one of the shown recipes has a hidden sub category
         for (int i = 0; i < subItems.Count; i++)
         {
             var subItem = subItems[i];
@@ -82,7 +82,7 @@ public class RecipeMenuItem : MonoBehaviour
 
                 if (subItem.recipeItem.settings_recipe.HasHiddenSubCategory)
                 {
-                    hasUncraftableRecipes = true;
+                    hasHiddenSubCategory = true;
                 }
             }
             else
@@ -91,7 +91,7 @@ public class RecipeMenuItem : MonoBehaviour
             }
         }
 
-        if (hasUncraftableRecipes)
+        if (hasHiddenSubCategory)
         {
             textTransform.gameObject.SetActive(false);
         }
