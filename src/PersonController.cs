@@ -670,14 +670,14 @@ public class PersonController : MonoBehaviour
             buoyancyTransform = SingletonGeneric<GameManager>.Singleton.lockedPivot;
         
         RaycastHit hit;
-        bool isChild = false;
+        bool onNonRaftGround = false;
         // Casts down far enough to reach the sea below the tallest build. Raft ground sets the
         // pivot as parent. Non-raft ground, or no ground at all while airborne, clears the parent.
         bool groundCheckBool = UnityEngine.Physics.SphereCast(transform.position, 0.5f, UnityEngine.Vector3.down, out hit, 100f + BlockCreator.MaxHeight, LayerMasks.MASK_GroundMask, QueryTriggerInteraction.Ignore);
         if (groundCheckBool)
         {
-            isChild = Helper.ObjectIsOnLayer(hit.transform.gameObject, LayerMasks.MASK_GroundMask_NonRaft);
-            if (!isChild)
+            onNonRaftGround = Helper.ObjectIsOnLayer(hit.transform.gameObject, LayerMasks.MASK_GroundMask_NonRaft);
+            if (!onNonRaftGround)
             {
                 if (transform.parent == null || !HasRaftAsParent)
                 {
@@ -687,7 +687,7 @@ public class PersonController : MonoBehaviour
             }
 
         }
-        if ((!groundCheckBool && !controller.isGrounded && transform.parent != null) || groundCheckBool && isChild)
+        if ((!groundCheckBool && !controller.isGrounded && transform.parent != null) || groundCheckBool && onNonRaftGround)
         {
             transform.SetParent(null);
 
@@ -700,9 +700,9 @@ public class PersonController : MonoBehaviour
         bool groundCheckBool = UnityEngine.Physics.Raycast(transform.position, UnityEngine.Vector3.down, out hit, groundRayLength, LayerMasks.MASK_GroundMask, QueryTriggerInteraction.Ignore);
         if (groundCheckBool)
         {
-            var isChild = Helper.ObjectIsOnLayer(hit.transform.gameObject, LayerMasks.MASK_GroundMask_NonRaft);
+            var onNonRaftGround = Helper.ObjectIsOnLayer(hit.transform.gameObject, LayerMasks.MASK_GroundMask_NonRaft);
             // The footstep material parameter is 2 for non-raft ground and 1 for raft ground.
-            var value = isChild ? 2 : 1;
+            var value = onNonRaftGround ? 2 : 1;
             eventEmitter_footstep.SetParameter("material", value);
             eventInstance_jump.setParameterValue("material", value);
             eventInstance_land.setParameterValue("material", value);
