@@ -341,7 +341,7 @@ public class Inventory : MonoBehaviour
         }
         else
         {
-            fromSlot.SetItem((ItemInstance)null);
+            fromSlot.SetItem(null);
         }
 
         toSlot.SetItem(moved);
@@ -569,7 +569,7 @@ public class Inventory : MonoBehaviour
             }
             else
             {
-                allSlots[i].SetItem((ItemInstance)null);
+                allSlots[i].SetItem(null);
             }
         }
     }

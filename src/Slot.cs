@@ -102,7 +102,7 @@ public class Slot : MonoBehaviour, IPointerExitHandler, IPointerEnterHandler, IP
 
         if (itemInstance.Amount <= 0) // Remove it completely
         {
-            SetItem((ItemInstance)null);
+            SetItem(null);
         }
         else // Stay there but reduce
         {
@@ -160,7 +160,7 @@ public class Slot : MonoBehaviour, IPointerExitHandler, IPointerEnterHandler, IP
                     SetItem(itemAfterUse.item, itemAfterUse.amount); // Set to eaten or something else
                 }
                 else
-                    SetItem((ItemInstance)null);
+                    SetItem(null);
 
                 // The last item is gone, so the hotbar reselects to pick up what is now in the
                 // slot.
