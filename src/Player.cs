@@ -423,7 +423,7 @@ public class Player : MonoBehaviour, SceneEventInterface
     private bool StuckTest()
     {
         // The half extents come from stuckSizeCheck, so it gives the full size of the box.
-        return Physics.CheckBox(transform.position, (stuckSizeCheck / 2), transform.rotation, (int)LayerMasks.MASK_GroundMask_Raft, QueryTriggerInteraction.Ignore);
+        return Physics.CheckBox(transform.position, (stuckSizeCheck / 2), transform.rotation, LayerMasks.MASK_GroundMask_Raft, QueryTriggerInteraction.Ignore);
     }
 
     #region Inventory
