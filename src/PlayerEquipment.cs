@@ -64,13 +64,13 @@ public class PlayerEquipment : MonoBehaviour
     public void UnEquip(ItemInstance item)
     {
         int equipmentIndex = -1;
-        var equipmentToEquip = GetEquipmentFromBaseItem(item.baseItem, ref equipmentIndex);
+        var equipmentToUnEquip = GetEquipmentFromBaseItem(item.baseItem, ref equipmentIndex);
 
-        if (equipmentToEquip != null)
+        if (equipmentToUnEquip != null)
         {
-            equipmentToEquip.UnEquip();
+            equipmentToUnEquip.UnEquip();
 
-            if (equipmentToEquip.sendNetworkInfo)
+            if (equipmentToUnEquip.sendNetworkInfo)
             {
                 Message_Equipment equipMsg = new Message_Equipment(Messages.Equipment_UnEquip, playerNetwork, equipmentIndex);
 
@@ -115,14 +115,14 @@ public class PlayerEquipment : MonoBehaviour
             return false;
         }
 
-        var equipmentToEquip = equipment[equipmentIndex];
+        var equipmentToUnEquip = equipment[equipmentIndex];
 
-        if (equipmentToEquip == null || !equipmentToEquip.Equipped)
+        if (equipmentToUnEquip == null || !equipmentToUnEquip.Equipped)
         {
             return false;
         }
 
-        equipmentToEquip.UnEquip();
+        equipmentToUnEquip.UnEquip();
         return true;
     }
 
