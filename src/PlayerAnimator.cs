@@ -57,26 +57,7 @@ public class PlayerAnimator : MonoBehaviour
     /// </summary>
     public void SetAnimation(PlayerAnimation animation, bool triggering = false)
     {
-        string[] split = animation.ToString().Split('_');
-        if (split.Length == 0)
-            return;
-
-        string kind = split[0];
-        if (kind == "Index" && split.Length == 3)
-        {
-            int index = int.Parse(split[1]);
-            SetAnimationIndex(index, false);
-        }
-        else if (kind == "Trigger" && split.Length == 2)
-        {
-            string trigger = split[1];
-            anim.SetTrigger(trigger);
-            // Triggers are kept without duplicates so they can be sent to other players.
-            if (!networkAnimTriggers.Contains(trigger))
-                networkAnimTriggers.Add(trigger);
-            if (triggering)
-                anim.SetBool("Triggering", triggering);
-        }
+        SetAnimation(animation, false, triggering);
     }
     /// <summary>
     /// Same as the overload above, but the caller can force the index switch even when it has not
@@ -98,6 +79,7 @@ public class PlayerAnimator : MonoBehaviour
         {
             string trigger = split[1];
             anim.SetTrigger(trigger);
+            // Triggers are kept without duplicates so they can be sent to other players.
             if (!networkAnimTriggers.Contains(trigger))
                 networkAnimTriggers.Add(trigger);
             if (triggering)
