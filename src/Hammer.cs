@@ -87,9 +87,8 @@ public class Hammer : MonoBehaviour
                     canvas.displayTextManager.ShowText(currentBlock.NormalizedHealth * 100f + "% " + Helper.GetTerm("Game/Health"), 0);
 
                     Item_Base currentBlockType = this.blockCreator.GetCurrentBlockType();
-                    bool mouse3 = MyInput.GetButtonDown("MMB");
 
-                    if (currentBlockType != null && currentBlockType.UniqueIndex == this.repairItem.UniqueIndex && MyInput.GetButtonDown("LMB") || mouse3)
+                    if (currentBlockType != null && currentBlockType.UniqueIndex == this.repairItem.UniqueIndex && MyInput.GetButtonDown("LMB") || MyInput.GetButtonDown("MMB"))
                     {
                         // The cost is the repair item's recipe. When the inventory cannot cover
                         // it, nothing is charged and nothing is repaired.
