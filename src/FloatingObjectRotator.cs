@@ -27,7 +27,7 @@ public class FloatingObjectRotator : MonoBehaviour
 		{
 			PickupItem_Networked pickup = spawner.spawnedObjects[i];
 			// Skips destroyed pickups still held in the list.
-			if (!(pickup == null))
+			if (pickup != null)
 			{
 				pickup.transform.Rotate(Vector3.up, rotateSpeed * pickup.rotateDir * Time.deltaTime);
 			}

@@ -21,7 +21,7 @@ public class Message_SpawnerManager_Create : Message_NetworkBehaviour
 			foreach (PickupItem_Networked spawnedObject in spawner.spawnedObjects)
 			{
 				// Destroyed entries still in spawnedObjects are left out of the snapshot.
-				if (!(spawnedObject == null))
+				if (spawnedObject != null)
 				{
 					items.Add(new RGD_FloatingItem(spawnedObject));
 				}

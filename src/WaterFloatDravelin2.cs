@@ -57,7 +57,7 @@ public class WaterFloatDravelin2 : MonoBehaviour
 		{
 			water = SingletonGeneric<GameManager>.Singleton.water;
 		}
-		if (!(water == null))
+		if (water != null)
 		{
 			initialPosition = base.transform.position;
 			previousPosition = initialPosition;
