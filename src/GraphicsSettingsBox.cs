@@ -208,7 +208,7 @@ public class GraphicsSettingsBox : OptionsMenuBox
         if (QualitySettings.vSyncCount != settings.graphics.vsync)
             QualitySettings.vSyncCount = settings.graphics.vsync;
         // Any nonzero vSyncCount counts as on.
-        vsyncToggle.isOn = settings.graphics.vsync == 0 ? false : true;
+        vsyncToggle.isOn = settings.graphics.vsync != 0;
 
         if (postEffects.ambientOcclusion.enabled != settings.graphics.ambientOcclusion)
             postEffects.ambientOcclusion.enabled = settings.graphics.ambientOcclusion;

@@ -17,7 +17,7 @@ public class Message_ThrowableUpdate : Message_NetworkBehaviour
         inWater = throwable.InWater;
         // Reads the sender's own input when the message is built. It is true only while in water
         // with LMB held.
-        pulling = (inWater && MyInput.GetButton("LMB")) ? true : false;
+        pulling = inWater && MyInput.GetButton("LMB");
     }
 
     public bool inHand;
