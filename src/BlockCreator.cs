@@ -632,7 +632,7 @@ public class BlockCreator : MonoBehaviour_Network, SceneEventInterface
         if (newBlock.transform.localPosition.y > MaxHeight)
         {
             MaxHeight = newBlock.transform.localPosition.y;
-            FloorCount = Mathf.Clamp((int)(MaxHeight / 1.21f), 0, int.MaxValue);
+            FloorCount = Mathf.Clamp((int)(MaxHeight / HalfFloorHeight), 0, int.MaxValue);
         }
 
         selectedBuildableItem = null;
