@@ -6,8 +6,16 @@ using Object = UnityEngine.Object;
 
 public class MachineJobsTests
 {
-    /// <summary>A raft that drifts with no shark after it (Play.DriftingWorld), the player on the first foundation.</summary>
-    static Network_Player DriftingRaft() => StandOnRaft(DriftingWorld());
+    /// <summary>
+    /// A raft that drifts with no shark after it (Play.DriftingWorld), the player on the first foundation. The shark is
+    /// put away: an anchor takes any trigger it sinks into for the bottom (Anchor.OnTriggerEnter), the shark's among them.
+    /// </summary>
+    static Network_Player DriftingRaft()
+    {
+        Network_Player player = StandOnRaft(DriftingWorld());
+        Object.FindObjectOfType<Shark>().gameObject.SetActive(false);
+        return player;
+    }
 
     [Fact]
     public void WaterExtractorFilledWithCupAndThatchGivesWaterWhenHeld()
